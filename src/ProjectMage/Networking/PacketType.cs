@@ -1,0 +1,70 @@
+namespace ProjectMage.Networking
+{
+    /// <summary>
+    /// Values are implicit only for TotalPacketTypes, which must stay last so it equals the count,
+    /// currently 55.
+    /// </summary>
+    public enum PacketType                         
+    {
+        /// <summary>
+        /// Ids are explicit. Add new kinds before TotalPacketTypes and never renumber existing
+        /// ones.
+        /// </summary>
+        Connect             = 0,
+        PlayerUpdate        = 1,       
+        CharacterUpdate     = 2,
+        PlayerDeath         = 3,
+        CharacterDeath      = 4,
+        CharacterDamage     = 5,
+        CharacterBlocked    = 6,
+        CharacterActivated  = 7,
+        AddParticle         = 8,
+        CharacterSpawn      = 9,
+        PlayerSpawn         = 10,
+        CharacterLeap       = 11,
+        FlagSet             = 12,
+        SetBuff             = 13,
+        CharacterWarp       = 14,
+        AssignRune          = 15,
+        GoToMission         = 16,
+        SyncFlags           = 17,
+        RevivePlayer        = 18,
+        PlayerRevived       = 19,
+        PlayerEquipment     = 20,
+        AddPlayerKey        = 21,
+        HostAccept          = 22,
+        HazeStolen          = 23,
+        HazeRitual          = 24,
+        MissionComplete     = 25,
+        KickPlayer          = 26,
+        PlayerAcceptAnim    = 27,
+        PlayerCancelAcceptAnim = 28,
+        AddCharToArena      = 29,
+        PlayerStats         = 30,
+        PlayerConsume       = 31,
+        PlayerGrapple       = 32,
+        PlayerRiposte       = 33,
+        GoToArena           = 34,
+        SetCheckpoint       = 35,
+        ResetCooldowns      = 36,
+        AddChaosGift        = 37,
+        ChaosGiftChanged    = 38,
+        HazeHuntChange      = 39,
+        AbilityItems        = 40,
+        CharacterSync       = 41,
+        CharacterAdd        = 42,
+        CharacterRemove     = 43,
+        Restock             = 44,
+        SyncBounties        = 45,
+        TriggerGrappleFrame = 46,
+        PlayerGrappleAttack = 47,
+        TryBossForm         = 48,
+        GameEnd             = 49,
+        AntiCheatMessage    = 50,
+        DialogGiveItem      = 51,
+        DialogText          = 52,
+        PlayerDuel          = 53,
+        StartColosseum      = 54,
+        TotalPacketTypes,
+    }
+}

@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Bestiary.monsters;
+using Chronicler.missions;
+using Common;
+using LootHero.loot;
+using ProjectMage.character;
+using ProjectMage.player;
+using Cyrira.character;
+using Cyrira.character.draw.modify;
+using texturesheet;
+using ProjectMage.input;
+using ProjectMage.gamestate;
+using ProjectMage.player.menu.levels;
+using Chronicler.dialog;
+
+namespace ProjectMage.character.script
+{
+    /// <summary>
+    /// Gives out a slain creature's unlock or loot to the harvesting player.
+    /// </summary>
+    public class CharHarvest
+    {
+        private Character c;
+        private static Rand Rand = new Rand();
+        public CharHarvest(Character c)
+        {
+            this.c = c;
+        }
+
+        public void DoHarvest(player.Player p, MonsterDef mDef)
+        {
+            // Home and boss creatures never drop loot. They may only unlock the mission tied to
+            // the creature's flag, and the method returns early.
+            if (mDef.flags.Contains((int)MonsterFlags.e.Home) || mDef.flags.Contains((int)MonsterFlags.e.Boss))
+            {
+                if (c.flag != null)
+                {
+                    int missionIdx = MissionCatalog.GetMissionIdxUnlockedByFlag(c.flag);
+                    if (missionIdx > -1)
+                    {
+                        Mission m = MissionCatalog.mission[missionIdx];
+                        bool process = true;
+                        // An Event mission only unlocks once the player has completed some mission
+                        // sharing one of its ordinary targets. Targets flagged DontCompleteChapter
+                        // or MainMission are ignored on both sides.
+                        if (m.GetMissionType() == Mission.eType.Event)
+                        {
+                            process = false;
+                            foreach (MissionTarget t in m.target)
+                            {
+                                if (!t.targetFlags.Contains(MissionTarget.eTargetFlags.DontCompleteChapter) && !t.targetFlags.Contains(MissionTarget.eTargetFlags.MainMission))
+                                {
+                                    foreach (int completedIdx in p.missions.completedMissions)
+                                    {
+                                        foreach (MissionTarget ct in MissionCatalog.mission[completedIdx].target)
+                                        {
+                                            if (!ct.targetFlags.Contains(MissionTarget.eTargetFlags.DontCompleteChapter) && !ct.targetFlags.Contains(MissionTarget.eTargetFlags.MainMission) && ct.target == t.target)
+                                            {
+                                                process = true;
+                                                break;
+                                            }
+                                        }
+                                        if (process)
+                                        {
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        if (process)
+                        {
+                            PlayerMgr.SetPlayersFlags(c.flag, 0, false);
+                            LevelJournalChoice level = (LevelJournalChoice)p.menu.GetLevelByScreen((int)ProjectMage.player.menu.MenuScreen.e.Journal);
+                            level.missionIdx = missionIdx;
+                            if (m.GetMissionType() == Mission.eType.Journal)
+                            {
+                                // These returned strings are not used here.
+                                DialogMgr.GetLocStr((int)MenuText.e.NewJournalEntry);
+                            }
+                            else
+                            {
+                                DialogMgr.GetLocStr((int)MenuText.e.NewQuestReceived);
+                            }
+                            level.SetMission(m);
+                            level.Activate();
+
+                            PlatformMgr.Instance.UpdateAvailableMissions();
+                        }
+                    }
+                }
+                return;
+            }
+            else if (mDef.flags.Contains((int)MonsterFlags.e.Haze))
+            {
+                // Blue Heart players run the haze ritual and get no loot. Other factions charge
+                // haze, get charm buffs, and then fall through to the loot rolls.
+                if (p.faction.GetFaction() == ProjectMage.player.PlayerFactions.BlueHeart)
+                {
+                    p.faction.HazeRitual();
+                    return;
+                }
+                else
+                {
+                    GameSessionMgr.gameSession.hazeburntMgr.AddHazeCharge();
+                    float cheaperHazeCharm = p.equipment.GetCharmVal(Charm.eType.CheaperHaze);
+                    float mpBoost = p.equipment.GetCharmVal(Charm.eType.HazeMP);
+                    float hpBoost = p.equipment.GetCharmVal(Charm.eType.HazeHP);
+
+                    // This local shadows the field c. The buffs go to the harvesting player's
+                    // character, which may differ from the slain creature.
+                    Character c = p.GetCharacter();
+                    if (c != null)
+                    {
+                        if (cheaperHazeCharm > 0)
+                        {
+                            // Each CheaperHaze point grants 10% of base max HP as a buff with
+                            // argument 5. IncMP below works the same way.
+                            c.buffs.SetBuff((int)Buffs.e.IncHP, p.stats.GetMaxHP(false) * 0.1f * cheaperHazeCharm, 5);
+                        }
+
+                        if (mpBoost > 0)
+                        {
+                            c.buffs.SetBuff((int)Buffs.e.IncMP, p.stats.GetMaxMP(false) * 0.1f * mpBoost, 5);
+                        }
+
+                        if (hpBoost > 0)
+                        {
+                            // The HazeHP charm times 3 sets rage recharge, but only if that raises
+                            // it.
+                            hpBoost *= 3;
+                            if (hpBoost > c.rageRecharge)
+                            {
+                                c.rageRecharge = hpBoost;
+                            }
+                        }
+                    }
+                }
+            }
+            // The loot table has five slots, each naming an item, a percent chance and a roll
+            // count. Each roll is an independent coin toss.
+            Dictionary<int, int> lootToGive = new Dictionary<int, int>();
+            for (int k = 0; k < 5; k++)
+            {
+                int start = 0;
+                int prob = 1;
+                int num = 2;
+                switch (k)
+                {
+                    case 0:
+                        start = (int)MonsterDef.eGeneral.HarvestItem1;
+                        prob = (int)MonsterDef.eGeneral.HarvestProb1;
+                        num = (int)MonsterDef.eGeneral.HarvestNum1;
+                        break;
+                    case 1:
+                        start = (int)MonsterDef.eGeneral.HarvestItem2;
+                        prob = (int)MonsterDef.eGeneral.HarvestProb2;
+                        num = (int)MonsterDef.eGeneral.HarvestNum2;
+                        break;
+                    case 2:
+                        start = (int)MonsterDef.eGeneral.HarvestItem3;
+                        prob = (int)MonsterDef.eGeneral.HarvestProb3;
+                        num = (int)MonsterDef.eGeneral.HarvestNum3;
+                        break;
+                    case 3:
+                        start = (int)MonsterDef.eGeneral.HarvestItem4;
+                        prob = (int)MonsterDef.eGeneral.HarvestProb4;
+                        num = (int)MonsterDef.eGeneral.HarvestNum4;
+                        break;
+                    case 4:
+                        start = (int)MonsterDef.eGeneral.HarvestItem5;
+                        prob = (int)MonsterDef.eGeneral.HarvestProb5;
+                        num = (int)MonsterDef.eGeneral.HarvestNum5;
+                        break;
+                }
+                // A slot with an empty item name is skipped, and so is a name not found in the
+                // catalog.
+                if (mDef.monsterField[start].strData != "")
+                {
+                    float probability = mDef.monsterField[prob].fData;
+                    int maxLoot = mDef.monsterField[num].iData;
+                    int lootType = 0;
+                    int lootIdx = LootCatalog.GetLootIdxOrNegative(mDef.monsterField[start].strData);
+                    if (lootIdx > -1)
+                    {
+                        // Split-upgrade items are re-tiered on every successful roll. The adjusted
+                        // index is fed into the next roll, so a single slot can produce several
+                        // item indices.
+                        if (GameSessionMgr.gameSession.missionTierAdjustor.NeedsSplitUpgradeItemDrops(lootIdx))
+                        {
+                            for (int ml = 0; ml < maxLoot; ml++)
+                            {
+                                if (Rand.CoinToss(probability/100))
+                                {
+                                    lootIdx = GameSessionMgr.gameSession.missionTierAdjustor.AdjustUpgradeItem(lootIdx, c, false, false, true);
+                                    if (lootToGive.ContainsKey(lootIdx))
+                                    {
+                                        lootToGive[lootIdx] += 1;
+                                    }
+                                    else
+                                    {
+                                        lootToGive.Add(lootIdx, 1);
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            for (int ml = 0; ml < maxLoot; ml++)
+                            {
+                                if (Rand.CoinToss(probability / 100))
+                                {
+                                    lootType++;
+                                }
+                            }
+                            if (lootType > 0)
+                            {
+                                if (lootToGive.ContainsKey(lootIdx))
+                                {
+                                    lootToGive[lootIdx] += lootType;
+                                }
+                                else
+                                {
+                                    lootToGive.Add(lootIdx, lootType);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // In local co-op both players get the full amount; otherwise only player 0 does.
+            foreach (KeyValuePair<int, int> pair in lootToGive)
+            {
+                // The count is re-evaluated on every pass, but it stays the same within one
+                // harvest.
+                for (int playerIdx = 0; playerIdx < (PlayerMgr.IsLocalCoopMode() ? 2 : 1); playerIdx++)
+                {
+                    PlayerMgr.player[playerIdx].AddItem(pair.Key, pair.Value);
+                }
+            }
+        }
+    }
+}

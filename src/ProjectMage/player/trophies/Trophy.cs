@@ -1,0 +1,22 @@
+using Common;
+
+using ProjectMage.particles;
+using ProjectMage.scenery;
+
+namespace ProjectMage.player.trophies
+{
+	/// <summary>
+	/// Pairs a trophy's flag key with its display name.
+	/// </summary>
+	public class Trophy
+	{
+		public string flag;
+		public string name;
+
+		public Trophy(string flag, string name)
+		{
+			this.flag=flag;
+			this.name=name;
+		}
+	}
+}
