@@ -5,7 +5,6 @@ using System.Text;
 using System;
 using System.Collections.Generic;
 using Common;
-using ProjectMage.loot;
 using ProjectMage.character;
 using System.Linq;
 using Chronicler.dialog;

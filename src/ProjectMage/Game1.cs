@@ -79,7 +79,7 @@ namespace ProjectMage
 		/// </summary>
 		protected override void Initialize()
 		{
-			CommonMonoGame.FrameworkMonoGame fwImpl = new FrameworkMonoGame(GraphicsDevice, Content);
+			FrameworkMonoGame fwImpl = new FrameworkMonoGame(GraphicsDevice, Content);
 			InputMonoGame inputImpl = new InputMonoGame();
 			Common.FrameworkImpl.Init(fwImpl, inputImpl);
 			GameLog.Init(Path.Combine(PlatformMgr.Instance.GetSavePath(), "logs"));

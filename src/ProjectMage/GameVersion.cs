@@ -1,10 +1,7 @@
-using Cartographer.dialog;
 using Chronicler.dialog;
 using Seltenix;
 using Seltenix.hud;
 using ProjectMage.gamestate;
-using ProjectMage.gfx;
-using ProjectMage.god;
 using ProjectMage.hud;
 using ProjectMage.player;
 using ProjectMage.player.menu;

@@ -844,7 +844,7 @@ namespace ProjectMage
 						useActivated = true;
 						break;
 					default:
-						Common.gamestate.GameConsole.WriteLine("Warning: CharacterActivated packet for unsupported monster type " + MonsterCatalog.monsterDef[playerChar.monsterIdx].type, true);
+						ProjectMage.hud.GameConsole.WriteLine("Warning: CharacterActivated packet for unsupported monster type " + MonsterCatalog.monsterDef[playerChar.monsterIdx].type, true);
 						break;
 				}
 

@@ -14,7 +14,6 @@ using ProjectMage.Networking;
 using ProjectMage.character;
 using ProjectMage.character.def;
 using ProjectMage.config;
-using ProjectMage.fx;
 using ProjectMage.gamestate;
 using ProjectMage.gamestate.mage;
 using ProjectMage.gamestate.messageposts;
@@ -28,6 +27,7 @@ using ProjectMage.player.menu.levels;
 using ProjectMage.Testing;
 using ProjectMage.sfx;
 using ProjectMage.storage;
+using NetworkingPlayFab;
 
 namespace ProjectMage
 {

@@ -5,14 +5,13 @@ using System.Collections.Generic;
 using System.Linq;
 using NetworkingCommon;
 using Common;
-using Common.character;
 using Common.gamestate;
-using Common.player;
 using ProjectMage.character;
 using ProjectMage.gamestate;
 using ProjectMage.hud;
 using ProjectMage.map;
 using ProjectMage.player;
+using NetworkingPlayFab;
 
 #endregion
 

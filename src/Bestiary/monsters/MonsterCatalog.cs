@@ -5,7 +5,6 @@ using System.IO;
 
 using Microsoft.Xna.Framework;
 
-using ProjectMage.file;
 using ProjectMage.loader;
 using Common;
 using Bestiary.monsters.types;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common;
 using ProjectMage.particles;
 using ProjectMage;
-using ProjectMage.registry;
 using ProjectMage.gamestate;
 using ProjectMage.texturesheet;
 using Seltenix;

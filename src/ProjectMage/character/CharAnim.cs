@@ -4,9 +4,6 @@ using Common;
 using ProjectMage.Monsters;
 using ProjectMage.character.def;
 using ProjectMage.gamestate;
-using ProjectMage.item.lost_item;
-using ProjectMage.item.lost_item.equip_types;
-using ProjectMage.level;
 using ProjectMage.player;
 using Cyrira.character.def;
 

@@ -1,6 +1,6 @@
 using SalmonMaps;
 using Common;
-using ProjectMage.Bestiary.monsters;
+using Bestiary.monsters;
 using ProjectMage.Monsters;
 using ProjectMage.particles;
 using ProjectMage.player;

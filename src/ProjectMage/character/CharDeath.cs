@@ -11,7 +11,6 @@ using ProjectMage.player;
 using ProjectMage.hud;
 using ProjectMage.sfx;
 using LootHero.loot;
-using Networking;
 
 namespace ProjectMage.character
 {

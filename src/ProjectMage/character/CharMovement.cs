@@ -11,7 +11,6 @@ using ProjectMage.sfx;
 using SalmonMaps;
 using ProjectMage.character.ai;
 using ProjectMage.entity;
-using MageData;
 
 namespace ProjectMage.character
 {

@@ -3,7 +3,6 @@ using Common;
 using Cyrira.character.def;
 using Cyrira.character;
 using ProjectMage.player;
-using ProjectMage.status;
 
 namespace ProjectMage.character
 {

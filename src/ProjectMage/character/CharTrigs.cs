@@ -11,8 +11,6 @@ using ProjectMage.sfx;
 using ProjectMage.texturesheet;
 using ProjectMage.player;
 using ProjectMage.particles;
-using ProjectMage.status;
-using ProjectMage.gamestate.prog;
 
 namespace ProjectMage.character
 {

@@ -1,5 +1,5 @@
 using Common;
-using ProjectMage.Bestiary.monsters;
+using Bestiary.monsters;
 using ProjectMage.gamestate;
 using ProjectMage.Monsters;
 using ProjectMage.particles;

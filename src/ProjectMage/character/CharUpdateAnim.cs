@@ -12,11 +12,12 @@ using ProjectMage.gamestate.mage;
 using ProjectMage.player;
 using ProjectMage.player.menu.levels;
 using ProjectMage.projectile;
-using ProjectMage.prop;
 using ProjectMage.hud;
 using Chronicler.missions;
 using ProjectMage.hit;
 using Steamworks;
+using ProjectMage.config;
+using ProjectMage.character.ai;
 
 namespace ProjectMage.character
 {

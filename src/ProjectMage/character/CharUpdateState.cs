@@ -1,15 +1,13 @@
 using System;
 using Common;
 using ProjectMage.gamestate;
-using ProjectMage.map.mappath;
 using ProjectMage.map;
-using ProjectMage.utils;
-using ProjectMage.map.entity;
 using ProjectMage.hud;
 using ProjectMage.Monsters;
 using Cyrira.character.def;
 using Bestiary.monsters;
 using ProjectMage.player;
+using ProjectMage.character.buffs;
 
 namespace ProjectMage.character
 {

@@ -6,7 +6,6 @@ using Cyrira.character;
 using ProjectMage.particles;
 using ProjectMage.texturesheet;
 using ProjectMage.player;
-using ProjectMage.status;
 using Bestiary.monsters;
 using ProjectMage.gamestate.mage;
 using ProjectMage.sfx;

@@ -8,6 +8,7 @@ using Common.gamestate;
 using ProjectMage.gamestate;
 using ProjectMage.player;
 using ProjectMage.storage;
+using ProjectMage.hud;
 
 namespace ProjectMage.config
 {

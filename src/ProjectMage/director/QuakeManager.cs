@@ -1,6 +1,5 @@
 using Common;
 using ProjectMage.player;
-using ProjectMage.player.cam;
 using ProjectMage.character;
 using ProjectMage.missions;
 

@@ -4,16 +4,12 @@ using System.Text;
 
 using Common;
 using ProjectMage.character;
-using ProjectMage.effects;
-using ProjectMage.gamesession;
 using ProjectMage.gamestate.arenastate;
 using ProjectMage.missions;
-using ProjectMage.modes;
 using ProjectMage.particles;
 using ProjectMage.player;
 using ProjectMage.sfx;
 using ProjectMage.texturesheet;
-using ProjectMage.dialog;
 using Chronicler.missions;
 using Chronicler.dialog;
 using Seltenix.UIFormat;

@@ -4,7 +4,6 @@ using System.Linq;
 using Common;
 using ProjectMage.character;
 using Bestiary.monsters;
-using Bestiary.boss;
 
 namespace ProjectMage.gamestate
 {

@@ -1,7 +1,4 @@
 using System;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework;
 using Common;
 using Seltenix;
 using Seltenix.UIFormat;
@@ -11,9 +8,7 @@ using ProjectMage.character;
 using ProjectMage.texturesheet;
 using ProjectMage.particles;
 using ProjectMage.map;
-using ProjectMage.map.tile;
 using ProjectMage.map.arena;
-using ProjectMage.editor;
 using ProjectMage.gamestate.arenastate;
 
 namespace ProjectMage.gamestate {

@@ -3,7 +3,7 @@ using Common.gamestate;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using EnumSpace;
+using ProjectMage.hud;
 namespace ProjectMage.gamestate
 {
     class GameInputRecorder

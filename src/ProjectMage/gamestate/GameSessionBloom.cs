@@ -2,15 +2,11 @@ using System;
 using Common;
 using SalmonMaps.director.bloom;
 using ProjectMage.map;
-using ProjectMage.map.editor;
-using ProjectMage.map.tile;
 using ProjectMage.map.arena;
 using ProjectMage.gamestate;
 using ProjectMage.character;
 using ProjectMage.hud;
 using ProjectMage.player;
-using ProjectMage.accessory;
-using Chronicler.enemy;
 using Chronicler.missions;
 
 namespace ProjectMage.gamestate

@@ -2,17 +2,12 @@ using System;
 using System.Linq;
 
 using Common;
-using ProjectMage.event_story;
-using ProjectMage.gameplay.equipment;
-using ProjectMage.gameplay.stats;
 using ProjectMage.character;
 using ProjectMage.hud;
-using ProjectMage.map_system.map;
 using ProjectMage.player;
 using ProjectMage.player.menu;
 using ProjectMage.storage;
 using ProjectMage.particles;
-using ProjectMage.map_system;
 using ProjectMage.player.menu.levels;
 
 namespace ProjectMage.gamestate

@@ -4,7 +4,6 @@ using ProjectMage.particles;
 using ProjectMage.hud;
 using ProjectMage.player;
 using ProjectMage.character;
-using ProjectMage.map_system;
 using ProjectMage.loader;
 using ProjectMage.director;
 using ProjectMage.sfx;

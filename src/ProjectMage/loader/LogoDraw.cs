@@ -3,19 +3,8 @@ using Common;
 using Common.io;
 using ProjectMage.gamestate;
 using ProjectMage.texturesheet;
-using ProjectMage.icons;
-using ProjectMage.gob;
-using ProjectMage.maptool;
 using ProjectMage.sfx;
-using ProjectMage.inventory;
-using ProjectMage.talent;
-using ProjectMage.dungeongenerator;
 using ProjectMage.particles;
-using ProjectMage.weapon;
-using ProjectMage.lighting;
-using ProjectMage.effect;
-using ProjectMage.spells;
-using ProjectMage.item;
 using Cartographer.TextureSheet;
 
 namespace ProjectMage.loader

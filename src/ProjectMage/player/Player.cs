@@ -10,7 +10,6 @@ using ProjectMage.character;
 using ProjectMage.sfx;
 using ProjectMage.gamestate;
 using Seltenix;
-using Seltenix.player;
 using Seltenix.UIFormat;
 using ProjectMage.player.save;
 using ProjectMage.player.menu;
@@ -207,7 +206,7 @@ namespace ProjectMage.player
                 }
             }
 
-            Common.gamestate.GameConsole.WriteLine("AddItem " + lootIdx + " " + count + " " + upgrade, true);
+            ProjectMage.hud.GameConsole.WriteLine("AddItem " + lootIdx + " " + count + " " + upgrade, true);
 
             // give random silver money
             if ((LootCatalog.lootDef[lootIdx].type == 4))

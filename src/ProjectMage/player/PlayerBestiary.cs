@@ -1,5 +1,5 @@
 using ProjectMage.character;
-using ProjectMage.Bestiary.monsters;
+using Bestiary.monsters;
 using System.IO;
 
 namespace ProjectMage.player

@@ -5,7 +5,6 @@ using System.IO;
 using LootHero.loot;
 using LootHero.loot.types;
 using ProjectMage.character;
-using ProjectMage.enemy;
 
 namespace ProjectMage.player
 {

@@ -1,10 +1,6 @@
 using Bestiary.monsters;
-using Lib;
 using ProjectMage.character;
-using ProjectMage.character.skill;
-using ProjectMage.shopping;
 using LootHero.loot;
-using PlayerStats;
 namespace ProjectMage.player
 {
 	/// <summary>

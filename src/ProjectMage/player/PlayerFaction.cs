@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using Common;
 using ProjectMage.hud;
 using ProjectMage.gamestate;
-using ProjectMage.item;
-using ProjectMage.area;
 using ProjectMage.weather;
 using ProjectMage.character;
-using ProjectMage.navigation;
-using ProjectMage.net;
 using ProjectMage.player.trophies;
 
 namespace ProjectMage.player

@@ -13,6 +13,7 @@ using ProjectMage.player.menu.levels;
 using NetworkingCommon;
 using System.Collections.Generic;
 using System.Linq;
+using ProjectMage.particles.particles.debris;
 
 namespace ProjectMage.player
 {

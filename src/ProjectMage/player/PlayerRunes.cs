@@ -2,10 +2,8 @@ using System;
 
 using Common;
 
-using ProjectMage.audio;
 using ProjectMage.character;
 using ProjectMage.gamestate;
-using ProjectMage.itemtransfer;
 using ProjectMage.hud;
 
 using Seltenix.UIFormat;

@@ -5,8 +5,6 @@ using Common;
 
 using ProjectMage.character;
 using ProjectMage.gamestate;
-using ProjectMage.item;
-using ProjectMage.loot;
 using ProjectMage.particles;
 using ProjectMage.player;
 using ProjectMage.texturesheet;

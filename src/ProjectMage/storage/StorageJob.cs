@@ -79,7 +79,7 @@ namespace ProjectMage.storage {
 			}
 			// This is only logged; the job is still created.
 			if (job == JOB_WRITE_CHAR_SAVE && storagePlayerSave == null) {
-				Common.gamestate.GameConsole.WriteLine("Fatal write error: player and equipment must not be null.", true);
+				ProjectMage.hud.GameConsole.WriteLine("Fatal write error: player and equipment must not be null.", true);
 			}			
 		}
 
@@ -89,7 +89,7 @@ namespace ProjectMage.storage {
 		}
 		
 		private void ThreadedWork() {
-			Common.gamestate.GameConsole.WriteLine("Starting work thread for P[" + playerIdx + "]: " + job + ": " + dataIdx + "...", true);
+			ProjectMage.hud.GameConsole.WriteLine("Starting work thread for P[" + playerIdx + "]: " + job + ": " + dataIdx + "...", true);
 
 			// Disk work waits until texture loading finishes. It polls at random 10–100 ms
 			// intervals.
@@ -120,12 +120,12 @@ namespace ProjectMage.storage {
 				StorageJobMgr.jobWorking = false;
 			}
 
-			Common.gamestate.GameConsole.WriteLine("Finished work thread for P[" + playerIdx + "]: " + job + ": " + dataIdx + ".", true);			
+			ProjectMage.hud.GameConsole.WriteLine("Finished work thread for P[" + playerIdx + "]: " + job + ": " + dataIdx + ".", true);			
 		}
 
 		public void Process() {
 			bool committed = false;
-			Common.gamestate.GameConsole.WriteLine("Process Job: " + job, true);
+			ProjectMage.hud.GameConsole.WriteLine("Process Job: " + job, true);
 
 			// Mount drive for writing
 			String saveDir = null;
@@ -139,7 +139,7 @@ namespace ProjectMage.storage {
 
                     if (string.IsNullOrEmpty(saveDir)) {
 						// Fail
-						Common.gamestate.GameConsole.WriteLine("Failed to mount save! Can't process storage job.", true);
+						ProjectMage.hud.GameConsole.WriteLine("Failed to mount save! Can't process storage job.", true);
 						// Marks the read as finished but unsuccessful, so code waiting on
 						// readComplete stops waiting.
 						if (job == JOB_READ_CHAR_SAVE) {
@@ -159,7 +159,7 @@ namespace ProjectMage.storage {
 				case JOB_READ_CONFIG:
 					break;
 				default:
-					Common.gamestate.GameConsole.WriteLine("Unhandled storage job type!", true);
+					ProjectMage.hud.GameConsole.WriteLine("Unhandled storage job type!", true);
 					throw new Exception("Unhandled storage job type!");
 			}
 
@@ -245,7 +245,7 @@ namespace ProjectMage.storage {
 									fail = false;
 								} catch (Exception e) {
 									// This save was not legit.
-									Common.gamestate.GameConsole.WriteLine(e.Message, true);
+									ProjectMage.hud.GameConsole.WriteLine(e.Message, true);
 									continue;
 								}
 								break;

@@ -4,9 +4,7 @@ using ProjectMage.gamestate;
 using ProjectMage.player;
 using ProjectMage.player.save;
 using ProjectMage.texturesheet;
-using ProjectMage.item;
 using ProjectMage.hud;
-using ProjectMage.player.equipment;
 
 namespace ProjectMage.storage {
     /// <summary>

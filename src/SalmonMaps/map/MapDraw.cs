@@ -8,6 +8,7 @@ using ProjectMage.player;
 using SalmonMaps.map.glows;
 using System;
 using System.Collections.Generic;
+using ProjectMage.hud;
 
 namespace SalmonMaps.map
 {

@@ -8,6 +8,7 @@ using Common.io;
 using Common;
 using ProjectMage.loader;
 using Common.gamestate;
+using ProjectMage.hud;
 
 namespace Cartographer.TextureSheet.subflags
 {

@@ -8,8 +8,6 @@ using Cyrira.character.draw;
 using ProjectMage;
 using Cyrira.character.def;
 using Bestiary.monsters;
-using Art;
-using Cyrira.character.draw.atlas;
 
 namespace Cyrira.character.physics
 {

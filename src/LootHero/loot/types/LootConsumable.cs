@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EditorCommon.ResourceEditor;
 
 namespace LootHero.loot.types {
 

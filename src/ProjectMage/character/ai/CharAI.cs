@@ -5,7 +5,7 @@ using Common;
 using ProjectMage.player;
 using ProjectMage.gamestate;
 using ProjectMage.gamestate.arenastate;
-using ProjectMage.Bestiary.monsters;
+using Bestiary.monsters;
 using ProjectMage.Monsters;
 using ProjectMage.map.arena;
 

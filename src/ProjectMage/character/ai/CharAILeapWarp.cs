@@ -1,4 +1,4 @@
-using ProjectMage.Bestiary.monsters;
+using Bestiary.monsters;
 using Common;
 using ProjectMage.map.arena;
 using ProjectMage.gamestate;

@@ -1,7 +1,4 @@
 using ProjectMage.sfx;
-using ZetaXML;
-using ZetaXML.dom;
-using ZetaXML.panel;
 
 namespace ProjectMage.character.def
 {

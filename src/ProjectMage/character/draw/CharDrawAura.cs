@@ -7,13 +7,9 @@ using ProjectMage.particles;
 using ProjectMage.player;
 using ProjectMage.texturesheet;
 using Cyrira.character;
-using Cyrira.character.data;
 using Cyrira.character.def;
 using Cyrira.character.draw.modify;
 using Cyrira.character.draw;
-using Cyrira.character.map;
-using Cyrira.character.motion;
-using texturesheet;
 
 namespace ProjectMage.character.draw
 {

@@ -9,8 +9,6 @@ using ProjectMage.character;
 using ProjectMage.player;
 using Cyrira.character;
 using Cyrira.character.draw.modify;
-using texturesheet;
-using ProjectMage.input;
 using ProjectMage.gamestate;
 using ProjectMage.player.menu.levels;
 using Chronicler.dialog;

@@ -2,22 +2,16 @@ using Common;
 using Steamworks;
 using System;
 using System.Collections.Generic;
-using ProjectMage.spritesheet;
-using ProjectMage.lighting;
 using ProjectMage.player;
 using ProjectMage.gamestate.projectile;
-using ProjectMage.io;
-using ProjectMage.effects;
-using ProjectMage.physics;
-using Chronicler.monsters;
 using Bestiary.monsters;
-using Chronicler.proceduralgeneration;
 using ProjectMage.character;
 using Common.gamestate;
 using ProjectMage.gamestate.mage;
 using Chronicler.missions;
 using ProjectMage.menu;
-using Common.gamestate.hud;
+using ProjectMage.hud;
+using ProjectMage.Monsters;
 
 namespace ProjectMage.gamestate.hazeburnt
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Common;
-using ProjectMage.graphics;
 using Microsoft.Xna.Framework.Graphics;
 using ProjectMage.render;
 using Seltenix;
@@ -13,7 +12,6 @@ using Bestiary.monsters;
 using Chronicler.missions;
 using ProjectMage.gamestate;
 using ProjectMage.player;
-using ProjectMage.events;
 using ProjectMage.gamestate.mage;
 using ProjectMage.character;
 

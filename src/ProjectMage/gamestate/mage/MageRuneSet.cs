@@ -1,16 +1,9 @@
 using Common;
 using Common.gamestate;
 using ProjectMage.menu;
-using ProjectMage.monstersoul;
 using ProjectMage.texturesheet;
 using ProjectMage.player;
-using ProjectMage.camera;
-using ProjectMage.spritesheet;
 using ProjectMage.character;
-using ProjectMage.gamestate.diary;
-using ProjectMage.gamestate.hints;
-using ProjectMage.gamestate.bodyparts;
-using ProjectMage.gamestate.magicroulette;
 
 namespace ProjectMage.gamestate.mage
 {

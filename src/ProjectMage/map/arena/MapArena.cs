@@ -6,6 +6,7 @@ using ProjectMage.player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ProjectMage.character.ai;
 
 namespace ProjectMage.map.arena
 {

@@ -182,7 +182,7 @@ namespace ProjectMage.map.pickups
                         lootDef.subType == LootDef.SUBTYPE_NECKLACE || 
                         lootDef.subType == LootDef.SUBTYPE_RING)
                     {
-                        Common.gamestate.GameConsole.WriteLine("Artifact must be first item.", true);
+                        ProjectMage.hud.GameConsole.WriteLine("Artifact must be first item.", true);
                         return;
                     }
                 }

@@ -220,7 +220,7 @@ namespace ProjectMage.particles.particles
                         if (distSquared < radiusSquared || distSquared2 < radiusSquared)
                         {
                             //deal hit
-                            hit.HitManager.CalculateAndDealDamage(p, owner, c, 0, true);
+                            ProjectMage.hit.HitManager.CalculateAndDealDamage(p, owner, c, 0, true);
                         }
                     }
                 }
@@ -371,7 +371,7 @@ namespace ProjectMage.particles.particles
             return 4;
         }
 
-        internal virtual void MakeGore(Particle p, Character targ, hit.HitGore hitGore, int block)
+        internal virtual void MakeGore(Particle p, Character targ, ProjectMage.hit.HitGore hitGore, int block)
         {
             if (block > 0)
             {

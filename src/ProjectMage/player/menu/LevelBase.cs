@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using ProjectMage;
-using ProjectMage.renderer;
-using ProjectMage.effect;
 using ProjectMage.character;
-using ProjectMage.environment;
-using ProjectMage.level;
-using ProjectMage.level.misc;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;

@@ -1,7 +1,6 @@
 using Common;
 
 using ProjectMage.particles;
-using ProjectMage.scenery;
 
 namespace ProjectMage.player.trophies
 {

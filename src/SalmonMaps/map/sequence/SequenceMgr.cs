@@ -3,20 +3,8 @@ using System.IO;
 using Common;
 using Cartographer;
 using Cartographer.TextureSheet;
-using SalmonMaps.map.dialogue;
-using SalmonMaps.map.lightning;
 using SalmonMaps.map.glows;
-using SalmonMaps.map.obj;
-using SalmonMaps.map.occluders;
-using SalmonMaps.map.moods;
-using SalmonMaps.map.particleSources;
-using SalmonMaps.map.ramps;
-using SalmonMaps.map.reverbeffects;
-using SalmonMaps.map.segments;
 using SalmonMaps.map.sequence;
-using SalmonMaps.map.sounds;
-using SalmonMaps.map.spawns;
-using SalmonMaps.map.weathers;
 
 namespace SalmonMaps.map.sequence
 {

@@ -2,8 +2,6 @@ using System.IO;
 using Common;
 using Cartographer;
 using Cartographer.TextureSheet;
-using SalmonMaps.map.obj;
-using SalmonMaps.map.segments;
 
 namespace SalmonMaps.map.sequence
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common;
 using System.Text;
 using ProjectMage.player.menu;
-using ProjectMage.items.itemText;
 using Steamworks;
 using static Common.Globals;
 using static Common.Constants;

@@ -5,9 +5,7 @@ using System.Linq;
 using Common;
 
 using Seltenix;
-using Seltenix.ItemInfo;
 using Seltenix.UIFormat;
-using Seltenix.messaging.data;
 
 namespace Seltenix.UIFormat.UIDefs
 {

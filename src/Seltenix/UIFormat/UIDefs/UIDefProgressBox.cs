@@ -1,5 +1,4 @@
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
+using Common;
 using ProjectMage.player.menu.levels;
 using System;
 using System.Collections.Generic;
@@ -149,7 +148,7 @@ namespace Seltenix.UIFormat.UIDefs
 
             // The frame uses the resolved locY. GetBounds and GetRect below still use the stored
             // Loc Y, so with auto resize on, the editor hit area can differ from what is drawn.
-            UIRender.DrawRect(new Microsoft.Xna.Framework.Rectangle((int)(loc.X + uiComponent.GetFloatData(FIELD_LOC_X) * scale), (int)(loc.Y + (locY) * scale), (int)((uiComponent.GetFloatData(FIELD_WIDTH)) * scale), (int)((uiComponent.GetFloatData(FIELD_HEIGHT)) * scale)), uiComponent.GetFloatData(FIELD_ALPHA) * alpha, uiComponent.GetIntData(FIELD_TYPE), uiComponent.GetFloatData(FIELD_BRITE), scale, interfaceTex);
+            UIRender.DrawRect(new Common.Rectangle((int)(loc.X + uiComponent.GetFloatData(FIELD_LOC_X) * scale), (int)(loc.Y + (locY) * scale), (int)((uiComponent.GetFloatData(FIELD_WIDTH)) * scale), (int)((uiComponent.GetFloatData(FIELD_HEIGHT)) * scale)), uiComponent.GetFloatData(FIELD_ALPHA) * alpha, uiComponent.GetIntData(FIELD_TYPE), uiComponent.GetFloatData(FIELD_BRITE), scale, interfaceTex);
 
             float prog = 0;
             float pProg = 0;
@@ -210,7 +209,7 @@ namespace Seltenix.UIFormat.UIDefs
             return new Rectangle((int)uiComponent.GetFloatData(FIELD_LOC_X), (int)uiComponent.GetFloatData(FIELD_LOC_Y), (int)uiComponent.GetFloatData(FIELD_WIDTH), (int)uiComponent.GetFloatData(FIELD_HEIGHT));
         }
 
-        public override void SetRect(UIComponent uIComponent, Microsoft.Xna.Framework.Rectangle rect)
+        public override void SetRect(UIComponent uIComponent, Common.Rectangle rect)
         {
             // Resizing overwrites the stored location and size. With auto resize on, the Y written
             // here is later replaced at draw time.
@@ -230,7 +229,7 @@ namespace Seltenix.UIFormat.UIDefs
         /// <param name="uiComponent"></param>
         /// <param name="prog"></param>
         /// <param name="pProg"></param>
-        private void DrawBox(Texture2D interfaceTex, Microsoft.Xna.Framework.Vector2 loc, float scale, UIComponent uiComponent, float prog, float pProg, float deProg, Color deProgColor, float alpha)
+        private void DrawBox(Texture2D interfaceTex, Common.Vector2 loc, float scale, UIComponent uiComponent, float prog, float pProg, float deProg, Color deProgColor, float alpha)
         {
             // This repeats the anchor lookup from Draw. Both must resolve the same locY, or the
             // fill will sit away from its frame.
@@ -402,8 +401,8 @@ namespace Seltenix.UIFormat.UIDefs
             // to pProg, so the newly gained part shows as the tint.
             if (pProg < prog)
             {
-                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * prog), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Microsoft.Xna.Framework.Color(iR, iG, iB, iA * alpha));
-                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * pProg), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Microsoft.Xna.Framework.Color(R, G, B, A * alpha));
+                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * prog), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Common.Color(iR, iG, iB, iA * alpha));
+                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * pProg), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Common.Color(R, G, B, A * alpha));
                 // progMax tracks the right edge of the main-colour fill so the rounded caps follow
                 // it.
                 progMax.X = boxMin.X + (boxMax.X - boxMin.X) * pProg;
@@ -411,15 +410,15 @@ namespace Seltenix.UIFormat.UIDefs
             else if (pProg == prog)
             {
                 // When the values match, a single main-colour fill is drawn.
-                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)boxMin.X, (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * prog), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Microsoft.Xna.Framework.Color(R, G, B, A * alpha));
+                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)boxMin.X, (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * prog), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Common.Color(R, G, B, A * alpha));
                 progMax.X = boxMin.X + (boxMax.X - boxMin.X) * prog;
             }
             else
             {
                 // Loss (pProg > prog): the back colour is drawn out to pProg, then the main colour
                 // out to prog, so the lost part shows in the back colour.
-                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * pProg), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Microsoft.Xna.Framework.Color(bR, bG, bB, bA * alpha));
-                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * prog), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Microsoft.Xna.Framework.Color(R, G, B, A * alpha));
+                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * pProg), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Common.Color(bR, bG, bB, bA * alpha));
+                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * prog), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Common.Color(R, G, B, A * alpha));
 
                 progMax.X = boxMin.X + (boxMax.X - boxMin.X) * prog;
             }
@@ -440,17 +439,17 @@ namespace Seltenix.UIFormat.UIDefs
 
                 boxMin.X = boxMax.X - reverseLeft;
 
-                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * 1), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Microsoft.Xna.Framework.Color(deProgColor.R, deProgColor.G, deProgColor.B, (byte)(deProgColor.A * alpha)));
+                Common.SpriteTools.sprite.Draw(interfaceTex, new Rectangle((int)(boxMin.X), (int)boxMin.Y, (int)((boxMax.X - boxMin.X) * 1), (int)(boxMax.Y - boxMin.Y)), new Rectangle(130, 2, 28, 28), new Common.Color(deProgColor.R, deProgColor.G, deProgColor.B, (byte)(deProgColor.A * alpha)));
             }
 
             // Draw Rounded Corners
-            Common.SpriteTools.sprite.Draw(interfaceTex, (progMin + progMax) / 2, new Rectangle(160, 0, 192, 192), new Microsoft.Xna.Framework.Color(R, G, B, A * alpha), 0, new Vector2(96, 96), new Vector2((progMax.X - progMin.X) * 0.009f, (progMax.Y - progMin.Y) * 0.011f), SpriteEffects.None, 0);
+            Common.SpriteTools.sprite.Draw(interfaceTex, (progMin + progMax) / 2, new Rectangle(160, 0, 192, 192), new Common.Color(R, G, B, A * alpha), 0, new Vector2(96, 96), new Vector2((progMax.X - progMin.X) * 0.009f, (progMax.Y - progMin.Y) * 0.011f), SpriteEffects.None, 0);
 
             // The caps for the delayed part reuse the overlay rect. boxMin and boxMax now hold
             // that overlay, not the full inner box.
             if (deProg > 0)
             {
-                Common.SpriteTools.sprite.Draw(interfaceTex, (boxMin + boxMax) / 2, new Rectangle(160, 0, 192, 192), new Microsoft.Xna.Framework.Color(deProgColor.R, deProgColor.G, deProgColor.B, (byte)(deProgColor.A * alpha)), 0, new Vector2(96, 96), new Vector2((boxMax.X - boxMin.X) * 0.009f, (boxMax.Y - boxMin.Y) * 0.011f), SpriteEffects.None, 0);
+                Common.SpriteTools.sprite.Draw(interfaceTex, (boxMin + boxMax) / 2, new Rectangle(160, 0, 192, 192), new Common.Color(deProgColor.R, deProgColor.G, deProgColor.B, (byte)(deProgColor.A * alpha)), 0, new Vector2(96, 96), new Vector2((boxMax.X - boxMin.X) * 0.009f, (boxMax.Y - boxMin.Y) * 0.011f), SpriteEffects.None, 0);
             }
         }
     }

@@ -1,5 +1,4 @@
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
+using Common;
 using ProjectMage.player.menu;
 using System;
 using System.Collections.Generic;
@@ -107,7 +106,7 @@ namespace Seltenix.UIFormat.UIDefs
         {
             return uiComponent.GetIntData(FIELD_SIZING_IDX);
         }
-        public override void SetRect(UIComponent uIComponent, Microsoft.Xna.Framework.Rectangle rect)
+        public override void SetRect(UIComponent uIComponent, Common.Rectangle rect)
         {
             uIComponent.field[uIComponent.GetFieldIdx(FIELD_LOC_X)].fData = rect.X;
             uIComponent.field[uIComponent.GetFieldIdx(FIELD_LOC_Y)].fData = rect.Y;
@@ -124,7 +123,7 @@ namespace Seltenix.UIFormat.UIDefs
         /// This function gets called once for each instance of a component you have. Scale is used 
         /// to scale the size of your UI. 
         /// </summary>
-        public override void Draw(Texture2D interfaceTex, Microsoft.Xna.Framework.Vector2 loc, float scale, UIComponent uiComponent, float alpha)
+        public override void Draw(Texture2D interfaceTex, Common.Vector2 loc, float scale, UIComponent uiComponent, float alpha)
         {
             // Loc and width are scaled here. Height is read unscaled and the drawn height comes
             // from the row count instead.
@@ -143,7 +142,7 @@ namespace Seltenix.UIFormat.UIDefs
 
             // Frame height is Bottom Margin plus rows times Line, scaled. For example, a margin of
             // 10, 3 rows and a Line of 30 at scale 1 give 100.
-            UIRender.DrawRect(new Microsoft.Xna.Framework.Rectangle((int)(lineX), (int)(lineY), (int)(width), (int)(uiComponent.GetFloatData(FIELD_BOTTOM_MARGIN) * scale) + (int)(lineCount * uiComponent.GetFloatData(FIELD_LINE) * scale)), uiComponent.GetFloatData(FIELD_ALPHA) * alpha, uiComponent.GetIntData(FIELD_TYPE), uiComponent.GetFloatData(FIELD_BRITE), scale, interfaceTex);
+            UIRender.DrawRect(new Common.Rectangle((int)(lineX), (int)(lineY), (int)(width), (int)(uiComponent.GetFloatData(FIELD_BOTTOM_MARGIN) * scale) + (int)(lineCount * uiComponent.GetFloatData(FIELD_LINE) * scale)), uiComponent.GetFloatData(FIELD_ALPHA) * alpha, uiComponent.GetIntData(FIELD_TYPE), uiComponent.GetFloatData(FIELD_BRITE), scale, interfaceTex);
 
             // The stored Line Count is replaced just below, so the numbers list always decides how
             // many rows are drawn.
@@ -167,7 +166,7 @@ namespace Seltenix.UIFormat.UIDefs
 
                 // locN is the horizontal centre of the box at the top edge. Each row is offset by
                 // Line times the row index plus Top Margin.
-                Vector2 locN = new Microsoft.Xna.Framework.Vector2(lineX, lineY) + new Vector2(width * 0.5f, 0);
+                Vector2 locN = new Common.Vector2(lineX, lineY) + new Vector2(width * 0.5f, 0);
 
                 if (level.numbers != null && level.numbers.Count >= i * 5)
                 {

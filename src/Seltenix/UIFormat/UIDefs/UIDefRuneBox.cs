@@ -1,5 +1,4 @@
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
+using Common;
 using ProjectMage.player.menu;
 using ProjectMage.player.menu.levels;
 using System;
@@ -111,7 +110,7 @@ namespace Seltenix.UIFormat.UIDefs
             return base.GetFieldName(field);
         }
 
-        public override void SetRect(UIComponent uIComponent, Microsoft.Xna.Framework.Rectangle rect)
+        public override void SetRect(UIComponent uIComponent, Common.Rectangle rect)
         {
             uIComponent.field[uIComponent.GetFieldIdx(FIELD_LOC_X)].fData = rect.X;
             uIComponent.field[uIComponent.GetFieldIdx(FIELD_LOC_Y)].fData = rect.Y;
@@ -123,7 +122,7 @@ namespace Seltenix.UIFormat.UIDefs
         /// This function gets called once for each instance of a component you have. Scale is used 
         /// to scale the size of your UI. 
         /// </summary>
-        public override void Draw(Texture2D interfaceTex, Microsoft.Xna.Framework.Vector2 loc, float scale, UIComponent uiComponent, float alpha)
+        public override void Draw(Texture2D interfaceTex, Common.Vector2 loc, float scale, UIComponent uiComponent, float alpha)
         {
             int rows = uiComponent.GetIntData(FIELD_ROWS);
             int cols = uiComponent.GetIntData(FIELD_COLUMNS);
@@ -161,11 +160,11 @@ namespace Seltenix.UIFormat.UIDefs
                 {
                     // Every cell gets a background box whose alpha is the product of the frame
                     // alpha, Alpha and Box Alpha.
-                    UIRender.DrawRect(new Microsoft.Xna.Framework.Rectangle((int)(loc.X + boxPos.X * scale + cellSize.X * scale * iy), (int)(loc.Y + boxPos.Y * scale + cellSize.Y * scale * ix), (int)((cellSize.X) * scale), (int)((cellSize.Y) * scale)), alpha * boxAlpha * uiComponent.GetFloatData(FIELD_BOX_ALPHA), uiComponent.GetIntData(FIELD_BOX_TYPE), brite, scale, interfaceTex);
+                    UIRender.DrawRect(new Common.Rectangle((int)(loc.X + boxPos.X * scale + cellSize.X * scale * iy), (int)(loc.Y + boxPos.Y * scale + cellSize.Y * scale * ix), (int)((cellSize.X) * scale), (int)((cellSize.Y) * scale)), alpha * boxAlpha * uiComponent.GetFloatData(FIELD_BOX_ALPHA), uiComponent.GetIntData(FIELD_BOX_TYPE), brite, scale, interfaceTex);
 
                     if (selX == iy && selY == ix)
                     {
-                        UIRender.DrawRect(new Microsoft.Xna.Framework.Rectangle((int)(loc.X + boxPos.X * scale + cellSize.X * scale * iy), (int)(loc.Y + boxPos.Y * scale + cellSize.Y * scale * ix), (int)((cellSize.X) * scale), (int)((cellSize.Y) * scale)), alpha * boxAlpha * uiComponent.GetFloatData(FIELD_SEL_ALPHA), uiComponent.GetIntData(FIELD_SEL_BOX), brite, scale, interfaceTex);
+                        UIRender.DrawRect(new Common.Rectangle((int)(loc.X + boxPos.X * scale + cellSize.X * scale * iy), (int)(loc.Y + boxPos.Y * scale + cellSize.Y * scale * ix), (int)((cellSize.X) * scale), (int)((cellSize.Y) * scale)), alpha * boxAlpha * uiComponent.GetFloatData(FIELD_SEL_ALPHA), uiComponent.GetIntData(FIELD_SEL_BOX), brite, scale, interfaceTex);
                     }
 
                     Vector2 rLoc = new Vector2(loc.X + boxPos.X * scale + cellSize.X * scale * iy, loc.Y + boxPos.Y * scale + cellSize.Y * scale * ix) + new Vector2(cellSize.X * scale * 0.5f, cellSize.Y * scale * 0.5f);
@@ -183,7 +182,7 @@ namespace Seltenix.UIFormat.UIDefs
                         // The co-op rune sprites sit in a strip at y 1024, one 128-pixel frame per
                         // index, starting at x 128.
                         Common.SpriteTools.sprite.Draw(UIRender.itemsTex, rLoc, new Rectangle(128 + (iy + ix * cols) * 128, 1024,  128, 128),
-                            new Microsoft.Xna.Framework.Color(brite, brite, brite, alpha * boxAlpha), 0, new Vector2(64, 64), size, SpriteEffects.None, 1);
+                            new Common.Color(brite, brite, brite, alpha * boxAlpha), 0, new Vector2(64, 64), size, SpriteEffects.None, 1);
                     }
                     else
                     {
@@ -225,7 +224,7 @@ namespace Seltenix.UIFormat.UIDefs
                             // The normal rune sprites sit in a row at y 0, one 128-pixel frame per
                             // index, starting at x 1024.
                             Common.SpriteTools.sprite.Draw(UIRender.itemsTex, rLoc, new Rectangle(1024 + (iy + ix * cols) * 128, 0, 128, 128),
-                            new Microsoft.Xna.Framework.Color(brite, brite, brite, alpha * boxAlpha), 0, new Vector2(64, 64), size, SpriteEffects.None, 1);
+                            new Common.Color(brite, brite, brite, alpha * boxAlpha), 0, new Vector2(64, 64), size, SpriteEffects.None, 1);
                         }
                     }
 
@@ -279,15 +278,15 @@ namespace Seltenix.UIFormat.UIDefs
             return false;
         }
 
-        public override void SetLoc(UIComponent uiComponent, Microsoft.Xna.Framework.Vector2 loc)
+        public override void SetLoc(UIComponent uiComponent, Common.Vector2 loc)
         {
             uiComponent.field[uiComponent.GetFieldIdx(FIELD_LOC_X)].fData = loc.X;
             uiComponent.field[uiComponent.GetFieldIdx(FIELD_LOC_Y)].fData = loc.Y;
         }
 
-        public override Microsoft.Xna.Framework.Vector2 GetLoc(UIComponent uiComponent)
+        public override Common.Vector2 GetLoc(UIComponent uiComponent)
         {
-            return new Microsoft.Xna.Framework.Vector2(uiComponent.field[uiComponent.GetFieldIdx(FIELD_LOC_X)].fData, uiComponent.field[uiComponent.GetFieldIdx(FIELD_LOC_Y)].fData);
+            return new Common.Vector2(uiComponent.field[uiComponent.GetFieldIdx(FIELD_LOC_X)].fData, uiComponent.field[uiComponent.GetFieldIdx(FIELD_LOC_Y)].fData);
         }
 
         /// <summary>

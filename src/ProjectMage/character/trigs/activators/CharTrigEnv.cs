@@ -5,7 +5,6 @@ using Cyrira.character.def;
 using Bestiary.monsters;
 using Chronicler.missions;
 using Chronicler.dialog;
-using Chronicler.squest;
 using LootHero.loot;
 using ProjectMage.director;
 using ProjectMage.gamestate;
@@ -20,8 +19,6 @@ using ProjectMage.player.menu.levels;
 using ProjectMage.character.buffs;
 using ProjectMage.projectile;
 using ProjectMage.sfx;
-using ProjectMage.skill;
-using ProjectMage.status.debuff;
 
 namespace ProjectMage.character.trigs.activators
 {

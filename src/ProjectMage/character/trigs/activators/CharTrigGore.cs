@@ -4,15 +4,11 @@ using Microsoft.Xna.Framework.Graphics;
 using ProjectMage.character;
 using ProjectMage.particles;
 using ProjectMage.hit;
-using Cyrira.skeleton;
 using Cyrira.character.def;
 using ProjectMage.director;
 using Cyrira.character.anim;
-using ProjectMage.gfx;
 using ProjectMage.player;
-using ProjectMage.net;
 using ProjectMage.sfx;
-using ProjectMage.effect;
 using ProjectMage.gamestate;
 using ProjectMage.config;
 
@@ -477,7 +473,7 @@ namespace ProjectMage.character.trigs.activators
 						Telemetry.Instance.OnCharacterDeath(target, c, false);
 					}
 
-					Common.gamestate.GameConsole.WriteLine("Mage slain " + target.ID);
+					ProjectMage.hud.GameConsole.WriteLine("Mage slain " + target.ID);
 				}
 
 				break;

@@ -4,25 +4,15 @@ using Common;
 using Cyrira.character;
 using Cyrira.character.def;
 using Cyrira.character.motion.solver;
-using Cyrira.character.motion;
 using Cyrira.character.script;
-using Cyrira.character.data;
 using Cyrira.character.draw.modify;
 using Cyrira.character.draw;
-using Cyrira.character.controller;
-using Cyrira.character.pathfind;
-using Cyrira.character.map;
-using texturesheet;
 using ProjectMage.player;
 using ProjectMage.particles;
 using Bestiary.monsters;
-using Bestiary.god;
 using LootHero.loot;
 using ProjectMage.gamestate;
-using ProjectMage.input;
 using ProjectMage.map;
-using ProjectMage.map.draw;
-using ProjectMage.character.mode.resolve;
 
 namespace ProjectMage.character.trigs.activators
 {

@@ -3,9 +3,7 @@ using Common;
 
 using ProjectMage.hit;
 using ProjectMage.character;
-using ProjectMage.map.tiles;
 
-using ProjectMage.hit.types;
 using ProjectMage.sfx;
 
 namespace ProjectMage.particles.particles.debris

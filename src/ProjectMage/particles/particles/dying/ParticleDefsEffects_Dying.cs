@@ -2,10 +2,8 @@ using System;
 using Common;
 using ProjectMage.texturesheet;
 using ProjectMage.gamestate;
-using ProjectMage.gameview;
 using ProjectMage.sfx;
 using ProjectMage.character;
-using ProjectMage.input;
 
 
 namespace ProjectMage.particles.particles.dying

@@ -1,12 +1,8 @@
 using Common;
 using ProjectMage.player;
-using ProjectMage.blast;
 using ProjectMage.projectile;
-using ProjectMage.buff;
 using ProjectMage.character;
-using ProjectMage.draw;
 using ProjectMage.texturesheet;
-using ProjectMage.settingchoice;
 
 namespace ProjectMage.particles.particles.hit
 {

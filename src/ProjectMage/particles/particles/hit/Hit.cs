@@ -2,11 +2,7 @@ using CoreEngine;
 using hv = CoreEngine.Globals;
 using Common;
 using ProjectMage.character;
-using ProjectMage.globals;
-using ProjectMage.action;
-using ProjectMage.creature;
 using ProjectMage.particles;
-using ProjectMage.sfx.menu;
 using ProjectMage.texturesheet;
 
 namespace ProjectMage.particles.particles.hit

@@ -2,13 +2,9 @@ using System;
 
 using Common;
 using ProjectMage.player;
-using ProjectMage.blast;
 using ProjectMage.projectile;
-using ProjectMage.buff;
 using ProjectMage.character;
-using ProjectMage.draw;
 using ProjectMage.texturesheet;
-using ProjectMage.settingchoice;
 using ProjectMage.sfx;
 
 namespace ProjectMage.particles.particles.hit

@@ -3,11 +3,9 @@ using System.Linq;
 using Common;
 using ProjectMage.texturesheet;
 using ProjectMage.gamestate;
-using ProjectMage.gameview;
 using ProjectMage.sfx;
 using ProjectMage.character;
 using ProjectMage.player;
-using ProjectMage.input;
 using LootHero.loot;
 
 namespace ProjectMage.particles.particles.items

@@ -6,7 +6,6 @@ using ProjectMage.character;
 using ProjectMage.director;
 using ProjectMage.gamestate;
 using ProjectMage.hit;
-using ProjectMage.level;
 using ProjectMage.sfx;
 using ProjectMage.texturesheet;
 using ProjectMage.player;

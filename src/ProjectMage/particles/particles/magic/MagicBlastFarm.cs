@@ -286,7 +286,7 @@ public class MagicBlastFarm : BaseParticle {
 
 	#region Gore
 
-	internal override void MakeGore(Particle p, character.Character targ, hit.HitGore hitGore, int block) {
+	internal override void MakeGore(Particle p, character.Character targ, ProjectMage.hit.HitGore hitGore, int block) {
 		#region switch: Particle aux number
 		switch (p.aux) {
 			case 16:  // divine blast
@@ -706,7 +706,7 @@ public class MagicBlastFarm : BaseParticle {
 				Vector2 targLoc = p.loc +
 					new Vector2((float)Math.Cos(lineAngle), (float)Math.Sin(lineAngle)) * range;
 				p.loc = targLoc;
-				hit.HitManager.CheckHit(p);
+				ProjectMage.hit.HitManager.CheckHit(p);
 				p.loc = loc;
 			}
 		}
@@ -728,7 +728,7 @@ public class MagicBlastFarm : BaseParticle {
 				Vector2 targLoc = p.loc +
 					new Vector2((float)Math.Cos(lineAngle), (float)Math.Sin(lineAngle)) * range;
 				p.loc = targLoc;
-				hit.HitManager.CheckHit(p);
+				ProjectMage.hit.HitManager.CheckHit(p);
 				p.loc = loc;
 			}
 		}
@@ -885,7 +885,7 @@ public class MagicBlastFarm : BaseParticle {
 					}
 					Vector2 loc = p.loc;
 					p.loc = targLoc;
-					hit.HitManager.CheckHit(p);
+					ProjectMage.hit.HitManager.CheckHit(p);
 					p.loc = loc;
 				}
 			}
@@ -993,7 +993,7 @@ public class MagicBlastFarm : BaseParticle {
 					new Vector2(), 1, 0, p.flags, p.aux, p.owner);
 				Vector2 loc = p.loc;
 				p.loc = targPos;
-				hit.HitManager.CheckHit(p);
+				ProjectMage.hit.HitManager.CheckHit(p);
 				p.loc = loc;
 			}
 		}
@@ -1127,7 +1127,7 @@ public class MagicBlastFarm : BaseParticle {
 				break;
 		}
 		#endregion
-		if (character.CharCols.TestCol(p.loc, false, 0) || hit.HitManager.CheckHit(p)) {
+		if (character.CharCols.TestCol(p.loc, false, 0) || ProjectMage.hit.HitManager.CheckHit(p)) {
 			director.BlastMgr.SetBlast(p.loc, 1, 0.5f);
 			sfx.Sound.PlaySnd(sfx.Sound.sfxIdx, "incendiary", p.loc, false, -1);
 			// The particle is stepped back one frame so that the burst spawns outside the surface

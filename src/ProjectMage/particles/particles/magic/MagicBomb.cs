@@ -3,7 +3,7 @@ using Common;
 using ProjectMage.character;
 using ProjectMage.gamestate;
 using ProjectMage.hit;
-using ProjectMage.particle;
+using particle = ProjectMage.particles;
 using ProjectMage.player;
 using ProjectMage.sfx;
 using System;

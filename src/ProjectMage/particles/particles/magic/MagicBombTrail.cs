@@ -1,6 +1,6 @@
 using System;
 using CommonMonoGame;
-using ProjectMage.Common;
+using Common;
 using ProjectMage.character;
 using ProjectMage.hit;
 using ProjectMage.texturesheet;

@@ -1,5 +1,4 @@
 using Common;
-using EditorCommon;
 using Microsoft.Xna.Framework;
 using ProjectMage.character;
 using ProjectMage.gamestate;

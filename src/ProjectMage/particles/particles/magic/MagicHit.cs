@@ -189,7 +189,7 @@ namespace ProjectMage.particles.particles.magic
             }
             if (p.face < 1000)
             {
-                hit.HitManager.CheckHit(p);
+                ProjectMage.hit.HitManager.CheckHit(p);
             }
             if (p.owner > -1 && character.CharMgr.character[p.owner].exists)
             {
@@ -214,7 +214,7 @@ namespace ProjectMage.particles.particles.magic
                                     // i is 0 or 1, so tests run at the owner's X and halfway to
                                     // the strike point, at the strike's height.
                                     p.loc = new Common.Vector2(c.loc.X + (cEnd.X - c.loc.X) * ((float)i / 2f), cEnd.Y);
-                                    hit.HitManager.CheckHit(p);
+                                    ProjectMage.hit.HitManager.CheckHit(p);
                                 }
                                 break;
                             }
@@ -245,7 +245,7 @@ namespace ProjectMage.particles.particles.magic
             return true;
         }
 
-        internal override void MakeGore(Particle p, character.Character targ, hit.HitGore hitGore, int block)
+        internal override void MakeGore(Particle p, character.Character targ, ProjectMage.hit.HitGore hitGore, int block)
         {
             switch (p.flags)
             {

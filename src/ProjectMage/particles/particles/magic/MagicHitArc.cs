@@ -80,7 +80,7 @@ namespace ProjectMage.particles.particles.magic
                         if (idx > -1)
                         {
                             ParticleManager.particleList[5].particle[idx].AdoptHVals(p, 1f);
-                            hit.HitManager.CheckHit(ParticleManager.particleList[5].particle[idx]);
+                            ProjectMage.hit.HitManager.CheckHit(ParticleManager.particleList[5].particle[idx]);
                             // This probe exists only for its hit test and is cleared at once.
                             ParticleManager.particleList[5].particle[idx].exists = false;
                         }
@@ -152,7 +152,7 @@ namespace ProjectMage.particles.particles.magic
                         if (idx > -1)
                         {
                             ParticleManager.particleList[5].particle[idx].AdoptHVals(p, 1f);
-                            hit.HitManager.CheckHit(ParticleManager.particleList[5].particle[idx]);
+                            ProjectMage.hit.HitManager.CheckHit(ParticleManager.particleList[5].particle[idx]);
                         }
                     }
                     if (p.face > -1)

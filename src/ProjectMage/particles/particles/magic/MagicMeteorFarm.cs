@@ -1,13 +1,10 @@
 using System;
 using Common;
-using ProjectMage.skillsets;
-using ProjectMage.particles.specialfx;
 using ProjectMage.director;
 using ProjectMage.character;
 using ProjectMage.sfx;
 using ProjectMage.player;
 using ProjectMage.texturesheet;
-using ProjectMage.screens;
 using Bestiary.monsters;
 
 namespace ProjectMage.particles.particles.magic

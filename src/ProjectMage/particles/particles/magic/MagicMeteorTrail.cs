@@ -1,8 +1,5 @@
 using Common;
-using ProjectMage.particles.specialfx;
 using ProjectMage.texturesheet;
-using ProjectMage.skillsets;
-using ProjectMage.screens;
 
 namespace ProjectMage.particles.particles.magic
 {

@@ -907,12 +907,12 @@ namespace ProjectMage.particles.particles.magic
                 case 10: // holy bolt
                     // This draws an underlayer before the main sprite. The return at the end skips
                     // the shared draw and base.Draw.
-                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(Common.ScrollManager.GetScreenLoc(p.loc, 0),
                         52, Common.ScrollManager.cannedDepth[0] * new Common.Vector2(1.0f, 0.5f), p.rotation,
                         1.0f, 0.7f, 0.7f, 1.0f, 0.65005f);
 
 
-                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(Common.ScrollManager.GetScreenLoc(p.loc, 0),
                         (p.grounded == true ? 38 : 193), Common.ScrollManager.cannedDepth[0] *
                         (p.grounded == true ? hv.GetRandomVec2(1.0f, 2.0f, 0.1f, 0.15f) : new Common.Vector2(1.0f, 1.0f)),
                         p.rotation, 1.0f, 0.7f, 0.7f, 1.0f, 0.65005f);
@@ -974,7 +974,7 @@ namespace ProjectMage.particles.particles.magic
                     g = 0.7f;
                     b = 0.8f;
                     frame *= 10;
-                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(Common.ScrollManager.GetScreenLoc(p.loc, 0),
                         0, s * (new Common.Vector2(1.5f, 0.1f) * Common.ScrollManager.cannedDepth[0]), a,
                         0.7f, 0.7f, 0.7f, frame, 0.65005f);
                     frame *= 0.5f;
@@ -986,7 +986,7 @@ namespace ProjectMage.particles.particles.magic
                     sy = 0.4f;
                     g = 0.2f;
                     frame *= 10;
-                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(Common.ScrollManager.GetScreenLoc(p.loc, 0),
                         0, s * (new Common.Vector2(1.5f, 0.1f) * Common.ScrollManager.cannedDepth[0]), a,
                         1.0f, 0.5f, 1.0f, frame, 0.65005f);
                     frame *= 0.5f;
@@ -1025,7 +1025,7 @@ namespace ProjectMage.particles.particles.magic
                     // skipped for them.
                     if (p.traj.X > 0)
                     {
-                        ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].DrawFlipped(ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+                        ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].DrawFlipped(Common.ScrollManager.GetScreenLoc(p.loc, 0),
                             tile, s * (new Common.Vector2(sx, sy) * Common.ScrollManager.cannedDepth[0]), a,
                             r, g, b, frame);
                         return;
@@ -1060,7 +1060,7 @@ namespace ProjectMage.particles.particles.magic
                     r = 1.0f;
                     g = 1.0f;
                     b = 0.5f;
-                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+                    ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(Common.ScrollManager.GetScreenLoc(p.loc, 0),
                         0, s * (new Common.Vector2(1.5f, 0.1f) * Common.ScrollManager.cannedDepth[0]), a,
                         r, g, b, frame, 0.65005f);
                     break;
@@ -1095,10 +1095,10 @@ namespace ProjectMage.particles.particles.magic
             }
             if (glow > 0)
             {
-                ProjectMage.gamestate.GameSessionMgr.gameSession.mapMgr.glowMgr.Add(0, ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+                ProjectMage.gamestate.GameSessionMgr.gameSession.mapMgr.glowMgr.Add(0, Common.ScrollManager.GetScreenLoc(p.loc, 0),
                     glow, glow, glow, Common.ScrollManager.cannedDepth[0] * glowalpha, 0);
             }
-            ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ProjectMage.Common.ScrollManager.GetScreenLoc(p.loc, 0),
+            ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(Common.ScrollManager.GetScreenLoc(p.loc, 0),
                 tile, s * (new Common.Vector2(sx, sy) * Common.ScrollManager.cannedDepth[0]), a,
                 r, g, b, frame, 0.65005f);
             base.Draw(p, brite);

@@ -7,11 +7,9 @@ using Microsoft.Xna.Framework.Input;
 
 using System.Xml.Serialization;
 
-using SteamIntegration;
 using Steamworks;
 
 using Common;
-using EditorCommon;
 
 namespace ProjectMage.particles.particles.magic
 {

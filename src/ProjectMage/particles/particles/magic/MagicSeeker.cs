@@ -1,6 +1,5 @@
 using Common;
 using ProjectMage.character.ai;
-using ProjectMage.gameMode;
 using ProjectMage.hit;
 using ProjectMage.player;
 using ProjectMage.screen.screens;
@@ -376,7 +375,7 @@ namespace ProjectMage.particles.particles.magic
                         {
                             // Fire dies at 0.05 seconds of life left, or on any hit or wall
                             // contact.
-                            if (p.frame < 0.05f || hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+                            if (p.frame < 0.05f || ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
                             {
                                 p.exists = false;
                             }
@@ -505,7 +504,7 @@ namespace ProjectMage.particles.particles.magic
             {
                 ParticleManager.AddAdditiveParticle(35, p.loc, new Vector2(), 1f, p.rotation, p.flags, p.aux, p.owner);
             }
-            if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+            if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
             {
                 p.exists = false;
             }
@@ -596,7 +595,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         ParticleManager.AddAdditiveParticle(35, p.loc, p.traj * hv.GetRandomFloat(0, 0.2f), hv.GetRandomFloat(0.5f, 1f), p.rotation, p.flags, p.aux, p.owner);
                     }
-                    if (character.CharCols.TestCol(p.loc, false) || hit.HitManager.CheckHit(p))
+                    if (character.CharCols.TestCol(p.loc, false) || ProjectMage.hit.HitManager.CheckHit(p))
                     {
                         sfx.Sound.PlaySnd(Sound.sfxIdx, "shinebase", p.loc, false, -1);
                         p.exists = false;
@@ -631,7 +630,7 @@ namespace ProjectMage.particles.particles.magic
                         p.traj = new Vector2();
                         p.size = 0.5f;
                     }
-                    else if (hit.HitManager.CheckHit(p))
+                    else if (ProjectMage.hit.HitManager.CheckHit(p))
                     {
                         p.grounded = true;
                         p.traj = new Vector2();
@@ -676,7 +675,7 @@ namespace ProjectMage.particles.particles.magic
                 {
                     ParticleManager.AddAdditiveParticle(35, p.loc, new Vector2(), 0f, p.rotation, p.flags, p.aux, p.owner);
                 }
-                if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+                if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
                 {
                     for (int i = 0; i < 5; i++)
                     {
@@ -721,7 +720,7 @@ namespace ProjectMage.particles.particles.magic
                 {
                     ParticleManager.AddAdditiveParticle(35, p.loc, new Vector2(), 0f, p.rotation, p.flags, p.aux, p.owner);
                 }
-                if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+                if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
                 {
                     for (int g = 0; g < 5; g++)
                     {
@@ -818,7 +817,7 @@ namespace ProjectMage.particles.particles.magic
                 {
                     ParticleManager.AddRefractParticle(35, p.loc, new Vector2(), hv.GetRandomFloat(0.5f, 1f), p.rotation, p.flags, p.aux, p.owner);
                 }
-                if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+                if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
                 {
                     sfx.Sound.PlaySnd(Sound.sfxIdx, "spritehit", p.loc, false, -1);
                     for (int i = 0; i < 4; i++)
@@ -913,7 +912,7 @@ namespace ProjectMage.particles.particles.magic
             // shard neither hits right at the caster nor hits twice.
             if (p.frame < 4f && p.flags == 0)
             {
-                if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+                if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
                 {
                     sfx.Sound.PlaySnd(Sound.sfxIdx, "thud", p.loc, false, -1);
                     p.flags = 1;
@@ -955,7 +954,7 @@ namespace ProjectMage.particles.particles.magic
                 }
 
                 p.traj = new Vector2((float)Math.Cos(p.rotation) * pSpeed, (float)Math.Sin(p.rotation) * pSpeed);
-                if (character.CharCols.TestCol(p.loc, false) || hit.HitManager.CheckHit(p))
+                if (character.CharCols.TestCol(p.loc, false) || ProjectMage.hit.HitManager.CheckHit(p))
                 {
                     sfx.Sound.PlaySnd(Sound.sfxIdx, "arrowhit", p.loc, false, -1);
                     for (int i = 0; i < 5; i++)
@@ -987,7 +986,7 @@ namespace ProjectMage.particles.particles.magic
                 }
             }
             p.traj = new Vector2((float)Math.Cos(p.rotation) * 500f * fac, (float)Math.Sin(p.rotation) * 500f * fac);
-            if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+            if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
             {
                 sfx.Sound.PlaySnd(Sound.sfxIdx, "lskullshort", p.loc, false, -1);
                 for (int i = 0; i < 6; i++)
@@ -1009,7 +1008,7 @@ namespace ProjectMage.particles.particles.magic
             }
             // Lightning collides with terrain using the true flag of TestCol, unlike most elements
             // here.
-            if (character.CharCols.TestCol(p.loc, true) || hit.HitManager.CheckHit(p))
+            if (character.CharCols.TestCol(p.loc, true) || ProjectMage.hit.HitManager.CheckHit(p))
             {
                 // The sound timer limits the zap sound to once per 0.2 seconds across the many
                 // lightning bolts.
@@ -1055,7 +1054,7 @@ namespace ProjectMage.particles.particles.magic
             // The first half second ignores hits, so the projectile clears the caster.
             if (p.frame < 3.5f)
             {
-                if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+                if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
                 {
                     for (int i = 0; i < 5; i++)
                     {
@@ -1077,7 +1076,7 @@ namespace ProjectMage.particles.particles.magic
             {
                 ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(100f, 100f), p.traj.Length() * 0.0005f, p.rotation, 0, (int)ElemIdx.Undead, p.owner);
             }
-            if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+            if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
             {
                 for (int i = 0; i < 6; i++)
                 {
@@ -1120,7 +1119,7 @@ namespace ProjectMage.particles.particles.magic
             }
             // size acts as a hit cooldown. A hit sets it to 0.5, so the swarm hits at most about
             // twice per second and never in its fading last half second.
-            bool struck = p.size <= 0 && p.frame > 0.5f ? hit.HitManager.CheckHit(p) : false;
+            bool struck = p.size <= 0 && p.frame > 0.5f ? ProjectMage.hit.HitManager.CheckHit(p) : false;
             if (character.CharCols.TestCol(p.loc, false))
             {
                 // The swarm bounces off walls. It steps back past its previous position, reverses
@@ -1171,7 +1170,7 @@ namespace ProjectMage.particles.particles.magic
                 p.flags = character.CharMgr.character[p.owner].charAI.targetIdx;
             }
             p.traj = new Vector2((float)Math.Cos(p.rotation) * pSpeed, (float)Math.Sin(p.rotation) * pSpeed);
-            if (character.CharCols.TestCol(p.loc, true) || hit.HitManager.CheckHit(p))
+            if (character.CharCols.TestCol(p.loc, true) || ProjectMage.hit.HitManager.CheckHit(p))
             {
                 sfx.Sound.PlaySnd(Sound.sfxIdx, "holyhit", p.loc, false, -1);
                 for (int i = 0; i < 5; i++)
@@ -1219,7 +1218,7 @@ namespace ProjectMage.particles.particles.magic
             {
                 ParticleManager.AddRefractParticle(35, p.loc, p.traj * 0.1f + hv.GetRandomVec2(-1, 1, -1, 1) * 200f, 0f, p.rotation, p.flags, p.aux, p.owner);
             }
-            if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+            if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
             {
                 for (int i = 0; i < 12; i++)
                 {
@@ -1260,7 +1259,7 @@ namespace ProjectMage.particles.particles.magic
             {
                 ParticleManager.AddAdditiveParticle(35, p.loc, p.traj * 0.1f + hv.GetRandomVec2(-1, 1, -1, 1) * 200f, 0f, p.rotation, p.flags, p.aux, p.owner);
             }
-            if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
+            if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
             {
                 for (int i = 0; i < 12; i++)
                 {
@@ -1282,10 +1281,10 @@ namespace ProjectMage.particles.particles.magic
                 // angle as life runs down.
                 oldLoc = p.loc + new Vector2((float)Math.Cos(p.frame + p.size * (float)Trig.twoPI), (float)Math.Sin(p.frame + p.size * (float)Trig.twoPI)) * 200f;
                 p.loc = oldLoc;
-                if (hit.HitManager.CheckHit(p)) struck = true;
+                if (ProjectMage.hit.HitManager.CheckHit(p)) struck = true;
                 p.loc = pLoc;
             }
-            else if (character.CharCols.TestCol(p.loc, false) || hit.HitManager.CheckHit(p))
+            else if (character.CharCols.TestCol(p.loc, false) || ProjectMage.hit.HitManager.CheckHit(p))
             {
                 struck = true;
             }

@@ -1,6 +1,5 @@
 using Common;
 using Microsoft.Xna.Framework.Graphics;
-using ProjectMage.maps;
 using ProjectMage.texturesheet;
 
 namespace ProjectMage.particles.particles.magic

@@ -1,8 +1,6 @@
 using ProjectMage.character;
 using ProjectMage.gamestate;
-using ProjectMage.monster;
 using ProjectMage.player;
-using ProjectMage.status;
 using ProjectMage.hit;
 using ProjectMage.director;
 using ProjectMage.texturesheet;

@@ -1,12 +1,9 @@
 using Common;
 using ProjectMage.texturesheet;
 using ProjectMage.gamestate;
-using ProjectMage.gameview;
 using ProjectMage.sfx;
 using ProjectMage.character;
 using ProjectMage.player;
-using ProjectMage.input;
-using ProjectMage.enemies;
 
 
 namespace ProjectMage.particles.particles.map

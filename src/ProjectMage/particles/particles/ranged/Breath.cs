@@ -1,14 +1,9 @@
 using Common;
 using ProjectMage.character;
-using ProjectMage.collision;
 using ProjectMage.hit;
 using ProjectMage.player;
-using ProjectMage.timer;
 using ProjectMage.sfx;
-using ProjectMage.status;
-using ProjectMage.stat;
 using ProjectMage.elementalist.arcane;
-using ProjectMage.elementalist.water;
 
 namespace ProjectMage.particles.particles.ranged
 {

@@ -1,6 +1,5 @@
 using Common;
 using ProjectMage;
-using ProjectMage.audio;
 using ProjectMage.hit;
 using ProjectMage.character;
 

@@ -1,7 +1,6 @@
 using System;
 using Common;
 using ProjectMage;
-using ProjectMage.audio;
 using ProjectMage.hit;
 using ProjectMage.character;
 using LootHero.loot;

@@ -334,7 +334,7 @@ namespace ProjectMage.particles.particles.ranged {
                 // Only projectiles still in flight test for hits and walls. Projectiles already in
                 // the discard or fade band skip to the lower branches.
                 if (p.aux < MOD_VAL) {
-                    if (hit.HitManager.CheckHit(p)) {
+                    if (ProjectMage.hit.HitManager.CheckHit(p)) {
                         switch (p.aux) {
                             case AUX_CHANNEL_BLAST:
                                 MakeChannelBlast(p);
@@ -359,7 +359,7 @@ namespace ProjectMage.particles.particles.ranged {
                                     if (elem == 17) {
                                         // A bolt hit with element 17 gives the owner buff 0, built
                                         // from the hit value at index 3 that was just computed.
-                                        owner.buffs.SetBuff(0, hit.HitManager.hVals[3], 5);
+                                        owner.buffs.SetBuff(0, ProjectMage.hit.HitManager.hVals[3], 5);
                                     }
                                 }
                             }
@@ -800,7 +800,7 @@ namespace ProjectMage.particles.particles.ranged {
 
             return 6;
         }
-        internal override void MakeGore(Particle p, character.Character targ, hit.HitGore hitGore, int block) {
+        internal override void MakeGore(Particle p, character.Character targ, ProjectMage.hit.HitGore hitGore, int block) {
             // A blocked hit only makes sparks. An unblocked hit plays sounds and makes stab and
             // death gore, with the spray pushed back at a quarter of the projectile's velocity.
             if (block > 0)

@@ -39,7 +39,7 @@ namespace ProjectMage.particles.particles.ranged
                 return;
 
             // Either a character hit or a terrain collision ends the flight.
-            if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false, 0f))
+            if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false, 0f))
             {
                 switch (p.aux)
                 {

@@ -107,7 +107,7 @@ namespace ProjectMage.particles.particles.ranged
                             ParticleManager.AddAdditiveParticle(84, p.loc, p.traj * 0.1f, 0.2f, p.rotation, p.flags, p.aux, p.owner);
                         }
 
-                        if (hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false, 0f))
+                        if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false, 0f))
                         {
                             for (int i = 0; i < 16; i++)
                             {

@@ -7,7 +7,6 @@ using ProjectMage.player;
 using LootHero.loot;
 using Common;
 using NetworkingCommon;
-using rClient;
 
 namespace ProjectMage.particles.particles.runic
 {

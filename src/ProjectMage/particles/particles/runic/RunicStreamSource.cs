@@ -1,7 +1,6 @@
 using System;
 using Common;
 using ProjectMage.character;
-using ProjectMage.collision;
 using ProjectMage.sfx;
 using ProjectMage.hit;
 

@@ -6,13 +6,10 @@ using ProjectMage.texturesheet;
 using ProjectMage.particles;
 using Common;
 using ProjectMage.character;
-using Cyrira.spawn;
 using Cyrira;
-using Cyrira.controlmap;
 using ProjectMage.player;
 using ProjectMage.hud;
 using ProjectMage.gamestate;
-using Cyrira.ui;
 using Chronicler.dialog;
 
 namespace ProjectMage.player.menu.levels

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using ProjectMage.gamestate;
 
 using ProjectMage.character;
-using ProjectMage.recorder;
 using Chronicler.dialog;
 using Seltenix.UIFormat;
 

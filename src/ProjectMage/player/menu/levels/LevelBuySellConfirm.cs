@@ -5,23 +5,8 @@ using LootHero.loot;
 using Seltenix;
 using Seltenix.UIFormat;
 using Microsoft.Xna.Framework;
-using ProjectMage.camera;
 using ProjectMage.character;
-using ProjectMage.character.stat;
-using ProjectMage.door;
-using ProjectMage.environment.time;
-using ProjectMage.menu.pause;
-using ProjectMage.player.guild;
-using ProjectMage.player.journal;
-using ProjectMage.player.journal.entry;
-using ProjectMage.player.journal.task;
 using ProjectMage.player.menu;
-using ProjectMage.player.menu.device;
-using ProjectMage.player.menu.input;
-using ProjectMage.player.rune;
-using ProjectMage.room;
-using ProjectMage.sprite.compsi;
-using ProjectMage.utility;
 using Steamworks;
 
 namespace ProjectMage.player.menu.levels

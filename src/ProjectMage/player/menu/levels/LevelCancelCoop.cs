@@ -2,30 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Seltenix.UIFormat;
-using ProjectMage.character.stat;
-using ProjectMage.sprite.compsi;
-using ProjectMage.shop;
-using ProjectMage.utility;
-using ProjectMage.room;
-using ProjectMage.landmark;
-using ProjectMage.player.input;
-using ProjectMage.menu.pause;
-using ProjectMage.player.menu.device;
-using ProjectMage.player.art;
-using ProjectMage.camera;
-using ProjectMage.door;
-using ProjectMage.room.inquisitor;
-using ProjectMage.room.interactive;
-using ProjectMage.environment.time;
-using ProjectMage.shop.texts;
-using ProjectMage.sprite;
-using ProjectMage.camera.effects;
 using ProjectMage.character;
 using ProjectMage.player.menu;
-using ProjectMage.environment.weather;
-using ProjectMage.player.rune;
-using ProjectMage.player.art.maul;
-using ProjectMage.sprite.fx;
 
 
 namespace ProjectMage.player.menu.levels

@@ -5,7 +5,6 @@ using System.Text;
 using LootHero.loot;
 
 using ProjectMage.character;
-using ProjectMage.devtools;
 using ProjectMage.gamestate;
 using ProjectMage.player.menu;
 using ProjectMage.spell;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using ProjectMage.character;
 using ProjectMage.sfx;
-using ProjectMage.gfx;
 using LootHero.loot;
 using ProjectMage.hud;
 using ProjectMage.gamestate;

@@ -1,6 +1,5 @@
 using Seltenix.UIFormat;
 using ProjectMage.character;
-using ProjectMage.inventory;
 using System;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ using LootHero.loot;
 using ProjectMage.character;
 using ProjectMage.player.menu.levels;
 using Seltenix;
-using OptionsSpace;
 
 namespace ProjectMage.player.menu.levels {
     /// <summary>

@@ -11,8 +11,6 @@ using LootHero.loot;
 
 using ProjectMage.character;
 using ProjectMage.hud;
-using ProjectMage.inventory;
-using ProjectMage.recorder;
 
 namespace ProjectMage.player.menu.levels
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using LootHero.loot;
 using Seltenix.UIFormat;
 using ProjectMage.character;
-using ProjectMage.inventory;
-using ProjectMage.recorder;
 
 namespace ProjectMage.player.menu.levels
 {

@@ -11,7 +11,6 @@ using Seltenix;
 using Seltenix.UIFormat;
 using ProjectMage.config;
 using System.Text;
-using ProjectMage.environment.sprites.particle;
 
 namespace ProjectMage.player.menu.levels
 {

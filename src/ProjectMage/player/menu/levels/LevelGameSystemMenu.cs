@@ -4,9 +4,6 @@
  */
 using System.Collections.Generic;
 using ProjectMage.character;
-using ProjectMage.environment.sprites.particle;
-using ProjectMage.player.ability;
-using ProjectMage.player.ability.effects;
 using Chronicler.dialog;
 
 namespace ProjectMage.player.menu.levels

@@ -4,7 +4,6 @@ using Chronicler.dialog;
 using ProjectMage.character;
 using Common;
 using ProjectMage.gamestate;
-using Chronicler.audio;
 namespace ProjectMage.player.menu.levels
 {
     /// <summary>

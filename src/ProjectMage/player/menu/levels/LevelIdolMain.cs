@@ -3,7 +3,6 @@ using Seltenix;
 using Seltenix.UIFormat;
 using Microsoft.Xna.Framework;
 using ProjectMage.character;
-using ProjectMage.input;
 using System.Collections.Generic;
 using System.Text;
 

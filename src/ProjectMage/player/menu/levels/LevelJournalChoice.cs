@@ -12,7 +12,6 @@ namespace ProjectMage.player.menu.levels
 
     using Seltenix;
 
-    using NetworkingCommon.Events;
 
     public class LevelJournalChoice : LevelBase
     {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using ProjectMage.character;
 using ProjectMage.hud;
-using ProjectMage.input;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Chronicler.dialog;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using ProjectMage.character;
-using ProjectMage.input;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -1,5 +1,4 @@
 using ProjectMage.character;
-using ProjectMage.input;
 using ProjectMage.hud;
 using Microsoft.Xna.Framework.Input;
 using System;

@@ -9,14 +9,9 @@ using ProjectMage.gamestate;
 using LootHero.loot;
 using Chronicler.missions;
 using ProjectMage.menu;
-using ProjectMage.player.device;
-using ProjectMage.player.keys;
 using ProjectMage.player.menu.levels;
 using Seltenix;
-using ProjectMage.player.upgrade;
 using Seltenix.UIFormat;
-using Seltenix.template;
-using OptionsSpace;
 using ProjectMage.character.def;
 
 namespace ProjectMage.player.menu.levels {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using ProjectMage.character;
-using ProjectMage.devtools;
 using ProjectMage.hud;
 using ProjectMage.player.menu;
 using ProjectMage.spell;

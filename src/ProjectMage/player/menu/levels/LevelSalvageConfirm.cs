@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Input;
 using ProjectMage.character;
-using ProjectMage.input;
 using System;
 using System.Collections.Generic;
 using System.Linq;

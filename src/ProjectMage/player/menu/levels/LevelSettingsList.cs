@@ -4,13 +4,10 @@ using Common;
 using Seltenix.UIFormat;
 using Chronicler.dialog;
 using System.Text;
-using ProjectMage.@abstract;
 using ProjectMage.character;
 using ProjectMage.config;
 using ProjectMage.gamestate.messageposts;
 using ProjectMage.loader;
-using ProjectMage.player.inputadapter;
-using ProjectMage.player.menu.hud;
 
 namespace ProjectMage.player.menu.levels {
 	public class LevelSettingsList : LevelBase {

@@ -1,5 +1,4 @@
 using ProjectMage.character;
-using ProjectMage.input;
 using System.Collections.Generic;
 using System.Text;
 using Seltenix.UIFormat;

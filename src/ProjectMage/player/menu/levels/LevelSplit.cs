@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using ExtensionMethods;
 
 using LootHero;
 using LootHero.loot;
 
 using ProjectMage.character;
-using ProjectMage.devtools;
 using ProjectMage.hud;
 using ProjectMage.player.menu;
 using ProjectMage.spell;

@@ -5,7 +5,6 @@ using LootHero;
 using LootHero.loot;
 
 using ProjectMage.character;
-using ProjectMage.devtools;
 using ProjectMage.player.menu;
 using ProjectMage.spell;
 

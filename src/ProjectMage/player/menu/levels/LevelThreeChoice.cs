@@ -12,7 +12,6 @@ using Seltenix;
 using Seltenix.UIFormat;
 using ProjectMage;
 using ProjectMage.storage;
-using OptionsSpace;
 
 namespace ProjectMage.player.menu.levels {
     /// <summary>

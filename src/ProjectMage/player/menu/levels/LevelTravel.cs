@@ -7,16 +7,13 @@ using Chronicler.dialog;
 using ProjectMage.character;
 using ProjectMage.gamestate;
 using ProjectMage.map;
-using ProjectMage.graphics;
 using ProjectMage.texturesheet;
 using ProjectMage.particles;
 using ProjectMage.hud;
-using ProjectMage.items;
 using ProjectMage.player;
 using ProjectMage.sfx;
 using ProjectMage.storage;
 using Common;
-using Cyrira.controlmap;
 
 namespace ProjectMage.player.menu.levels
 {
