@@ -150,7 +150,7 @@ namespace ProjectMage
 				ScrollManager.UpdateCannedValues();
 				this.graphics.PreferredBackBufferWidth = num;
 				this.graphics.PreferredBackBufferHeight = num2;
-				this.graphics.PreferredBackBufferFormat = SurfaceFormat.Color;
+				this.graphics.PreferredBackBufferFormat = Microsoft.Xna.Framework.Graphics.SurfaceFormat.Color;
 				this.graphics.ApplyChanges();
 				director.GameDraw.CreateTargets(FrameworkImpl.GraphicsDevice, ConfigMgr.surfaceFormat);
 				// One second is 10,000,000 ticks, so a lock of 60 gives 166,666 ticks per frame. A
@@ -292,7 +292,7 @@ namespace ProjectMage
 
 		private void Window_TextInput(object sender, TextInputEventArgs e)
 		{
-			PlayerKeyboard.Instance.OnKey(e.Key, e.Character);
+			PlayerKeyboard.Instance.OnKey((Keys)e.Key, e.Character);
 		}
 	}
 }

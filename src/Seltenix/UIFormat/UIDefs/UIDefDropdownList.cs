@@ -7,7 +7,6 @@ using Steamworks;
 using static Common.Globals;
 using static Common.Constants;
 using static Common.ScrollManager;
-using static Common.KeyBind;
 
 
 namespace Seltenix.UIFormat.UIDefs
