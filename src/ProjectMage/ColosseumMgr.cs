@@ -60,7 +60,7 @@ namespace ProjectMage
 		}
 		private static void LogMessage(string message)
 		{
-			NetworkMgr.Instance.LogMessage(message);
+			NetworkMgr.Instance.LogMessage(message, false);
 		}
 
 		public static int TimeRamining

@@ -748,7 +748,7 @@ namespace ProjectMage
 				if (character.hp > 0) {
 					HitManager.ProcessBlock(playerCharacter, character, blockedPacket.poiseAtk, blockedPacket.blockType);
 					if (blockedPacket.blockType > 0) {
-						HitManager.FaceAttacker(playerCharacter, character, new Vector2(blockedPacket.trajX, blockedPacket.trajY));
+						HitManager.FaceAttacker(playerCharacter, character, new Vector2(blockedPacket.trajX, blockedPacket.trajY), null);
 						HitManager.Block(playerCharacter, character, new Vector2(blockedPacket.trajX, blockedPacket.trajY), new Vector2(blockedPacket.locX, blockedPacket.locY), blockedPacket.blockType);
 					}
 				}
@@ -2183,7 +2183,7 @@ namespace ProjectMage
 
 					Player active = PlayerMgr.GetMainPlayer();
 					// could be blueheart win condition
-					if(active.faction.GetFaction() == PlayerFactions.BlueHeart && hazeMode == GameSession.HazePhaseMode.Fortress && hazeHuntChangedPacket.frame < 0) {
+					if(active.faction.GetFaction() == PlayerFactions.BlueHeart && hazeMode == GameSession.HazePhaseMode.BlueHeart && hazeHuntChangedPacket.frame < 0) {
 						NetworkMgr.Instance.ConsiderCompleteMission();
 					}
 				} else {
@@ -2338,7 +2338,7 @@ namespace ProjectMage
 		}
 		
 		// updated in server event loop
-		public static void OnCharacterAdd(Character character)
+		public static void OnCharacterAdd(Character character, INetworkPlayer target = null)
 		{
 			if(NetworkMgr.Instance.IsInLobby() && NetworkMgr.Instance.IsHost()) {
 				CharacterAddPacket addPacket = new CharacterAddPacket();;
@@ -2357,7 +2357,7 @@ namespace ProjectMage
 				addPacket.y = character.loc.Y;
 				bool activated = GetIsCharacterActivated(character);
 				addPacket.flags |= activated ? (byte)1 : (byte)0;
-				NetworkMgr.Instance.WritePacket(addPacket, false);
+				WritePacket(target, addPacket);
 			}
 		}
 

@@ -2392,11 +2392,66 @@ namespace ProjectMage
 
                     if (faction != PlayerFactions.None && faction != PlayerFactions.Invalid && !TransitioningMaps && LeaveLobbyFrame <= 0)
                     {
-                        GameSessionMgr.gameSession.bigGameMessage.AddMatchmade(hostAccept.faction);
+                        GameSessionMgr.gameSession.bigGameMessage.AddMatchmade(hostAccept.faction, networkPlayer.DisplayName);
                     }
                     break;
                 }
             }
+        }
+
+        /// <summary>
+        /// Takes a remote player's ConnectPacket into the Player objects standing for them (the
+        /// host's second one as well), taking free ones the first time.
+        /// </summary>
+        public unsafe void UpdateRemotePlayer(INetworkPlayer sender, ConnectPacket connectPacket)
+        {
+            RemotePlayerData playerData = RemotePlayers[sender];
+            for (int i = 0; i < connectPacket.playerCount && i < 2; i++)
+            {
+                int playerId = i == 0 ? playerData.playerId : playerData.player2Id;
+                if (playerId < 0)
+                {
+                    Player freePlayer = PlayerMgr.FindNextAvailablePlayer();
+                    if (freePlayer == null)
+                    {
+                        LogError("No available Player objects for remote player.", "");
+                        return;
+                    }
+                    playerId = freePlayer.ID;
+                    if (i == 0)
+                    {
+                        playerData.playerId = playerId;
+                    }
+                    else
+                    {
+                        playerData.player2Id = playerId;
+                    }
+                }
+
+                Player player = PlayerMgr.player[playerId];
+                player.isLocal = false;
+                player.faction.useNetworkFaction = true;
+                player.faction.SetNetworkFaction(sender.IsHost ? PlayerFactions.None : playerData.faction);
+                player.networkHideHelm = (connectPacket.flags & ConnectPacket.FLAG_HIDEHELM) != 0;
+                if (i == 0)
+                {
+                    NetworkEvents.ReadPlayer(player, connectPacket.level, connectPacket.maxUpgrade, connectPacket.maxArtifactTier, connectPacket.nameLength, connectPacket.name, connectPacket.stats, connectPacket.equipment, connectPacket.equipmentUpgrade, connectPacket.cosmetics, connectPacket.abilityItemBits, (connectPacket.flags & ConnectPacket.FLAG_P1_HAZEBURNT) != 0);
+                    for (int k = 0; k < connectPacket.keyCount && k < 32; k++)
+                    {
+                        player.AddItem(connectPacket.keys[k], 1, 0);
+                    }
+                }
+                else
+                {
+                    NetworkEvents.ReadPlayer(player, connectPacket.level2, connectPacket.maxUpgrade2, connectPacket.maxArtifactTier2, connectPacket.nameLength2, connectPacket.name2, connectPacket.stats2, connectPacket.equipment2, connectPacket.equipment2Upgrade, connectPacket.cosmetics2, connectPacket.abilityItemBits2, (connectPacket.flags & ConnectPacket.FLAG_P2_HAZEBURNT) != 0);
+                }
+            }
+
+            if (playerData.faction == PlayerFactions.None && ActingFaction == PlayerFactions.None)
+            {
+                hasRemoteCoopPlayer = true;
+            }
+            PlayerMgr.UpdateCoopScaling();
         }
 
         public void LeaveLobby(bool keepQueuedNetworkAction = false)
@@ -2709,7 +2764,7 @@ namespace ProjectMage
                         }
                         break;
                     case PlayerFactions.BlueHeart:
-                        if (IsHost() && GameSessionMgr.gameSession.HazeMode == GameSession.HazePhaseMode.None && GameSessionMgr.gameSession.HazePhaseFrame > 0)
+                        if (IsHost() && GameSessionMgr.gameSession.HazeMode == GameSession.HazePhaseMode.BlueHeart && GameSessionMgr.gameSession.HazePhaseFrame > 0)
                         {
                             GameSessionMgr.gameSession.SetHazePhase(GameSession.HazePhaseMode.BlueHeart, 0);
                         }
@@ -3343,8 +3398,8 @@ namespace ProjectMage
                 characterUpdatePacket.flags |= (ushort)((character.keys.keyLeftRun || character.keys.keyLeftWalk || character.keys.keyLeftBackup) ? CharacterUpdatePacket.FLAG_MOVINGLEFT : 0);
                 characterUpdatePacket.flags |= (ushort)((character.keys.keyRightRun || character.keys.keyRightWalk || character.keys.keyRightBackup) ? CharacterUpdatePacket.FLAG_MOVINGRIGHT : 0);
                 characterUpdatePacket.flags |= (ushort)((character.keys.keyLeftBackup || character.keys.keyRightBackup) ? CharacterUpdatePacket.FLAG_BACKUP : 0);
-                characterUpdatePacket.flags |= (ushort)(character.keys.keyUp ? PlayerUpdatePacket.FLAG_KEYUP : 0);
-                characterUpdatePacket.flags |= (ushort)(character.keys.keyDown ? PlayerUpdatePacket.FLAG_KEYDOWN : 0);
+                characterUpdatePacket.flags |= (ushort)(character.keys.keyUp ? CharacterUpdatePacket.FLAG_KEYUP : 0);
+                characterUpdatePacket.flags |= (ushort)(character.keys.keyDown ? CharacterUpdatePacket.FLAG_KEYDOWN : 0);
                 characterUpdatePacket.flags |= (ushort)(DateTime.Now - character.lastLocalHit <= timeToControlAfterHit ? 4 : 0);
                 characterUpdatePacket.flags |= (ushort)(character.boss ? 8 : 0);
                 characterUpdatePacket.flags |= (ushort)(character.IsMage() ? 2 : 0);

@@ -90,6 +90,14 @@ namespace ProjectMage
             return platformImpl.GetTitleId();
         }
 
+        /// <summary>
+        /// The main player's ticket, for the network login.
+        /// </summary>
+        public string GetAuthTicket()
+        {
+            return GetAuthTicket(PlayerMgr.GetMainPlayer());
+        }
+
         public string GetAuthTicket(Player player)
         {
             if (!isInitialize)
@@ -98,6 +106,11 @@ namespace ProjectMage
             }
 
             return platformImpl.GetAuthTicket(player);
+        }
+
+        public int? GetIssuerId()
+        {
+            return GetIssuerId(PlayerMgr.GetMainPlayer());
         }
 
         public int? GetIssuerId(Player player)

@@ -30,6 +30,15 @@ namespace ProjectMage
         }
 
         /// <summary>
+        /// The severity an error logged through NetworkMgr.LogError carries as its aux data.
+        /// </summary>
+        public static class LogSeverities
+        {
+            public const string Error = "Error";
+            public const string Fatal = "Fatal";
+        }
+
+        /// <summary>
         /// Created during static initialisation, so the constructor reads PlatformMgr.Instance at
         /// that time.
         /// </summary>
@@ -102,7 +111,7 @@ namespace ProjectMage
             // may be sent.
             telemetryImpl.IsLoggedIn = NetworkMgr.Instance.IsLoggedIn;
 
-            if (GameState.state == GameState.State.Game && GameSessionMgr.gameSession.missionState == GameSession.MissionState.Playing)
+            if (GameState.state == GameState.STATE_PLAYING && GameSessionMgr.gameSession.missionState == GameSession.MISSION_STATE_FIELD)
             {
                 timeSincePlayerPathSnap += frameTime;
 

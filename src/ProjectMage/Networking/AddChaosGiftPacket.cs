@@ -1,0 +1,28 @@
+using System.Runtime.InteropServices;
+
+namespace ProjectMage.Networking
+{
+	[StructLayout(LayoutKind.Sequential, Pack = 1)]
+	public struct AddChaosGiftPacket : Packet
+	{
+		public byte packetType;
+		public byte giftindex;
+		public float giftx, gifty;
+		public byte flags;
+
+		public void ToBytes(byte[] bytes, ref int offset)
+		{
+			PacketBytes.Write(this, bytes, ref offset);
+		}
+
+		public static AddChaosGiftPacket FromBytes(byte[] bytes, ref int offset)
+		{
+			return PacketBytes.Read<AddChaosGiftPacket>(bytes, ref offset);
+		}
+
+		public unsafe int Size()
+		{
+			return sizeof(AddChaosGiftPacket);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using System.Runtime.InteropServices;
+
+namespace ProjectMage.Networking
+{
+	[StructLayout(LayoutKind.Sequential, Pack = 1)]
+	public struct ResetCooldownsPacket : Packet
+	{
+		public byte packetType;
+
+		public void ToBytes(byte[] bytes, ref int offset)
+		{
+			PacketBytes.Write(this, bytes, ref offset);
+		}
+
+		public static ResetCooldownsPacket FromBytes(byte[] bytes, ref int offset)
+		{
+			return PacketBytes.Read<ResetCooldownsPacket>(bytes, ref offset);
+		}
+
+		public unsafe int Size()
+		{
+			return sizeof(ResetCooldownsPacket);
+		}
+	}
+}
