@@ -46,6 +46,7 @@ namespace ProjectMage.config
         private int ID;
 
         public const int RANGED_DEFAULT = 0, RANGED_TOGGLE=1, RANGED_RELEASE=2;
+        public const int RANGED_NORMAL = RANGED_DEFAULT, RANGED_SEPARATE = RANGED_TOGGLE;
 
         public int rangedMode, vibration;
         private const string RANGED_MODE_STRING = "ranged_mode";
@@ -102,49 +103,49 @@ namespace ProjectMage.config
             rangedMode = RANGED_DEFAULT;
             vibration = VIBRATION_ON;
 
-            inputMapping[KEY_LEFT] = new InputMapping(id, "left", GetKeyFromScancode(Keys.A), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_LEFT, 0);
-            inputMapping[KEY_RIGHT] = new InputMapping(id, "right", GetKeyFromScancode(Keys.D), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_RIGHT, 0);
-            inputMapping[KEY_UP] = new InputMapping(id, "up", GetKeyFromScancode(Keys.W), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_UP, 0);
-            inputMapping[KEY_DOWN] = new InputMapping(id, "down", GetKeyFromScancode(Keys.S), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_DOWN, 0);
-            inputMapping[KEY_ATTACK] = new InputMapping(id, "attack", MouseMgr.INPUT_MOUSE_LEFT, gamepad.GamepadMgr.GAMEPAD_BUTTON_X, 0);
-            inputMapping[KEY_STRONG] = new InputMapping(id, "strong", MouseMgr.INPUT_MOUSE_RIGHT, gamepad.GamepadMgr.GAMEPAD_BUTTON_Y, 0);
-            inputMapping[KEY_USE] = new InputMapping(id, "use", GetKeyFromScancode(Keys.C), gamepad.GamepadMgr.GAMEPAD_BUTTON_B, 0);
-            inputMapping[KEY_JUMP] = new InputMapping(id, "jump", GetKeyFromScancode(Keys.Space), gamepad.GamepadMgr.GAMEPAD_BUTTON_A, 0);
-            inputMapping[KEY_DODGE] = new InputMapping(id, "dodge", GetKeyFromScancode(Keys.LeftShift), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_TRIGGER, 0);
-            inputMapping[KEY_OFFHAND] = new InputMapping(id, "offhand", GetKeyFromScancode(Keys.LeftControl), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_TRIGGER, 0);
-            inputMapping[KEY_RANGED] = new InputMapping(id, "switch_loadout", GetKeyFromScancode(Keys.Tab), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_SHOULDER, 0);
-            inputMapping[KEY_INVENTORY] = new InputMapping(id, "inventory", GetKeyFromScancode(Keys.I), gamepad.GamepadMgr.GAMEPAD_BUTTON_BACK, 0);
-            inputMapping[KEY_USE_ITEM] = new InputMapping(id, "use_item", GetKeyFromScancode(Keys.F), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_SHOULDER, 0);
-            inputMapping[KEY_ITEM_LEFT] = new InputMapping(id, "item_left", GetKeyFromScancode(Keys.Q), gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_LEFT, 0);
-            inputMapping[KEY_ITEM_RIGHT] = new InputMapping(id, "item_right", GetKeyFromScancode(Keys.E), gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_RIGHT, 0);
-            inputMapping[KEY_LOOK_LEFT] = new InputMapping(id, "look_left", GetKeyFromScancode(Keys.Left), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_LEFT, 0);
-            inputMapping[KEY_LOOK_RIGHT] = new InputMapping(id, "look_right", GetKeyFromScancode(Keys.Right), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_RIGHT, 0);
-            inputMapping[KEY_LOOK_UP] = new InputMapping(id, "look_up", GetKeyFromScancode(Keys.Up), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_UP, 0);
-            inputMapping[KEY_LOOK_DOWN] = new InputMapping(id, "look_down", GetKeyFromScancode(Keys.Down), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_DOWN, 0);
+            inputMapping[KEY_LEFT] = new InputMapping(id, "left", GetKeyFromScancode(Keys.A), InputMapping.KEY_GAMEPAD_L_ANALOG_LEFT, 0);
+            inputMapping[KEY_RIGHT] = new InputMapping(id, "right", GetKeyFromScancode(Keys.D), InputMapping.KEY_GAMEPAD_L_ANALOG_RIGHT, 0);
+            inputMapping[KEY_UP] = new InputMapping(id, "up", GetKeyFromScancode(Keys.W), InputMapping.KEY_GAMEPAD_L_ANALOG_UP, 0);
+            inputMapping[KEY_DOWN] = new InputMapping(id, "down", GetKeyFromScancode(Keys.S), InputMapping.KEY_GAMEPAD_L_ANALOG_DOWN, 0);
+            inputMapping[KEY_ATTACK] = new InputMapping(id, "attack", MouseMgr.INPUT_MOUSE_LEFT, InputMapping.KEY_GAMEPAD_BUTTON_X, 0);
+            inputMapping[KEY_STRONG] = new InputMapping(id, "strong", MouseMgr.INPUT_MOUSE_RIGHT, InputMapping.KEY_GAMEPAD_BUTTON_Y, 0);
+            inputMapping[KEY_USE] = new InputMapping(id, "use", GetKeyFromScancode(Keys.C), InputMapping.KEY_GAMEPAD_BUTTON_B, 0);
+            inputMapping[KEY_JUMP] = new InputMapping(id, "jump", GetKeyFromScancode(Keys.Space), InputMapping.KEY_GAMEPAD_BUTTON_A, 0);
+            inputMapping[KEY_DODGE] = new InputMapping(id, "dodge", GetKeyFromScancode(Keys.LeftShift), InputMapping.KEY_GAMEPAD_BUTTON_R2, 0);
+            inputMapping[KEY_OFFHAND] = new InputMapping(id, "offhand", GetKeyFromScancode(Keys.LeftControl), InputMapping.KEY_GAMEPAD_BUTTON_L2, 0);
+            inputMapping[KEY_RANGED] = new InputMapping(id, "switch_loadout", GetKeyFromScancode(Keys.Tab), InputMapping.KEY_GAMEPAD_BUTTON_L1, 0);
+            inputMapping[KEY_INVENTORY] = new InputMapping(id, "inventory", GetKeyFromScancode(Keys.I), InputMapping.KEY_GAMEPAD_BUTTON_SELECT, 0);
+            inputMapping[KEY_USE_ITEM] = new InputMapping(id, "use_item", GetKeyFromScancode(Keys.F), InputMapping.KEY_GAMEPAD_BUTTON_R1, 0);
+            inputMapping[KEY_ITEM_LEFT] = new InputMapping(id, "item_left", GetKeyFromScancode(Keys.Q), InputMapping.KEY_GAMEPAD_DPAD_LEFT, 0);
+            inputMapping[KEY_ITEM_RIGHT] = new InputMapping(id, "item_right", GetKeyFromScancode(Keys.E), InputMapping.KEY_GAMEPAD_DPAD_RIGHT, 0);
+            inputMapping[KEY_LOOK_LEFT] = new InputMapping(id, "look_left", GetKeyFromScancode(Keys.Left), InputMapping.KEY_GAMEPAD_R_ANALOG_LEFT, 0);
+            inputMapping[KEY_LOOK_RIGHT] = new InputMapping(id, "look_right", GetKeyFromScancode(Keys.Right), InputMapping.KEY_GAMEPAD_R_ANALOG_RIGHT, 0);
+            inputMapping[KEY_LOOK_UP] = new InputMapping(id, "look_up", GetKeyFromScancode(Keys.Up), InputMapping.KEY_GAMEPAD_R_ANALOG_UP, 0);
+            inputMapping[KEY_LOOK_DOWN] = new InputMapping(id, "look_down", GetKeyFromScancode(Keys.Down), InputMapping.KEY_GAMEPAD_R_ANALOG_DOWN, 0);
 
             // Menu actions can share inputs with gameplay actions, for example Space for jump and
             // accept. CheckConflict only scans the first 20 actions, so overlaps involving accept
             // and later actions are never reported.
-            inputMapping[KEY_ACCEPT] = new InputMapping(id, "accept", GetKeyFromScancode(Keys.Space), gamepad.GamepadMgr.GAMEPAD_BUTTON_A, MouseMgr.INPUT_MOUSE_LEFT);
-            inputMapping[KEY_CANCEL] = new InputMapping(id, "cancel", GetKeyFromScancode(Keys.Escape), gamepad.GamepadMgr.GAMEPAD_BUTTON_B, 0);
-            inputMapping[KEY_Y_OPTION] = new InputMapping(id, "y_option", GetKeyFromScancode(Keys.Tab), gamepad.GamepadMgr.GAMEPAD_BUTTON_Y, MouseMgr.INPUT_MOUSE_RIGHT);
-            inputMapping[KEY_X_OPTION] = new InputMapping(id, "x_option", GetKeyFromScancode(Keys.Back), gamepad.GamepadMgr.GAMEPAD_BUTTON_X, GetKeyFromScancode(Keys.Back));
-            inputMapping[KEY_START] = new InputMapping(id, "menu", GetKeyFromScancode(Keys.Escape), gamepad.GamepadMgr.GAMEPAD_BUTTON_START, 0);
-            inputMapping[KEY_GESTURES] = new InputMapping(id, "gestures", GetKeyFromScancode(Keys.G), gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_DOWN, 0);
-            inputMapping[KEY_SWITCH_WEAPON] = new InputMapping(id, "switch_weapon", GetKeyFromScancode(Keys.R), gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_UP, 0);
+            inputMapping[KEY_ACCEPT] = new InputMapping(id, "accept", GetKeyFromScancode(Keys.Space), InputMapping.KEY_GAMEPAD_BUTTON_A, MouseMgr.INPUT_MOUSE_LEFT);
+            inputMapping[KEY_CANCEL] = new InputMapping(id, "cancel", GetKeyFromScancode(Keys.Escape), InputMapping.KEY_GAMEPAD_BUTTON_B, 0);
+            inputMapping[KEY_Y_OPTION] = new InputMapping(id, "y_option", GetKeyFromScancode(Keys.Tab), InputMapping.KEY_GAMEPAD_BUTTON_Y, MouseMgr.INPUT_MOUSE_RIGHT);
+            inputMapping[KEY_X_OPTION] = new InputMapping(id, "x_option", GetKeyFromScancode(Keys.Back), InputMapping.KEY_GAMEPAD_BUTTON_X, GetKeyFromScancode(Keys.Back));
+            inputMapping[KEY_START] = new InputMapping(id, "menu", GetKeyFromScancode(Keys.Escape), InputMapping.KEY_GAMEPAD_BUTTON_START, 0);
+            inputMapping[KEY_GESTURES] = new InputMapping(id, "gestures", GetKeyFromScancode(Keys.G), InputMapping.KEY_GAMEPAD_DPAD_DOWN, 0);
+            inputMapping[KEY_SWITCH_WEAPON] = new InputMapping(id, "switch_weapon", GetKeyFromScancode(Keys.R), InputMapping.KEY_GAMEPAD_DPAD_UP, 0);
             inputMapping[KEY_GESTURE_QUICK_1] = new InputMapping(id, "gesture1", 0, 0, 0);
             inputMapping[KEY_GESTURE_QUICK_2] = new InputMapping(id, "gesture2", 0, 0, 0);
             inputMapping[KEY_GESTURE_QUICK_3] = new InputMapping(id, "gesture3", 0, 0, 0);
-            inputMapping[KEY_CAT_LEFT] = new InputMapping(id, "cat_left", GetKeyFromScancode(Keys.Z), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_SHOULDER, 0);
-            inputMapping[KEY_CAT_RIGHT] = new InputMapping(id, "cat_right", GetKeyFromScancode(Keys.X), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_SHOULDER, 0);
+            inputMapping[KEY_CAT_LEFT] = new InputMapping(id, "cat_left", GetKeyFromScancode(Keys.Z), InputMapping.KEY_GAMEPAD_BUTTON_L1, 0);
+            inputMapping[KEY_CAT_RIGHT] = new InputMapping(id, "cat_right", GetKeyFromScancode(Keys.X), InputMapping.KEY_GAMEPAD_BUTTON_R1, 0);
 
-            inputMapping[KEY_MENU_LEFT] = new InputMapping(id, "menu_left", GetKeyFromScancode(Keys.Left), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_LEFT, gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_LEFT);
-            inputMapping[KEY_MENU_RIGHT] = new InputMapping(id, "menu_right", GetKeyFromScancode(Keys.Right), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_RIGHT, gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_RIGHT);
-            inputMapping[KEY_MENU_UP] = new InputMapping(id, "menu_up", GetKeyFromScancode(Keys.Up), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_UP, gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_UP);
-            inputMapping[KEY_MENU_DOWN] = new InputMapping(id, "menu_down", GetKeyFromScancode(Keys.Down), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_DOWN, gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_DOWN);
-            inputMapping[KEY_PAGE_LEFT] = new InputMapping(id, "page_left", GetKeyFromScancode(Keys.C), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_TRIGGER, 0);
-            inputMapping[KEY_PAGE_RIGHT] = new InputMapping(id, "page_right", GetKeyFromScancode(Keys.V), gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_TRIGGER, 0);
-            inputMapping[KEY_SPRINT] = new InputMapping(id, "sprint", GetKeyFromScancode(Keys.LeftAlt), gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_CLICK, 0);
+            inputMapping[KEY_MENU_LEFT] = new InputMapping(id, "menu_left", GetKeyFromScancode(Keys.Left), InputMapping.KEY_GAMEPAD_L_ANALOG_LEFT, InputMapping.KEY_GAMEPAD_DPAD_LEFT);
+            inputMapping[KEY_MENU_RIGHT] = new InputMapping(id, "menu_right", GetKeyFromScancode(Keys.Right), InputMapping.KEY_GAMEPAD_L_ANALOG_RIGHT, InputMapping.KEY_GAMEPAD_DPAD_RIGHT);
+            inputMapping[KEY_MENU_UP] = new InputMapping(id, "menu_up", GetKeyFromScancode(Keys.Up), InputMapping.KEY_GAMEPAD_L_ANALOG_UP, InputMapping.KEY_GAMEPAD_DPAD_UP);
+            inputMapping[KEY_MENU_DOWN] = new InputMapping(id, "menu_down", GetKeyFromScancode(Keys.Down), InputMapping.KEY_GAMEPAD_L_ANALOG_DOWN, InputMapping.KEY_GAMEPAD_DPAD_DOWN);
+            inputMapping[KEY_PAGE_LEFT] = new InputMapping(id, "page_left", GetKeyFromScancode(Keys.C), InputMapping.KEY_GAMEPAD_BUTTON_L2, 0);
+            inputMapping[KEY_PAGE_RIGHT] = new InputMapping(id, "page_right", GetKeyFromScancode(Keys.V), InputMapping.KEY_GAMEPAD_BUTTON_R2, 0);
+            inputMapping[KEY_SPRINT] = new InputMapping(id, "sprint", GetKeyFromScancode(Keys.LeftAlt), InputMapping.KEY_GAMEPAD_BUTTON_L3, 0);
 
             // The scroll label is built from the keyboard names of up and down, passing
             // forceKeyboard. It has to be rebuilt whenever those two bindings change.
@@ -224,25 +225,25 @@ namespace ProjectMage.config
                     {
 
                         // Buttons normal
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_A:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_A:
                             if (gs.Buttons.A == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_B:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_B:
                             if (gs.Buttons.B == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_X:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_X:
                             if (gs.Buttons.X == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_Y:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_Y:
                             if (gs.Buttons.Y == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
@@ -250,38 +251,38 @@ namespace ProjectMage.config
                             break;
 
                         // Buttons special
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_CLICK:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_L3:
                             if (gs.Buttons.LeftStick == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_CLICK:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_R3:
                             if (gs.Buttons.RightStick == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_BACK:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_SELECT:
                             if (gs.Buttons.Back == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
 
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_START:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_START:
                             if (gs.Buttons.Start == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_SHOULDER:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_L1:
                             if (gs.Buttons.LeftShoulder == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_SHOULDER:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_R1:
                             if (gs.Buttons.RightShoulder == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
@@ -289,7 +290,7 @@ namespace ProjectMage.config
                             break;
 
 
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_LEFT:
+                        case InputMapping.KEY_GAMEPAD_L_ANALOG_LEFT:
                             // Stick directions and triggers count as pressed only beyond 0.3.
                             // Their analog value is still recorded below that threshold. For
                             // example, a left stick X of -0.2 leaves pressed false but gives a
@@ -297,63 +298,63 @@ namespace ProjectMage.config
                             if (gs.ThumbSticks.Left.X < -.3) { isButtonPressed = true; }
                             buttonVal = -gs.ThumbSticks.Left.X;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_RIGHT:
+                        case InputMapping.KEY_GAMEPAD_L_ANALOG_RIGHT:
                             if (gs.ThumbSticks.Left.X > .3) { isButtonPressed = true; }
                             buttonVal = gs.ThumbSticks.Left.X;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_DOWN:
+                        case InputMapping.KEY_GAMEPAD_L_ANALOG_DOWN:
                             if (gs.ThumbSticks.Left.Y < -.3) { isButtonPressed = true; }
                             buttonVal = -gs.ThumbSticks.Left.Y;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_UP:
+                        case InputMapping.KEY_GAMEPAD_L_ANALOG_UP:
                             if (gs.ThumbSticks.Left.Y > .3) { isButtonPressed = true; }
                             buttonVal = gs.ThumbSticks.Left.Y;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_LEFT:
+                        case InputMapping.KEY_GAMEPAD_R_ANALOG_LEFT:
                             if (gs.ThumbSticks.Right.X < -.3) { isButtonPressed = true; }
                             buttonVal = -gs.ThumbSticks.Right.X;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_RIGHT:
+                        case InputMapping.KEY_GAMEPAD_R_ANALOG_RIGHT:
                             if (gs.ThumbSticks.Right.X > .3) { isButtonPressed = true; }
                             buttonVal = gs.ThumbSticks.Right.X;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_DOWN:
+                        case InputMapping.KEY_GAMEPAD_R_ANALOG_DOWN:
                             if (gs.ThumbSticks.Right.Y < -.3) { isButtonPressed = true; }
                             buttonVal = -gs.ThumbSticks.Right.Y;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_UP:
+                        case InputMapping.KEY_GAMEPAD_R_ANALOG_UP:
                             if (gs.ThumbSticks.Right.Y > .3) { isButtonPressed = true; }
                             buttonVal = gs.ThumbSticks.Right.Y;
                             break;
 
 
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_TRIGGER:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_L2:
                             if (gs.Triggers.Left > .3) { isButtonPressed = true; }
                             buttonVal = gs.Triggers.Left;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_TRIGGER:
+                        case InputMapping.KEY_GAMEPAD_BUTTON_R2:
                             if (gs.Triggers.Right > .3) { isButtonPressed = true; }
                             buttonVal = gs.Triggers.Right;
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_LEFT:
+                        case InputMapping.KEY_GAMEPAD_DPAD_LEFT:
                             if (gs.DPad.Left == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_RIGHT:
+                        case InputMapping.KEY_GAMEPAD_DPAD_RIGHT:
                             if (gs.DPad.Right == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_UP:
+                        case InputMapping.KEY_GAMEPAD_DPAD_UP:
                             if (gs.DPad.Up == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
                             }
                             break;
-                        case gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_DOWN:
+                        case InputMapping.KEY_GAMEPAD_DPAD_DOWN:
                             if (gs.DPad.Down == ButtonState.Pressed)
                             {
                                 isButtonPressed = true;
@@ -493,28 +494,28 @@ namespace ProjectMage.config
             {
                 if (pgs.Buttons.A == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_A;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_A;
                 }
             }
             if (gs.Buttons.B == ButtonState.Pressed)
             {
                 if (pgs.Buttons.B == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_B;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_B;
                 }
             }
             if (gs.Buttons.X == ButtonState.Pressed)
             {
                 if (pgs.Buttons.X == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_X;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_X;
                 }
             }
             if (gs.Buttons.Y == ButtonState.Pressed)
             {
                 if (pgs.Buttons.Y == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_Y;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_Y;
                 }
             }
 
@@ -522,42 +523,42 @@ namespace ProjectMage.config
             {
                 if (pgs.Buttons.LeftStick == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_CLICK;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_L3;
                 }
             }
             if (gs.Buttons.RightStick == ButtonState.Pressed)
             {
                 if (pgs.Buttons.RightStick == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_CLICK;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_R3;
                 }
             }
             if (gs.Buttons.Back == ButtonState.Pressed)
             {
                 if (pgs.Buttons.Back == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_BACK;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_SELECT;
                 }
             }
             if (gs.Buttons.Start == ButtonState.Pressed)
             {
                 if (pgs.Buttons.Start == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_START;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_START;
                 }
             }
             if (gs.Buttons.LeftShoulder == ButtonState.Pressed)
             {
                 if (pgs.Buttons.LeftShoulder == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_SHOULDER;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_L1;
                 }
             }
             if (gs.Buttons.RightShoulder == ButtonState.Pressed)
             {
                 if (pgs.Buttons.RightShoulder == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_SHOULDER;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_R1;
                 }
             }
 
@@ -567,28 +568,28 @@ namespace ProjectMage.config
             {
                 if (pgs.ThumbSticks.Left.X >= -.3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_LEFT;
+                    return InputMapping.KEY_GAMEPAD_L_ANALOG_LEFT;
                 }
             }
             if (gs.ThumbSticks.Left.X > .3)
             {
                 if (pgs.ThumbSticks.Left.X <= .3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_RIGHT;
+                    return InputMapping.KEY_GAMEPAD_L_ANALOG_RIGHT;
                 }
             }
             if (gs.ThumbSticks.Left.Y < -.3)
             {
                 if (pgs.ThumbSticks.Left.Y >= -.3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_DOWN;
+                    return InputMapping.KEY_GAMEPAD_L_ANALOG_DOWN;
                 }
             }
             if (gs.ThumbSticks.Left.Y > .3)
             {
                 if (pgs.ThumbSticks.Left.Y <= .3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_STICK_UP;
+                    return InputMapping.KEY_GAMEPAD_L_ANALOG_UP;
                 }
             }
 
@@ -596,28 +597,28 @@ namespace ProjectMage.config
             {
                 if (pgs.ThumbSticks.Right.X >= -.3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_LEFT;
+                    return InputMapping.KEY_GAMEPAD_R_ANALOG_LEFT;
                 }
             }
             if (gs.ThumbSticks.Right.X > .3)
             {
                 if (pgs.ThumbSticks.Right.X <= .3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_RIGHT;
+                    return InputMapping.KEY_GAMEPAD_R_ANALOG_RIGHT;
                 }
             }
             if (gs.ThumbSticks.Right.Y < -.3)
             {
                 if (pgs.ThumbSticks.Right.Y >= -.3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_DOWN;
+                    return InputMapping.KEY_GAMEPAD_R_ANALOG_DOWN;
                 }
             }
             if (gs.ThumbSticks.Right.Y > .3)
             {
                 if (pgs.ThumbSticks.Right.Y <= .3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_STICK_UP;
+                    return InputMapping.KEY_GAMEPAD_R_ANALOG_UP;
                 }
             }
             
@@ -625,14 +626,14 @@ namespace ProjectMage.config
             {
                 if (pgs.Triggers.Left <= .3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_LEFT_TRIGGER;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_L2;
                 }
             }
             if (gs.Triggers.Right > .3)
             {
                 if (pgs.Triggers.Right <= .3)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_RIGHT_TRIGGER;
+                    return InputMapping.KEY_GAMEPAD_BUTTON_R2;
                 }
             }
 
@@ -641,28 +642,28 @@ namespace ProjectMage.config
             {
                 if (pgs.DPad.Left == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_LEFT;
+                    return InputMapping.KEY_GAMEPAD_DPAD_LEFT;
                 }
             }
             if (gs.DPad.Right == ButtonState.Pressed)
             {
                 if (pgs.DPad.Right == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_RIGHT;
+                    return InputMapping.KEY_GAMEPAD_DPAD_RIGHT;
                 }
             }
             if (gs.DPad.Up == ButtonState.Pressed)
             {
                 if (pgs.DPad.Up == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_UP;
+                    return InputMapping.KEY_GAMEPAD_DPAD_UP;
                 }
             }
             if (gs.DPad.Down == ButtonState.Pressed)
             {
                 if (pgs.DPad.Down == ButtonState.Released)
                 {
-                    return gamepad.GamepadMgr.GAMEPAD_BUTTON_DPAD_DOWN;
+                    return InputMapping.KEY_GAMEPAD_DPAD_DOWN;
                 }
             }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ProjectMage.player;
 using ProjectMage.gamestate;
-using ProjectMage.menu.mission;
 using Common;
 using Seltenix.UIFormat;
 
@@ -15,6 +14,15 @@ namespace ProjectMage.config
     /// </summary>
     public static class MouseMgr
     {
+        /// <summary>
+        /// The mouse buttons as InputMapping input codes.
+        /// </summary>
+        public const int INPUT_MOUSE_LEFT = InputMapping.KEY_LEFT_MOUSE;
+        public const int INPUT_MOUSE_RIGHT = InputMapping.KEY_RIGHT_MOUSE;
+        public const int INPUT_MOUSE_MIDDLE = InputMapping.KEY_MIDDLE_MOUSE;
+        public const int INPUT_MOUSE_X1 = InputMapping.KEY_MOUSE_X1;
+        public const int INPUT_MOUSE_X2 = InputMapping.KEY_MOUSE_X2;
+
         public static MouseState preState;
 
         public static Vector2 mLoc;

@@ -9,7 +9,6 @@ using SalmonMaps.map.glows;
 using ProjectMage.character;
 using SalmonMaps.director.bloom;
 using ProjectMage.gamestate.outro;
-using SalmonMaps.map.entities;
 using SalmonMaps.map;
 
 namespace ProjectMage.director
@@ -177,7 +176,7 @@ namespace ProjectMage.director
             //everything before here is fixed, afterwards sorted by Y position
 
             SpriteTools.BeginSubtractive(null);
-            ParticleManager.Draw(ParticleFlags.DOT_BACK_SUB);
+            ParticleManager.Draw(ParticleManager.BACK_SUB);
             if (ProjectMage.config.ConfigMgr.blood)
             {
                 ParticleManager.mapBloodMgr.Draw();
@@ -188,12 +187,12 @@ namespace ProjectMage.director
             SpriteTools.BeginAlpha();
             
             GameSessionMgr.gameSession.mapMgr.entityMgr.Draw(player.camMgr.indoors);
-            ParticleManager.Draw(ParticleFlags.SPR_BACK_NOR);
+            ParticleManager.Draw(ParticleManager.BACK_NORMAL);
             player.camMgr.dotsMgr.DrawBackNormal();
             SpriteTools.End();
 
             SpriteTools.BeginAdditive();
-            ParticleManager.Draw(ParticleFlags.DOT_BACK_ADD);
+            ParticleManager.Draw(ParticleManager.BACK_ADD);
             player.camMgr.dotsMgr.DrawBackAdditive();
             SpriteTools.End();
 
@@ -217,18 +216,18 @@ namespace ProjectMage.director
             GraphicsDevice.SetRenderTarget(auxTarg);
             Water.Draw(auxTarg,5.99f);
             SpriteTools.BeginSubtractive(null);
-            ParticleManager.Draw(ParticleFlags.DOT_FORE_SUB);
+            ParticleManager.Draw(ParticleManager.FORE_SUB);
             SpriteTools.End();
 
             SpriteTools.BeginAlpha();
-            ParticleManager.Draw(ParticleFlags.SPR_FORE_NOR);
+            ParticleManager.Draw(ParticleManager.FORE_NORMAL);
             player.camMgr.dotsMgr.DrawForeNormal();
             SpriteTools.End();
             SpriteTools.BeginAdditiveForeground();
-            ParticleManager.Draw(ParticleFlags.SPR_FORE_ADD);
+            ParticleManager.Draw(ParticleManager.FORE_ADD);
             SpriteTools.End();
 
-            ParticleManager.Draw(ParticleFlags.UI_BACK);
+            ParticleManager.Draw(ParticleManager.THRESH);
 
             // Foreground map layers draw after particles and characters so they cover them.
             if (player.camMgr.indoors > 0)

@@ -113,7 +113,7 @@ namespace ProjectMage.gamestate
         public void Update(float frameTime)
         {
             GameSession gameSession = GameSessionMgr.gameSession;
-            byte currentArea = gameSession.currentArea;
+            int currentArea = gameSession.currentArea;
             active = false;
             frame = 0;
         }

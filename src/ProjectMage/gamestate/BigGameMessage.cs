@@ -266,6 +266,8 @@ namespace ProjectMage.gamestate
             }
         }
 
+        public const MessageType TYPE_NONE = MessageType.None;
+
         public enum MessageType
         {
             None,
@@ -601,12 +603,12 @@ namespace ProjectMage.gamestate
                         float blue = .7f;
 
                         Seltenix.hud.Text.DrawText(Chronicler.dialog.DialogMgr.GetLocString(1068),
-                            center + new Vector2(0, scale * -35), new Color(red, green, blue, alpha), scale * .9f);
+                            center + new Vector2(0, scale * -35), new Color(red, green, blue, alpha), scale * .9f, 1);
                         Seltenix.hud.Text.DrawText(separatorStr,
-                            center + new Vector2(0, scale * 5), new Color(red, green, blue, alpha), scale * .9f);
+                            center + new Vector2(0, scale * 5), new Color(red, green, blue, alpha), scale * .9f, 1);
 
                         Seltenix.hud.Text.DrawText(lootDef.GetTitleStr(),
-                            center + new Vector2(0, scale * 35), new Color(1, 1, 1, alpha), scale * .8f);
+                            center + new Vector2(0, scale * 35), new Color(1, 1, 1, alpha), scale * .8f, 1);
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(center + new Vector2(0, scale * 100), 0, new Vector2(1, 1) * scale, 0, 1, 1, 1,
                             alpha * .1f);
 
@@ -649,9 +651,9 @@ namespace ProjectMage.gamestate
                         float blue = .7f;
 
                         Seltenix.hud.Text.DrawText(Chronicler.dialog.DialogMgr.GetLocString(675),
-                            center + new Vector2(0, scale * -35), new Color(red, green, blue, alpha), scale * .9f);
+                            center + new Vector2(0, scale * -35), new Color(red, green, blue, alpha), scale * .9f, 1);
                         Seltenix.hud.Text.DrawText(separatorStr,
-                            center + new Vector2(0, scale * 5), new Color(red, green, blue, alpha), scale * .9f);
+                            center + new Vector2(0, scale * 5), new Color(red, green, blue, alpha), scale * .9f, 1);
 
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(center + new Vector2(0, scale * 70), 0, new Vector2(1, 1) * scale, 0, 1, 1, 1,
                             alpha * .1f);
@@ -777,19 +779,19 @@ namespace ProjectMage.gamestate
                         }
 
                         Seltenix.hud.Text.DrawText(Chronicler.dialog.DialogMgr.GetLocString(textIdx),
-                            center + new Vector2(0, scale * -35), new Color(red, green, blue, alpha), scale * .9f);
+                            center + new Vector2(0, scale * -35), new Color(red, green, blue, alpha), scale * .9f, 1);
                         Seltenix.hud.Text.DrawText(separatorStr,
-                            center + new Vector2(0, scale * 5), new Color(red, green, blue, alpha), scale * .9f);
+                            center + new Vector2(0, scale * 5), new Color(red, green, blue, alpha), scale * .9f, 1);
 
                         if (messageState.messageType == MessageType.PartialUnlock)
                         {
                             Seltenix.hud.Text.DrawText(Chronicler.dialog.LocStrings.GetLocString(863),
-                                center + new Vector2(0, scale * 35), new Color(1, 1, 1, alpha), scale * .8f);
+                                center + new Vector2(0, scale * 35), new Color(1, 1, 1, alpha), scale * .8f, 1);
                         }
                         else
                         {
                             Seltenix.hud.Text.DrawText(mission.GetTitleStr(),
-                                center + new Vector2(0, scale * 35), new Color(1, 1, 1, alpha), scale * .8f);
+                                center + new Vector2(0, scale * 35), new Color(1, 1, 1, alpha), scale * .8f, 1);
                         }
 
                         // Stagger: rune i becomes visible once (5-i)*0.15 + 2*elapsedFraction -
@@ -822,7 +824,7 @@ namespace ProjectMage.gamestate
                                     if (i == 1 || i == 2)
                                     {
                                         Seltenix.hud.Text.DrawText(Chronicler.dialog.LocStrings.GetLocString(231),
-                                            letterPos + new Vector2(0, 20 * scale), new Color(1, 1, 1, alpha), scale * 1.2f);
+                                            letterPos + new Vector2(0, 20 * scale), new Color(1, 1, 1, alpha), scale * 1.2f, 1);
                                         continue;
                                     }
                                 }
@@ -989,14 +991,14 @@ namespace ProjectMage.gamestate
                             if (messageState.auxString == null)
                             {
                                 Seltenix.hud.Text.DrawText(Chronicler.dialog.DialogMgr.GetLocString(textId),
-                                    center + new Vector2(0, scale * 15), new Color(.9f, .9f, .9f, alpha), scale * .9f);
+                                    center + new Vector2(0, scale * 15), new Color(.9f, .9f, .9f, alpha), scale * .9f, 1);
                             }
                             else
                             {
                                 Seltenix.hud.Text.DrawText(Chronicler.dialog.DialogMgr.GetLocString(textId),
-                                    center + new Vector2(0, scale * -15), new Color(.9f, .9f, .9f, alpha), scale * .9f);
+                                    center + new Vector2(0, scale * -15), new Color(.9f, .9f, .9f, alpha), scale * .9f, 1);
                                 Seltenix.hud.Text.DrawText(messageState.auxString,
-                                    center + new Vector2(0, scale * 35), new Color(.9f, .9f, .9f, alpha), scale * .9f);
+                                    center + new Vector2(0, scale * 35), new Color(.9f, .9f, .9f, alpha), scale * .9f, 1);
                             }
                         }
                         break;

@@ -302,7 +302,7 @@ namespace ProjectMage.gamestate {
 					if (GameSessionMgr.gameSession.activeMission > -1) {
 						Chronicler.missions.Mission mission = Chronicler.missions.MissionCatalog.mission[GameSessionMgr.gameSession.activeMission];
 						
-						if (mission.GetMissionType() == Chronicler.missions.MissionType.Annex) {
+						if (mission.GetMissionType() == Chronicler.missions.Mission.MISSION_TYPE_GAUNTLET) {
 							// In Annex missions the banner is one of five rotating localized
 							// templates, chosen by the tier offset mod 5, with [n] replaced by the
 							// title.

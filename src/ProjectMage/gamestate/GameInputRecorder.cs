@@ -3,6 +3,7 @@ using Common.gamestate;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ProjectMage.hud;
 namespace ProjectMage.gamestate
 {
@@ -65,6 +66,11 @@ namespace ProjectMage.gamestate
         public static bool isPlayingBack;
 
         private static int recordSlot;
+
+        /// <summary>
+        /// Frames left to hold the record being played back.
+        /// </summary>
+        private static uint playbackFrames;
 
         private static bool isStartRecordPressed;
         private static bool isPlayPressed;
@@ -356,11 +362,151 @@ namespace ProjectMage.gamestate
         }
 
         /// <summary>
-        /// Keyboard input is neither recorded nor replayed here. The RECORD_DATA_KEYS section is
-        /// therefore only produced if keyCount and the flag are set elsewhere.
+        /// Runs first in each frame's input. The control keys act on their press: F1 to F4 start
+        /// recording into their slot (any of them again stops and saves it), F5 to F8 play their
+        /// slot back (again stops it), F9 and F10 switch playback to slow or fast and back. While
+        /// recording, the frame is counted and the held keys other than the control keys are
+        /// recorded; while playing back, a record is read whenever the previous one has been held
+        /// for its frames, and the replayed keys replace the live ones.
         /// </summary>
         public static void UpdateKeys(ref KeyboardState ks)
         {
+            KeyboardState live = ks;
+            int recordPressed = Array.FindIndex(startRecordButtons, k => live.IsKeyDown(k));
+            if (recordPressed > -1 && !isStartRecordPressed)
+            {
+                if (isRecordng)
+                {
+                    StopRecording();
+                }
+                else
+                {
+                    StartRecording(recordPressed);
+                }
+            }
+            isStartRecordPressed = recordPressed > -1;
+
+            int playPressed = Array.FindIndex(playButtons, k => live.IsKeyDown(k));
+            if (playPressed > -1 && !isPlayPressed)
+            {
+                if (isPlayingBack)
+                {
+                    StopPlayback();
+                }
+                else
+                {
+                    StartPlayback(playPressed);
+                }
+            }
+            isPlayPressed = playPressed > -1;
+
+            if (ks.IsKeyDown(slowMoButton) && !isSlowMoPressed && isPlayingBack)
+            {
+                PlaybackSpeed = PlaybackSpeed == PlaybackSpeeds.Slow ? PlaybackSpeeds.Normal : PlaybackSpeeds.Slow;
+            }
+            isSlowMoPressed = ks.IsKeyDown(slowMoButton);
+
+            if (ks.IsKeyDown(fastForwardButton) && !isFastForwardPressed && isPlayingBack)
+            {
+                PlaybackSpeed = PlaybackSpeed == PlaybackSpeeds.Fast ? PlaybackSpeeds.Normal : PlaybackSpeeds.Fast;
+            }
+            isFastForwardPressed = ks.IsKeyDown(fastForwardButton);
+
+            if (isRecordng)
+            {
+                inputRecording.frames++;
+
+                List<Keys> keys = new List<Keys>();
+                foreach (Keys k in ks.GetPressedKeys())
+                {
+                    if (!IsControlKey(k) && keys.Count < 255)
+                    {
+                        keys.Add(k);
+                    }
+                }
+                if (!keys.SequenceEqual(inputRecording.keys))
+                {
+                    // As for the pad and mouse, a change ends the previous run.
+                    if (inputRecording.frames != 0)
+                    {
+                        inputRecording.frames--;
+                        WriteState();
+                    }
+                    inputRecording.recordDataFlags |= RECORD_DATA_KEYS;
+                    inputRecording.keys = keys;
+                    inputRecording.keyCount = keys.Count;
+                }
+            }
+
+            if (isPlayingBack)
+            {
+                // A record holds its state for the frames it counted plus the frame that ended it.
+                if (playbackFrames == 0)
+                {
+                    if (ReadNextState())
+                    {
+                        playbackFrames = inputRecording.frames + 1;
+                    }
+                    else
+                    {
+                        StopPlayback();
+                        return;
+                    }
+                }
+                playbackFrames--;
+                ks = new KeyboardState(inputRecording.keys.ToArray());
+            }
+        }
+
+        private static bool IsControlKey(Keys k)
+        {
+            return Array.IndexOf(startRecordButtons, k) > -1 || Array.IndexOf(playButtons, k) > -1 || k == slowMoButton || k == fastForwardButton;
+        }
+
+        private static void StartRecording(int slot)
+        {
+            if (isPlayingBack)
+            {
+                StopPlayback();
+            }
+            inputRecording = new InputRecordState();
+            bw.BaseStream.Position = 0;
+            recordSlot = slot;
+            isRecordng = true;
+            GameConsole.WriteLine("Recording input into slot " + slot, true);
+        }
+
+        /// <summary>
+        /// The run still pending is written before the buffer is saved to the slot.
+        /// </summary>
+        private static void StopRecording()
+        {
+            WriteState();
+            isRecordng = false;
+            SaveRecording(recordSlot);
+            GameConsole.WriteLine("Input recording saved to slot " + recordSlot, true);
+        }
+
+        private static void StartPlayback(int slot)
+        {
+            if (isRecordng)
+            {
+                StopRecording();
+            }
+            stateSize = 0;
+            LoadRecording(slot);
+            inputRecording = new InputRecordState();
+            playbackFrames = 0;
+            PlaybackSpeed = PlaybackSpeeds.Normal;
+            isPlayingBack = true;
+            GameConsole.WriteLine("Playing input from slot " + slot, true);
+        }
+
+        private static void StopPlayback()
+        {
+            isPlayingBack = false;
+            PlaybackSpeed = PlaybackSpeeds.Normal;
+            GameConsole.WriteLine("Input playback stopped", true);
         }
 
         public static void UpdateGamePad(ref GamePadState gps)

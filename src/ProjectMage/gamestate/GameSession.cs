@@ -42,6 +42,14 @@ namespace ProjectMage.gamestate
         public const int MISSION_STATE_COMPLETE = 3;
         public const int MISSION_STATE_ENTER_PORTAL = 4;
         public const int MISSION_STATE_QUICKPLAY_SEARCHING = 5;
+        public const int MISSION_READY_TO_ACTIVATE = MISSION_STATE_CHOSEN;
+        public const int MISSION_ACTIVATE_PORTAL = MISSION_STATE_ENTER_PORTAL;
+        public const int MISSION_ACTIVATE_QUICKPLAY = MISSION_STATE_QUICKPLAY_SEARCHING;
+
+        public static class MissionState
+        {
+            public const int Playing = MISSION_STATE_FIELD;
+        }
         public float worldWarpFrame;
         public float worldWarpOutFrame;
         public int pWorldWarpArea;
@@ -156,7 +164,7 @@ namespace ProjectMage.gamestate
         {
             Player mainPlayer = PlayerMgr.GetMainPlayer();
 
-            if (bigGameMessage.messageState.messageType != BigGameMessage.MessageType.NONE)
+            if (bigGameMessage.messageState.messageType != BigGameMessage.MessageType.None)
             {
                 // A player with no faction gets the Dawnlight styling.
                 bigGameMessage.Draw((int)mainPlayer.faction.GetFaction() == (int)PlayerFactions.None ? PlayerFactions.Dawnlight : mainPlayer.faction.GetFaction());
@@ -970,7 +978,7 @@ namespace ProjectMage.gamestate
                                 {
                                     Character c = CharMgr.character[p.charIdx];
                                     c.loc = checkpointTravel;
-                                    c.warp.SetWarpIn(2f, c.loc, 0f);
+                                    c.warp.SetWarpIn(2f, c.loc, 0f, 0);
                                     c.anim.SetAnim("warpin", true, true);
                                     p.camMgr.scroll = c.loc;
                                     ScrollManager.scroll = c.loc;
@@ -1212,7 +1220,7 @@ namespace ProjectMage.gamestate
                                             {
                                                 c.update.grappleThresh = 2;
                                             }
-                                            c.warp.SetWarpIn(2f, c.loc, 0f);
+                                            c.warp.SetWarpIn(2f, c.loc, 0f, 0);
                                             c.anim.SetAnim("warpin", true, true);
                                         }
                                     }
@@ -1455,7 +1463,7 @@ namespace ProjectMage.gamestate
                                 p.camMgr.focusVec = spawnLoc + new Vector2(0f, -100f);
                                 p.camMgr.focusZoom = -12f;
 
-                                NetworkEvents.OnPlayerSpawn(p.ID);
+                                NetworkEvents.OnPlayerSpawn(p.ID, false);
 
                                 if (PlayerMgr.IsLocalCoopMode())
                                 {
@@ -1477,7 +1485,7 @@ namespace ProjectMage.gamestate
                                         pCoop.SetWarpIn();
                                     }
 
-                                    NetworkEvents.OnPlayerSpawn(pCoop.ID);
+                                    NetworkEvents.OnPlayerSpawn(pCoop.ID, false);
                                 }
                             }
                         }
@@ -1775,8 +1783,10 @@ namespace ProjectMage.gamestate
 
         public enum HazePhaseMode
         {
+            None,
             BlueHeart,
-            Chaos
+            Chaos,
+            Fortress
         }
 
         internal void SetHazePhase(HazePhaseMode mode, float frame)

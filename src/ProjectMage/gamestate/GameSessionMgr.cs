@@ -25,6 +25,8 @@ namespace ProjectMage.gamestate
 
         public const string INTRO_FLAG = "$1ntr0";
 
+        public const int OBLITERATED_NO = GameSession.OBLITERATED_STATE_NONE;
+
         private static Rand Rand = new Rand();
 
         public static void Init(ContentManager content) {

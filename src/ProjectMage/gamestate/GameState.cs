@@ -25,6 +25,25 @@ namespace ProjectMage.gamestate
         public const int STATE_PLAYING = 1;
         public const int STATE_MENU = 2;
 
+        /// <summary>
+        /// Other names the callers use for the states: the menu state is the one that loads a
+        /// game, and the main menu; the pause menu is shown while playing.
+        /// </summary>
+        public const int StatePlay = STATE_PLAYING;
+        public const int STATE_GAME = STATE_PLAYING;
+        public const int StateLoad = STATE_MENU;
+
+        public static class GAME_STATE
+        {
+            public const int MAINMENU = STATE_MENU;
+            public const int INGAMEMENU = STATE_PLAYING;
+        }
+
+        public static class State
+        {
+            public const int Game = STATE_PLAYING;
+        }
+
         public const float GRAVITY = 2500.0f;
 
         public static bool hideHUD = false;

@@ -73,7 +73,7 @@ namespace ProjectMage.gamestate
         /// set up before the map is read, and riders and guards are spawned after it, because
         /// spawns come from the loaded map.
         /// </summary>
-        public static void Init(string debugMPath)
+        public static void Init(string debugMPath = null)
         {
             if (IntroManager.tutorial == null)
             {
@@ -237,7 +237,7 @@ namespace ProjectMage.gamestate
         /// held-cancelled. Both heroes are marked hazeburnt before the camp map loads. The medic is
         /// then found by scanning the characters that exist after the map is read.
         /// </summary>
-        public static void InitTalk(string debugMPath)
+        public static void InitTalk(string debugMPath = null)
         {
             PlayerMgr.GetMainPlayer().stats.hazeburnt = true;
 

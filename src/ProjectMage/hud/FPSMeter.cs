@@ -104,7 +104,7 @@ namespace ProjectMage.hud
 
                 Color col = new Color(1.0f, 1.0f, 0.0f, 1.0f);
 
-                Text.DrawText(fpsStringBuilder, new Vector2(1800f * hScale, 80.0f * vScale), col, vScale);
+                Text.DrawText(fpsStringBuilder, new Vector2(1800f * hScale, 80.0f * vScale), col, vScale, 0);
                 
             }
         }

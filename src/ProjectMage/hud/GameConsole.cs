@@ -16,7 +16,12 @@ namespace ProjectMage.hud
 
         public static void Init()
         {
-
+            for (int i = 0; i < LINES; i++)
+            {
+                consoleText[i] = new StringBuilder();
+            }
+            curLine = 0;
+            frame = 0;
         }
         
         public static void Update(float frameTime)
@@ -42,9 +47,28 @@ namespace ProjectMage.hud
             }
         }
 
+        /// <summary>
+        /// With showconsole set, the kept lines are drawn oldest first at the top left until 15 s
+        /// after the last one came, fading over the last second.
+        /// </summary>
         public static void Draw()
         {
-
+            if (frame <= 0 || config.ConfigMgr.showConsole == 0)
+            {
+                return;
+            }
+            float scale = Game1.Instance.GraphicsDevice.Viewport.Height / 1080f;
+            float alpha = frame < 1f ? frame : 1f;
+            int row = 0;
+            for (int i = 1; i <= LINES; i++)
+            {
+                StringBuilder line = consoleText[(curLine + i) % LINES];
+                if (line != null && line.Length > 0)
+                {
+                    Seltenix.hud.Text.DrawText(line, new Vector2(50f * scale, (50f + row * 30f) * scale), new Color(1f, 1f, 1f, alpha), 0.5f * scale, 0);
+                    row++;
+                }
+            }
         }
         
 

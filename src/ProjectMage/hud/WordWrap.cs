@@ -32,7 +32,7 @@ namespace ProjectMage.hud
         {
             StringBuilder[] lineSB;
 
-            if (Game1.language == Language.JAPANESE)
+            if (Game1.language == (int)Language.Japanese)
             {
                 // Japanese text gets 20% more characters per line, so a width of 40 becomes 48.
                 width = (int)(width * 1.2f);

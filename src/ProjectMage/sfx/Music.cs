@@ -434,10 +434,10 @@ namespace ProjectMage.sfx
 
 			switch (GameState.state)
 			{
-				case GameState.StateLogo:
+				case GameState.STATE_INTRO_LOADING:
 					newTrack = -1;
 					break;
-				case GameState.StateLoad:
+				case GameState.STATE_MENU:
 					newTrack = TRACK_MENU;
 					if (GameSessionMgr.gameSession.worldWarpFrame > 0.0f)
 					{

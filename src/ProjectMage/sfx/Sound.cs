@@ -27,7 +27,13 @@ namespace ProjectMage.sfx
 		public const int TIMER_SHINE_BASE = 5;
 		public const int TIMER_CHAOS_LOOP = 6;
 		public const int TIMER_TRICKLE = 7;
-        public const int TOTAL_TIMERS = 8;
+		public const int TIMER_SMALL_POOF = 8;
+        public const int TOTAL_TIMERS = 9;
+
+        public enum EffectTimers
+        {
+            SmallPoof = TIMER_SMALL_POOF
+        }
         
         /// <summary>
         /// Initializes sound and music.

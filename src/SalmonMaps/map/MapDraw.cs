@@ -189,7 +189,7 @@ namespace SalmonMaps.map
 					}
 					Vector2 vector4 = subFlag.vector - cell.origin;
 					vector4 = new Vector2((float)Math.Cos(seg.rotation), (float)Math.Sin(seg.rotation)) * vector4.X + new Vector2((float)Math.Cos(seg.rotation + (float)Math.PI / 2f), (float)Math.Sin(seg.rotation + (float)Math.PI / 2f)) * vector4.Y;
-					SpriteTools.sprite.Draw(Seltenix.UIFormat.UIRender.itemsTex, loc + size * vector4, new Rectangle(1024 + GameSessionMgr.gameSession.runeSlotDraw[num] * 128, 0, 128, 128), new Common.Color(1f, 1f, 1f, num2), 0f, new Vector2(64f, 64f), size * 0.3f);
+					SpriteTools.sprite.Draw(Seltenix.UIFormat.UIRender.itemsTex, loc + size * vector4, new Rectangle(1024 + GameSessionMgr.gameSession.runeSlotDraw[num] * 128, 0, 128, 128), new Common.Color(1f, 1f, 1f, num2), 0f, new Vector2(64f, 64f), size * 0.3f, SpriteEffects.None);
 					glowMgr.Add(0, loc + size * vector4, num2, num2, num2, (size.X + size.Y) / 2f);
 					break;
 				}

@@ -20,6 +20,14 @@ namespace Cartographer.TextureSheet.subflags
         public const int INT_DATA_TYPE_CELL_REF = 3;
         public const int INT_DATA_TYPE_LIST = 4;
 
+        public static class Types
+        {
+            /// <summary>
+            /// An index into the definition's named item list.
+            /// </summary>
+            public const int DynamicString = INT_DATA_TYPE_LIST;
+        }
+
         public const int META_NONE = 0;
         public const int META_MAP_TILE = 1;
 

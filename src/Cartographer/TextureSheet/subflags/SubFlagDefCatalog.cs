@@ -19,6 +19,12 @@ namespace Cartographer.TextureSheet.subflags
     {
         private const int VERSION = 100;
 
+        /// <summary>
+        /// The meta values that attach a weapon to a character cell, front and side.
+        /// </summary>
+        public const int WEAPON = SubFlagDef.META_ATTACH_WEAP;
+        public const int WEAPON_SIDE = SubFlagDef.META_ATTACH_WEAP_SIDE;
+
         public static string path;
         public static List<SubFlagDef> flagDefs;
 

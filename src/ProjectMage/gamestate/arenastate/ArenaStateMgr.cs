@@ -21,6 +21,8 @@ namespace	ProjectMage.gamestate.arenastate
 		public	const int		PHASE_TRANSITION	= 2;
 		public	const int		PHASE_JAIL			= 3;
 		public	const int		PHASE_GETUP			= 4;
+		// The wine can be taken (the steal prompt) while sitting.
+		public	const int		PHASE_STEAL			= PHASE_WINE_SIT;
 		
 		/// <summary>
 		/// Set on each player once the intro finishes.
@@ -34,13 +36,13 @@ namespace	ProjectMage.gamestate.arenastate
 			GameSessionMgr.gameSession.currentArea = 7;
 			
 			Player mainPlayer = PlayerMgr.GetMainPlayer();
-			mainPlayer.menu.GetLevelByScreen( (int)MenuLevels.Screen.SALMON_MISC ).Deactivate();
-			mainPlayer.menu.GetLevelByScreen( (int)MenuLevels.Screen.CAMERA_UNLOCK ).Deactivate();
+			mainPlayer.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_HEALTH_BARS ).Deactivate();
+			mainPlayer.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_CURRENCY ).Deactivate();
 			
 			if ( PlayerMgr.IsLocalCoopMode() ) {
 				Player p2 = PlayerMgr.GetOtherPlayer( mainPlayer );
-				p2.menu.GetLevelByScreen( (int)MenuLevels.Screen.SALMON_MISC ).Deactivate();
-				p2.menu.GetLevelByScreen( (int)MenuLevels.Screen.CAMERA_UNLOCK ).Deactivate();
+				p2.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_HEALTH_BARS ).Deactivate();
+				p2.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_CURRENCY ).Deactivate();
 			}
 
 			ArenaStateMgr.phase = ArenaStateMgr.PHASE_WINE_SIT;
@@ -144,14 +146,14 @@ namespace	ProjectMage.gamestate.arenastate
 					// time.
 					ArenaStateMgr.active = false;
 					//	give control of player back
-					mainPlayer.menu.GetLevelByScreen( (int)MenuLevels.Screen.SALMON_MISC ).Activate();
-					mainPlayer.menu.GetLevelByScreen( (int)MenuLevels.Screen.CAMERA_UNLOCK ).Activate();
+					mainPlayer.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_HEALTH_BARS ).Activate();
+					mainPlayer.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_CURRENCY ).Activate();
 					mainPlayer.flags.SetFlag( ArenaStateMgr.ARENA_INTRO_SEEN_FLAG, true, false );
 						
 					if ( PlayerMgr.IsLocalCoopMode() ) {
 						Player p2 = PlayerMgr.GetOtherPlayer( mainPlayer );
-						p2.menu.GetLevelByScreen( (int)MenuLevels.Screen.SALMON_MISC ).Activate();
-						p2.menu.GetLevelByScreen( (int)MenuLevels.Screen.CAMERA_UNLOCK ).Activate();
+						p2.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_HEALTH_BARS ).Activate();
+						p2.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_CURRENCY ).Activate();
 						p2.flags.SetFlag( ArenaStateMgr.ARENA_INTRO_SEEN_FLAG, true, false );
 					}
 					break;

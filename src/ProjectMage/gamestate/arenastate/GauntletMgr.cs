@@ -50,7 +50,7 @@ namespace ProjectMage.gamestate.arenastate
                 return GameSessionMgr.gameSession.activeMission > -1 && Chronicler
                     .missions.MissionCatalog.mission[GameSessionMgr
                     .gameSession.activeMission].GetMissionType() == 
-                    (int)Chronicler.missions.MissionCatalog.MissionTypes.GAUNTLET;
+                    Chronicler.missions.Mission.MISSION_TYPE_GAUNTLET;
             }
         }
         /// <summary>
@@ -296,7 +296,7 @@ namespace ProjectMage.gamestate.arenastate
                         {
                             Mission mison = Chronicler.missions.MissionCatalog.mission[a];
                             if (mison.GetMissionType() ==
-                                (int)Chronicler.missions.MissionCatalog.MissionTypes.AREA &&
+                                Chronicler.missions.Mission.MISSION_TYPE_WORLD &&
                                 mison.area == 7)
                             {
                                 GameSessionMgr.gameSession.StartTransition(a, GameSession.GameStateAction.None);

@@ -3,13 +3,11 @@ using Steamworks;
 using System;
 using System.Collections.Generic;
 using ProjectMage.player;
-using ProjectMage.gamestate.projectile;
 using Bestiary.monsters;
 using ProjectMage.character;
 using Common.gamestate;
 using ProjectMage.gamestate.mage;
 using Chronicler.missions;
-using ProjectMage.menu;
 using ProjectMage.hud;
 using ProjectMage.Monsters;
 
@@ -58,7 +56,7 @@ namespace ProjectMage.gamestate.hazeburnt
             {
                 MonsterDef mDef = MonsterCatalog.monsterDef[m];
 
-                if (mDef.type == (int)CharType.Monster && mDef.gameMonster.hazeBurnt)
+                if (mDef.type == Bestiary.monsters.types.MonsterCategory.TYPE_MONSTER && mDef.gameMonster.hazeBurnt)
                 {
                     int areaType = mDef.monsterField[(int)GameMonster.MonsterFields.HazeburntLairType].iData;
                     if (areaType > 0 && areaType < areaHazeburnts.Count)
@@ -180,7 +178,7 @@ namespace ProjectMage.gamestate.hazeburnt
                     {
                         MonsterDef mDef = MonsterCatalog.monsterDef[CharMgr.character[c].monsterIdx];
                         // Only hazeburnts that still carry haze count towards the cap.
-                        if (mDef.type == (int)CharType.Monster && mDef.gameMonster.hazeBurnt && CharMgr.character[c].death.hasHaze)
+                        if (mDef.type == Bestiary.monsters.types.MonsterCategory.TYPE_MONSTER && mDef.gameMonster.hazeBurnt && CharMgr.character[c].death.hasHaze)
                         {
                             hazeburntCount++;
                         }
@@ -254,7 +252,7 @@ namespace ProjectMage.gamestate.hazeburnt
                                             if (aVis)
                                                 CharMgr.character[newIdx].exists = false;
                                             else
-                                                NetworkEvents.OnCharacterSpawn(newIdx);
+                                                NetworkEvents.OnCharacterSpawn(newIdx, false, 0f);
                                         }
                                     }
                                 }
@@ -369,7 +367,7 @@ namespace ProjectMage.gamestate.hazeburnt
                 if (curMonster.exists)
                 {
                     MonsterDef mDef = MonsterCatalog.monsterDef[curMonster.monsterIdx];
-                    if (mDef.type == (int)CharType.Monster && mDef.gameMonster.hazeBurnt && !curMonster.boss)
+                    if (mDef.type == Bestiary.monsters.types.MonsterCategory.TYPE_MONSTER && mDef.gameMonster.hazeBurnt && !curMonster.boss)
                     {
                         float lmin = GetHazeDist(curMonster.loc);
                         // GetHazeDist returns a squared distance, so this means farther than 1600

@@ -1,6 +1,5 @@
 using Common;
 using Common.gamestate;
-using ProjectMage.menu;
 using ProjectMage.texturesheet;
 using ProjectMage.player;
 using ProjectMage.character;

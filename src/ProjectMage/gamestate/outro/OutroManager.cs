@@ -177,7 +177,7 @@ namespace ProjectMage.gamestate.outro {
                                 particles.ParticleManager.AddNormalParticle(
                                     109,
                                     ScrollManager.scroll + new Vector2(Rand.GetRandomFloat(-1000, 1000), (float)(10 + i) * -110),
-                                    Rand.GetRandomVec2(-1, 1, -1, 1) * 10, Rand.GetRandomFloat(5, 10), Rand.GetRandomFloat(0, MathHelper.TwoPi));
+                                    Rand.GetRandomVec2(-1, 1, -1, 1) * 10, Rand.GetRandomFloat(5, 10), Rand.GetRandomFloat(0, MathHelper.TwoPi), 0, 0, -1);
                             }
                         }
                         if (frame > 21 && frame < 27) {

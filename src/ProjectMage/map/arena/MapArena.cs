@@ -254,7 +254,7 @@ namespace ProjectMage.map.arena
                     }
                     if (includeBoss)
                     {
-                        var shadHeight = bDef.shadowHeight;
+                        float shadHeight = bDef.shadowHeight;
                         // State 2 halves the height. Above 600 only a fifth of the extra counts,
                         // so 1100 becomes 600 + 500 * 0.2 = 700.
                         if (b.state == 2)
@@ -397,11 +397,11 @@ namespace ProjectMage.map.arena
                         Bestiary.monsters.MonsterDef bDef = Bestiary.monsters.MonsterCatalog.monsterDef[b.monsterIdx];
                         // A defeated Bitty enemy ends the fight screens at once, even while it
                         // still exists.
-                        if (bDef.type == CharDef.Type.Enemy && bDef.flags.Contains(Bestiary.monsters.MonsterFlags.Bitty) && b.hp <= 0f)
+                        if (bDef.type == Bestiary.monsters.types.MonsterCategory.TYPE_MONSTER && bDef.flags.Contains(Bestiary.monsters.MonsterFlags.Bitty) && b.hp <= 0f)
                         {
                             wonMission = true;
                         }
-                        if (bDef.type == CharDef.Type.Enemy && bDef.gameMonster.maskArms)
+                        if (bDef.type == Bestiary.monsters.types.MonsterCategory.TYPE_MONSTER && bDef.gameMonster.maskArms)
                         {
                             maskArmMode = true;
                         }

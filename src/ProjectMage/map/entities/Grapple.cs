@@ -49,7 +49,7 @@ namespace ProjectMage.map.entities
                     // Points with col 22 only sparkle while lunaFrame is above zero.
                     if (col != 22 || GameSessionMgr.gameSession.lunaFrame > 0f)
                     {
-                        ParticleManager.AddAdditiveParticle((int)TextureFrame.PARTICLE_GRAPPLE_POINT_SPARKLE,
+                        ParticleManager.AddAdditiveParticle(ParticleCatalog.GRAPPLE_GLINT,
                             point, Vector2.Zero, 0f, 0f, 0, 0, -1);
                     }
                 }
@@ -151,7 +151,7 @@ namespace ProjectMage.map.entities
                         {
                             texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(
                                 loc,
-                                (int)IDLookUp.SPRITE_ID_TEX_01_PARTICLE + (int)TextureFrame.PARTICLE_GRAPPLE_STUN,
+                                0, // cell 0, the bar GrappleGlint also makes its cross from
                                 ScrollManager.cannedDepth[0] * new Vector2(2f, 0.5f) * scale,
                                 c.update.grappleStunFrame + ((float)i * MathHelper.PiOver2),
                                 1f, 1f, 1f, a * fr, 0.65005004f);
@@ -202,7 +202,7 @@ namespace ProjectMage.map.entities
                     // Three copies spaced a third of a turn apart.
                     texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(
                         loc,
-                        (int)IDLookUp.SPRITE_ID_TEX_01_PARTICLE + (int)TextureFrame.PARTICLE_GRAPPLE_TARGET,
+                        0, // cell 0, the soft round glow
                         ScrollManager.cannedDepth[0] * new Vector2(1f, 1f) * scale,
                         (float)visFrame + ((float)i * 2.0943952f),
                         1f, 1f, 1f, 0.5f, 0.65005004f);
@@ -210,8 +210,8 @@ namespace ProjectMage.map.entities
                     if (arrowDraw)
                     {
                         SpriteTools.sprite.Draw(UIRender.interfaceTex, loc,
-                            new Common.Rectangle(2 * (int)IDLookUp.SPRITE_ID_TILE_TEX_01, 8 * (int)IDLookUp.SPRITE_ID_TILE_TEX_01,
-                            1 * (int)IDLookUp.SPRITE_ID_TILE_TEX_01, 1 * (int)IDLookUp.SPRITE_ID_TILE_TEX_01), new Color(1f, 1f, 1f, 1f),
+                            new Common.Rectangle(2 * 64, 8 * 64,
+                            1 * 64, 1 * 64), new Color(1f, 1f, 1f, 1f),
                             -MathHelper.PiOver2, new Vector2(32, 32), ScrollManager.cannedDepth[0] * new Vector2(1f, 1f) * scale * 2f, SpriteEffects.None, 0.0f);
                     }
                 }
@@ -241,7 +241,8 @@ namespace ProjectMage.map.entities
             this.y = -1;
             this.charIdx = charIdx;
             point = new Vector2();
-            col = (int)ColIdx.COLLISION_GRAPPLE;
+            // Tile code 21, the plain grapple point (22 works only under luna).
+            col = 21;
 
             Character c = CharMgr.character[charIdx];
             point = c.draw.headVec;

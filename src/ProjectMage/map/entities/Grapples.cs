@@ -104,7 +104,7 @@ namespace ProjectMage.map.entities
             if (character.playerIdx < 0)
                 return false;
             // require collector's glove
-            if (!PlayerEquipment.IsAbilityUnlocked((int)Equipment.Ability.CollectorsGlove))
+            if (!PlayerEquipment.IsAbilityUnlocked(PlayerEquipment.ABILITY_ITEM_GRAPPLE))
                 return false;
 
             // range for grapples

@@ -133,7 +133,7 @@ namespace ProjectMage.map.glows
                                                         Vector2 loc = new Vector2(portalX + ((j == 0) ? (-1f) : (1f)) * Rand.GetRandomFloat(200f, 400f), (float)h * 48f + (48f * 0.95f));
 
                                                         ParticleManager.AddRefractParticle(
-                                                            (int)TextureFrame.PARTICLE_LIGHT_CREATION,
+                                                            ParticleCatalog.PORTAL_GLOW,
                                                             loc, new Vector2(((j == 0) ? (1f) : (-1f)) * Rand.GetRandomFloat(10f, 100f), 0f),
                                                             1f, ((j == 0) ? (1f) : (-1f)) * 0.1f, 0,
                                                             LayerTintCatalog.layerTintData[curLayer].indoorArena ? 2 : 1,
@@ -181,11 +181,11 @@ namespace ProjectMage.map.glows
 
                             // A vent is two stacked solid cells three and four rows below the
                             // sampled cell.
-                            if (map.col[i, h + 4].col == (int)ColIdx.COLLISION_2 ||
-                                    map.col[i, h + 4].col == (int)ColIdx.COLLISION_3)
+                            if (map.col[i, h + 4].col == 2 ||
+                                    map.col[i, h + 4].col == 3)
                             {
-                                if (map.col[i, h + 3].col == (int)ColIdx.COLLISION_2 ||
-                                    map.col[i, h + 3].col == (int)ColIdx.COLLISION_3)
+                                if (map.col[i, h + 3].col == 2 ||
+                                    map.col[i, h + 3].col == 3)
                                 {
                                     int soundOffset = 8;
 
@@ -201,28 +201,28 @@ namespace ProjectMage.map.glows
 
                                     if (Rand.CoinToss(0.5f))
                                     { ParticleManager.AddBackAdditiveParticle(
-                                        (int)TextureFrame.PARTICLE_CLOUD_CREATION,
+                                        ParticleCatalog.ETHER_VENT,
                                         Rand.GetRandomVec2((float)i * 64f, (float)(i + 1) * 64f,
                                                             (float)(h + soundOffset) * 48f, (float)(h + 2) * 48f),
                                         Rand.GetRandomVec2(0f, 0f, -2000f, -1500f), 0f, 0f, 0, 0, -1); }
 
                                     if (Rand.CoinToss(0.5f))
                                     { ParticleManager.AddRefractParticle(
-                                        (int)TextureFrame.PARTICLE_CLOUD_CREATION,
+                                        ParticleCatalog.ETHER_VENT,
                                         Rand.GetRandomVec2((float)i * 64f, (float)(i + 1) * 64f,
                                                             (float)(h + soundOffset) * 48f, (float)(h + 2) * 48f),
                                         Rand.GetRandomVec2(0f, 0f, -2000f, -1500f), 0f, 0f, 0, 1, -1); }
 
                                     if (Rand.CoinToss(0.5f))
                                     { ParticleManager.AddAdditiveParticle(
-                                        (int)TextureFrame.PARTICLE_CLOUD_CREATION,
+                                        ParticleCatalog.ETHER_VENT,
                                         Rand.GetRandomVec2((float)i * 64f, (float)(i + 1) * 64f,
                                                             (float)(h + soundOffset) * 48f, (float)(h + 2) * 48f),
                                         Rand.GetRandomVec2(0f, 0f, -2000f, -1500f), 0f, 0f, 0, 2, -1); }
 
                                     if (Rand.CoinToss(0.5f))
                                     { ParticleManager.AddNormalParticle(
-                                        (int)TextureFrame.PARTICLE_CLOUD_CREATION,
+                                        ParticleCatalog.ETHER_VENT,
                                         Rand.GetRandomVec2((float)i * 64f, (float)(i + 1) * 64f,
                                                             (float)(h + soundOffset) * 48f, (float)(h + 2) * 48f),
                                         Rand.GetRandomVec2(0f, 0f, -2000f, -1500f), 0f, 0f, 0, 3, -1); }
@@ -232,7 +232,7 @@ namespace ProjectMage.map.glows
                             // Open cells whose neighbour is on a different layer mark a passage;
                             // glows show only outside arenas or when the arena was found by
                             // search.
-                            if (map.col[i, h].layer != map.col[i + 1, h].layer && map.col[i, h].col == (int)ColIdx.COLLISION_NONE && map.col[i + 1, h].col == (int)ColIdx.COLLISION_NONE &&
+                            if (map.col[i, h].layer != map.col[i + 1, h].layer && map.col[i, h].col == 0 && map.col[i + 1, h].col == 0 &&
                                 (active < 0 || activeSearch))
                             {
                                 float lRot = 0f;
@@ -260,7 +260,7 @@ namespace ProjectMage.map.glows
                                 lRot += Rand.GetRandomFloat(-0.1f, 0.1f);
 
                                 ParticleManager.AddNormalParticle(
-                                    (int)TextureFrame.PARTICLE_LIGHT_CREATION,
+                                    ParticleCatalog.PORTAL_GLOW,
                                     loc, traj,
                                     1f, lRot, 0, 0, -1);
                             }

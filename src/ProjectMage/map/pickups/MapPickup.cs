@@ -99,7 +99,7 @@ namespace ProjectMage.map.pickups
 
             Vector2 sLoc = ScrollManager.GetScreenLoc(loc);
             float colDepth = ScrollManager.cannedDepth[0] * 0.1f * scale;
-            Textures.tex[ParticleManager.spritesTexIdx].Draw(sLoc, (int) Particle.SPRITE_COIN, new Vector2(1, 1) * colDepth, 0, r, g, b, 1, (float) Depths.PARTICLES_FOREGROUND);
+            Textures.tex[ParticleManager.spritesTexIdx].Draw(sLoc, (int) Particle.SPRITE_COIN, new Vector2(1, 1) * colDepth, 0, r, g, b, 1, 0.65005f);
             
             // Eight rays, two of each of four sprites, phased an eighth apart. hoo is a triangle
             // wave from 0 to 1 and back. A ray is drawn only when hoo is above 0.5 and fades in up
@@ -121,7 +121,7 @@ namespace ProjectMage.map.pickups
                         a *= (hoo - 0.5f) * 4;
                     }
 
-                    Textures.tex[ParticleManager.spritesTexIdx].Draw(sLoc, sprite, colDepth * new Vector2(hoo * 6, 5), (float) -Math.PI / 2.0f + (f - 0.5f) * 0.2f, r * a, g * a, b * a, 1, (float) Depths.PARTICLES_FOREGROUND);
+                    Textures.tex[ParticleManager.spritesTexIdx].Draw(sLoc, sprite, colDepth * new Vector2(hoo * 6, 5), (float) -Math.PI / 2.0f + (f - 0.5f) * 0.2f, r * a, g * a, b * a, 1, 0.65005f);
                 }
             }
         }
@@ -257,7 +257,7 @@ namespace ProjectMage.map.pickups
                 {
                     float theta = Rand.GetRandomFloat(0, (float) Math.PI * 2);
 
-                    ParticleManager.AddParticle(i % 2 == 0 ? PARTICLE_COMET : PARTICLE_STAR, SPRITE_SPARK, loc, new Vector2((float) Math.Cos(theta), (float) Math.Sin(theta)) * Rand.GetRandomFloat(1800, 3200), 1, theta, rarity, 100);
+                    ParticleManager.AddParticle(i % 2 == 0 ? PARTICLE_COMET : PARTICLE_STAR, SPRITE_SPARK, loc, new Vector2((float) Math.Cos(theta), (float) Math.Sin(theta)) * Rand.GetRandomFloat(1800, 3200), 1, theta, rarity, 100, -1);
                 }
             }
         }
@@ -321,7 +321,7 @@ namespace ProjectMage.map.pickups
                     }
 
                     ParticleManager.AddParticle(part, SPRITE_SPARK, loc, Rand.GetRandomVec2(-20, 20, -200, -80), 
-                        Rand.GetRandomFloat(0.15f, 0.25f), 0, rarity, 0);
+                        Rand.GetRandomFloat(0.15f, 0.25f), 0, rarity, 0, -1);
                 }
             }
         }

@@ -36,6 +36,21 @@ namespace ProjectMage.map.triggers
         public const int TRIGGER_TUT_RANGED = 16;
         public const int TRIGGER_TUT_SPRINT = 17;
 
+        /// <summary>
+        /// The interaction names the prompts use for the trigger zones: the portal is the mission
+        /// location, the rune zones open the arena (evil runes), the mission runes and the carved
+        /// messages (co-op runes).
+        /// </summary>
+        public const int TYPE_STOCKPILE = TRIGGER_CHEST;
+        public const int TYPE_SIDECHOICE = TRIGGER_RUNES;
+        public const int TYPE_MISSION = TRIGGER_PORTAL;
+        public const int TYPE_IDOL = TRIGGER_LEV_UP;
+        public const int TYPE_CRAFTING = TRIGGER_CRAFTING;
+        public const int TYPE_UPGRADE = TRIGGER_UPGRADES;
+        public const int TYPE_STORAGECHEST = TRIGGER_ENHANCE;
+        public const int TYPE_ARENA = TRIGGER_EVIL_RUNES;
+        public const int TYPE_WORDCARVE = TRIGGER_COOP_RUNES;
+
         public MapTrigger(int ID, int type, Rectangle rect)
         {
             this.ID = ID;

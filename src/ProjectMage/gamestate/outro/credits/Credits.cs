@@ -35,13 +35,13 @@ namespace	ProjectMage.gamestate.outro.credits
 			// returns to the menu.
 			if ( lastFrame < endFrame && frame >= endFrame ) {
 				Player	mainPlayer = PlayerMgr.GetMainPlayer();
-				mainPlayer.menu.GetLevelByScreen( (int)MenuLevels.Screen.SALMON_MISC ).Deactivate();
-				mainPlayer.menu.GetLevelByScreen( (int)MenuLevels.Screen.CAMERA_UNLOCK ).Deactivate();
+				mainPlayer.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_HEALTH_BARS ).Deactivate();
+				mainPlayer.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_CURRENCY ).Deactivate();
 				
 				if ( PlayerMgr.IsLocalCoopMode() ) {
 					Player p2 = PlayerMgr.GetOtherPlayer( mainPlayer );
-					p2.menu.GetLevelByScreen( (int)MenuLevels.Screen.SALMON_MISC ).Deactivate();
-					p2.menu.GetLevelByScreen( (int)MenuLevels.Screen.CAMERA_UNLOCK ).Deactivate();
+					p2.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_HEALTH_BARS ).Deactivate();
+					p2.menu.GetLevelByScreen( ProjectMage.player.menu.PlayerMenu.SCREEN_CURRENCY ).Deactivate();
 				}
 				
 				StorageJobMgr.SaveAllLocal();
