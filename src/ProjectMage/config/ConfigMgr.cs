@@ -174,7 +174,7 @@ namespace ProjectMage.config
 		/// Whether we should use vsync.
 		/// </summary>
 		public static int vSync = 1;
-		public static int frameRateLock = 0;
+		public static int frameRateLock = 60;
 
 		// Audio
 

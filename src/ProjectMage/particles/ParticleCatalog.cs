@@ -165,6 +165,14 @@ namespace ProjectMage.particles {
         /// throw IndexOutOfRangeException.
         /// </summary>
         public const int TOTAL_PARTICLES = 126;
+
+        /// <summary>
+        /// Added to an element aux: a pin at or above PIN_AWAKE is awake, and ELEM_BURST picks the
+        /// burst of the element. Both are MagicBuild's second-hand offset, which its variants are
+        /// read modulo.
+        /// </summary>
+        public const int PIN_AWAKE = MagicBuild.AUX_SECOND_HAND;
+        public const int ELEM_BURST = MagicBuild.AUX_SECOND_HAND;
         
         public static void Init() {
             // Slots start out null. Any constant without a matching assignment below stays null.

@@ -33,6 +33,28 @@ namespace ProjectMage.particles {
         public const int SMASH_BITS = 8;
         public const int THRESH = 9;
         public const int TOTAL_LISTS = 10;
+        /// <summary>
+        /// The lists a character's marker particles go to: the head list is drawn in front of the
+        /// characters, the foot list behind them.
+        /// </summary>
+        public const int PARTICLE_HEAD = FORE_NORMAL;
+        public const int PARTICLE_FOOT = BACK_NORMAL;
+        /// <summary>
+        /// Cells of the sprites sheet that LogoDraw shades behind the title: a glow and three runes.
+        /// </summary>
+        public const int liveOutlineIndex = Sprites.SPRITE_GLOW;
+        public static readonly int[] glyph = { Sprites.SPRITE_GLYPH_1, Sprites.SPRITE_GLYPH_2, Sprites.SPRITE_GLYPH_3 };
+
+        /// <summary>
+        /// MagicRanged's shot kinds (its aux), numbered as its own cases and MagicRangedTrail's
+        /// read them.
+        /// </summary>
+        public enum magicRangedAux {
+            fire = 1, golden_shot = 3, lightning = 4, daemon_sword = 5, spark = 6, daemon_missile = 8, light = 10,
+            holy_veteran = 12, dragon_wind = 13, blizzard = 14, holy_light = 17, dark_spiral = 18, fire_bomb = 19,
+            sonic = 20, dark_singredient = 21, ghoul = 22, transspatial = 23, spit = 24, red_orb = 26,
+            blue_dragon_fire_ranged = 27, holy = 30, laser_bomb_ranged = 36
+        }
         public static int[] foreParticleIdx;
         public static int foreParticleAlphaMax;
         public static int foreParticleSubMax;

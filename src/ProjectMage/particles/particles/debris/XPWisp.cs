@@ -43,6 +43,10 @@ namespace ProjectMage.particles.particles.debris
         /// Key item ids for the fire and sky doors. They are not aux values.
         /// </summary>
         public const int CONSUMABLE_FIRE_KEY = 193, CONSUMABLE_SKY_KEY = 194;
+        /// <summary>
+        /// Tarcloth colours, passed in flags and kept in face.
+        /// </summary>
+        public const int COLOR_BLUE = 0, COLOR_FIRE_CHECKPOINT = 1, COLOR_MONO_GREEN = 2, COLOR_PARASITE = 3, COLOR_BONE_WHITE = 4;
 
 
 
@@ -298,25 +302,25 @@ namespace ProjectMage.particles.particles.debris
                     return;
                 case AUX_TARCLOTH_GLOW:
                 case AUX_TARCLOTH_BIT:
-                    switch ((Color)p.face)
+                    switch (p.face)
                     {
-                        case Color.Blue:
+                        case COLOR_BLUE:
                             fuzz = 1.0f;
                             purp = .8f;
                             deep = 0.3f;
                             break;
-                            case Color.FireColorCheckPoint:
+                            case COLOR_FIRE_CHECKPOINT:
                             fuzz = 0.8f;
                             purp = 0.9f;
                             deep = 1.0f;
                             break;
-                        case Color.MonoGreen:
+                        case COLOR_MONO_GREEN:
                             fuzz = 0.3f;
                             purp = 1.0f;
                             deep = 0.3f;
                             fat = 1.5f;
                             break;
-                        case Color.ParasiteColor:
+                        case COLOR_PARASITE:
                             fuzz = 1.0f;
                             purp = 1.0f;
                             deep = 0.3f;
@@ -328,7 +332,7 @@ namespace ProjectMage.particles.particles.debris
                                 fat = 0.5f;
                             }
                             break;
-                        case Color.BoneWhite:
+                        case COLOR_BONE_WHITE:
                             if (p.aux == AUX_TARCLOTH_BIT)
                             {
                                 fuzz = 1.0f;

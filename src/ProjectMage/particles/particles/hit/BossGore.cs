@@ -1,6 +1,5 @@
 using Common;
 using ProjectMage.player;
-using ProjectMage.projectile;
 using ProjectMage.character;
 using ProjectMage.texturesheet;
 

@@ -2,7 +2,6 @@ using System;
 
 using Common;
 using ProjectMage.player;
-using ProjectMage.projectile;
 using ProjectMage.character;
 using ProjectMage.texturesheet;
 

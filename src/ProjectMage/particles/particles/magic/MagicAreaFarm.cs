@@ -58,7 +58,7 @@ namespace ProjectMage.particles.particles.magic {
                         p.rotation = 0.0f;
                     }
                     else {
-                        p.rotation = PIf;
+                        p.rotation = Trig.PI;
                     }
                     if (c.charAI.active) {
                         p.face = c.charAI.targetIdx;
@@ -97,7 +97,7 @@ namespace ProjectMage.particles.particles.magic {
                         p.rotation = 0.3f;
                     }
                     else {
-                        p.rotation = PIf - 0.3f;
+                        p.rotation = Trig.PI - 0.3f;
                     }
                 }
                 Sound.PlaySnd(Sound.sfxIdx, "timevoid", p.loc);
@@ -310,9 +310,9 @@ namespace ProjectMage.particles.particles.magic {
                 if (p.frame <= 0.75f || (int)(p.frame * 60.0f) == (int)(pFrame * 60.0f)) {
                     break;
                 }
-                int pIdx = ParticleManager.AddNormalParticle(27, p.loc, hv.GetRandomVec2(-1.0f, 1.0f, -1.0f, 1.0f), 0.0f, hv.GetRandomFloat(0.0f, PIf * 2.0f), 0, p.aux, p.owner);
+                int pIdx = ParticleManager.AddNormalParticle(27, p.loc, hv.GetRandomVec2(-1.0f, 1.0f, -1.0f, 1.0f), 0.0f, hv.GetRandomFloat(0.0f, Trig.PI * 2.0f), 0, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1.0f);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1.0f);
                 }
                 break;
             case 5: // earth
@@ -356,9 +356,9 @@ namespace ProjectMage.particles.particles.magic {
                 // compares adjacent sub-steps.
                 if ((int)(pFrame * 30.0f) != (int)(p.frame * 30.0f)) {
                     int pIdx = ParticleManager.AddAdditiveParticle(27, p.loc + hv.GetRandomVec2(-10.0f, 10.0f, -20.0f, 20.0f),
-                        p.traj * 0.01f, 1.0f, hv.GetRandomFloat(0.0f, PIf * 2.0f), p.flags, p.aux, p.owner);
+                        p.traj * 0.01f, 1.0f, hv.GetRandomFloat(0.0f, Trig.PI * 2.0f), p.flags, p.aux, p.owner);
                     if (pIdx > -1) {
-                        ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1.0f);
+                        ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1.0f);
                     }
                 }
                 pFrame = p.frame;
@@ -379,8 +379,8 @@ namespace ProjectMage.particles.particles.magic {
                         }
                     }
                     else {
-                        if (p.rotation < PIf - maxRot) {
-                            p.rotation = PIf - maxRot;
+                        if (p.rotation < Trig.PI - maxRot) {
+                            p.rotation = Trig.PI - maxRot;
                         }
                     }
                 }
@@ -420,9 +420,9 @@ namespace ProjectMage.particles.particles.magic {
                     // own Init; each later one links to the previous one through face and lives
                     // 7.0 + i * 0.1 seconds, so the chain expires in order.
                     if (pIdx > -1 && pIdxParent > -1) {
-                        ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontRefract].particle[pIdx].face = pIdxParent;
-                        ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontRefract].particle[pIdx].frame = 7.0f + i * 0.1f;
-                        ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontRefract].particle[pIdx].AdoptHVals(p, 1);
+                        ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[pIdx].face = pIdxParent;
+                        ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[pIdx].frame = 7.0f + i * 0.1f;
+                        ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[pIdx].AdoptHVals(p, 1);
                     }
                     pIdxParent = pIdx;
                 }
@@ -438,7 +438,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddNormalParticle(27, aveloc,
                             new Vector2(0, 0), 1.5f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -449,7 +449,7 @@ namespace ProjectMage.particles.particles.magic {
                 // near the 0.5 cutoff it approaches 0.
                 int pIdx = ParticleManager.AddRefractParticle(27, p.loc, p.traj, p.frame * 2.0f - 1.0f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontRefract].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -467,7 +467,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddAdditiveParticle(27, p.loc,
                             hv.GetRandomVec2(-1200.0f, 1200.0f,-2200.0f, -1400.0f), 0.0f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -477,7 +477,7 @@ namespace ProjectMage.particles.particles.magic {
             // that mark fires the blast exactly once.
             float blastFrame = 1.25f;
             if (p.frame > blastFrame && (int)(p.frame * 30.0f) != (int)(pFrame * 30.0f)) {
-                float angle = hv.GetRandomFloat(0.0f, PIf * 2.0f);
+                float angle = hv.GetRandomFloat(0.0f, Trig.PI * 2.0f);
                 ParticleManager.AddBackAdditiveParticle(27, p.loc, new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * hv.GetRandomFloat(1000.0f, 2000.0f), hv.GetRandomFloat(0.25f, 0.5f), angle, p.flags, p.aux, p.owner);
             }
             if (pFrame > blastFrame && p.frame <= blastFrame) {
@@ -499,7 +499,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddNormalParticle(24, p.loc,
                     new Vector2(), 1.0f, p.rotation + hv.GetRandomFloat(-0.2f, 0.2f) + (p.traj.X > 0.0f ? -p.frame : p.frame) * 4.0f + ((p.traj.X > 0.0f) ? 1.0f : -1.0f), p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 2);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 2);
                 }
             }
         }
@@ -508,9 +508,9 @@ namespace ProjectMage.particles.particles.magic {
             // At 2 Hz, beam sprites are spawned only while lifetime is between 1 and 3.
             if (p.frame < 3.0f && p.frame > 1.0f && (int)(p.frame * 2.0f) != (int)(pFrame * 2.0f)) {
                 int pIdx = ParticleManager.AddAdditiveParticle(34, p.loc, p.traj,
-                    0.0f, PIf/2.0f, 0, p.aux, p.owner);
+                    0.0f, Trig.PI/2.0f, 0, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
             if (p.frame < 5.0f && p.frame > 0.5f) {
@@ -554,7 +554,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddNormalParticle(27, p.loc,
                             new Vector2(), 0.0f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
             // Ends the effect early when the caster is staggered.
@@ -580,7 +580,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddBackAdditiveParticle(27, p.loc,
                             new Vector2(0, 0), 1.5f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.BackAdditive].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.BACK_ADD].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -608,7 +608,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddNormalParticle(28, p.loc,
                             new Vector2(0, 0), 0.0f, 0.0f, 0, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -621,7 +621,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddNormalParticle(27, p.loc, traj,
                     0.0f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -638,7 +638,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddAdditiveParticle(27, loc + hv.GetRandomVec2(-600.0f, 600.0f, -600.0f, 0.0f), 
                     new Vector2(), 0.0f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -664,7 +664,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddNormalParticle(27, aveloc,
                             new Vector2(0, 0), 1.5f, 0.0f, p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -687,7 +687,7 @@ namespace ProjectMage.particles.particles.magic {
                     int pIdx = ParticleManager.AddAdditiveParticle(27, aveloc,
                         new Vector2(), 1.0f, 0.0f, p.flags, p.aux, p.owner);
                     if (pIdx > -1) {
-                        ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1.0f);
+                        ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1.0f);
                     }
                 }
             }
@@ -712,7 +712,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddNormalParticle(27, aveloc,
                      new Vector2(), 0.0f, 0.0f, flip, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -722,7 +722,7 @@ namespace ProjectMage.particles.particles.magic {
                 Vector2 aveloc = p.loc;
                 // An angle from PI to 2 PI puts the spawn on the upper half circle, 700 units from
                 // the target's draw center, and the child is rotated to face inward.
-                float ang = hv.GetRandomFloat(PIf, 2.0f * PIf);
+                float ang = hv.GetRandomFloat(Trig.PI, 2.0f * Trig.PI);
                 int priTarget = -1;
                 if (p.owner > -1 && CharMgr.character[p.owner].exists) {
                     if (CharMgr.character[p.owner].charAI.active) {
@@ -737,9 +737,9 @@ namespace ProjectMage.particles.particles.magic {
                 }
                 aveloc += new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang)) * 700.0f;
                 int pIdx = ParticleManager.AddNormalParticle(27, aveloc,
-                     new Vector2(), 0.0f, ang + PIf , priTarget, p.aux, p.owner);
+                     new Vector2(), 0.0f, ang + Trig.PI , priTarget, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -759,7 +759,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddAdditiveParticle(27, aveloc,
                      hv.GetRandomVec2(-50.0f, 50.0f, -20.0f, 20.0f), 0.0f, Trig.GetAngle(p.loc, aveloc), p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -777,13 +777,13 @@ namespace ProjectMage.particles.particles.magic {
             if (p.frame > 3.9f && p.frame <= 4.0f) {
                 if ((int)(p.frame * 60.0f) != (int)(pFrame * 60.0f)) {
                     ParticleManager.AddNormalParticle(12, p.loc + hv.GetRandomVec2(-50.0f, 50.0f, -50.0f, -50.0f),
-                         hv.GetRandomVec2(-10.0f, 10.0f, -500.0f, -200.0f), 1.0f, hv.GetRandomFloat(0.0f, PIf * 2.0f), 0, 0, p.owner);
+                         hv.GetRandomVec2(-10.0f, 10.0f, -500.0f, -200.0f), 1.0f, hv.GetRandomFloat(0.0f, Trig.PI * 2.0f), 0, 0, p.owner);
                 }
             }
             else if (p.frame < 0.25f) {
                 if ((int)(p.frame * 60.0f) != (int)(pFrame * 60.0f)) {
                     ParticleManager.AddNormalParticle(12, p.loc + hv.GetRandomVec2(-50.0f, 50.0f, -150.0f, -50.0f),
-                     hv.GetRandomVec2(-10.0f, 10.0f, -50.0f, 0.0f), 1.0f, hv.GetRandomFloat(0.0f, PIf * 2.0f), 0, 0, p.owner);
+                     hv.GetRandomVec2(-10.0f, 10.0f, -50.0f, 0.0f), 1.0f, hv.GetRandomFloat(0.0f, Trig.PI * 2.0f), 0, 0, p.owner);
                 }
             }
             // Fires only on the frame that crosses 4.0: the cage snaps shut and traps the nearest
@@ -905,7 +905,7 @@ namespace ProjectMage.particles.particles.magic {
             if (p.frame > 0.5f && (int)(p.frame * 10.0f) != (int)(pFrame * 10.0f)) {
                 // Sparks spawn at one of the 4 orbit points, phase shifted by the lifetime, with
                 // face 0 spinning one way and any other face the other.
-                float ang = (hv.GetRandomInt(0, 4) / 4.0f * PIf * 2.0f + p.frame) * ((p.face == 0) ? 1 : -1);
+                float ang = (hv.GetRandomInt(0, 4) / 4.0f * Trig.PI * 2.0f + p.frame) * ((p.face == 0) ? 1 : -1);
                 Vector2 adjLoc = new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang)) * 200.0f;
                 ParticleManager.AddBackAdditiveParticle(28, p.loc + adjLoc,
                      new Vector2(), hv.GetRandomFloat(-0.4f, 0.4f), 0, p.flags, p.aux, p.owner);
@@ -913,7 +913,7 @@ namespace ProjectMage.particles.particles.magic {
             // Each of the 4 orbiting fireballs 200 units from the center tests hits at its own
             // position; p.loc is restored after each test.
             for (int i = 0; i < 4; ++i) {
-                float ang = (i / 4.0f * PIf * 2.0f + p.frame) * ((p.face == 0) ? 1 : -1);
+                float ang = (i / 4.0f * Trig.PI * 2.0f + p.frame) * ((p.face == 0) ? 1 : -1);
                 Vector2 loc = p.loc;
                 Vector2 adjLoc = new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang)) * 200.0f;               
                 if ((int)(p.frame * 30.0f) != (int)(pFrame * 30.0f)) {
@@ -954,9 +954,9 @@ namespace ProjectMage.particles.particles.magic {
                     }
                 }
                 int pIdx = ParticleManager.AddNormalParticle(27, aveloc,
-                     new Vector2(), 0.0f, PIf / 2.0f + hv.GetRandomFloat(-0.1f, 0.1f), p.flags, p.aux, p.owner);
+                     new Vector2(), 0.0f, Trig.PI / 2.0f + hv.GetRandomFloat(-0.1f, 0.1f), p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.Front].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -974,7 +974,7 @@ namespace ProjectMage.particles.particles.magic {
                 int pIdx = ParticleManager.AddAdditiveParticle(27, p.loc + new Vector2(dir.Y, -dir.X) * hv.GetRandomFloat(-180.0f, 180.0f),
                      dir * 1500.0f * hv.GetRandomVec2(0.9f, 1.1f, 0.9f, 1.1f), 1.0f, p.rotation + hv.GetRandomFloat(-0.75f, 0.75f), p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -1014,9 +1014,9 @@ namespace ProjectMage.particles.particles.magic {
                     }
                 }
                 int pIdx = ParticleManager.AddAdditiveParticle(27, aveloc,
-                     new Vector2(), 0.0f, PIf / 2.0f + hv.GetRandomFloat(-0.1f, 0.1f), p.flags, p.aux, p.owner);
+                     new Vector2(), 0.0f, Trig.PI / 2.0f + hv.GetRandomFloat(-0.1f, 0.1f), p.flags, p.aux, p.owner);
                 if (pIdx > -1) {
-                    ParticleManager.particleList[(int)ParticleManager.ListEnum.FrontAdditive].particle[pIdx].AdoptHVals(p, 1);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[pIdx].AdoptHVals(p, 1);
                 }
             }
         }
@@ -1140,7 +1140,7 @@ namespace ProjectMage.particles.particles.magic {
                 p.flags = 0;
                 for (int i = 0; i < 2; ++i) {
                     Textures.tex[ParticleManager.spritesTexIdx].Draw(loc, 133,
-                        new Vector2(1, 1) * scale * hv.GetRandomFloat(0.9f, 1.0f), p.frame + i * PIf / 2.0f, shade1, shade2, shade3, alpha);
+                        new Vector2(1, 1) * scale * hv.GetRandomFloat(0.9f, 1.0f), p.frame + i * Trig.PI / 2.0f, shade1, shade2, shade3, alpha);
                 }
                 if (p.frame < 5.0f && p.frame > 0.5f) {
                     Vector2 initial = p.loc;
@@ -1153,12 +1153,12 @@ namespace ProjectMage.particles.particles.magic {
                         }
                     
                         Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(initial), 133,
-                            new Vector2(0.35f, 0.5f) * scale * hv.GetRandomFloat(0.9f, 1.0f), PIf / 2.0f + hv.GetRandomFloat(-0.2f, 0.2f), shade1, shade2, shade3, alpha);
+                            new Vector2(0.35f, 0.5f) * scale * hv.GetRandomFloat(0.9f, 1.0f), Trig.PI / 2.0f + hv.GetRandomFloat(-0.2f, 0.2f), shade1, shade2, shade3, alpha);
                     }
                 }
                 break;
             case 7://flesh
-                float angle = -PIf / 2.0f;
+                float angle = -Trig.PI / 2.0f;
                 uvX = 0.6f;
                 uvY = 0.6f;
                 float xOff = 40.0f;
@@ -1231,7 +1231,7 @@ namespace ProjectMage.particles.particles.magic {
                     if ((frameIdx % 2) == 0) {
                         tex = 96;
                     }
-                    dscale = (frameIdx / 2) * PIf/2f;
+                    dscale = (frameIdx / 2) * Trig.PI/2f;
                     if(frameIdx == 0 || frameIdx == 1 || frameIdx == 4 || frameIdx == 5) {
                         xmod = 0.5f;
                     }
@@ -1272,7 +1272,7 @@ namespace ProjectMage.particles.particles.magic {
                     alpha = p.frame / 0.5f;
                 }
                 for (int i = 0; i < 4; ++i) {
-                    float ang = (i / 4.0f * PIf * 2.0f + p.frame) * ((p.face == 0) ? 1 : -1);
+                    float ang = (i / 4.0f * Trig.PI * 2.0f + p.frame) * ((p.face == 0) ? 1 : -1);
                     Vector2 loc2 = new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang)) * 200.0f;
                     Vector2 dloc = ScrollManager.GetScreenLoc(p.loc + loc2 + hv.GetRandomVec2(-1.0f, 1.0f, -1.0f, 1.0f) * 4.0f);
                     Textures.tex[ParticleManager.spritesTexIdx].Draw(dloc, 27,
@@ -1285,7 +1285,7 @@ namespace ProjectMage.particles.particles.magic {
                         new Vector2(1, 1) * scale * 2.0f * hv.GetRandomFloat(1.4f, 1.5f), p.frame * (i - 1.5f), 1.0f, 1.0f, 1.0f, alpha * 0.1f);
                 }
                 // Adds a glow at the center with the same brightness as the fireballs' alpha.
-                GameSessionMgr.gameSession.mapMgr.glowMgr.Add(0, loc, alpha, alpha, alpha, scale * 9.0f, GlowEnum.GLOW0);
+                GameSessionMgr.gameSession.mapMgr.glowMgr.Add(0, loc, alpha, alpha, alpha, scale * 9.0f, 0);
                 break;
             case 2:
             case 3:
@@ -1312,7 +1312,7 @@ namespace ProjectMage.particles.particles.magic {
             Textures.tex[ParticleManager.spritesTexIdx].Draw(loc, p.flags, new Vector2(1, 1) * scale, p.rotation,
                 shade1, shade2, shade3, alpha);
             if (glow > 0.0f) {
-                GameSessionMgr.gameSession.mapMgr.glowMgr.Add(0, loc, glow, glow, glow, ScrollManager.cannedDepth[0] * dscale, GlowEnum.GLOW0);
+                GameSessionMgr.gameSession.mapMgr.glowMgr.Add(0, loc, glow, glow, glow, ScrollManager.cannedDepth[0] * dscale, 0);
             }
         }
 
@@ -1322,23 +1322,23 @@ namespace ProjectMage.particles.particles.magic {
         public override int GetList(int elem) {
             switch (elem) {
                 case 32://owl
-                    return (int)ParticleManager.ListEnum.BackAdditive;
+                    return ParticleManager.BACK_ADD;
                 case 1: // fire
                 case 3: // lightning
                 case 22:
                 case 23: // redfire
-                    return (int)ParticleManager.ListEnum.FrontAdditive;
+                    return ParticleManager.FORE_ADD;
                 case 5: // earth
                 case 7: // flesh
                 case 13: // air
                 case 15: // force
                 case 19: // undead
                 case 24: // force hit
-                    return (int)ParticleManager.ListEnum.Front;
+                    return ParticleManager.FORE_NORMAL;
                 case 6://time
-                    return (int)ParticleManager.ListEnum.FrontRefract;
+                    return ParticleManager.FORE_REFRACT;
                 default:
-                    return (int)ParticleManager.ListEnum.FrontAdditive;
+                    return ParticleManager.FORE_ADD;
             }
         }
 
@@ -1398,17 +1398,17 @@ namespace ProjectMage.particles.particles.magic {
                 else {
                     switch (p.aux) {
                         case 16://divine
-                            hVals[(int)Player.DamageIdx.Impact] = effPower * 0.25f;
+                            hVals[HitManager.HVAL_LIGHT] = effPower * 0.25f;
                             break;
                         case 1://fire
-                            hVals[(int)Player.DamageIdx.Slash] = effPower * 0.25f;
+                            hVals[HitManager.HVAL_FIRE] = effPower * 0.25f;
                             break;
                         case 44://traitor
-                            hVals[(int)Player.DamageIdx.Impact] = effPower * 0.25f;
-                            hVals[(int)Player.DamageIdx.Slash] = effPower * 0.25f;
+                            hVals[HitManager.HVAL_LIGHT] = effPower * 0.25f;
+                            hVals[HitManager.HVAL_FIRE] = effPower * 0.25f;
                             break;
                         default:
-                            hVals[(int)Player.DamageIdx.Piercing] = effPower;
+                            hVals[HitManager.HVAL_PHYS] = effPower;
                             break;
                     }
                 }

@@ -83,7 +83,7 @@ namespace ProjectMage.particles.particles.magic
                     // are used.
                     p.flags = hv.GetRandomInt(1, 4);
                     p.size = hv.GetRandomFloat(1.5f, 2);
-                    p.rotation = hv.GetRandomFloat(0, TrigLookup.PIx2);
+                    p.rotation = hv.GetRandomFloat(0, Trig.TWOPI);
                     p.rDir = hv.GetRandomFloat(-1, 1);
                     p.frame = 0.5f;
                     break;
@@ -332,10 +332,10 @@ namespace ProjectMage.particles.particles.magic
                     {
                         for (int i = 0; i < 3; i++)
                         {
-                            float angle = hv.GetRandomFloat(0f, TrigLookup.PIx2);
+                            float angle = hv.GetRandomFloat(0f, Trig.TWOPI);
                             // Each circle sits 100 units out at a random angle, rotated by PI from
                             // that angle.
-                            ParticleManager.AddAdditiveParticle(27, p.loc + new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * 100, new Vector2(), 0f, angle + TrigLookup.PI, 0, p.aux, p.owner);
+                            ParticleManager.AddAdditiveParticle(27, p.loc + new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * 100, new Vector2(), 0f, angle + Trig.PI, 0, p.aux, p.owner);
                         }
                     }
                     break;

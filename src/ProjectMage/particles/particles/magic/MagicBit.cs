@@ -27,24 +27,24 @@ namespace ProjectMage.particles.particles.magic
 
             switch (p.aux)
             {
-                case (int)Element.Magia:
+                case Magic.ELEM_DAWNLIGHT:
                     p.frame = 1f;
                     break;
-                case (int)Element.Water:
-                    p.flags = (int)SpriteFlags.WaterBit1;
+                case Magic.ELEM_WATER:
+                    p.flags = Sprites.SPRITE_WATER_BLOB_1;
                     p.frame = hv.GetRandomFloat(0.9f, 1f);
                     p.rDir = hv.GetRandomFloat(-3f, 3f);
                     break;
-                case (int)Element.Ice:
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.IceBit1, (int)SpriteFlags.IceBit3);
+                case Magic.ELEM_ICE:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_ICE_1, Sprites.SPRITE_ICE_3);
                     p.frame = hv.GetRandomFloat(0.9f, 1f);
                     p.rDir = hv.GetRandomFloat(-3f, 3f);
                     break;
-                case (int)Element.Fire:
-                case (int)Element.MagicStream:
+                case Magic.ELEM_FIRE:
+                case Magic.ELEM_RED_FIRE:
                     // GetRandomInt is used here instead of the inclusive form, so the upper sprite
                     // is likely never picked.
-                    p.flags = hv.GetRandomInt((int)SpriteFlags.StreamBit1, (int)SpriteFlags.BeamLight1);
+                    p.flags = hv.GetRandomInt(Sprites.SPRITE_FLAME_1, Sprites.SPRITE_SPARK_1);
                     p.frame = hv.GetRandomFloat(0.1f, 0.5f);
                     p.rDir = hv.GetRandomFloat(-1f, 1f)*1f;
                     // The incoming trajectory only sets the heading; speed is rebuilt from size in
@@ -53,17 +53,17 @@ namespace ProjectMage.particles.particles.magic
                     p.traj = new Vector2();
                     p.size = hv.GetRandomFloat(0, 2f);
                     break;
-                case (int)Element.Air:
-                case (int)Element.Poison:
-                    p.flags = hv.GetRandomInt((int)SpriteFlags.EarthBit1, (int)SpriteFlags.EarthBit4);
+                case Magic.ELEM_AIR:
+                case Magic.ELEM_POISON:
+                    p.flags = hv.GetRandomInt(Sprites.SPRITE_BOULDER_BIT_1, Sprites.SPRITE_BOULDER_BIT_4);
                     p.frame = hv.GetRandomFloat(0.1f, 0.5f);
                     p.rDir = hv.GetRandomFloat(-1f, 1f)*5f;
                     p.rotation = Trig.GetAngle(p.traj, new Vector2());
                     p.traj = new Vector2();
                     p.size = hv.GetRandomFloat(0, 2f);
                     break;
-                case (int)Element.Light:
-                    p.flags = hv.GetRandomInt((int)SpriteFlags.EarthBit1, (int)SpriteFlags.EarthBit4);
+                case Magic.ELEM_LIGHT:
+                    p.flags = hv.GetRandomInt(Sprites.SPRITE_BOULDER_BIT_1, Sprites.SPRITE_BOULDER_BIT_4);
                     // Frame 0.5 lines up with Draw's light fade, which fades in over the 0.4–0.5
                     // window.
                     p.frame = 0.5f; // default to keep constant size
@@ -73,7 +73,7 @@ namespace ProjectMage.particles.particles.magic
                     p.size = size;
 
                     // push beam forward if you're jumping
-                    if (owner > -1 && CharMgr.character[owner].state == (int)CharacterState.Jumping) // jumping
+                    if (owner > -1 && CharMgr.character[owner].state == 2) // jumping
                         p.traj += CharMgr.character[owner].hoverTraj;
                     break;
                 default:
@@ -102,10 +102,10 @@ namespace ProjectMage.particles.particles.magic
                 switch (p.aux)
                 {
 
-                    case (int)Element.Moonlight:
-                    case (int)Element.Magia:
+                    case Magic.ELEM_DRAGON:
+                    case Magic.ELEM_DAWNLIGHT:
                         break;
-                    case (int)Element.Water:
+                    case Magic.ELEM_WATER:
                         if ((int)(p.frame * 30f) != (int)(lastFrame * 30f))
                         {
                             // Damping by 0.8 about 30 times a second keeps it independent of frame
@@ -116,7 +116,7 @@ namespace ProjectMage.particles.particles.magic
                         p.traj.Y -= 800f * frameTime;
                         
                             break;
-                    case (int)Element.Ice:
+                    case Magic.ELEM_ICE:
                         if ((int)(p.frame * 30f) != (int)(lastFrame * 30f))
                         {
                             p.traj *= 0.8f;
@@ -124,17 +124,17 @@ namespace ProjectMage.particles.particles.magic
                         p.traj.Y += 1800f * frameTime;
                        
                         break;
-                    case (int)Element.Fire:
-                    case (int)Element.MagicStream:
+                    case Magic.ELEM_FIRE:
+                    case Magic.ELEM_RED_FIRE:
                         // Speed is size times 900 along the current rotation, e.g. size 2 gives
                         // 1800 units per second.
                         p.traj = new Vector2((float)Math.Cos(p.rotation), (float)Math.Sin(p.rotation)) * p.size * 900f;
                         break;
-                    case (int)Element.Air:
-                    case (int)Element.Poison:
+                    case Magic.ELEM_AIR:
+                    case Magic.ELEM_POISON:
                         p.traj = new Vector2((float)Math.Cos(p.rotation), (float)Math.Sin(p.rotation)) * p.size * 900f;
                         break;
-                    case (int)Element.Light:
+                    case Magic.ELEM_LIGHT:
                         // The turn rate is picked again about 10 times a second, so light bits
                         // wander.
                         if ((int)(p.frame * 10f) != (int)(lastFrame * 10f))
@@ -161,29 +161,29 @@ namespace ProjectMage.particles.particles.magic
             float cannedDepth = ScrollManager.cannedDepth[0];
             switch (p.aux)
             {
-                case (int)Element.Magia:
+                case Magic.ELEM_DAWNLIGHT:
                     Textures.tex[ParticleManager.spritesTexIdx]
-                                   .Draw( location, (int)SpriteFlags.MagiaRay,
-                                   new Vector2(1f, 1f) * cannedDepth * 1f, p.rotation, 1f, 1f, 1f, p.frame*15f, (float)LayerDepth.Spell);
+                                   .Draw( location, Sprites.SPRITE_HALF_GLOW,
+                                   new Vector2(1f, 1f) * cannedDepth * 1f, p.rotation, 1f, 1f, 1f, p.frame*15f, 0.65005f);
                     break;
-                case (int)Element.Water:
+                case Magic.ELEM_WATER:
                     Textures.tex[ParticleManager.spritesTexIdx]
                                    .Draw(location, (int)p.flags,
-                                   new Vector2(1f, 1f) * cannedDepth * p.size, p.rotation, 1f, 0.6f, 0.6f, p.frame * 15f, (float)LayerDepth.Spell);
+                                   new Vector2(1f, 1f) * cannedDepth * p.size, p.rotation, 1f, 0.6f, 0.6f, p.frame * 15f, 0.65005f);
                     break;
-                case (int)Element.Fire:
-                case (int)Element.MagicStream:
+                case Magic.ELEM_FIRE:
+                case Magic.ELEM_RED_FIRE:
                     Textures.tex[ParticleManager.spritesTexIdx]
                                    .Draw(location, (int)p.flags,
-                                   new Vector2(1f, 0.1f) * cannedDepth * 1f, p.rotation, 1f, 1f, 1f, p.frame*15f, (float)LayerDepth.Spell);
+                                   new Vector2(1f, 0.1f) * cannedDepth * 1f, p.rotation, 1f, 1f, 1f, p.frame*15f, 0.65005f);
 
                     break;
-                case (int)Element.Ice:
+                case Magic.ELEM_ICE:
                     Textures.tex[ParticleManager.spritesTexIdx]
                                    .Draw(location, (int)p.flags,
-                                   new Vector2(1f, 0.1f) * cannedDepth * 1.25f, p.rotation, 1f, 1f, 1f, p.frame*2f, (float)LayerDepth.Spell);
+                                   new Vector2(1f, 0.1f) * cannedDepth * 1.25f, p.rotation, 1f, 1f, 1f, p.frame*2f, 0.65005f);
                     break;
-                case (int)Element.Light:
+                case Magic.ELEM_LIGHT:
                     float alpha = p.frame * 15f;
                     // Alpha is capped at 1, then faded in while frame is above 0.4, e.g. 0.45
                     // gives 0.5.
@@ -194,18 +194,18 @@ namespace ProjectMage.particles.particles.magic
 
                     Textures.tex[ParticleManager.spritesTexIdx]
                                    .Draw(location, (int)p.flags,
-                                   new Vector2(1f, 0.1f) * cannedDepth * 2 * p.size, p.rotation, 0.5f, 0.6f, 1f, alpha, (float)LayerDepth.Spell);
+                                   new Vector2(1f, 0.1f) * cannedDepth * 2 * p.size, p.rotation, 0.5f, 0.6f, 1f, alpha, 0.65005f);
 
                     break;
-                case (int)Element.Air:
-                case (int)Element.Poison:
+                case Magic.ELEM_AIR:
+                case Magic.ELEM_POISON:
                     // Alpha is capped at half, so air and poison bits stay translucent.
                     float fade = p.frame * 15f;
                     if (fade > 0.5f)
                         fade = 0.5f;
                     Textures.tex[ParticleManager.spritesTexIdx]
                                    .Draw(location, (int)p.flags,
-                                   new Vector2(0.4f, 0.1f)*cannedDepth*4, p.rotation, 0.1f, 1f, 0.1f, fade, (float)LayerDepth.Spell);
+                                   new Vector2(0.4f, 0.1f)*cannedDepth*4, p.rotation, 0.1f, 1f, 0.1f, fade, 0.65005f);
                     break;
                 default:
                     break;
@@ -225,14 +225,14 @@ namespace ProjectMage.particles.particles.magic
             switch (elem)
             {
 
-                case (int)Element.MagiaWave:
-                    return (int)ParticleClass.magiaWave;
+                case Magic.ELEM_NONE:
+                    return ParticleManager.FORE_NORMAL;
 
                 default:
                     break;
             }
 
-            return (int)ParticleClass.waterStream;
+            return ParticleManager.FORE_ADD;
         }
 
 

@@ -168,13 +168,13 @@ namespace ProjectMage.particles.particles.magic
                     p.flags = -1;
                     if ((p.owner > -1) && CharMgr.character[p.owner].exists)
                     {
-                        Character owner = CharMgr.character[p.owner];
+                        Character ownerChar = CharMgr.character[p.owner];
 
-                        if (owner.charAI.active)
+                        if (ownerChar.charAI.active)
                         {
-                            if (owner.charAI.targetIdx > -1)
+                            if (ownerChar.charAI.targetIdx > -1)
                             {
-                                p.flags = owner.charAI.targetIdx;
+                                p.flags = ownerChar.charAI.targetIdx;
                             }
                         }
                         else
@@ -228,13 +228,13 @@ namespace ProjectMage.particles.particles.magic
 
                         if (p.owner > -1 && CharMgr.character[p.owner].exists)
                         {
-                            Character owner = CharMgr.character[p.owner];
+                            Character ownerChar = CharMgr.character[p.owner];
 
-                            if (owner.charAI.active)
+                            if (ownerChar.charAI.active)
                             {
-                                if (owner.charAI.targetIdx > -1)
+                                if (ownerChar.charAI.targetIdx > -1)
                                 {
-                                    p.face = owner.charAI.targetIdx;
+                                    p.face = ownerChar.charAI.targetIdx;
                                 }
                             }
                             else

@@ -5,6 +5,7 @@ using ProjectMage.gamestate;
 using ProjectMage.texturesheet;
 using System;
 using Vector2 = Common.Vector2;
+using MathHelper = Common.MathHelper;
 
 namespace ProjectMage.particles.particles.magic
 {

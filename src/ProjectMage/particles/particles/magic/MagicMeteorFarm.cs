@@ -153,13 +153,13 @@ namespace ProjectMage.particles.particles.magic
                         {
                             // Each skull's angle fans out further as frame falls from 1. Rotations
                             // above pi/2 spread one way, the rest the other.
-                            int incr = ParticleManager.AddNormalParticle((int)ParticleManager.NORMAL_TYPES.SKULL, p.loc, p.traj, 0f, p.rotation + (1f - p.frame) * (p.rotation > Math.PI / 2 ? 1 : -1), 0, p.aux, p.owner);
+                            int incr = ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_SEEKER, p.loc, p.traj, 0f, p.rotation + (1f - p.frame) * (p.rotation > Math.PI / 2 ? 1 : -1), 0, p.aux, p.owner);
                             if (incr > -1)
                             {
                                 // Face is only spent when the spawn succeeds, so a full pool
                                 // delays the effect's end instead of losing skulls.
                                 p.face--;
-                                Particle skull = ParticleManager.particleList[(int)ParticleManager.ELEM_IDX.NORMAL].particle[incr];
+                                Particle skull = ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[incr];
                                 skull.frame = 3f;
                                 if (skull.hasHVals == true)
                                 {
@@ -181,10 +181,10 @@ namespace ProjectMage.particles.particles.magic
                     case 7:
                         // Aux 7 is a single-frame emitter. It spawns one skull and removes itself
                         // in the same update.
-                        int incrStar = ParticleManager.AddNormalParticle((int)ParticleManager.NORMAL_TYPES.SKULL, p.loc, p.traj, 0f, p.rotation, 0, p.aux, p.owner);
+                        int incrStar = ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_SEEKER, p.loc, p.traj, 0f, p.rotation, 0, p.aux, p.owner);
                         if (incrStar > -1)
                         {
-                            Particle star = ParticleManager.particleList[(int)ParticleManager.ELEM_IDX.NORMAL].particle[incrStar];
+                            Particle star = ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[incrStar];
                             star.frame = 3f;
                         }
                         p.exists = false;
@@ -214,7 +214,7 @@ namespace ProjectMage.particles.particles.magic
                                 }
 
                                 ParticleManager.AddAdditiveParticle(
-                                    (int)ParticleManager.ADDITIVE_TYPES.TAIKO,
+                                    ParticleCatalog.MAGIC_METEOR_TRAIL,
                                     p.loc + new Vector2((float)Math.Cos(theta), (float)Math.Sin(theta)) * radius,
                                     new Vector2(),
                                     hv.GetRandomFloat(.7f, .8f) * (radius == 0 ? .5f : 1f),
@@ -244,7 +244,7 @@ namespace ProjectMage.particles.particles.magic
                             Sound.PlaySnd(Sound.sfxIdx, "firebase", offset);
 
                             int incrLit = ParticleManager.AddAdditiveParticle(
-                                (int)ParticleManager.ADDITIVE_TYPES.LITBOLT,
+                                ParticleCatalog.MAGIC_METEOR,
                                 offset,
                                 new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * 1800f,
                                 0f,
@@ -255,7 +255,7 @@ namespace ProjectMage.particles.particles.magic
                             if (incrLit > -1)
                             {
                                 // Bolts copy this effect's damage values at full scale.
-                                ParticleManager.particleList[(int)ParticleManager.ELEM_IDX.ADDITIVE].particle[incrLit].AdoptHVals(p, 1f);
+                                ParticleManager.particleList[ParticleManager.FORE_ADD].particle[incrLit].AdoptHVals(p, 1f);
                             }
                         }
                         
@@ -274,7 +274,7 @@ namespace ProjectMage.particles.particles.magic
             if ((int)(pFrame * 10) != (int)(p.frame * 10) && p.frame > .75f)
             {
                 ParticleManager.AddAdditiveParticle
-                    ((int)ParticleManager.ADDITIVE_TYPES.LITBOLT,
+                    (ParticleCatalog.MAGIC_METEOR,
                     p.loc,
                     new Vector2(p.traj.X * 300, -300) + hv.GetRandomVec2(-150, 150, -150, 150),
                     0,
@@ -337,10 +337,10 @@ namespace ProjectMage.particles.particles.magic
             // spawn.
             if (pFrame >= 4.95f && p.frame < 4.95f)
             {
-                int incrFireStorm = ParticleManager.AddAdditiveParticle((int)ParticleManager.ADDITIVE_TYPES.TRAITOREXPLOSION, p.loc, p.traj, p.size, p.rotation, p.flags, p.aux, p.owner);
+                int incrFireStorm = ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_BOMB, p.loc, p.traj, p.size, p.rotation, p.flags, p.aux, p.owner);
                 if (incrFireStorm > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleManager.ELEM_IDX.ADDITIVE].particle[incrFireStorm].AdoptHVals(p, 1f);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[incrFireStorm].AdoptHVals(p, 1f);
                 }
             }
 
@@ -397,16 +397,16 @@ namespace ProjectMage.particles.particles.magic
                 Sound.PlaySnd(Sound.sfxIdx, "zexlight", p.loc);
                 for (int i = 0; i < 10; i++)
                 {
-                    int incrStreak = ParticleManager.AddAdditiveParticle((int)ParticleManager.ADDITIVE_TYPES.TRAITORSTRIKE, p.loc, new Vector2(0, (i - 4.5f) * 1000f), 1f, 0, p.flags, p.aux, p.owner);
+                    int incrStreak = ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_BLAST_FARM, p.loc, new Vector2(0, (i - 4.5f) * 1000f), 1f, 0, p.flags, p.aux, p.owner);
                     if (incrStreak > -1)
                     {
-                        ParticleManager.particleList[(int)ParticleManager.ELEM_IDX.ADDITIVE].particle[incrStreak].AdoptHVals(p, 1f);
+                        ParticleManager.particleList[ParticleManager.FORE_ADD].particle[incrStreak].AdoptHVals(p, 1f);
                     }
 
-                    incrStreak = ParticleManager.AddAdditiveParticle((int)ParticleManager.ADDITIVE_TYPES.TRAITORSTRIKE, p.loc, new Vector2((i - 4.5f) * 1000f, 0), 1f, 0, p.flags, p.aux, p.owner);
+                    incrStreak = ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_BLAST_FARM, p.loc, new Vector2((i - 4.5f) * 1000f, 0), 1f, 0, p.flags, p.aux, p.owner);
                     if (incrStreak > -1)
                     {
-                        ParticleManager.particleList[(int)ParticleManager.ELEM_IDX.ADDITIVE].particle[incrStreak].AdoptHVals(p, 1f);
+                        ParticleManager.particleList[ParticleManager.FORE_ADD].particle[incrStreak].AdoptHVals(p, 1f);
                     }
                 }
                 p.frame = 1;
@@ -421,7 +421,7 @@ namespace ProjectMage.particles.particles.magic
             {
                 p.face--;
                 ParticleManager.AddAdditiveParticle
-                    ((int)ParticleManager.ADDITIVE_TYPES.LITBOLT,
+                    (ParticleCatalog.MAGIC_METEOR,
                     p.loc,
                     new Vector2(),
                     0,
@@ -456,7 +456,7 @@ namespace ProjectMage.particles.particles.magic
                 for (int i = 0; i < 64; i++)
                 {
                     ParticleManager.AddRefractParticle(
-                        (int)ParticleManager.ADDITIVE_TYPES.INFERNO,
+                        ParticleCatalog.MAGIC_METEOR_TRAIL,
                         p.loc + hv.GetRandomVec2(-100, 100, -200, 200),
                         hv.GetRandomVec2(-1, 1, -.5f, .5f) * 2000f,
                         0,
@@ -487,7 +487,7 @@ namespace ProjectMage.particles.particles.magic
                         if (hv.CoinToss(.8f) == true)
                         {
                             ParticleManager.AddRefractParticle(
-                                (int)ParticleManager.ADDITIVE_TYPES.LITBOLT,
+                                ParticleCatalog.MAGIC_METEOR,
                                 p.loc + new Vector2(x, y),
                                 new Vector2(),
                                 0,
@@ -497,7 +497,7 @@ namespace ProjectMage.particles.particles.magic
                                 p.owner);
 
                             ParticleManager.AddRefractParticle(
-                                (int)ParticleManager.ADDITIVE_TYPES.LITBOLT,
+                                ParticleCatalog.MAGIC_METEOR,
                                 p.loc + new Vector2(-x, y),
                                 new Vector2(),
                                 0,
@@ -539,7 +539,7 @@ namespace ProjectMage.particles.particles.magic
                 if ((int)(p.frame * 30) != (int)(pFrame * 30))
                 {
                     ParticleManager.AddAdditiveParticle(
-                        (int)ParticleManager.ADDITIVE_TYPES.LITBOLT,
+                        ParticleCatalog.MAGIC_METEOR,
                         p.loc + hv.GetRandomVec2(-10, 10, -100, 100) * p.frame,
                         p.traj,
                         1,
@@ -558,11 +558,11 @@ namespace ProjectMage.particles.particles.magic
         {
             if (elem == 1)
             {
-                return (int)ParticleManager.ELEM_IDX.NORMAL;
+                return ParticleManager.FORE_NORMAL;
             }
             else
             {
-                return (int)ParticleManager.ELEM_IDX.ADDITIVE;
+                return ParticleManager.FORE_ADD;
             }
         }
 

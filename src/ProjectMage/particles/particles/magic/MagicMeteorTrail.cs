@@ -150,7 +150,7 @@ namespace ProjectMage.particles.particles.magic
 
         public override int GetList(int elem)
         {
-            return (int)ParticleManager.ELEM_IDX.ADDITIVE;
+            return ParticleManager.FORE_ADD;
         }
 
         public override void Draw(Particle p, float brite)

@@ -148,7 +148,7 @@ namespace ProjectMage.particles.particles.magic
                     // then removes itself.
                     for (int i = 0; i < 4; i++)
                     {
-                        ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.wind_blast, p.loc,
+                        ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_BLAST_BIT, p.loc,
                             (p.traj * (i * 0.5f + 1f)) + hv.GetRandomVec2(-1, 1, -1, 1) * 400, 1.0f,
                             p.rotation, 0, p.aux, p.owner);
                     }
@@ -249,7 +249,7 @@ namespace ProjectMage.particles.particles.magic
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
                                     // correct formula: x = cos(angle) * dist, y = sin(angle) * dist
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 1500),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -263,7 +263,7 @@ namespace ProjectMage.particles.particles.magic
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
                                     // correct formula: x = cos(angle) * dist, y = sin(angle) * dist
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 500),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -278,7 +278,7 @@ namespace ProjectMage.particles.particles.magic
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
                                     // correct formula: x = cos(angle) * dist, y = sin(angle) * dist
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 500),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -297,7 +297,7 @@ namespace ProjectMage.particles.particles.magic
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
                                     // correct formula: x = cos(angle) * dist, y = sin(angle) * dist
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(1000, 2000),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -326,7 +326,7 @@ namespace ProjectMage.particles.particles.magic
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
                                     // correct formula: x = cos(angle) * dist, y = sin(angle) * dist
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 1500),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -348,7 +348,7 @@ namespace ProjectMage.particles.particles.magic
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
                                     // correct formula: x = cos(angle) * dist, y = sin(angle) * dist
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(1000, 2000),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -362,7 +362,7 @@ namespace ProjectMage.particles.particles.magic
                                 for (int i = 0; i < 10; i++)
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 500),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -375,7 +375,7 @@ namespace ProjectMage.particles.particles.magic
                                 for (int i = 0; i < 10; i++)
                                 { // fire
                                     float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
-                                    ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                                    ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                                         p.loc,
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 2000),
                                         0.0f, r, p.flags, p.aux, p.owner);
@@ -426,12 +426,12 @@ namespace ProjectMage.particles.particles.magic
                             case 6: // spark
                                 for (int i = 0; i < 4; i++)
                                 {
-                                    ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
+                                    ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
                                         0.0f, p.rotation + hv.GetRandomFloat(-1, 1), 0, p.aux % MOD_VAL, p.owner);
                                 }
                                 for (int i = 0; i < 4; i++)
                                 {
-                                    ParticleManager.AddRefractParticle((int)ParticleManager.particles.magic_poly, p.loc, hv.GetRandomVec2(-100, 100, -100, 100),
+                                    ParticleManager.AddRefractParticle(ParticleCatalog.MAGIC_BOMB, p.loc, hv.GetRandomVec2(-100, 100, -100, 100),
                                         0.0f, p.rotation, p.flags, p.aux, p.owner);
                                 }
                                 p.exists = false;
@@ -440,7 +440,7 @@ namespace ProjectMage.particles.particles.magic
                             case 26: // red orb
                                 for (int i = 0; i < 4; i++)
                                 {
-                                    ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
+                                    ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
                                         0.0f, p.rotation + hv.GetRandomFloat(-1, 1), 0, p.aux % MOD_VAL, p.owner);
                                 }
                                 p.exists = false;
@@ -449,7 +449,7 @@ namespace ProjectMage.particles.particles.magic
                             case 18: // dark shots
                                 for (int i = 0; i < 4; i++)
                                 {
-                                    ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
+                                    ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
                                         0.0f, p.rotation + hv.GetRandomFloat(-1, 1), 0, p.aux % MOD_VAL, p.owner);
                                 }
                                 p.exists = false;
@@ -458,7 +458,7 @@ namespace ProjectMage.particles.particles.magic
                             case 19: // fire bomb
                                 for (int i = 0; i < 10; i++)
                                 {
-                                    ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
+                                    ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc, hv.GetRandomVec2(-100, 100, -200, 200),
                                         0.0f, p.rotation, 0, p.aux % MOD_VAL, p.owner);
                                 }
                                 p.exists = false;
@@ -467,7 +467,7 @@ namespace ProjectMage.particles.particles.magic
                             case 21: // spiral singredient
                                 for (int i = 0; i < 4; i++)
                                 {
-                                    int handle = ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                                    int handle = ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                         hv.GetRandomVec2(-500, 500, -500, 500),
                                         0.0f, p.rotation + hv.GetRandomFloat(-1, 1), 0, 21, p.owner);
                                     if (handle > -1)
@@ -477,7 +477,7 @@ namespace ProjectMage.particles.particles.magic
                                         // additive and refract lists that match the calls above.
                                         ParticleManager.particleList[5].particle[handle].face = 1;
                                     }
-                                    handle = ParticleManager.AddRefractParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                                    handle = ParticleManager.AddRefractParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                         hv.GetRandomVec2(-500, 500, -500, 500),
                                         0.0f, p.rotation + hv.GetRandomFloat(-1, 1), 0, 21, p.owner);
                                     if (handle > -1)
@@ -532,7 +532,7 @@ namespace ProjectMage.particles.particles.magic
             { // fire
                 float r = p.rotation + (float)Math.PI + hv.GetRandomFloat(-1, 1);
                 // correct formula: x = cos(angle) * dist, y = sin(angle) * dist
-                ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged,
+                ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL,
                     p.loc,
                     new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 1500),
                     0.0f, r, p.flags, (int)ParticleManager.magicRangedAux.blue_dragon_fire_ranged, p.owner);
@@ -550,7 +550,7 @@ namespace ProjectMage.particles.particles.magic
                         // often.
                         if ((int)(p.frame * 60) != (int)(pFrame * 60))
                         {
-                            ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(550, 550),
                                 hv.GetRandomFloat(0.5f, 0.6f), p.rotation, 0, (int)ParticleManager.magicRangedAux.blue_dragon_fire_ranged, p.owner);
                         }
@@ -561,7 +561,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         if ((int)(p.frame * 60) != (int)(pFrame * 60))
                         {
-                            ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(550, 550),
                                 hv.GetRandomFloat(0.5f, 0.6f), p.rotation, 0, (int)ParticleManager.magicRangedAux.blizzard, p.owner);
                         }
@@ -579,7 +579,7 @@ namespace ProjectMage.particles.particles.magic
                         }
                         if ((int)(p.frame * 60) != (int)(pFrame * 60))
                         {
-                            ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(150, 150),
                                 0.0f, p.rotation, 0, (int)ParticleManager.magicRangedAux.laser_bomb_ranged, p.owner);
                         }
@@ -590,7 +590,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         if ((int)(p.frame * 60) != (int)(pFrame * 60))
                         {
-                            ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(50, 50),
                                 0.0f, p.rotation, 0, 12, p.owner);
                         }
@@ -600,7 +600,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         if ((int)(p.frame * 60) != (int)(pFrame * 60))
                         {
-                            ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(50, 50),
                                 0.0f, p.rotation, 0, 30, p.owner);
                         }
@@ -610,7 +610,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         if ((int)(p.frame * 60) != (int)(pFrame * 60))
                         {
-                            ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.fuzz, p.loc,
+                            ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(50, 50),
                                 0.0f, p.rotation, 0, 10, p.owner);
                         }
@@ -633,7 +633,7 @@ namespace ProjectMage.particles.particles.magic
                         p.traj = new Common.Vector2((float)Math.Cos(p.rotation) * f, (float)Math.Sin(p.rotation) * f);
                         if ((int)(p.frame * 30) != (int)(pFrame * 30))
                         {
-                            ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(20, 20),
                                 0.0f, p.rotation, 0, (int)ParticleManager.magicRangedAux.red_orb, p.owner);
                         }
@@ -673,7 +673,7 @@ namespace ProjectMage.particles.particles.magic
                                 // points never move the particle.
                                 p.loc = lold;
                             }
-                            ParticleManager.AddRefractParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddRefractParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 p.traj * 0.1f,
                                 p.size, p.rotation + (float)Math.PI, 0, (int)ParticleManager.magicRangedAux.sonic, p.owner);
                             if (hit == true)
@@ -689,7 +689,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         if ((int)(p.frame * 30) != (int)(pFrame * 30))
                         {
-                            ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(20, 20),
                                 0.0f, p.rotation, 0, (int)ParticleManager.magicRangedAux.dark_spiral, p.owner);
                         }
@@ -700,7 +700,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         if ((int)(p.frame * 30) != (int)(pFrame * 30))
                         {
-                            ParticleManager.AddRefractParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddRefractParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(20, 20),
                                 0.0f, p.rotation, 0, (int)ParticleManager.magicRangedAux.dark_singredient, p.owner);
                         }
@@ -711,7 +711,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         if ((int)(p.frame * 30) != (int)(pFrame * 30))
                         {
-                            ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc,
+                            ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc,
                                 hv.GetRandomVec2(-1, 1, -1, 1) * new Common.Vector2(100, 100),
                                 0.0f, p.rotation, 0, (int)ParticleManager.magicRangedAux.fire_bomb, p.owner);
                         }
@@ -743,7 +743,7 @@ namespace ProjectMage.particles.particles.magic
                         p.rotation += ((p.traj.X > 0) ? 1 : -1) * 10 * frameTime;
                         if ((int)(pFrame * 30) != (int)(p.frame * 30))
                         {
-                            ParticleManager.AddNormalParticle((int)ParticleManager.particles.magic_ranged, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * 10,
+                            ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * 10,
                                 hv.GetRandomFloat(0.9f, 1.1f), p.rotation, p.flags, (int)ParticleManager.magicRangedAux.daemon_sword, p.owner);
                         }
                         break;
@@ -755,10 +755,10 @@ namespace ProjectMage.particles.particles.magic
                         p.rotation = Common.Trig.GetAngle(new Common.Vector2(0, 0), p.traj);
                         // The trail goes to whichever draw list GetList assigns to this kind, so
                         // additive and normal kinds each keep their own blending.
-                        int list = ParticleCatalog.particle[(int)ParticleManager.particles.magic_ranged].GetList(p.aux);
+                        int list = ParticleCatalog.particle[ParticleCatalog.MAGIC_RANGED_TRAIL].GetList(p.aux);
                         if ((int)(pFrame * 30) != (int)(p.frame * 30))
                         {
-                            ParticleManager.AddParticle(list, (int)ParticleManager.particles.magic_ranged, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * 10,
+                            ParticleManager.AddParticle(list, ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * 10,
                                 hv.GetRandomFloat(0.9f, 1.1f), p.rotation, p.flags, p.aux, p.owner);
                         }
                         break;
@@ -773,7 +773,7 @@ namespace ProjectMage.particles.particles.magic
                 float r = hv.GetRandomFloat(0, (float)Math.PI * 2);
                 // Shards start one step back along the path so they do not spawn inside the wall
                 // or the character that was hit.
-                ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_ranged, p.loc - p.traj * frameTime,
+                ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc - p.traj * frameTime,
                     new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * hv.GetRandomFloat(0, 3000), 1.0f,
                     r, p.flags, (int)ParticleManager.magicRangedAux.blizzard, p.owner);
             }
@@ -782,7 +782,7 @@ namespace ProjectMage.particles.particles.magic
         private void HitLight(Particle p, float frameTime)
         {
             ProjectMage.sfx.Sound.PlaySnd(ProjectMage.sfx.Sound.sfxIdx, "spritehit", p.loc, false, -1);
-            int handle = ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_poly, p.loc - p.traj * frameTime,
+            int handle = ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_BOMB, p.loc - p.traj * frameTime,
                 new Common.Vector2(), 1.0f,
                 0f, p.flags, (int)ParticleManager.magicRangedAux.holy_light, p.owner);
             if (handle > -1)
@@ -795,7 +795,7 @@ namespace ProjectMage.particles.particles.magic
             for (int i = 0; i < 24; i++)
             {
                 float r = hv.GetRandomFloat(0, (float)Math.PI * 2);
-                ParticleManager.AddAdditiveParticle((int)ParticleManager.particles.magic_fuzz, p.loc - p.traj * frameTime,
+                ParticleManager.AddAdditiveParticle(ParticleCatalog.MAGIC_RANGED_TRAIL, p.loc - p.traj * frameTime,
                     new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * hv.GetRandomFloat(2000, 3000), 1.0f,
                     r, p.flags, (int)ParticleManager.magicRangedAux.holy_light, p.owner);
             }

@@ -2,7 +2,6 @@ using Common;
 using ProjectMage.character.ai;
 using ProjectMage.hit;
 using ProjectMage.player;
-using ProjectMage.screen.screens;
 using ProjectMage.sfx;
 using System;
 
@@ -32,7 +31,7 @@ namespace ProjectMage.particles.particles.magic
             p.frame = 1f;
             switch (p.aux)
             {
-                case (int)ElemIdx.Traitor:
+                case Magic.ELEM_TRAITOR:
                     {
                         // For Traitor, flags stops holding the caller's value and holds the index
                         // of the nearest target, or -1 when there is none.
@@ -42,13 +41,13 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Fire:
+                case Magic.ELEM_FIRE:
                     {
                         p.frame = 0.5f;
 
                         break;
                     }
-                case (int)ElemIdx.Blueheart:
+                case Magic.ELEM_BLUEHEART:
                     {
                         // Blueheart starts in the orbit phase (face == 1), so its 5 seconds of
                         // life begin with it circling the owner.
@@ -57,7 +56,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Hunger:
+                case Magic.ELEM_HUNGER:
                     {
                         p.frame = 4;
                         // Hunger starts at size 0, which Draw uses for its wiggle amount, so it
@@ -66,7 +65,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Sheriff:
+                case Magic.ELEM_SHERIFF:
                     {
                         // For Sheriff, face holds the target index passed in as flags, and it is
                         // read in UpdateSheriff to home in.
@@ -82,7 +81,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Mech:
+                case Magic.ELEM_MECH:
                     {
                         p.face = p.flags;
                         size = size + hv.GetRandomFloat(0, 0.1f);
@@ -92,7 +91,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Dark:
+                case Magic.ELEM_DARK:
                     {
                         p.frame = 2;
                         // Dark bursts outward at a random angle with up to 1000 speed, plus 700
@@ -104,7 +103,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Demon:
+                case Magic.ELEM_DEMON:
                     {
                         sfx.Sound.PlaySnd(Sound.sfxIdx, "glassbuild", p.loc, false, -1);
                         p.frame = 5f;
@@ -118,7 +117,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Magic:
+                case Magic.ELEM_BOOKS:
                     {
                         p.frame = 3;
                         // For Magic, flags picks a book sprite (154 + flags % 18), and face keeps
@@ -128,7 +127,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Poison:
+                case Magic.ELEM_POISON:
                     {
                         p.frame = 5f;
                         // For Poison, flags holds the target. It is the AI target of an AI-driven
@@ -157,7 +156,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Earth:
+                case Magic.ELEM_EARTH:
                     {
                         p.frame = 5;
                         // For Earth, flags 0 means it has not bounced yet. UpdateEarth sets it to
@@ -166,7 +165,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Mummy:
+                case Magic.ELEM_MUMMY:
                     {
                         p.frame = 4;
                         // For Mummy, face holds the homing target taken from the owner's AI. It
@@ -184,7 +183,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Undead:
+                case Magic.ELEM_UNDEAD:
                     {
                         p.frame = 3;
                         // Undead, Hand and Pestilence scatter their spawn point by up to 100 units
@@ -193,7 +192,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Blood:
+                case Magic.ELEM_FLESH:
                     {
                         p.frame = 15f;
                         // Blood takes the nearest target first and uses the owner AI's target only
@@ -212,7 +211,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Hand:
+                case Magic.ELEM_HAG:
                     {
                         p.frame = 4;
                         p.flags = FindNearestTarget(p);
@@ -221,7 +220,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Pestilence:
+                case Magic.ELEM_DIVINE:
                     {
                         sfx.Sound.PlaySnd(Sound.sfxIdx, "holybolt", p.loc, false, -1);
                         p.frame = 4;
@@ -231,7 +230,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Frost:
+                case Magic.ELEM_HAZEWRAITH:
                     {
                         p.frame = hv.GetRandomFloat(4.8f, 5f);
                         p.face = -1;
@@ -251,7 +250,7 @@ namespace ProjectMage.particles.particles.magic
 
                         break;
                     }
-                case (int)ElemIdx.Wind:
+                case Magic.ELEM_MASKFACE:
                     {
                         p.frame = hv.GetRandomFloat(4.8f, 5f);
                         p.face = -1;
@@ -284,16 +283,16 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (elem)
             {
-                case (int)ElemIdx.Dark:
+                case Magic.ELEM_DARK:
                     {
                         return 7;
                     }
-                case (int)ElemIdx.Poison:
+                case Magic.ELEM_POISON:
                     {
                         return 3;
                     }
-                case (int)ElemIdx.Earth:
-                case (int)ElemIdx.Blood:
+                case Magic.ELEM_EARTH:
+                case Magic.ELEM_FLESH:
                     {
                         return 4;
                     }
@@ -305,11 +304,11 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                case (int)ElemIdx.Fire:
+                case Magic.ELEM_FIRE:
                     {
                         return 4;
                     }
-                case (int)ElemIdx.Earth:
+                case Magic.ELEM_EARTH:
                     {
                         return 1;
                     }
@@ -328,19 +327,19 @@ namespace ProjectMage.particles.particles.magic
             int steps = 1;
             switch (p.aux)
             {
-                case (int)ElemIdx.Lightning:
-                case (int)ElemIdx.Storm:
-                case (int)ElemIdx.Zelem:
+                case Magic.ELEM_LIT:
+                case Magic.ELEM_RED_LIT:
+                case Magic.ELEM_SKY_LIT:
                     {
                         steps = 5;
                         break;
                     }
-                case (int)ElemIdx.Hunger:
+                case Magic.ELEM_HUNGER:
                     {
                         steps = 3;
                         break;
                     }
-                case (int)ElemIdx.Fire:
+                case Magic.ELEM_FIRE:
                     {
                         steps = 3;
                         break;
@@ -366,12 +365,12 @@ namespace ProjectMage.particles.particles.magic
 
                 switch (p.aux)
                 {
-                    case (int)ElemIdx.Traitor:
+                    case Magic.ELEM_TRAITOR:
                         {
                             UpdateTraitor(p, frameTime, pFrame);
                             break;
                         }
-                    case (int)ElemIdx.Fire:
+                    case Magic.ELEM_FIRE:
                         {
                             // Fire dies at 0.05 seconds of life left, or on any hit or wall
                             // contact.
@@ -382,103 +381,103 @@ namespace ProjectMage.particles.particles.magic
 
                             break;
                         }
-                    case (int)ElemIdx.Blueheart:
+                    case Magic.ELEM_BLUEHEART:
                         {
                             UpdateBlueheart(p, frameTime, pFrame);
                             break;
                         }
-                    case (int)ElemIdx.Hunger:
+                    case Magic.ELEM_HUNGER:
                         {
                             UpdateHunger(p, frameTime, pFrame);
                             break;
                         }
-                    case (int)ElemIdx.Sheriff:
+                    case Magic.ELEM_SHERIFF:
                         {
                             UpdateSheriff(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Mech:
+                    case Magic.ELEM_MECH:
                         {
                             UpdateMech(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Dark:
+                    case Magic.ELEM_DARK:
                         {
                             UpdateDark(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Demon:
+                    case Magic.ELEM_DEMON:
                         {
                             UpdateDemon(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Magic:
+                    case Magic.ELEM_BOOKS:
                         {
                             UpdateBooks(p, pLoc, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Frost:
+                    case Magic.ELEM_HAZEWRAITH:
                         {
                             UpdateHaze(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Wind:
+                    case Magic.ELEM_MASKFACE:
                         {
                             UpdateMask(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Pestilence:
+                    case Magic.ELEM_DIVINE:
                         {
                             UpdateDivine(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Blood:
+                    case Magic.ELEM_FLESH:
                         {
                             UpdateFlesh(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Undead:
+                    case Magic.ELEM_UNDEAD:
                         {
                             UpdateUndead(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Mummy:
+                    case Magic.ELEM_MUMMY:
                         {
                             UpdateMummy(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Earth:
+                    case Magic.ELEM_EARTH:
                         {
                             UpdateEarth(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Lightning:
-                    case (int)ElemIdx.Storm:
-                    case (int)ElemIdx.Zelem:
+                    case Magic.ELEM_LIT:
+                    case Magic.ELEM_RED_LIT:
+                    case Magic.ELEM_SKY_LIT:
                         {
                             UpdateLightning(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Poison:
+                    case Magic.ELEM_POISON:
                         {
                             UpdatePoison(p, pLoc, frameTime, pFrame);
 
                             break;
                         }
-                    case (int)ElemIdx.Hand:
+                    case Magic.ELEM_HAG:
                         {
                             UpdateHag(p, pLoc, frameTime, pFrame);
 
@@ -524,7 +523,7 @@ namespace ProjectMage.particles.particles.magic
                     // location, mirrored when the owner faces left.
                     float fac = p.size * 0.25f;
                     Vector2 traj = new Vector2((float)Math.Cos(fac), -(float)Math.Sin(fac));
-                    if (pChar.face == (int)Direction.Left) traj.X = traj.X * -1f;
+                    if (pChar.face == 0) traj.X = traj.X * -1f;
                     traj = pChar.loc + new Vector2(0f, -60f) + traj * 170f;
                     // The bolt eases toward that point, covering 3 times the remaining gap per
                     // second.
@@ -542,7 +541,7 @@ namespace ProjectMage.particles.particles.magic
                             {
                                 if (p.frame < 1f)
                                 {
-                                    if (pChar.face == (int)Direction.Left)
+                                    if (pChar.face == 0)
                                     {
                                         p.rotation = 0;
                                     }
@@ -569,7 +568,7 @@ namespace ProjectMage.particles.particles.magic
                         }
                         else
                         {
-                            if (pChar.face == (int)Direction.Left)
+                            if (pChar.face == 0)
                             {
                                 p.rotation = 0;
                             }
@@ -786,7 +785,7 @@ namespace ProjectMage.particles.particles.magic
                             {
                                 // With no target, the bolt fires away from the owner's facing:
                                 // angle π when the owner faces right, 0 otherwise.
-                                if (owner.face == (int)Direction.Right)
+                                if (owner.face == 1)
                                 {
                                     p.rotation = (float)Math.PI;
                                 }
@@ -906,7 +905,7 @@ namespace ProjectMage.particles.particles.magic
             p.rotation = p.rotation + p.rDir * frameTime;
             if ((int)(pFrame * 30f) != (int)(p.frame * 30f))
             {
-                ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * 10f, hv.GetRandomFloat(0.9f, 1.1f), Trig.GetAngle(p.traj, new Vector2()), p.flags, (int)ElemIdx.Earth, p.owner);
+                ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * 10f, hv.GetRandomFloat(0.9f, 1.1f), Trig.GetAngle(p.traj, new Vector2()), p.flags, Magic.ELEM_EARTH, p.owner);
             }
             // Hit tests start only after the first second and only before the first bounce, so the
             // shard neither hits right at the caster nor hits twice.
@@ -932,7 +931,7 @@ namespace ProjectMage.particles.particles.magic
             {
                 if ((int)(p.frame * 15f) != (int)(pFrame * 15f))
                 {
-                    ParticleManager.AddNormalParticle(35, p.loc, new Vector2(), 0f, p.rotation, 0, (int)ElemIdx.Poison, p.owner);
+                    ParticleManager.AddNormalParticle(35, p.loc, new Vector2(), 0f, p.rotation, 0, Magic.ELEM_POISON, p.owner);
                 }
 
                 float pSpeed;
@@ -992,7 +991,7 @@ namespace ProjectMage.particles.particles.magic
                 for (int i = 0; i < 6; i++)
                 {
                     // The burst size scales with the impact speed, for example 0.375 at 750.
-                    ParticleManager.AddAdditiveParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(1000f, 1800f), p.traj.Length() * 0.0005f, p.rotation, 0, (int)ElemIdx.Hand, p.owner);
+                    ParticleManager.AddAdditiveParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(1000f, 1800f), p.traj.Length() * 0.0005f, p.rotation, 0, Magic.ELEM_HAG, p.owner);
                 }
                 p.exists = false;
             }
@@ -1074,13 +1073,13 @@ namespace ProjectMage.particles.particles.magic
             p.traj = new Vector2((float)Math.Cos(p.rotation) * 1200f * fac, (float)Math.Sin(p.rotation) * 1200f * fac);
             if ((int)(p.frame * 30f) != (int)(pFrame * 30f))
             {
-                ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(100f, 100f), p.traj.Length() * 0.0005f, p.rotation, 0, (int)ElemIdx.Undead, p.owner);
+                ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(100f, 100f), p.traj.Length() * 0.0005f, p.rotation, 0, Magic.ELEM_UNDEAD, p.owner);
             }
             if (ProjectMage.hit.HitManager.CheckHit(p) || character.CharCols.TestCol(p.loc, false))
             {
                 for (int i = 0; i < 6; i++)
                 {
-                    ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(500f, 500f), p.traj.Length() * 0.0005f, p.rotation, 0, (int)ElemIdx.Undead, p.owner);
+                    ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(500f, 500f), p.traj.Length() * 0.0005f, p.rotation, 0, Magic.ELEM_UNDEAD, p.owner);
                 }
                 p.exists = false;
             }
@@ -1109,7 +1108,7 @@ namespace ProjectMage.particles.particles.magic
             p.traj = new Vector2((float)Math.Cos(p.rotation) * 200f * fac, (float)Math.Sin(p.rotation) * 200f * fac);
             if ((int)(p.frame * 30f) != (int)(pFrame * 30f))
             {
-                ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(100f, 100f), p.traj.Length() * 0.0005f, p.rotation, 0, (int)ElemIdx.Blood, p.owner);
+                ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(100f, 100f), p.traj.Length() * 0.0005f, p.rotation, 0, Magic.ELEM_FLESH, p.owner);
             }
             if (p.size > 0) p.size = p.size - frameTime;
             // If the owner dies, the swarm is cut to half a second of life.
@@ -1132,7 +1131,7 @@ namespace ProjectMage.particles.particles.magic
             {
                 for (int i = 0; i < 6; i++)
                 {
-                    ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(500f, 500f), p.traj.Length() * 0.0005f, p.rotation, 0, (int)ElemIdx.Blood, p.owner);
+                    ParticleManager.AddNormalParticle(35, p.loc, hv.GetRandomVec2(-1, 1, -1, 1) * new Vector2(500f, 500f), p.traj.Length() * 0.0005f, p.rotation, 0, Magic.ELEM_FLESH, p.owner);
                 }
                 p.size = 0.5f;
             }
@@ -1358,12 +1357,12 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                case (int)ElemIdx.Fire:
-                case (int)ElemIdx.Poison:
+                case Magic.ELEM_FIRE:
+                case Magic.ELEM_POISON:
                     {
                         return true;
                     }
-                case (int)ElemIdx.Mummy:
+                case Magic.ELEM_MUMMY:
                     {
                         return true;
                     }
@@ -1376,12 +1375,12 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                case (int)ElemIdx.Fire:
+                case Magic.ELEM_FIRE:
                     {
                         return 0.5f;
                     }
-                case (int)ElemIdx.Poison:
-                case (int)ElemIdx.Mummy:
+                case Magic.ELEM_POISON:
+                case Magic.ELEM_MUMMY:
                     {
                         return 1f;
                     }
@@ -1422,42 +1421,42 @@ namespace ProjectMage.particles.particles.magic
 
                     switch (p.aux)
                     {
-                        case (int)ElemIdx.Hunger:
+                        case Magic.ELEM_HUNGER:
                             {
                                 wpnFac = wpnFac * 0.3f;
                                 break;
                             }
-                        case (int)ElemIdx.Magic:
+                        case Magic.ELEM_BOOKS:
                             {
                                 wpnFac = wpnFac * 0.1f;
                                 break;
                             }
-                        case (int)ElemIdx.Blood:
+                        case Magic.ELEM_FLESH:
                             {
                                 wpnFac = wpnFac * 0.2f;
                                 break;
                             }
-                        case (int)ElemIdx.Poison:
+                        case Magic.ELEM_POISON:
                             {
                                 wpnFac = wpnFac * 0.3f;
                                 break;
                             }
-                        case (int)ElemIdx.Sheriff:
+                        case Magic.ELEM_SHERIFF:
                             {
                                 wpnFac = wpnFac * 0.5f;
                                 break;
                             }
-                        case (int)ElemIdx.Blueheart:
+                        case Magic.ELEM_BLUEHEART:
                             {
                                 wpnFac = wpnFac * 0.3f;
                                 break;
                             }
-                        case (int)ElemIdx.Lightning:
+                        case Magic.ELEM_LIT:
                             {
                                 wpnFac = wpnFac * 0.2f;
                                 break;
                             }
-                        case (int)ElemIdx.Storm:
+                        case Magic.ELEM_RED_LIT:
                             {
                                 wpnFac = wpnFac * 0.2f;
                                 break;
@@ -1475,81 +1474,81 @@ namespace ProjectMage.particles.particles.magic
                     float mPower = GetMonsterAttackPower(pChar, mDef);
                     switch (p.aux)
                     {
-                        case (int)ElemIdx.Fire:
+                        case Magic.ELEM_FIRE:
                             {
-                                hVals[(int)Damage.Fire] = mPower * 1.5f;
+                                hVals[HitManager.HVAL_FIRE] = mPower * 1.5f;
                                 break;
                             }
-                        case (int)ElemIdx.Blood:
+                        case Magic.ELEM_FLESH:
                             {
-                                hVals[(int)Damage.Pierce] = mPower * 0.25f;
-                                hVals[(int)Damage.Blunt] = mPower * 0.25f;
+                                hVals[HitManager.HVAL_COLD] = mPower * 0.25f;
+                                hVals[HitManager.HVAL_PHYS] = mPower * 0.25f;
                                 break;
                             }
-                        case (int)ElemIdx.Undead:
+                        case Magic.ELEM_UNDEAD:
                             {
-                                hVals[(int)Damage.Magic] = mPower * 0.5f;
-                                hVals[(int)Damage.Blunt] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_DARK] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_PHYS] = mPower * 0.5f;
                                 break;
                             }
-                        case (int)ElemIdx.Magic:
+                        case Magic.ELEM_BOOKS:
                             {
-                                hVals[(int)Damage.Magic] = mPower * 0.5f;
-                                hVals[(int)Damage.Electric] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_DARK] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_LIGHT] = mPower * 0.5f;
                                 break;
                             }
-                        case (int)ElemIdx.Mummy:
+                        case Magic.ELEM_MUMMY:
                             {
-                                hVals[(int)Damage.Magic] = mPower * 0.65f;
+                                hVals[HitManager.HVAL_DARK] = mPower * 0.65f;
                                 break;
                             }
-                        case (int)ElemIdx.Traitor:
+                        case Magic.ELEM_TRAITOR:
                             {
-                                hVals[(int)Damage.Magic] = mPower * 0.75f;
+                                hVals[HitManager.HVAL_DARK] = mPower * 0.75f;
                                 break;
                             }
-                        case (int)ElemIdx.Hand:
+                        case Magic.ELEM_HAG:
                             {
-                                hVals[(int)Damage.Magic] = mPower * 0.5f;
-                                hVals[(int)Damage.Poison] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_DARK] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_POISON] = mPower * 0.5f;
                                 break;
                             }
-                        case (int)ElemIdx.Dark:
+                        case Magic.ELEM_DARK:
                             {
-                                hVals[(int)Damage.Magic] = mPower;
+                                hVals[HitManager.HVAL_DARK] = mPower;
                                 break;
                             }
-                        case (int)ElemIdx.Poison:
+                        case Magic.ELEM_POISON:
                             {
-                                hVals[(int)Damage.Poison] = mPower;
+                                hVals[HitManager.HVAL_POISON] = mPower;
                                 break;
                             }
-                        case (int)ElemIdx.Lightning:
+                        case Magic.ELEM_LIT:
                             {
-                                hVals[(int)Damage.Electric] = mPower * 0.5f;
-                                hVals[(int)Damage.Fire] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_LIGHT] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_FIRE] = mPower * 0.5f;
                                 break;
                             }
-                        case (int)ElemIdx.Zelem:
+                        case Magic.ELEM_SKY_LIT:
                             {
-                                hVals[(int)Damage.Pierce] = mPower * 0.5f;
-                                hVals[(int)Damage.Electric] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_COLD] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_LIGHT] = mPower * 0.5f;
                                 break;
                             }
-                        case (int)ElemIdx.Pestilence:
+                        case Magic.ELEM_DIVINE:
                             {
-                                hVals[(int)Damage.Electric] = mPower * 0.35f;
+                                hVals[HitManager.HVAL_LIGHT] = mPower * 0.35f;
                                 break;
                             }
-                        case (int)ElemIdx.Mech:
+                        case Magic.ELEM_MECH:
                             {
-                                hVals[(int)Damage.Blunt] = mPower * 0.5f;
-                                hVals[(int)Damage.Poison] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_PHYS] = mPower * 0.5f;
+                                hVals[HitManager.HVAL_POISON] = mPower * 0.5f;
                                 break;
                             }
                         default:
                             {
-                                hVals[(int)Damage.Blunt] = mPower;
+                                hVals[HitManager.HVAL_PHYS] = mPower;
                                 break;
                             }
                     }
@@ -1561,7 +1560,7 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                case (int)ElemIdx.Blood:
+                case Magic.ELEM_FLESH:
                     {
                         if (block > 0)
                         {
@@ -1575,7 +1574,7 @@ namespace ProjectMage.particles.particles.magic
                         }
                         break;
                     }
-                case (int)ElemIdx.Hunger:
+                case Magic.ELEM_HUNGER:
                     {
                         if (block > 0)
                         {
@@ -1614,7 +1613,7 @@ namespace ProjectMage.particles.particles.magic
             float lightAdj = 0;
             switch (p.aux)
             {
-                case (int)ElemIdx.Traitor:
+                case Magic.ELEM_TRAITOR:
                     {
                         idx = 0;
                         vAdj = 0.1f;
@@ -1624,7 +1623,7 @@ namespace ProjectMage.particles.particles.magic
                         pFrame = p.frame * 10f;
                         break;
                     }
-                case (int)ElemIdx.Fire:
+                case Magic.ELEM_FIRE:
                     {
                         idx = 0;
                         rAdj = 1f;
@@ -1635,7 +1634,7 @@ namespace ProjectMage.particles.particles.magic
                         pFrame = p.frame * 20f;
                         break;
                     }
-                case (int)ElemIdx.Blueheart:
+                case Magic.ELEM_BLUEHEART:
                     {
                         rAdj = 0.4f;
                         gAdj = 0.4f;
@@ -1663,7 +1662,7 @@ namespace ProjectMage.particles.particles.magic
                             return;
                         }
                     }
-                case (int)ElemIdx.Hunger:
+                case Magic.ELEM_HUNGER:
                     {
                         uAdj = 0.6f;
                         vAdj = 0.6f;
@@ -1709,7 +1708,7 @@ namespace ProjectMage.particles.particles.magic
                             return;
                         }
                     }
-                case (int)ElemIdx.Sheriff:
+                case Magic.ELEM_SHERIFF:
                     {
                         idx = 193;
                         rAdj = 0.8f;
@@ -1719,7 +1718,7 @@ namespace ProjectMage.particles.particles.magic
                         vAdj = 0.5f;
                         break;
                     }
-                case (int)ElemIdx.Mech:
+                case Magic.ELEM_MECH:
                     {
                         rAdj = 0.5f;
                         gAdj = 1f;
@@ -1735,7 +1734,7 @@ namespace ProjectMage.particles.particles.magic
                         uAdj = uAdj * 0.5f;
                         break;
                     }
-                case (int)ElemIdx.Dark:
+                case Magic.ELEM_DARK:
                     {
                         idx = 0;
                         pFrame = p.frame * 10f;
@@ -1753,12 +1752,12 @@ namespace ProjectMage.particles.particles.magic
                         bAdj = 1;
                         break;
                     }
-                case (int)ElemIdx.Demon:
+                case Magic.ELEM_DEMON:
                     {
                         DrawDemonRunes(p, sLoc, uAdj, vAdj, sDepth, rot);
                         return;
                     }
-                case (int)ElemIdx.Magic:
+                case Magic.ELEM_BOOKS:
                     {
                         if (p.frame > 1f)
                         {
@@ -1773,17 +1772,17 @@ namespace ProjectMage.particles.particles.magic
                         idx = 154 + p.flags % 18;
                         break;
                     }
-                case (int)ElemIdx.Frost:
+                case Magic.ELEM_HAZEWRAITH:
                     {
                         ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)ScrollManager.Depth.Midwall), 0, ScrollManager.cannedDepth[(int)ScrollManager.Depth.Midwall] * new Vector2(1, 0.5f) * 0.5f, p.rotation + (float)Math.PI, 1, 1, 0, p.frame * 10, 0.65005004f);
                         return;
                     }
-                case (int)ElemIdx.Wind:
+                case Magic.ELEM_MASKFACE:
                     {
                         ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc, (int)ScrollManager.Depth.Midwall), 0, ScrollManager.cannedDepth[(int)ScrollManager.Depth.Midwall] * new Vector2(1, 0.5f) * 0.5f, p.rotation + (float)Math.PI, 1, 1, 0, p.frame * 10, 0.65005004f);
                         return;
                     }
-                case (int)ElemIdx.Pestilence:
+                case Magic.ELEM_DIVINE:
                     {
                         rot = 0;
                         idx = 133;
@@ -1802,7 +1801,7 @@ namespace ProjectMage.particles.particles.magic
                         ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(sLoc, idx, sDepth * new Vector2(uAdj, vAdj), rot + (float)Math.PI / 2, rAdj, gAdj, bAdj, pFrame, 0.65005004f);
                         break;
                     }
-                case (int)ElemIdx.Blood:
+                case Magic.ELEM_FLESH:
                     {
                         pFrame = 1;
                         if (p.frame > 14.5f)
@@ -1823,7 +1822,7 @@ namespace ProjectMage.particles.particles.magic
                         }
                         return;
                     }
-                case (int)ElemIdx.Undead:
+                case Magic.ELEM_UNDEAD:
                     {
                         // Cycles sprites 103, 104, 105, 105 at 20 frames per second. Frame 3
                         // repeats 2 to hold the last pose.
@@ -1852,7 +1851,7 @@ namespace ProjectMage.particles.particles.magic
                         }
                         break;
                     }
-                case (int)ElemIdx.Hand:
+                case Magic.ELEM_HAG:
                     {
                         int skIdx = (int)(p.frame * 20f) % 4;
                         if (skIdx == 3) skIdx = 2;
@@ -1877,7 +1876,7 @@ namespace ProjectMage.particles.particles.magic
                         }
                         break;
                     }
-                case (int)ElemIdx.Mummy:
+                case Magic.ELEM_MUMMY:
                     {
                         pFrame = 1;
                         if (p.frame > 3.9f)
@@ -1895,7 +1894,7 @@ namespace ProjectMage.particles.particles.magic
                         }
                         return;
                     }
-                case (int)ElemIdx.Earth:
+                case Magic.ELEM_EARTH:
                     {
                         idx = 67;
                         sDepth = 0.5f;
@@ -1906,14 +1905,14 @@ namespace ProjectMage.particles.particles.magic
                         }
                         break;
                     }
-                case (int)ElemIdx.Lightning:
-                case (int)ElemIdx.Storm:
-                case (int)ElemIdx.Zelem:
+                case Magic.ELEM_LIT:
+                case Magic.ELEM_RED_LIT:
+                case Magic.ELEM_SKY_LIT:
                     {
                         // Lightning has no sprite of its own. Only its trail particles are seen.
                         return;
                     }
-                case (int)ElemIdx.Poison:
+                case Magic.ELEM_POISON:
                     {
                         rAdj = 0f;
                         bAdj = 0.1f;
@@ -1939,7 +1938,7 @@ namespace ProjectMage.particles.particles.magic
             // Mummy projectiles are always removed when their owner dies. Other elements use the
             // base rule.
             int r = p.aux;
-            if (r == (int)ElemIdx.Mummy)
+            if (r == Magic.ELEM_MUMMY)
             {
                 return true;
             }
@@ -1950,45 +1949,45 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                case (int)ElemIdx.Blood:
+                case Magic.ELEM_FLESH:
                     {
                         return 2f;
                     }
-                case (int)ElemIdx.Mech:
-                case (int)ElemIdx.Dark:
-                case (int)ElemIdx.Sheriff:
-                case (int)ElemIdx.Hunger:
-                case (int)ElemIdx.Blueheart:
+                case Magic.ELEM_MECH:
+                case Magic.ELEM_DARK:
+                case Magic.ELEM_SHERIFF:
+                case Magic.ELEM_HUNGER:
+                case Magic.ELEM_BLUEHEART:
                     {
                         return 8f;
                     }
-                case (int)ElemIdx.Magic:
+                case Magic.ELEM_BOOKS:
                     {
                         return 7f;
                     }
-                case (int)ElemIdx.Fire:
+                case Magic.ELEM_FIRE:
                     {
                         return 18f;
                     }
-                case (int)ElemIdx.Earth:
+                case Magic.ELEM_EARTH:
                     {
                         return 14f;
                     }
-                case (int)ElemIdx.Hand:
+                case Magic.ELEM_HAG:
                     {
                         return 11f;
                     }
-                case (int)ElemIdx.Lightning:
-                case (int)ElemIdx.Storm:
-                case (int)ElemIdx.Zelem:
+                case Magic.ELEM_LIT:
+                case Magic.ELEM_RED_LIT:
+                case Magic.ELEM_SKY_LIT:
                     {
                         return 12f;
                     }
-                case (int)ElemIdx.Frost:
+                case Magic.ELEM_HAZEWRAITH:
                     {
                         return 18f;
                     }
-                case (int)ElemIdx.Wind:
+                case Magic.ELEM_MASKFACE:
                     {
                         return 18f;
                     }

@@ -2,7 +2,6 @@ using System;
 using Common;
 using ProjectMage.character;
 using ProjectMage.hit;
-using ProjectMage.particles.particleparts;
 using ProjectMage.player;
 using ProjectMage.sfx;
 using ProjectMage.texturesheet;
@@ -310,7 +309,7 @@ namespace ProjectMage.particles.particles.magic
                 case seeker_type_hurt:
                     // These variants hand off on their first update: one particle is spawned with
                     // this seeker's state and the seeker removes itself.
-                    ParticleManager.AddNormalParticle((int)ParticleDefinitions.BIG_FIRE,
+                    ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_SEEKER,
                         p.loc, p.traj, 0f, p.rotation, 0, p.aux, p.owner);
                     p.exists = false;
                     break;
@@ -324,7 +323,7 @@ namespace ProjectMage.particles.particles.magic
                         Vector2 locTraj = new Vector2();
 
                         int part = ParticleManager.AddAdditiveParticle(
-                            (int)ParticleDefinitions.BIG_FIRE,
+                            ParticleCatalog.MAGIC_SEEKER,
                             p.loc + hv.GetRandomVec2(-500, 500, -300, 300),
                             locTraj, 0f, 0f, p.flags, p.aux, p.owner);
                     }
@@ -335,7 +334,7 @@ namespace ProjectMage.particles.particles.magic
                     for(int i = 0; i < 5; i++)
                     {
                         ParticleManager.AddAdditiveParticle(
-                        (int)ParticleDefinitions.BIG_FIRE,
+                        ParticleCatalog.MAGIC_SEEKER,
                         p.loc,
                         p.traj, 0f, p.rotation + ((float)i - 2f) * 0.5f,
                         0, p.aux, p.owner);
@@ -360,7 +359,7 @@ namespace ProjectMage.particles.particles.magic
                 {
                     Sound.PlaySnd(Sound.sfxIdx, "chaosblast", p.loc);
                     ParticleManager.AddAdditiveParticle(
-                        (int)ParticleDefinitions.BIG_FIRE,
+                        ParticleCatalog.MAGIC_SEEKER,
                         p.loc, p.traj, 1f, p.rotation + hv.GetRandomFloat(-1f, 1f), p.flags, p.aux, p.owner);
                 }
             }
@@ -390,14 +389,14 @@ namespace ProjectMage.particles.particles.magic
                         loc.Y = CharCols.GetGround(loc);
 
                         int part = ParticleManager.AddNormalParticle(
-                            (int)ParticleDefinitions.FORCE_BUILD,
+                            ParticleCatalog.MAGIC_BOMB,
                             loc,
                             new Vector2(), 1, 0, p.flags, p.aux, p.owner);
                         Sound.PlaySnd(Sound.sfxIdx, "forcebuild", loc);
 
                         if (part > -1)
                         {
-                            ParticleManager.particleList[(int)ParticleType.NORMAL].particle[part].AdoptHVals(p);
+                            ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[part].AdoptHVals(p);
                         }
                     }
                 }
@@ -432,7 +431,7 @@ namespace ProjectMage.particles.particles.magic
             if ((int)((pFrame * 10)) != (int)((p.frame * 10)))
             {
                 int part = ParticleManager.AddAdditiveParticle(
-                    (int)ParticleDefinitions.BIG_FIRE,
+                    ParticleCatalog.MAGIC_SEEKER,
                     p.loc, p.traj, 0, p.rotation, 0, p.aux, p.owner);
             }
         }
@@ -444,7 +443,7 @@ namespace ProjectMage.particles.particles.magic
             if ((int)((pFrame * 30)) != (int)((p.frame * 30)))
             {
                 int part = ParticleManager.AddAdditiveParticle(
-                    (int)ParticleDefinitions.BIG_FIRE_S,
+                    ParticleCatalog.MAGIC_SEEKER_TRAIL,
                     p.loc + hv.GetRandomVec2(-1, 1, -1, 1) * 10,
                     hv.GetRandomVec2(-1, 1, -1, 1) * 100, hv.GetRandomFloat(0.5f, 1),
                     hv.GetRandomFloat(0, (float)Math.PI * 2f), 
@@ -465,7 +464,7 @@ namespace ProjectMage.particles.particles.magic
                 {
                     p.rotation = hv.GetRandomFloat(0, (float)Math.PI * 2f);
                     ParticleManager.AddAdditiveParticle(
-                        (int)ParticleDefinitions.BIG_FIRE_S,
+                        ParticleCatalog.MAGIC_SEEKER_TRAIL,
                         p.loc,
                         new Vector2((float)Math.Cos(p.rotation), (float)Math.Sin(p.rotation)) * hv.GetRandomFloat(2200, 4000),
                         hv.GetRandomFloat(2, 2.5f),
@@ -478,7 +477,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         p.rotation = hv.GetRandomFloat(0, (float)Math.PI * 2f);
                         ParticleManager.AddBackAdditiveParticle(
-                            (int)ParticleDefinitions.BIG_SMOKE,
+                            ParticleCatalog.SMOKE,
                             p.loc,
                         new Vector2((float)Math.Cos(p.rotation), (float)Math.Sin(p.rotation)) * hv.GetRandomFloat(0, 900),
                         hv.GetRandomFloat(2, 2.5f),
@@ -491,7 +490,7 @@ namespace ProjectMage.particles.particles.magic
                     // random angles of the sparks above.
                     p.rotation = (float)i / 32f * ((float)Math.PI * 2f);
                     ParticleManager.AddAdditiveParticle(
-                        (int)ParticleDefinitions.BIG_FIRE,
+                        ParticleCatalog.MAGIC_SEEKER,
                         p.loc,
                         new Vector2((float)Math.Cos(p.rotation), (float)Math.Sin(p.rotation)) * 900,
                         hv.GetRandomFloat(2, 2.5f),
@@ -514,14 +513,14 @@ namespace ProjectMage.particles.particles.magic
                 if ((int)((pFrame * 30)) != (int)((p.frame * 30)) && p.face > 0)
                 {
                     int part = ParticleManager.AddAdditiveParticle(
-                        (int)ParticleDefinitions.BIG_FIRE,
+                        ParticleCatalog.MAGIC_SEEKER,
                         p.loc,
                         new Vector2(),
                         p.face, c.face == 1 ? (float)Math.PI : 0f, p.flags, p.aux, p.owner);
                     p.face--;
                     if (part > -1)
                     {
-                        ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[part].AdoptHVals(p);
+                        ParticleManager.particleList[ParticleManager.FORE_ADD].particle[part].AdoptHVals(p);
                     }
                 }
             }
@@ -548,13 +547,13 @@ namespace ProjectMage.particles.particles.magic
                     rotation = -(rotation) + (float)Math.PI;
                 }
                 int part = ParticleManager.AddNormalParticle(
-                    (int)ParticleDefinitions.BIG_FIRE,
+                    ParticleCatalog.MAGIC_SEEKER,
                     p.loc + hv.GetRandomVec2(-10, 10, -100, 0),
                     new Vector2(), 0, rotation, p.flags, p.aux, p.owner);
                 if (part > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.NORMAL].particle[part].face = p.face;
-                    ParticleManager.particleList[(int)ParticleType.NORMAL].particle[part].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[part].face = p.face;
+                    ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[part].AdoptHVals(p);
                 }
             }
             // The hunger effect ends at 0.7 even though its frame started at 1, so only 0.3 of
@@ -567,11 +566,11 @@ namespace ProjectMage.particles.particles.magic
         private void UpdateLightning(Particle p, float frameTime, float pFrame)
         {
             int part = ParticleManager.AddAdditiveParticle(
-                (int)ParticleDefinitions.BIG_FIRE,
+                ParticleCatalog.MAGIC_SEEKER,
                 p.loc,p.traj,0, p.rotation,0, p.aux, p.owner);
             if (part > -1)
             {
-                ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[part].AdoptHVals(p);
+                ParticleManager.particleList[ParticleManager.FORE_ADD].particle[part].AdoptHVals(p);
             }
             p.exists = false;
 
@@ -632,11 +631,11 @@ namespace ProjectMage.particles.particles.magic
                 }
 
                 int partIdx = ParticleManager.AddAdditiveParticle(
-                   (int)ParticleDefinitions.BIG_FIRE, loc, new Vector2(),
+                   ParticleCatalog.MAGIC_SEEKER, loc, new Vector2(),
                    0, (float)(Math.PI / 2f) + hv.GetRandomFloat(-0.1f, 0.1f), p.flags, p.aux, p.owner);
                 if (partIdx > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[partIdx].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[partIdx].AdoptHVals(p);
                 }
             }
 
@@ -648,12 +647,12 @@ namespace ProjectMage.particles.particles.magic
             if (p.frame > 1f && (int)((pFrame * 20)) != (int)((p.frame * 20)) && p.owner > -1)
             {
                 int part = ParticleManager.AddAdditiveParticle(
-                    (int)ParticleDefinitions.BIG_FIRE, p.loc + hv.GetRandomVec2(-1, 1, -1, 1) * 150,
+                    ParticleCatalog.MAGIC_SEEKER, p.loc + hv.GetRandomVec2(-1, 1, -1, 1) * 150,
                     new Vector2(), p.frame + 0.5f,
                         (CharMgr.character[p.owner].face > 0) ? 0 : (float)Math.PI, p.face, p.aux, p.owner);
                 if (part > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[part].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[part].AdoptHVals(p);
                 }
             }
         }
@@ -661,12 +660,12 @@ namespace ProjectMage.particles.particles.magic
         {
             int part = -1;
             part = ParticleManager.AddRefractParticle(                    
-                    (int)ParticleDefinitions.TEAR,p.loc,new Vector2(),0.5f,0,p.flags,p.aux,p.owner);
+                    ParticleCatalog.MAGIC_BOMB,p.loc,new Vector2(),0.5f,0,p.flags,p.aux,p.owner);
             if (part > -1)
             {
                 // Size is set after spawning, overriding the 0.5 passed to AddRefractParticle.
-                ParticleManager.particleList[(int)ParticleType.REFRACT].particle[part].size = 0.75f;
-                ParticleManager.particleList[(int)ParticleType.REFRACT].particle[part].AdoptHVals(p);
+                ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[part].size = 0.75f;
+                ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[part].AdoptHVals(p);
             }
             p.exists = false;
         }
@@ -685,11 +684,11 @@ namespace ProjectMage.particles.particles.magic
                 if ((int)(pFrame * 15) != (int)(p.frame * 15))
                 {
                     int partIdx = ParticleManager.AddAdditiveParticle(
-                        (int)ParticleDefinitions.BIG_FIRE, p.loc, new Vector2(),
+                        ParticleCatalog.MAGIC_SEEKER, p.loc, new Vector2(),
                         3f - p.frame, 0f, p.face, p.aux, p.owner);
                     if (partIdx > -1)
                     {
-                        ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[partIdx].AdoptHVals(p);
+                        ParticleManager.particleList[ParticleManager.FORE_ADD].particle[partIdx].AdoptHVals(p);
                     }
                 }
 
@@ -700,10 +699,10 @@ namespace ProjectMage.particles.particles.magic
             if ((int)((pFrame * 5)) != (int)((p.frame * 5)))
             {
                 int part = ParticleManager.AddAdditiveParticle(
-                    (int)ParticleDefinitions.BIG_FIRE, p.loc, p.traj, 0, p.rotation, 0, p.aux, p.owner);
+                    ParticleCatalog.MAGIC_SEEKER, p.loc, p.traj, 0, p.rotation, 0, p.aux, p.owner);
                 if (part > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[part].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[part].AdoptHVals(p);
                 }
             }
         }
@@ -712,12 +711,12 @@ namespace ProjectMage.particles.particles.magic
             for (int i = 0; i < 3; i++)
             {
                 int part = ParticleManager.AddRefractParticle(
-                    (int)ParticleDefinitions.BIG_FIRE, p.loc,
+                    ParticleCatalog.MAGIC_SEEKER, p.loc,
                     hv.GetRandomVec2(-170, 170, 500, 600),
                     0f, 0f, p.flags, p.aux, p.owner);
                 if (part > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.REFRACT].particle[part].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[part].AdoptHVals(p);
                 }
             }
             p.exists = false;
@@ -727,12 +726,12 @@ namespace ProjectMage.particles.particles.magic
             for (int i = 0; i < 2; i++)
             {
                 int part = ParticleManager.AddAdditiveParticle(
-                    (int)ParticleDefinitions.BIG_FIRE, p.loc,
+                    ParticleCatalog.MAGIC_SEEKER, p.loc,
                     hv.GetRandomVec2(-170, 170, 500, 600),
                     0f, 0f, p.flags, p.aux, p.owner);
                 if (part > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[part].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[part].AdoptHVals(p);
                 }
             }
             p.exists = false;
@@ -743,12 +742,12 @@ namespace ProjectMage.particles.particles.magic
             if (p.frame > 1f && (int)((pFrame * 10)) != (int)((p.frame * 10)) && p.owner > -1)
             {
                 int part = ParticleManager.AddAdditiveParticle(
-                    (int)ParticleDefinitions.BIG_FIRE, p.loc + hv.GetRandomVec2(-2, 2, -1, 1) * 50,
+                    ParticleCatalog.MAGIC_SEEKER, p.loc + hv.GetRandomVec2(-2, 2, -1, 1) * 50,
                     new Vector2(), p.frame + 0.5f,
                         CharMgr.character[p.owner].face > 0 ? 0 : (float)Math.PI,p.face, p.aux, p.owner);
                 if (part > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.ADDITIVE].particle[part].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_ADD].particle[part].AdoptHVals(p);
                 }
             }
         }
@@ -766,10 +765,10 @@ namespace ProjectMage.particles.particles.magic
                 Sound.PlaySnd(Sound.sfxIdx, "shinebase", p.loc);
 
                 int part = ParticleManager.AddRefractParticle(
-                    (int)ParticleDefinitions.BIG_FIRE, p.loc, new Vector2(), 0f, 0f, p.ID, p.aux, p.owner);
+                    ParticleCatalog.MAGIC_SEEKER, p.loc, new Vector2(), 0f, 0f, p.ID, p.aux, p.owner);
                 if (part > -1)
                 {
-                    ParticleManager.particleList[(int)ParticleType.REFRACT].particle[part].AdoptHVals(p);
+                    ParticleManager.particleList[ParticleManager.FORE_REFRACT].particle[part].AdoptHVals(p);
                 }
             }
         }
@@ -783,9 +782,9 @@ namespace ProjectMage.particles.particles.magic
             switch (elem)
             {
                 case seeker_type_firestorm:
-                    return (int)ParticleType.ADDITIVE;
+                    return ParticleManager.FORE_ADD;
                 case seeker_type_dark:
-                    return (int)ParticleType.REFRACT;
+                    return ParticleManager.FORE_REFRACT;
             }
 
             return base.GetList(elem);
@@ -942,7 +941,7 @@ namespace ProjectMage.particles.particles.magic
         {
             Vector2 screenLoc = ScrollManager.GetScreenLoc(p.loc);
 
-            float depth = ScrollManager.cannedDepth[(int)CharDef.DepthIndex.P_GROUND];
+            float depth = ScrollManager.cannedDepth[0];
             switch (p.aux)
             {
                 case seeker_type_firestorm:

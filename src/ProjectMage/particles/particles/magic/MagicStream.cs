@@ -39,46 +39,46 @@ namespace ProjectMage.particles.particles.magic
 
             switch (p.aux)
             {                
-                case (int)Element.Ice:
+                case Magic.ELEM_ICE:
                     // Ice picks one of four flat beam sprites and starts ungrounded, so the first
                     // floor contact can spawn a splash wave.
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamIceFlat1, (int)SpriteFlags.BeamIceFlat4);
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_SNOW_1, Sprites.SPRITE_SNOW_4);
                     p.frame = 1f;
                     p.grounded = false;
                     break;
-                case (int)Element.Fire:
-                case (int)Element.MagicStream:
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamFire1, (int)SpriteFlags.BeamFire4);
+                case Magic.ELEM_FIRE:
+                case Magic.ELEM_RED_FIRE:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_FLAME_1, Sprites.SPRITE_FLAME_4);
                     // Most elements live for half a second. Since frame counts down from this,
                     // Draw's (0.5 - frame) height term starts at zero and grows over the life.
                     p.frame = 0.5f;
                     break;
-                case (int)Element.Occult:
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamFire1, (int)SpriteFlags.BeamFire4);
+                case Magic.ELEM_DARK:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_FLAME_1, Sprites.SPRITE_FLAME_4);
                     p.frame = 0.5f;
                     break;
-                case (int)Element.Moonlight:
+                case Magic.ELEM_DRAGON:
                     // Moonlight scatters the direction by up to 100 on each axis before the 1.5x
                     // speed-up, so the jitter is scaled as well.
                     p.traj += hv.GetRandomVec2(-100f, 100f, -100f, 100f);
                     p.traj *= 1.5f;
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamFire1, (int)SpriteFlags.BeamFire4);
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_FLAME_1, Sprites.SPRITE_FLAME_4);
                     p.frame = 0.5f;
                     break;
-                case (int)Element.Storm:
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamFire1, (int)SpriteFlags.BeamFire4);
+                case Magic.ELEM_SKY_LIT:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_FLAME_1, Sprites.SPRITE_FLAME_4);
                     p.frame = 0.5f;
                     break;
-                case (int)Element.Air:
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamAir1, (int)SpriteFlags.BeamAir3);
+                case Magic.ELEM_AIR:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_AIR_SLASH_1, Sprites.SPRITE_AIR_SLASH_DIAG_1);
                     p.frame = 0.5f;
                     break;
-                case (int)Element.Earth:
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamEarth1, (int)SpriteFlags.BeamEarth8);
+                case Magic.ELEM_EARTH:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_ROCK_BITS_1, Sprites.SPRITE_SPLINTER_SPIKE_3);
                     p.frame = 0.5f;
                     break;
-                case (int)Element.Light:
-                    p.flags = hv.GetRandomIntIncl((int)SpriteFlags.BeamLight1, (int)SpriteFlags.BeamLight3);
+                case Magic.ELEM_LIGHT:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_SPARK_1, Sprites.SPRITE_SPARK_3);
                     p.frame = 0.5f;
                     p.traj *= 1.5f;
                     // Size tracks speed, e.g. a trajectory of length 2000 after the 1.5x boost
@@ -87,12 +87,12 @@ namespace ProjectMage.particles.particles.magic
                     p.size = p.traj.Length() * 0.01f;
 
                     // push beam forward if you're jumping
-                    if ( owner > -1 && CharMgr.character[owner].state == (int)CharacterState.Jumping ) // jumping
+                    if ( owner > -1 && CharMgr.character[owner].state == 2 ) // jumping
                         p.traj += CharMgr.character[owner].hoverTraj;
                     break;
                 // Magia wave keeps no sprite of its own; Update removes it on its first tick after
                 // spawning tails.
-                case (int)Element.MagiaWave: // magia wave
+                case Magic.ELEM_NONE: // magia wave
                     p.frame = 1f;
                     break;
                 default:
@@ -112,9 +112,9 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                    case (int)Element.Fire:
-                    case (int)Element.Earth:
-                    case (int)Element.Air:
+                    case Magic.ELEM_FIRE:
+                    case Magic.ELEM_EARTH:
+                    case Magic.ELEM_AIR:
                     return true;
 
                 default:
@@ -129,7 +129,7 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                case (int)Element.Earth:
+                case Magic.ELEM_EARTH:
                     return 10f;
                 default:
                     return base.GetDebuffBuild(p);
@@ -142,13 +142,13 @@ namespace ProjectMage.particles.particles.magic
             switch (p.aux)
             {
                 
-                case (int)Element.Fire:
+                case Magic.ELEM_FIRE:
                     return 0.5f;
 
-                case (int)Element.Air:
+                case Magic.ELEM_AIR:
                     return 0.75f;
 
-                case (int)Element.Earth:
+                case Magic.ELEM_EARTH:
                     return 1f;
 
                 default:
@@ -181,7 +181,7 @@ namespace ProjectMage.particles.particles.magic
                 p.loc.Y = oldLoc.Y;
                 // The Y position is restored before each element reacts, so no element ends up
                 // inside the wall.
-                if (p.aux == (int)Element.Light )
+                if (p.aux == Magic.ELEM_LIGHT )
                 {
                     // light beam penetrates walls, but turns left or right
                     if (p.traj.X > 0)
@@ -190,14 +190,14 @@ namespace ProjectMage.particles.particles.magic
                         p.traj.X -= p.traj.Y * 0.2f;
                     p.traj.Y = 0;
                 }
-                else if (p.aux == (int)Element.Ice)
+                else if (p.aux == Magic.ELEM_ICE)
                 {
                     // The grounded flag makes the splash try only once; later floor contacts just
                     // zero Y.
                     if (!p.grounded)
                     {
                         if (hv.CoinToss(0.5f))
-                        ParticleManager.AddBackAdditiveParticle((int)Particles1.Wave, p.loc, new Vector2(),
+                        ParticleManager.AddBackAdditiveParticle(ParticleCatalog.MAGIC_FLASH, p.loc, new Vector2(),
                             0, 0, p.flags, p.aux, p.owner);
                         p.grounded = true;
                     }
@@ -218,18 +218,18 @@ namespace ProjectMage.particles.particles.magic
             {
                 switch (p.aux)
                 {
-                    case (int)Element.MagiaWave: // magia wave
+                    case Magic.ELEM_NONE: // magia wave
 
                         // This counts the owner's live MagiaTail particles in the magia-wave list
                         // and pulls each toward a point 200 units above this wave.
                         int numDoubleCast = 0;
                         int j;
                         Particle particle;
-                        for (j = 0; j < ParticleManager.particleList[(int)ParticleClass.magiaWave].totalParticles; j++)
+                        for (j = 0; j < ParticleManager.particleList[ParticleManager.FORE_NORMAL].totalParticles; j++)
                         {
-                            particle = ParticleManager.particleList[(int)ParticleClass.magiaWave].particle[j];
+                            particle = ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[j];
                             if (particle.exists && particle.owner == p.owner &&
-                                particle.type == (int)Particles1.MagiaTail)
+                                particle.type == ParticleCatalog.MAGIC_BIT)
                             {
                                 numDoubleCast++;
 
@@ -241,14 +241,14 @@ namespace ProjectMage.particles.particles.magic
                         // This caps each owner at 8 tails. The count is taken before spawning, so
                         // a spawn can raise it to 8 but not past it.
                         if (numDoubleCast < 8)
-                            ParticleManager.AddNormalParticle((int)Particles1.MagiaTail, p.loc + 
+                            ParticleManager.AddNormalParticle(ParticleCatalog.MAGIC_BIT, p.loc + 
                                 hv.GetRandomVec2(-300, 300, -300, 300),
                              new Vector2(), 0, 0, p.flags, p.aux, p.owner);
                             
                         // The wave exists only for this single tick.
                         p.exists = false;
                         break;
-                    case (int)Element.Light:
+                    case Magic.ELEM_LIGHT:
 
                         // The last 0.1 seconds of life deal no hits and only fade out.
                         if (p.frame > 0.1f)
@@ -262,7 +262,7 @@ namespace ProjectMage.particles.particles.magic
                         {
                             if (hv.CoinToss(0.1f))
                             {
-                                ParticleManager.AddBackAdditiveParticle((int)Particles1.LightBit, p.loc, p.traj * 0.6f,
+                                ParticleManager.AddBackAdditiveParticle(ParticleCatalog.MAGIC_BIT, p.loc, p.traj * 0.6f,
                                     p.size, p.rotation, p.flags, p.aux, p.owner);
                             }
 
@@ -270,7 +270,7 @@ namespace ProjectMage.particles.particles.magic
                             if ( p.frame > 0.2f && p.frame < 0.3f )
                             {
                                 if  (hv.CoinToss(0.2f) )
-                                    ParticleManager.AddBackAdditiveParticle((int)Particles1.SmallStar, p.loc, p.traj * 0.6f, p.size, p.rotation, p.flags, p.aux, p.owner);
+                                    ParticleManager.AddBackAdditiveParticle(ParticleCatalog.MAGIC_FLASH, p.loc, p.traj * 0.6f, p.size, p.rotation, p.flags, p.aux, p.owner);
                             }
 
                             // Averaging with the original's trajectory each tick halves the gap,
@@ -286,7 +286,7 @@ namespace ProjectMage.particles.particles.magic
                             }
                         }
                         break;
-                    case (int)Element.Ice:
+                    case Magic.ELEM_ICE:
 
                         if (p.frame > 0.1f)
                         {
@@ -301,7 +301,7 @@ namespace ProjectMage.particles.particles.magic
                             
                             if (hv.CoinToss(0.1f))
                             {
-                                ParticleManager.AddBackAdditiveParticle((int)Particles1.SmallStar, p.loc, p.traj * 0.6f,
+                                ParticleManager.AddBackAdditiveParticle(ParticleCatalog.MAGIC_FLASH, p.loc, p.traj * 0.6f,
                                     hv.GetRandomFloat(0.05f,0.1f), Trig.GetAngle(p.traj, new Vector2()), p.flags, p.aux, p.owner);
                             }                            
 
@@ -320,20 +320,20 @@ namespace ProjectMage.particles.particles.magic
                         }
                         switch (p.aux)
                         {
-                            case (int)Element.Fire:
-                            case (int)Element.Air:
-                            case (int)Element.Moonlight:
-                            case (int)Element.Occult:
-                            case (int)Element.Storm:
-                            case (int)Element.MagicStream:
+                            case Magic.ELEM_FIRE:
+                            case Magic.ELEM_AIR:
+                            case Magic.ELEM_DRAGON:
+                            case Magic.ELEM_DARK:
+                            case Magic.ELEM_SKY_LIT:
+                            case Magic.ELEM_RED_FIRE:
                                 // Frame*10 crossing a boundary gives about 10 checks a second,
                                 // each with a 10% chance of a dot.
                                 if ((int)(lastFrame * 10f) != (int)(p.frame * 10f))
                                 {
                                     if (hv.CoinToss(0.1f))
                                     {
-                                        int list = ParticleCatalog.particle[(int)Particles1.MagiaDot].GetList(p.aux);
-                                        ParticleManager.particleList[list].AddParticle((int)Particles1.MagiaDot, p.loc, p.traj, 1f,
+                                        int list = ParticleCatalog.particle[ParticleCatalog.MAGIC_BIT].GetList(p.aux);
+                                        ParticleManager.particleList[list].AddParticle(ParticleCatalog.MAGIC_BIT, p.loc, p.traj, 1f,
                                             0f, 0, p.aux, p.owner);
                                     }
                                 }
@@ -350,7 +350,7 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {                    
-                case (int)Element.Earth:
+                case Magic.ELEM_EARTH:
                     return true;
                 default:
                     return false;
@@ -368,20 +368,20 @@ namespace ProjectMage.particles.particles.magic
 
             switch (Bestiary.monsters.MonsterCatalog.monsterDef[c.monsterIdx].gameMonster.GetElem(c))
             {
-                case (int)Element.Ice:
+                case Magic.ELEM_ICE:
                     
                     Textures.tex[ParticleManager.spritesTexIdx]
-                        .Draw(location, (int)SpriteFlags.TeleportBase,
+                        .Draw(location, Sprites.SPRITE_PORTAL_SWIRL,
                         new Vector2(1f, 1f) * scaling.X*0.5f, rotation,
-                        1f, 0.9f, 0.8f, 1f, (float)LayerDepth.Spell);
+                        1f, 0.9f, 0.8f, 1f, 0.65005f);
                     break;
 
-                case (int)Element.Light:
+                case Magic.ELEM_LIGHT:
 
                     Textures.tex[ParticleManager.spritesTexIdx]
-                        .Draw(location, (int)SpriteFlags.TeleportBase,
+                        .Draw(location, Sprites.SPRITE_PORTAL_SWIRL,
                         new Vector2(1f, 1f) * scaling.X*0.5f, rotation,
-                        0.5f, 0.6f, 1f, 1f, (float)LayerDepth.Spell);
+                        0.5f, 0.6f, 1f, 1f, 0.65005f);
                     // The light base also sets a blast at the world location with a radius of 15%
                     // of X scaling.
                     BlastMgr.SetBlast(
@@ -406,7 +406,7 @@ namespace ProjectMage.particles.particles.magic
                 Particle original = ParticleManager.particleList[list].particle[p.face];
 
                 // if the original particle is missing or changed, stop centering
-                if (!original.exists || original.type != (int)Particles1.MagicBub ||
+                if (!original.exists || original.type != ParticleCatalog.MAGIC_STREAM ||
                     original.owner != p.owner)
                 {
                     p.face = -1;
@@ -436,86 +436,86 @@ namespace ProjectMage.particles.particles.magic
 
                 switch (p.aux)
                 {
-                    case (int)Element.Fire:
-                    case (int)Element.MagicStream:
+                    case Magic.ELEM_FIRE:
+                    case Magic.ELEM_RED_FIRE:
                         multL *= 0.35f;
 
                         Textures.tex[ParticleManager.spritesTexIdx]
-                            .Draw(screenLoc, ((p.flags % 4) + (int)SpriteFlags.BeamFire1),
+                            .Draw(screenLoc, ((p.flags % 4) + Sprites.SPRITE_FLAME_1),
                             new Vector2(multL * 0.3f, multH * 0.5f),
-                             rotation, 1f, 0.5f, 0f, retractFade * 2f, (float)LayerDepth.Spell);
+                             rotation, 1f, 0.5f, 0f, retractFade * 2f, 0.65005f);
 
                         GameSessionMgr.gameSession.mapMgr.glowMgr.Add(
-                            (int)TileFlags.Light, screenLoc, 0.35f, 0.35f, 0.35f,
-                            ScrollManager.cannedDepth[0] * 2f, GAME.GameState.NotActive);
+                            0, screenLoc, 0.35f, 0.35f, 0.35f,
+                            ScrollManager.cannedDepth[0] * 2f, 0);
 
                         // Each case draws a wider outer layer first, then shrinks the sizes used
                         // by the shared draw below for the inner layer.
                         multL *= 0.5f;
                         multH *= 0.5f;
                         break;
-                    case (int)Element.Occult:
+                    case Magic.ELEM_DARK:
                         multL *= 0.35f;
 
                         Textures.tex[ParticleManager.spritesTexIdx]
-                            .Draw(screenLoc, ((p.flags % 4) + (int)SpriteFlags.BeamFire1),
+                            .Draw(screenLoc, ((p.flags % 4) + Sprites.SPRITE_FLAME_1),
                             new Vector2(multL * 0.3f, multH * 0.5f),
-                             rotation, 1f, 0.5f, 0f, retractFade * 2f, (float)LayerDepth.Spell);
+                             rotation, 1f, 0.5f, 0f, retractFade * 2f, 0.65005f);
 
                         GameSessionMgr.gameSession.mapMgr.glowMgr.Add(
-                            (int)TileFlags.Light, screenLoc, 0.35f, 0.35f, 0.35f,
-                            ScrollManager.cannedDepth[0] * 2f, GAME.GameState.NotActive);
+                            0, screenLoc, 0.35f, 0.35f, 0.35f,
+                            ScrollManager.cannedDepth[0] * 2f, 0);
 
                         multL *= 0.5f;
                         multH *= 0.5f;
                         break;
-                    case (int)Element.Moonlight:
+                    case Magic.ELEM_DRAGON:
                         multL *= 0.35f;
 
                         Textures.tex[ParticleManager.spritesTexIdx]
-                            .Draw(screenLoc, ((p.flags % 4) + (int)SpriteFlags.BeamFire1),
+                            .Draw(screenLoc, ((p.flags % 4) + Sprites.SPRITE_FLAME_1),
                             new Vector2(multL * 0.3f, multH * 0.5f),
-                             rotation, 1f, 0.0f, 1f, retractFade * 2f, (float)LayerDepth.Spell);
+                             rotation, 1f, 0.0f, 1f, retractFade * 2f, 0.65005f);
 
                         // Only green is lowered, which tints the inner layer of this element.
                         g = 0.1f;
 
                         GameSessionMgr.gameSession.mapMgr.glowMgr.Add(
-                            (int)TileFlags.Light, screenLoc, 0.35f, 0.35f, 0.35f,
-                            ScrollManager.cannedDepth[0] * 2f, GAME.GameState.NotActive);
+                            0, screenLoc, 0.35f, 0.35f, 0.35f,
+                            ScrollManager.cannedDepth[0] * 2f, 0);
 
                         multL *= 0.5f;
                         multH *= 0.5f;
                         break;
-                    case (int)Element.Ice:
+                    case Magic.ELEM_ICE:
                         multL *= 0.35f;
                         // Ice grows over its full life of 1, three units per second, instead of
                         // over half a second.
                         multH = cannedDepth * (0.0f + (1.0f - p.frame) * 3f);
 
                         Textures.tex[ParticleManager.spritesTexIdx]
-                            .Draw(screenLoc, ((p.flags % 3) + (int)SpriteFlags.IceFullBeam1),
+                            .Draw(screenLoc, ((p.flags % 3) + Sprites.SPRITE_ICE_1),
                             new Vector2(multL * 0.2f, multH * 0.5f),
-                             rotation, 1f, 0.9f, 0.8f, retractFade * 2f, (float)LayerDepth.Spell);
+                             rotation, 1f, 0.9f, 0.8f, retractFade * 2f, 0.65005f);
                         r = 1;
                         g = 0.9f;
                         b = 0.8f;
                         multL *= 0.3f;
                         multH *= 0.5f;
                         break;
-                    case (int)Element.Storm:
+                    case Magic.ELEM_SKY_LIT:
                         multL *= 0.35f;
                         Textures.tex[ParticleManager.spritesTexIdx]
-                            .Draw(screenLoc, ((p.flags % 4) + (int)SpriteFlags.BeamEarth1),
+                            .Draw(screenLoc, ((p.flags % 4) + Sprites.SPRITE_ROCK_BITS_1),
                             new Vector2(multL * 0.5f, multH * 0.45f),
-                             rotation, 0.6f, 0.8f, 1f, retractFade * 0.7f, (float)LayerDepth.Spell);
+                             rotation, 0.6f, 0.8f, 1f, retractFade * 0.7f, 0.65005f);
                         r = 0.8f;
                         g = 0.9f;
                         b = 1;
                         multL *= 0.6f;
                         multH *= 0.5f;
                         break;
-                    case (int)Element.Light:
+                    case Magic.ELEM_LIGHT:
                         float size = p.size;
                         size /= 4000;
 
@@ -532,12 +532,12 @@ namespace ProjectMage.particles.particles.magic
                             multH *= 1 + (size - 0.5f) * 0.2f;
 
                         break;
-                    case (int)Element.Air:
+                    case Magic.ELEM_AIR:
                         multL *= 0.35f;
                         Textures.tex[ParticleManager.spritesTexIdx]
-                            .Draw(screenLoc, ((p.flags % 3) + (int)SpriteFlags.BlueDirect1),
+                            .Draw(screenLoc, ((p.flags % 3) + Sprites.SPRITE_LIT_EDGE_1),
                             new Vector2(multL * 0.5f, multH * 0.75f),
-                             rotation, p.frame, 1f, p.frame, retractFade * 2f, (float)LayerDepth.Spell);
+                             rotation, p.frame, 1f, p.frame, retractFade * 2f, 0.65005f);
 
                         // Air's inner tint and the outer sprite's red and blue channels dim as
                         // life runs out.
@@ -549,7 +549,7 @@ namespace ProjectMage.particles.particles.magic
                         multL *= 0.5f;
                         multH *= 0.5f;
                         break;
-                    case (int)Element.Earth:
+                    case Magic.ELEM_EARTH:
                         multL *= 0.25f;
 
                         // Earth beam length is capped at 4 depth units, however far apart the ends
@@ -560,9 +560,9 @@ namespace ProjectMage.particles.particles.magic
                         g = 0.5f;
                         b = 0.6f;
                         Textures.tex[ParticleManager.spritesTexIdx]
-                            .Draw(screenLoc, ((p.flags % 3) + (int)SpriteFlags.BeamAir1),
+                            .Draw(screenLoc, ((p.flags % 3) + Sprites.SPRITE_AIR_SLASH_1),
                             new Vector2(multL * 0.3f, multH * 0.5f),
-                             rotation, 0.6f, 0.5f, 0.6f, retractFade*2f, (float)LayerDepth.Spell);
+                             rotation, 0.6f, 0.5f, 0.6f, retractFade*2f, 0.65005f);
                         break;
                     default:
                         break;
@@ -572,7 +572,7 @@ namespace ProjectMage.particles.particles.magic
                 Textures.tex[ParticleManager.spritesTexIdx]
                    .Draw(screenLoc, p.flags,
                    new Vector2(multL, multH),
-                    rotation, r, g, b, retractFade, (float)LayerDepth.Spell);
+                    rotation, r, g, b, retractFade, 0.65005f);
             }
         }
 
@@ -588,15 +588,15 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (p.aux)
             {
-                case (int)Element.Fire:
+                case Magic.ELEM_FIRE:
                     return 3f;
-                case (int)Element.Air:
+                case Magic.ELEM_AIR:
                     return 5f;
-                case (int)Element.Storm:
+                case Magic.ELEM_SKY_LIT:
                     return 3f;
-                case (int)Element.Earth:
+                case Magic.ELEM_EARTH:
                     return 4f;
-                case (int)Element.Ice:
+                case Magic.ELEM_ICE:
                     return 8f;
                 default:
                     return base.GetPoiseAtk(p);
@@ -621,14 +621,14 @@ namespace ProjectMage.particles.particles.magic
                     float mult = 1f;
                     switch (p.aux)
                     {
-                        case (int)Element.Air:
+                        case Magic.ELEM_AIR:
                             mult = 0.3f;
                             // Air turns slashing into impact before the 0.3x scale, so the total
                             // is kept but moved into impact.
-                            hVals[(int)AttackBonus.Impact] += hVals[(int)AttackBonus.Slashing];
-                            hVals[(int)AttackBonus.Slashing] = 0;
+                            hVals[HitManager.HVAL_POISON] += hVals[HitManager.HVAL_PHYS];
+                            hVals[HitManager.HVAL_PHYS] = 0;
                             break;
-                        case (int)Element.MagicStream:
+                        case Magic.ELEM_RED_FIRE:
                             mult = 0.2f;
                             break;
                         default:
@@ -649,34 +649,34 @@ namespace ProjectMage.particles.particles.magic
 
                     switch (p.aux)
                     {
-                        case (int)Element.Storm:
+                        case Magic.ELEM_SKY_LIT:
                             // Monster values are set, not added, and only for the named bonuses.
                             // The rest stay as they were in the array.
-                            hVals[(int)AttackBonus.Cold] = power * 0.2f;
-                            hVals[(int)AttackBonus.Shock] = power * 0.2f;
+                            hVals[HitManager.HVAL_COLD] = power * 0.2f;
+                            hVals[HitManager.HVAL_LIGHT] = power * 0.2f;
                             break;
-                        case (int)Element.Moonlight:
-                            hVals[(int)AttackBonus.Heat] = power * 0.25f;
-                            hVals[(int)AttackBonus.Impact] = power * 0.25f;
+                        case Magic.ELEM_DRAGON:
+                            hVals[HitManager.HVAL_FIRE] = power * 0.25f;
+                            hVals[HitManager.HVAL_POISON] = power * 0.25f;
                             break;
-                        case (int)Element.Fire:
-                            hVals[(int)AttackBonus.Heat] = power * 0.25f;
+                        case Magic.ELEM_FIRE:
+                            hVals[HitManager.HVAL_FIRE] = power * 0.25f;
                             break;
-                        case (int)Element.Occult:
-                            hVals[(int)AttackBonus.Occult] = power * 0.25f;
+                        case Magic.ELEM_DARK:
+                            hVals[HitManager.HVAL_DARK] = power * 0.25f;
                             break;
-                        case (int)Element.Air:
-                            hVals[(int)AttackBonus.Impact] = power * 0.3f;
+                        case Magic.ELEM_AIR:
+                            hVals[HitManager.HVAL_POISON] = power * 0.3f;
                             break;
-                        case (int)Element.Ice:
-                            hVals[(int)AttackBonus.Shock] = power * 0.2f;
-                            hVals[(int)AttackBonus.Occult] = power * 0.2f;
+                        case Magic.ELEM_ICE:
+                            hVals[HitManager.HVAL_LIGHT] = power * 0.2f;
+                            hVals[HitManager.HVAL_DARK] = power * 0.2f;
                             break;
-                        case (int)Element.Earth:
-                            hVals[(int)AttackBonus.Impact] = power * 0.5f;
+                        case Magic.ELEM_EARTH:
+                            hVals[HitManager.HVAL_POISON] = power * 0.5f;
                             break;
                         default:
-                            hVals[(int)AttackBonus.Slashing] = power;
+                            hVals[HitManager.HVAL_PHYS] = power;
                             break;
                     }
 
@@ -693,19 +693,19 @@ namespace ProjectMage.particles.particles.magic
         {
             switch (elem)
             {
-                case (int)Element.MagiaWave:
-                case (int)Element.Earth:
-                case (int)Element.Air:
-                    return (int)ParticleClass.magiaWave;
+                case Magic.ELEM_NONE:
+                case Magic.ELEM_EARTH:
+                case Magic.ELEM_AIR:
+                    return ParticleManager.FORE_NORMAL;
 
-                case (int)Element.Occult:
-                    return (int)ParticleClass.fireBall;
+                case Magic.ELEM_DARK:
+                    return ParticleManager.FORE_SUB;
 
                 default:
                     break;
             }
 
-            return (int)ParticleClass.waterStream;
+            return ParticleManager.FORE_ADD;
         }
 
     }

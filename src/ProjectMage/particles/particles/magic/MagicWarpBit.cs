@@ -4,7 +4,6 @@ using Bestiary.monsters;
 
 using ProjectMage.character;
 using ProjectMage.hit;
-using ProjectMage.quest;
 using ProjectMage.texturesheet;
 
 namespace ProjectMage.particles.particles.magic
@@ -34,19 +33,19 @@ namespace ProjectMage.particles.particles.magic
             p.rDir = 0.0f;
             switch (p.aux)
             {
-                case ParticleAux.WILD_WARP:
+                case Magic.ELEM_CHAOS:
                     // From here on flags holds the sprite index chosen per aux, not the caller's
                     // flags.
                     p.flags = hv.GetRandomIntIncl(27, 30);
                     p.size = 0.65f;
                     break;
 
-                case ParticleAux.TIME_JUMP:
+                case Magic.ELEM_TIME:
                     p.flags = hv.GetRandomIntIncl(9, 16);
                     p.size = 0.5f;
                     break;
 
-                case ParticleAux.BAD_WARP:
+                case Magic.ELEM_FIRE:
                     p.flags = hv.GetRandomIntIncl(23, 26);
                     p.size = 0.5f;
                     break;
@@ -91,7 +90,7 @@ namespace ProjectMage.particles.particles.magic
                     {
                         switch (p.aux)
                         {
-                            case ParticleAux.TIME_JUMP:
+                            case Magic.ELEM_TIME:
                                 // Each tick speeds the bit up: 1.05 per tick for time jump, 1.1
                                 // for most others, so speed grows over its life.
                                 p.traj *= 1.05f;
@@ -162,7 +161,7 @@ namespace ProjectMage.particles.particles.magic
                 float height = 1;
                 switch (p.aux)
                 {
-                    case ParticleAux.BAD_WARP:
+                    case Magic.ELEM_FIRE:
                         width += 1.0f - p.frame;
                         height *= p.frame;
                         break;
@@ -173,7 +172,7 @@ namespace ProjectMage.particles.particles.magic
                         width *= 0.5f;
                         break;
 
-                    case ParticleAux.WILD_WARP:
+                    case Magic.ELEM_CHAOS:
                         width += 1.0f - p.frame;
                         height *= (p.frame * 0.25f + 0.75f);
                         // Wild warp always draws red, overriding the owner's warp colour.
@@ -186,7 +185,7 @@ namespace ProjectMage.particles.particles.magic
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(
                         ScrollManager.GetScreenLoc(p.loc),
                         p.flags, ScrollManager.cannedDepth[0] * new Vector2(width, height) * p.size,
-                        p.rotation, col.X, col.Y, col.Z, a, Layer.FX.frontDepth);
+                        p.rotation, col.X, col.Y, col.Z, a, 0.65005f);
             }
         }
     }

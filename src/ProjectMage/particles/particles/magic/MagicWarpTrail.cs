@@ -3,7 +3,6 @@ using Common;
 
 using ProjectMage.character;
 using ProjectMage.hit;
-using ProjectMage.quest;
 
 
 
@@ -44,18 +43,18 @@ namespace ProjectMage.particles.particles.magic
             {
                 // Half the bits go to the back list, so the trail is drawn partly behind and
                 // partly in front of characters.
-                int list = ParticleCatalog.particle[ParticleType.MAGIC_WARP].GetList(p.aux);
+                int list = ParticleCatalog.particle[ParticleCatalog.MAGIC_WARP_TRAIL].GetList(p.aux);
                 if (hv.CoinToss(0.5f)) // put behind
                 {
                     list = ParticleManager.GetBackList(list);
                 }
 
                 // add the base sparkle;
-                ParticleManager.AddRefractParticle(ParticleType.MAGIC_WARP_BIT,
+                ParticleManager.AddRefractParticle(ParticleCatalog.MAGIC_WARP_BIT,
                             p.loc + hv.GetRandomVec2(-1.0f, 1.0f, -1.0f, 1.0f) * 100.0f,
                             p.traj * 200.0f + hv.GetRandomVec2(-1.0f, 1.0f, -1.0f, 1.0f) * 40.0f,
-                            1.0f, 0, 0, ParticleAux.WILD_WARP, p.owner);
-                ParticleManager.particleList[list].AddParticle(ParticleType.MAGIC_WARP_BIT,
+                            1.0f, 0, 0, Magic.ELEM_CHAOS, p.owner);
+                ParticleManager.particleList[list].AddParticle(ParticleCatalog.MAGIC_WARP_BIT,
                             p.loc + hv.GetRandomVec2(-1.0f, 1.0f, -1.0f, 1.0f) * 100.0f,
                             p.traj * 200.0f + hv.GetRandomVec2(-1.0f, 1.0f, -1.0f, 1.0f) * 40.0f,
                             1.0f, 0, 0, p.aux, p.owner);

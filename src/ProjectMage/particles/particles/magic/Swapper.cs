@@ -6,7 +6,6 @@ using ProjectMage.character;
 using ProjectMage.director;
 using ProjectMage.gamestate;
 using ProjectMage.hit;
-using ProjectMage.quest;
 using ProjectMage.texturesheet;
 
 
@@ -66,7 +65,7 @@ namespace ProjectMage.particles.particles.magic
                 if (owner.monsterIdx > -1)
                 {
                     MonsterDef omd = MonsterCatalog.monsterDef[owner.monsterIdx];
-                    AnimSeq oAnim = owner.anim;
+                    CharAnim oAnim = owner.anim;
                     String myAnim = oAnim.animName;
                     // If the owner is hit or lifted, the spell fizzles and no swap happens.
                     if (myAnim == "hit" || myAnim == "hoverhit" 
@@ -117,7 +116,7 @@ namespace ProjectMage.particles.particles.magic
                                         t.face = owner.face;
                                         t.anim.SetAnim("chairswap", false, true);
                                         owner.anim.SetAnim("swapburn", false, true);
-                                        t.state = CharState.HURT;
+                                        t.state = 1;
                                         t.hoverTraj = Vector2.Zero;
                                         // Clears hover motion so the moved target does not drift
                                         // back toward its old hover point.
@@ -128,15 +127,15 @@ namespace ProjectMage.particles.particles.magic
                                         // for dizzify effect.
                                         if (t.IsLocalPlayer() || (NetworkMgr.Instance.IsHost() && !t.IsPlayer()))
                                         {
-                                            HitManager.hVals[HitVals.STRENGTH] = 
-                                                HitManager.GetAdjustedDamage(HitManager.hVals[HitVals.STRENGTH], HitType.BUFF, t);
-                                            t.buffs.SetBuff(BuffIdx.DIZZY, (int)HitManager.hVals[HitVals.STRENGTH], 
-                                                BuffDef.DefaultDuration, BuffDef.DefaultDurationIncrease);
+                                            HitManager.hVals[HitManager.HVAL_PHYS] = 
+                                                HitManager.GetAdjustedDamage(HitManager.hVals[HitManager.HVAL_PHYS], HitManager.HVAL_PHYS, t);
+                                            t.buffs.SetBuff(character.buffs.CharBuffs.DEBUFF_CONFUSED, (int)HitManager.hVals[HitManager.HVAL_PHYS], 
+                                                20f, 1f);
 
-                                            NetworkEvents.OnSetBuff(t.ID, BuffIdx.DIZZY
-                                                , (int)HitManager.hVals[HitVals.STRENGTH]
-                                                , BuffDef.DefaultDuration
-                                                , BuffDef.DefaultDurationIncrease
+                                            NetworkEvents.OnSetBuff(t.ID, character.buffs.CharBuffs.DEBUFF_CONFUSED
+                                                , (int)HitManager.hVals[HitManager.HVAL_PHYS]
+                                                , 20f
+                                                , 1f
                                                 , -1, 0);
                                         }
                                     }
@@ -199,11 +198,11 @@ namespace ProjectMage.particles.particles.magic
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(drawLoc,
                     subTex, depth,
                     angle + MathHelper.Pi, 1, 0.5f, 0.1f, occlude,
-                    Layer.FX.frontDepth);
+                    0.65005f);
                 Textures.tex[ParticleManager.spritesTexIdx].Draw(drawLoc,
                     subTexOutline, depth,
                     angle, 1, 0.5f, 0.1f, occlude,
-                    Layer.FX.frontDepth);
+                    0.65005f);
             }
         }
     }

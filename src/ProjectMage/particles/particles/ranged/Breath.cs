@@ -3,7 +3,6 @@ using ProjectMage.character;
 using ProjectMage.hit;
 using ProjectMage.player;
 using ProjectMage.sfx;
-using ProjectMage.elementalist.arcane;
 
 namespace ProjectMage.particles.particles.ranged
 {
@@ -13,6 +12,17 @@ namespace ProjectMage.particles.particles.ranged
     /// </summary>
     public class Breath : BaseParticle
     {
+        /// <summary>
+        /// Breath kinds (aux); BreathTrail and BreathSpit take the kind of the breath that sheds them.
+        /// </summary>
+        public const int
+            AUX_SPITE = 0,
+            AUX_SPITE_EXPLOSIVE = 1,
+            AUX_SPITE_INFLAMMABLE = 2,
+            AUX_INFLAME_TOUCH = 3,
+            AUX_GFADORN = 4,
+            AUX_BFADORN = 5,
+            AUX_BGFADORN = 6;
 
         public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int aux, int owner)
         {
@@ -30,24 +40,24 @@ namespace ProjectMage.particles.particles.ranged
 
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
+                case Breath.AUX_SPITE_EXPLOSIVE:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                case Breath.AUX_SPITE:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_INFLAMMABLE:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BFADORN:
+                case Breath.AUX_BFADORN:
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
+                case Breath.AUX_BGFADORN:
                     break;
             }
 
@@ -68,9 +78,9 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
-                    if (block == (int)statEnums.AttackResult.Deflect)
+                case Breath.AUX_SPITE:
+                case Breath.AUX_SPITE_EXPLOSIVE:
+                    if (block == HitManager.BLOCK_NONE)
                     {
                         hitGore.MakeStab(p.loc, hv.GetRandomVec2(-300, 300, -500, -50), p.owner, targ);
                         hitGore.MakeDeathSpatter(targ, p);
@@ -90,10 +100,10 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
-                    return (int)statEnums.AttackType.Stab;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
-                    return (int)statEnums.AttackType.Pulverize;
+                case Breath.AUX_SPITE:
+                    return HitGore.BLUDGEON_NONE;
+                case Breath.AUX_SPITE_EXPLOSIVE:
+                    return HitGore.BLUDGEON_MEGA;
             }
             return base.GetBludgeon(p);
         }
@@ -101,15 +111,15 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (elem)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
-                    return ParticleActualChassis.PARTICLELIST3_UPPER;
-                case (int)particleSet.particles2.TPI.BREATH_BFADORN:
-                case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
-                case (int)particles2.TPI.BREATH_INFLAME_TOUCH:
-                case (int)particles2.TPI.BREATH_SPITE_EXPLOSIVE:
-                    return ParticleActualChassis.PARTICLELIST1;
+                case Breath.AUX_SPITE_INFLAMMABLE:
+                    return ParticleManager.FORE_ADD;
+                case Breath.AUX_BFADORN:
+                case Breath.AUX_BGFADORN:
+                case Breath.AUX_INFLAME_TOUCH:
+                case Breath.AUX_SPITE_EXPLOSIVE:
+                    return ParticleManager.FORE_NORMAL;
             }
-            return ParticleActualChassis.PARTICLELIST1;
+            return ParticleManager.FORE_NORMAL;
         }
 
 
@@ -139,14 +149,14 @@ namespace ProjectMage.particles.particles.ranged
             {
                 switch (p.aux)
                 {
-                    case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
+                    case Breath.AUX_SPITE_EXPLOSIVE:
                         // Explosive spit sheds a trail and a small spit particle at each 1/5 step
                         // of frame. The default kinds shed a trail at each 1/10 step.
                         if ((int)(p.frame * 5) != (int)(lastFrame * 5))
                         {
                             // These spawns go to fixed lists rather than the GetList choice.
-                            ParticleManager.AddParticle((int)particleSet.particles2.TPIList.LISTACTUAL1,
-                                (int)particles2.TPI.BREATH_TRAIL,
+                            ParticleManager.AddParticle(ParticleManager.FORE_NORMAL,
+                                ParticleCatalog.BREATH_TRAIL,
                                 p.loc,
                                 p.traj * 0.4f + hv.GetRandomVec2(-1, 1, -1, 1) * 600f,
                                 p.size,
@@ -155,8 +165,8 @@ namespace ProjectMage.particles.particles.ranged
                         }
                         if ((int)(p.frame * 5) != (int)(lastFrame * 5))
                         {
-                            ParticleManager.AddParticle((int)particleSet.particles2.TPIList.LISTACTUAL2,
-                                (int)particles2.TPI.BREATH_SPIT_EXPLOSIVE,
+                            ParticleManager.AddParticle(ParticleManager.FORE_ADD,
+                                ParticleCatalog.BREATH_SPIT,
                                 p.loc,
                                 p.traj * 0.4f + hv.GetRandomVec2(-1, 1, -1, 1) * 300f,
                                 hv.GetRandomFloat(0.1f, 0.2f),
@@ -168,7 +178,7 @@ namespace ProjectMage.particles.particles.ranged
                         if ((int)(p.frame * 10) != (int)(lastFrame * 10))
                         {
                             ParticleManager.AddParticle(GetList(p.aux),
-                                (int)particles2.TPI.BREATH_TRAIL,
+                                ParticleCatalog.BREATH_TRAIL,
                                 p.loc,
                                 p.traj*0.4f + hv.GetRandomVec2(-1, 1, -1, 1) * 200f,
                                 p.size,
@@ -180,7 +190,7 @@ namespace ProjectMage.particles.particles.ranged
 
                 switch (p.aux)
                 {
-                    case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                    case Breath.AUX_SPITE:
                         // Only plain spit falls under gravity, at 700 units per second squared.
                         p.traj.Y += 700 * frameTime;
                         break;
@@ -193,9 +203,9 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                case Breath.AUX_SPITE:
                     return 10f;
-                case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     return 8f;
                 default:
                     return 4f;
@@ -206,9 +216,9 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (p.aux)
             {
-                case (int)particles2.TPI.BREATH_SPITE:
-                case (int)particles2.TPI.BREATH_INFLAME_TOUCH:
-                    return (int)damage.DamageHelper.HitSize.BIG;
+                case Breath.AUX_SPITE:
+                case Breath.AUX_INFLAME_TOUCH:
+                    return HitManager.BIG_HIT_BLAST;
             }
             return base.GetBigHit(p);
         }
@@ -217,7 +227,7 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (p.aux)
             {
-                case (int)particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     return true;
             }
             return base.IsProc(p);
@@ -227,7 +237,7 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (p.aux)
             {
-                case (int)particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     return 0.5f;
             }
             return base.GetProcFac(p);
@@ -242,7 +252,7 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (p.aux)
             {
-                case (int)particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     return 0.3f;
             }
             return base.GetDamageProcBuildVal(p, damageType);
@@ -264,46 +274,46 @@ namespace ProjectMage.particles.particles.ranged
                     float bonus = 1;
                     switch (p.aux)
                     {
-                        case (int)particles2.TPI.BREATH_SPITE:
-                        case (int)particles2.TPI.BREATH_INFLAME_TOUCH:
-                            bonus = pla.stats.GetSoftCappedStat(Player.PLAYER_STAT_ARCANE);
+                        case Breath.AUX_SPITE:
+                        case Breath.AUX_INFLAME_TOUCH:
+                            bonus = pla.stats.GetSoftCappedStat(PlayerStats.STAT_ARCANA, true);
                             break;
-                        case (int)particles2.TPI.BREATH_SPITE_INFLAMMABLE:
-                        case (int)particles2.TPI.BREATH_SPITE_EXPLOSIVE:
-                        case (int)particles2.TPI.BREATH_GFADORN:
-                            bonus = pla.stats.GetSoftCappedStat(Player.PLAYER_STAT_WATER);
+                        case Breath.AUX_SPITE_INFLAMMABLE:
+                        case Breath.AUX_SPITE_EXPLOSIVE:
+                        case Breath.AUX_GFADORN:
+                            bonus = pla.stats.GetSoftCappedStat(PlayerStats.STAT_CONVICTION, true);
                             break;
-                        case (int)particles2.TPI.BREATH_BFADORN:
-                        case (int)particles2.TPI.BREATH_BGFADORN:
+                        case Breath.AUX_BFADORN:
+                        case Breath.AUX_BGFADORN:
                             // These kinds keep a bonus of 1 and set no damage slots here.
                             break;
                     }
                     float dmgVal = 10f + bonus * 0.45f;
                     switch (p.aux)
                     {
-                        case (int)particles2.TPI.BREATH_SPITE:
-                            hVals[(int)damage.DamageHelper.VecOffset.PHYS] = dmgVal * 1f;
+                        case Breath.AUX_SPITE:
+                            hVals[HitManager.HVAL_PHYS] = dmgVal * 1f;
                             break;
-                        case (int)particles2.TPI.BREATH_SPITE_EXPLOSIVE:
-                            hVals[(int)damage.DamageHelper.VecOffset.PHYS] = dmgVal * 0.5f;
-                            hVals[(int)damage.DamageHelper.VecOffset.POISON] = dmgVal * 0.5f;
-                            break;
-                    }
-                    switch (p.aux)
-                    {
-                        case (int)particles2.TPI.BREATH_SPITE_INFLAMMABLE:
-                            hVals[(int)damage.DamageHelper.VecOffset.ARCANE] = dmgVal * 0.5f;
-                            hVals[(int)damage.DamageHelper.VecOffset.FIRE_BUILD] = dmgVal * 0.5f;
-                            break;
-                        case (int)particles2.TPI.BREATH_INFLAME_TOUCH:
-                            hVals[(int)damage.DamageHelper.VecOffset.ARCANE] = dmgVal * 0.5f;
-                            hVals[(int)damage.DamageHelper.VecOffset.FIRE] = dmgVal * 0.5f;
+                        case Breath.AUX_SPITE_EXPLOSIVE:
+                            hVals[HitManager.HVAL_PHYS] = dmgVal * 0.5f;
+                            hVals[HitManager.HVAL_POISON] = dmgVal * 0.5f;
                             break;
                     }
                     switch (p.aux)
                     {
-                        case (int)particles2.TPI.BREATH_GFADORN:
-                            hVals[(int)damage.DamageHelper.VecOffset.FIRE_BUILD] = dmgVal * 1f;
+                        case Breath.AUX_SPITE_INFLAMMABLE:
+                            hVals[HitManager.HVAL_DARK] = dmgVal * 0.5f;
+                            hVals[HitManager.HVAL_FIRE] = dmgVal * 0.5f;
+                            break;
+                        case Breath.AUX_INFLAME_TOUCH:
+                            hVals[HitManager.HVAL_DARK] = dmgVal * 0.5f;
+                            hVals[HitManager.HVAL_FIRE] = dmgVal * 0.5f;
+                            break;
+                    }
+                    switch (p.aux)
+                    {
+                        case Breath.AUX_GFADORN:
+                            hVals[HitManager.HVAL_FIRE] = dmgVal * 1f;
                             break;
                     }
                 }
@@ -327,7 +337,7 @@ namespace ProjectMage.particles.particles.ranged
 
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
+                case Breath.AUX_SPITE_EXPLOSIVE:
                     r = 0.6f;
                     g = 0.4f;b = 0.6f;
                     // Explosive spit draws two layers. The first is a tinted core, and the second
@@ -362,7 +372,7 @@ namespace ProjectMage.particles.particles.ranged
                     g = 1;
                     b = 1;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                case Breath.AUX_SPITE:
                     r = 0.6f;
                     g = 0.5f;
                     b = 0.4f;
@@ -389,7 +399,7 @@ namespace ProjectMage.particles.particles.ranged
                     b = 1;
 
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_INFLAMMABLE:
                     r = 1;
                     g = 0.4f;b = 0.4f;
                     frameIdx = 150 + p.flags % 4;
@@ -400,7 +410,7 @@ namespace ProjectMage.particles.particles.ranged
                         littleLight = (0.5f - p.frame) * 20;
                     }
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     frameIdx = 9 + p.flags % 7;
                     if (p.flags % 2 == 0)
                     {
@@ -421,7 +431,7 @@ namespace ProjectMage.particles.particles.ranged
                         littleLight = (0.5f - p.frame) * 20;
                     }
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     // The fade rises until frame 0.25 and then falls back. At frame 0.4 it is 0.5
                     // - 0.4 = 0.1.
                     if (p.frame > 0.25f)
@@ -438,7 +448,7 @@ namespace ProjectMage.particles.particles.ranged
                     // The facing step advances every 1/40 of frame and cycles through 8 values.
                     // Even steps use the next sprite, and each pair of steps adds a quarter turn.
                     int facing = (int)(p.frame*40f);
-                    int fac = ParticleActualChassis.FRAME_FACING;
+                    int fac = Sprites.SPRITE_AIR_SLASH_1;
                     float off = 0;
                     float shX = 1;
                     float shY = 1;
@@ -447,7 +457,7 @@ namespace ProjectMage.particles.particles.ranged
 
                     if (facing % 2 == 0)
                     {
-                        fac = (int)(particles2.TPI.FACING+1);
+                        fac = Sprites.SPRITE_AIR_SLASH_DIAG_1;
                     }
 
                     off = (facing / 2)*MathHelper.PiOver2;
@@ -488,9 +498,9 @@ namespace ProjectMage.particles.particles.ranged
                     g = 0.8f;
                     b = 0.8f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BFADORN:
+                case Breath.AUX_BFADORN:
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
+                case Breath.AUX_BGFADORN:
                     break;
             }
 
@@ -525,15 +535,15 @@ namespace ProjectMage.particles.particles.ranged
             p.frame = 1;
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_INFLAMMABLE:
                     p.flags = hv.GetRandomInt(0, 100);
                     p.frame = 0.5f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     p.flags = hv.GetRandomInt(0, 100);
                     p.frame = 0.5f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     p.flags = hv.GetRandomInt(0, 100);
                     p.frame = 0.5f;
                     break;
@@ -565,15 +575,15 @@ namespace ProjectMage.particles.particles.ranged
         {
             switch (elem)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
-                case (int)particles2.TPI.BREATH_SPITE_EXPLOSIVE:
-                    return ParticleActualChassis.PARTICLELIST3_UPPER;
-                case (int)particleSet.particles2.TPI.BREATH_BFADORN:
-                case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
-                case (int)particles2.TPI.BREATH_INFLAME_TOUCH:
-                    return ParticleActualChassis.PARTICLELIST1;
+                case Breath.AUX_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_EXPLOSIVE:
+                    return ParticleManager.FORE_ADD;
+                case Breath.AUX_BFADORN:
+                case Breath.AUX_BGFADORN:
+                case Breath.AUX_INFLAME_TOUCH:
+                    return ParticleManager.FORE_NORMAL;
             }
-            return ParticleActualChassis.PARTICLELIST1;
+            return ParticleManager.FORE_NORMAL;
         }
 
         public override void Draw(Particle p, float brite)
@@ -591,7 +601,7 @@ namespace ProjectMage.particles.particles.ranged
 
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
+                case Breath.AUX_SPITE_EXPLOSIVE:
                     r = 1;
                     g = 0.6f;
                     b = 1;
@@ -600,7 +610,7 @@ namespace ProjectMage.particles.particles.ranged
                     littleLight = 0.15f;
                     bigLight = 0.15f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                case Breath.AUX_SPITE:
                     r = 0.6f;
                     g = 0.5f;
                     b = 0.4f;
@@ -609,7 +619,7 @@ namespace ProjectMage.particles.particles.ranged
                     littleLight = 0.5f;
                     bigLight = 0.1f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_INFLAMMABLE:
                     frameIdx = 150 + p.flags % 3;
                     frame = p.frame*5;
                     littleLight = 0.5f;
@@ -618,7 +628,7 @@ namespace ProjectMage.particles.particles.ranged
                     g = 0.4f;
                     b = 0.4f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     frameIdx = 9 + p.flags % 7;
                     if (p.flags % 2 == 0)
                     {
@@ -636,16 +646,16 @@ namespace ProjectMage.particles.particles.ranged
                     littleLight = 0.5f;
                     bigLight = 0.1f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     frameIdx = 9 + p.flags % 7;
                     frame = p.frame*5;
                     littleLight = 0.5f;
                     bigLight = 0.1f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BFADORN:
+                case Breath.AUX_BFADORN:
 
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
+                case Breath.AUX_BGFADORN:
 
                     break;
             }
@@ -681,26 +691,26 @@ namespace ProjectMage.particles.particles.ranged
 
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_INFLAMMABLE:
                     p.flags = hv.GetRandomInt(0, 100);
                     p.rDir = hv.GetRandomFloat(-2, 2);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     p.flags = hv.GetRandomInt(0, 100);
                     p.rDir = hv.GetRandomFloat(-10, 10);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                case Breath.AUX_SPITE:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
+                case Breath.AUX_SPITE_EXPLOSIVE:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     p.flags = hv.GetRandomInt(0, 100);
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BFADORN:
+                case Breath.AUX_BFADORN:
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
+                case Breath.AUX_BGFADORN:
                     break;
             }
 
@@ -712,10 +722,10 @@ namespace ProjectMage.particles.particles.ranged
             // The inflame kinds age at nearly double speed, so their trails are shorter.
             switch (p.aux)
             {
-                case (int)particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     frameTime *= 1.95f;
                     break;
-                case (int)particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_INFLAMMABLE:
                     frameTime *= 1.95f;
                     break;
             }
@@ -727,10 +737,10 @@ namespace ProjectMage.particles.particles.ranged
             {
                 switch (p.aux)
                 {
-                    case (int)particleSet.particles2.TPI.BREATH_BFADORN:
-                    case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
+                    case Breath.AUX_BFADORN:
+                    case Breath.AUX_BGFADORN:
                         break;
-                    case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
+                    case Breath.AUX_SPITE_EXPLOSIVE:
                     
 
                         // Explosive trails slow harder, to 0.8 per step, than the others at 0.9.
@@ -739,7 +749,7 @@ namespace ProjectMage.particles.particles.ranged
                             p.traj *= 0.8f;
                         }
                         break;
-                    case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                    case Breath.AUX_SPITE:
 
                         if ((int)(p.frame * 30) != (int)(lastFrame * 30))
                         {
@@ -747,20 +757,20 @@ namespace ProjectMage.particles.particles.ranged
                         }
                         
                         break;
-                    case (int)particleSet.particles2.TPI.BREATH_GFADORN:
+                    case Breath.AUX_GFADORN:
                         if ((int)(p.frame * 30) != (int)(lastFrame * 30))
                         {
                             p.traj *= 0.9f;
                         }
                         break;
-                    case (int)particleSet.particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                    case Breath.AUX_SPITE_INFLAMMABLE:
 
                         if ((int)(p.frame * 30) != (int)(lastFrame * 30))
                         {
                             p.traj *= 0.9f;
                         }
                         break;
-                    case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                    case Breath.AUX_INFLAME_TOUCH:
 
                         // In the first 0.3 of its life, while frame is above 0.7, the inflame
                         // trail jitters randomly instead of slowing.
@@ -795,7 +805,7 @@ namespace ProjectMage.particles.particles.ranged
 
             switch (p.aux)
             {
-                case (int)particleSet.particles2.TPI.BREATH_SPITE_EXPLOSIVE:
+                case Breath.AUX_SPITE_EXPLOSIVE:
                     r = 0.8f;
                     g = 0.6f;
                     b = 0.8f;
@@ -812,7 +822,7 @@ namespace ProjectMage.particles.particles.ranged
                     bigLight += 1 - p.frame;
                     littleLight += 1 - p.frame;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_SPITE:
+                case Breath.AUX_SPITE:
                     if (p.frame > 0.5f)
                     {
                         frame = 1 - p.frame;
@@ -828,7 +838,7 @@ namespace ProjectMage.particles.particles.ranged
                     bigLight += 1 - p.frame;
                     littleLight += 1 - p.frame;
                     break;
-                case (int)particles2.TPI.BREATH_SPITE_INFLAMMABLE:
+                case Breath.AUX_SPITE_INFLAMMABLE:
                     r = 1;
                     g = 0.4f;
                     b = 0.4f;
@@ -845,7 +855,7 @@ namespace ProjectMage.particles.particles.ranged
                     bigLight = 0.5f;
                     littleLight = 0.5f;
                     break;
-                case (int)particles2.TPI.BREATH_GFADORN:
+                case Breath.AUX_GFADORN:
                     if (p.frame > 0.5f)
                     {
                         frame = 1 - p.frame;
@@ -871,7 +881,7 @@ namespace ProjectMage.particles.particles.ranged
                     bigLight += 1 - p.frame;
                     littleLight += 1 - p.frame;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_INFLAME_TOUCH:
+                case Breath.AUX_INFLAME_TOUCH:
                     // The rotating flash overlay shows only while frame is above 0.3. Its fade
                     // peaks near 0.65.
                     if (p.frame > 0.3f)
@@ -887,7 +897,7 @@ namespace ProjectMage.particles.particles.ranged
 
                         frame *= 0.4f;
                         int facing = (int)(p.frame * 40);
-                        int fac = ParticleActualChassis.FRAME_FACING;
+                        int fac = Sprites.SPRITE_AIR_SLASH_1;
                         float off = 0;
                         float shX = 1;
                         float shY = 1;
@@ -896,7 +906,7 @@ namespace ProjectMage.particles.particles.ranged
 
                         if (facing % 2 == 0)
                         {
-                            fac = (int)(particles2.TPI.FACING + 1);
+                            fac = Sprites.SPRITE_AIR_SLASH_DIAG_1;
                         }
 
                         off = (facing / 2) * MathHelper.PiOver2;
@@ -938,9 +948,9 @@ namespace ProjectMage.particles.particles.ranged
                     bigLight = 1.5f;
                     littleLight = 1.5f;
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BFADORN:
+                case Breath.AUX_BFADORN:
                     break;
-                case (int)particleSet.particles2.TPI.BREATH_BGFADORN:
+                case Breath.AUX_BGFADORN:
                     break;
             }
 

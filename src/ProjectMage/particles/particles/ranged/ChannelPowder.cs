@@ -57,8 +57,7 @@ namespace ProjectMage.particles.particles.ranged
                 frame *= 0.5f;
             }
             
-            Gfx.TexPack pack = ProjectMage.texturesheet.Textures;
-            pack.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc), p.flags, 
+            ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc), p.flags, 
                 new Vector2(1f, 1f) * (p.size * ScrollManager.cannedDepth[0]), 
                 p.rotation, 1f, 1f, 1f, frame, 0.65005004f);
         }

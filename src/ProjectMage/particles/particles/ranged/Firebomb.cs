@@ -232,9 +232,7 @@ namespace ProjectMage.particles.particles.ranged
 
             int flags = p.flags;
             
-            Gfx.TexPack pack = ProjectMage.texturesheet.Textures;
-
-            pack.tex[LootCatalog.consumablesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc), flags, 
+            ProjectMage.texturesheet.Textures.tex[LootCatalog.consumablesTexIdx].Draw(ScrollManager.GetScreenLoc(p.loc), flags, 
                 size * new Vector2(1f, 1f) * (ScrollManager.cannedDepth[0]), 
                 rot, 1f, 1f, 1, frame, 0.65005004f);
 

@@ -20,6 +20,12 @@ namespace ProjectMage.particles.particles.runic
     /// </summary>
     public class RunicMagicTrail : BaseParticle
     {
+        /// <summary>
+        /// Kinds of their own, above the element and stream-source auxes that RunicMagicProjectile
+        /// and RunicStreamSource pass on to their runes.
+        /// </summary>
+        public const int AUX_RUNICROD = 60, AUX_RUNICROD_BLACK = 61, AUX_SHOCK = 62, AUX_SPARK_KINETIC = 63, AUX_COMBUSTSPLODE = 64;
+
         public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int aux, int owner)
         {
             p.loc = loc;
@@ -34,20 +40,20 @@ namespace ProjectMage.particles.particles.runic
             // Default lifetime and a random rune sprite, later overridden per kind by the switch
             // below.
             p.frame = 0.5f;
-            p.flags = hv.GetRandomIntIncl((int)particles2.TPI.RUNIC1, (int)particles2.TPI.RUNIC8);
+            p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_GLYPH_1, Sprites.SPRITE_GLYPH_8);
             p.rDir = hv.GetRandomFloat(-2, 2);
 
             switch (p.aux)
             {
                 // The black rod uses spark sprites rather than runes and lives half as long.
-                case (int)particles2.TPI.RUNICROD_BLACK:
-                    p.flags = hv.GetRandomIntIncl((int)particles2.TPI.SPARK1, (int)particles2.TPI.SPARK4);
+                case AUX_RUNICROD_BLACK:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_SPARK_1, Sprites.SPRITE_SPARK_4);
                     p.frame = 0.25f;
                     break;
                 // Combust runes pick a lifetime between 0.5 and 0.6, so a burst fades out
                 // unevenly, and spin slower than the default range of -2 to 2.
-                case (int)particles2.TPI.COMBUSTSPLODE:
-                    p.flags = hv.GetRandomIntIncl((int)particles2.TPI.RUNIC1, (int)particles2.TPI.RUNIC8);
+                case AUX_COMBUSTSPLODE:
+                    p.flags = hv.GetRandomIntIncl(Sprites.SPRITE_GLYPH_1, Sprites.SPRITE_GLYPH_8);
                     p.frame = hv.GetRandomFloat(0.5f, 0.6f);
                     // Rotation is written back here even though the particle fields were already
                     // assigned above.
@@ -70,13 +76,13 @@ namespace ProjectMage.particles.particles.runic
         {
             switch (elem)
             {
-                case 0: return ParticleActualChassis.PARTICLELIST3_UPPER;
-                case (int)particleSet.particles2.TPI.SHOCK: 
-                case (int)particleSet.particles2.TPI.SPARK_KINETIC:
-                case (int)particleSet.particles2.TPI.COMBUSTSPLODE:
-                    return ParticleActualChassis.PARTICLELIST1;
+                case 0: return ParticleManager.FORE_ADD;
+                case AUX_SHOCK: 
+                case AUX_SPARK_KINETIC:
+                case AUX_COMBUSTSPLODE:
+                    return ParticleManager.FORE_NORMAL;
             }
-            return ParticleActualChassis.PARTICLELIST3_UPPER;
+            return ParticleManager.FORE_ADD;
         }
 
 
@@ -111,7 +117,7 @@ namespace ProjectMage.particles.particles.runic
 
                 // Each draw picks one of two sprites and one of four quarter turns at random, so
                 // the shock flickers. The odd turns swap which axis is stretched.
-                case (int)particleSet.particles2.TPI.SHOCK:
+                case AUX_SHOCK:
                     frameIdx = hv.GetRandomIntIncl(107, 108);
                     size *= 4;
                     int sub = hv.GetRandomInt(0, 4);
@@ -146,7 +152,7 @@ namespace ProjectMage.particles.particles.runic
                     frame = p.frame*2;
                     break;
 
-                case (int)particles2.TPI.SPARK_KINETIC:
+                case AUX_SPARK_KINETIC:
                      
                     alpha = 0;
                     r = p.frame * 3f;
@@ -160,7 +166,7 @@ namespace ProjectMage.particles.particles.runic
 
                     frame = p.frame*3;
                     break;
-                case (int)particleSet.particles2.TPI.RUNICROD:
+                case AUX_RUNICROD:
                     alpha = 1;
                     r = 0.2f;
                     g = 0.2f;
@@ -173,7 +179,7 @@ namespace ProjectMage.particles.particles.runic
                     frame = p.frame *4;
 
                     break;
-                case (int)particleSet.particles2.TPI.RUNICROD_BLACK:
+                case AUX_RUNICROD_BLACK:
                     alpha = 1;
                     r = 0.8f;
                     g = 0.6f;
@@ -185,7 +191,7 @@ namespace ProjectMage.particles.particles.runic
 
                     frame = p.frame*4;
                     break;
-                case (int)particleSet.particles2.TPI.COMBUSTSPLODE:
+                case AUX_COMBUSTSPLODE:
                     // Even and odd sprite indices get swapped tints, so a burst mixes two colours.
                     if (p.flags % 2 == 0)
                     {

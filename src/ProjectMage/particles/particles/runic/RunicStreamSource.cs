@@ -12,6 +12,12 @@ namespace ProjectMage.particles.particles.runic
     /// </summary>
     public class RunicStreamSource : BaseParticle
     {
+        /// <summary>
+        /// The kinds RunicAttack spawns: 11 for the buff rune, 9 for the explosion, 1 and 36 for the
+        /// waves.
+        /// </summary>
+        public const int AUX_INFLAME_SOURCE = 11, AUX_INFLAME_SOURCE2 = 9, AUX_INFLAME_ORB1 = 1, AUX_INFLAME_ORB2 = 36;
+
         public override void Init(Particle p, Vector2 loc, Vector2 traj, float size, float rotation, int flags, int aux, int owner)
         {
             p.loc = loc;
@@ -28,7 +34,7 @@ namespace ProjectMage.particles.particles.runic
 
             switch (p.aux)
             {
-                case (int)particles2.TPI.INFLAMESOURCE:
+                case AUX_INFLAME_SOURCE:
                     p.frame = 0.35f;
                     // Sweep direction follows the facing. Angles above -PI/2 turn one way and the
                     // rest turn the other.
@@ -41,7 +47,7 @@ namespace ProjectMage.particles.particles.runic
                         p.rDir = -1;
                     }
                     break;
-                case (int)particles2.TPI.INFLAMESOURCE2:
+                case AUX_INFLAME_SOURCE2:
                     // The larger source and the orbs play their launch sounds once, at spawn.
                     Sound.PlaySnd(Sound.sfxIdx, "firestorm", p.loc, false);
                     Sound.PlaySnd(Sound.sfxIdx, "firethunder", p.loc, false);
@@ -62,8 +68,8 @@ namespace ProjectMage.particles.particles.runic
                     p.rDir *= 3;
                     p.traj.X *= 50;
                     break;
-                case (int)particleSet.particles2.TPI.INFLAMEORB1:
-                case (int)particleSet.particles2.TPI.INFLAMEORB2:
+                case AUX_INFLAME_ORB1:
+                case AUX_INFLAME_ORB2:
                     Sound.PlaySnd(Sound.sfxIdx, "firestorm", p.loc, false);
                     Sound.PlaySnd(Sound.sfxIdx, "firethunder", p.loc, false);
 
@@ -90,13 +96,13 @@ namespace ProjectMage.particles.particles.runic
         {
             switch (elem)
             {
-                case (int)particles2.TPI.INFLAMESOURCE:
-                    return ParticleActualChassis.PARTICLELIST1;
+                case AUX_INFLAME_SOURCE:
+                    return ParticleManager.FORE_NORMAL;
 
-                case (int)particles2.TPI.INFLAMEORB1:
-                case (int)particles2.TPI.INFLAMEORB2:
-                case (int)particles2.TPI.INFLAMESOURCE2:
-                    return ParticleActualChassis.PARTICLELIST3_UPPER;
+                case AUX_INFLAME_ORB1:
+                case AUX_INFLAME_ORB2:
+                case AUX_INFLAME_SOURCE2:
+                    return ParticleManager.FORE_ADD;
             }
             return base.GetList(elem);
         }
@@ -108,11 +114,11 @@ namespace ProjectMage.particles.particles.runic
         public override void Update(Particle p, float frameTime)
         {
             float lastFrame = p.frame;
-            if (p.aux == (int)particleSet.particles2.TPI.INFLAMEORB1)
+            if (p.aux == AUX_INFLAME_ORB1)
             {
                 frameTime *= 1.5f;
             }
-            if (p.aux == (int)particleSet.particles2.TPI.INFLAMEORB2)
+            if (p.aux == AUX_INFLAME_ORB2)
             {
                 frameTime *= 1.25f;
             }
@@ -128,7 +134,7 @@ namespace ProjectMage.particles.particles.runic
                 {
                     // The rune's list comes from RunicMagicTrail's list rules for this aux, and
                     // the chain index below is looked up in that same list.
-                    int list = ParticleCatalog.particle[(int)particles2.TPI.RUNIC].GetList(p.aux);
+                    int list = ParticleCatalog.particle[ParticleCatalog.RUNIC_MAGIC_TRAIL].GetList(p.aux);
                     float distCore = 1;
                     Vector2 projectDir = new Vector2(
                         (float)Math.Cos(p.rotation), (float)Math.Sin(p.rotation));
@@ -136,7 +142,7 @@ namespace ProjectMage.particles.particles.runic
                     float velScale = 2000;
                     switch (p.aux)
                     {
-                        case (int)particles2.TPI.INFLAMESOURCE:
+                        case AUX_INFLAME_SOURCE:
                             // For the last 0.1 of lifetime the launch speed ramps down. For
                             // INFLAMESOURCE at frame 0.05, velScale is 1000 + 500 = 1500.
                             if (p.frame < 0.1f)
@@ -145,7 +151,7 @@ namespace ProjectMage.particles.particles.runic
                             }
                             distCore = 2;
                             break;
-                        case (int)particleSet.particles2.TPI.INFLAMESOURCE2:
+                        case AUX_INFLAME_SOURCE2:
                             if (p.frame < 0.1f)
                             {
                                 velScale = 0 + (p.frame * 20000);
@@ -153,14 +159,14 @@ namespace ProjectMage.particles.particles.runic
                             distCore = 3;
                             break;
 
-                        case (int)particles2.TPI.INFLAMEORB1:
+                        case AUX_INFLAME_ORB1:
                             if (p.frame < 0.1f)
                             {
                                 velScale = 0 + (p.frame * 20000);
                             }
                             distCore = 1;
                             break;
-                        case (int)particleSet.particles2.TPI.INFLAMEORB2:
+                        case AUX_INFLAME_ORB2:
                             if (p.frame < 0.1f)
                             {
                                 velScale = 0 + (p.frame * 10000);
@@ -174,7 +180,7 @@ namespace ProjectMage.particles.particles.runic
 
                     // Spread is a random offset of up to distCore * 100 on each axis, added to the
                     // aimed velocity.
-                    int flameIdx = ParticleManager.particleList[list].AddParticle((int)particles2.TPI.RUNIC, p.loc,
+                    int flameIdx = ParticleManager.particleList[list].AddParticle(ParticleCatalog.RUNIC_MAGIC_TRAIL, p.loc,
                         (projectDir * velScale + hv.GetRandomVec2(-distCore, distCore, -distCore, distCore) * 100), 0, 0, 0, p.aux, p.owner);
                     // A spawn result of -1 means no slot was free. Without a valid owner no chain
                     // is kept.
@@ -189,7 +195,7 @@ namespace ProjectMage.particles.particles.runic
                             Particle flameec = ParticleManager.particleList[list].particle[p.face];
 
                             if (flameec.exists && flameec.owner == chp.ID 
-                                && flameec.type == (int)particles2.TPI.RUNIC)
+                                && flameec.type == ParticleCatalog.RUNIC_MAGIC_TRAIL)
                             {
                                 ParticleManager.particleList[list].particle[flameIdx].face = p.face;
                             }
@@ -211,18 +217,18 @@ namespace ProjectMage.particles.particles.runic
             {
                 // The source sprite fades with the remaining lifetime. Orbs and the large source
                 // multiply frame by 10, so they stay opaque until their last moments.
-                case (int)particleSet.particles2.TPI.INFLAMESOURCE:
+                case AUX_INFLAME_SOURCE:
                     ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(spot, 0,
                     new Vector2(cX*0.3f, cY*0.5f), p.rotation, 0.6f, 1, 0.5f, p.frame,
                     0.65005f);
                     break;
-                case (int)particleSet.particles2.TPI.INFLAMEORB1:
-                case (int)particleSet.particles2.TPI.INFLAMESOURCE2:
+                case AUX_INFLAME_ORB1:
+                case AUX_INFLAME_SOURCE2:
                     ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(spot, 0, 
                         new Vector2(cX*0.3f, cY*0.5f), p.rotation, 1f, 0.8f, 0.5f, p.frame*10,
                     0.65005f);
                     break;
-                case (int)particleSet.particles2.TPI.INFLAMEORB2:
+                case AUX_INFLAME_ORB2:
                     ProjectMage.texturesheet.Textures.tex[ParticleManager.spritesTexIdx].Draw(spot, 0,
                     new Vector2(cX * 0.3f, cY * 0.5f), p.rotation, 1f, 0.3f, 0.3f , p.frame * 10,
                     0.65005f);
