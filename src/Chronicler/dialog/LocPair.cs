@@ -84,9 +84,9 @@ namespace Chronicler.dialog
                 else
                 {
                     // When text holds fewer than 13 entries, each missing slot is written as
-                    // text[0], " - " and the string GetLangStrFromIdx returns for that slot, so
-                    // text needs at least one entry; entries past 13 are dropped.
-                    writer.Write(text[0] + " - " + Seltenix.hud.TranslationMgr.GetLangStrFromIdx(a));
+                    // text[0], " - " and the name of that slot's Language, so text needs at
+                    // least one entry; entries past 13 are dropped.
+                    writer.Write(text[0] + " - " + (ProjectMage.Language)a);
                 }                
             }
             writer.Write(action);

@@ -1301,6 +1301,30 @@ namespace Chronicler.dialog {
 		/// </summary>
 		public const int  STR_DRINK_FROM_CHALICE	= 1150;
 
+		/// <summary>
+		/// Names some menus use. The text ones point at the STR_ entry that LevelSettings shows for
+		/// the same item, so they add no entry. LOCSTR_NAME_LEVEL_ and LOCSTR_MENU_ names are
+		/// PlayerMenu screens and LOCSTR_MID_END_GAME_CHOICE is a LevelMidChoice choice.
+		/// </summary>
+		public const int  LOCSTR_NAME	= STR_NAME;
+		public const int  LOCSTR_ENTER_NAME	= STR_ENTER_NAME;
+		public const int  LOCSTR_CONFIRM	= STR_CONFIRM;
+		public const int  LOCSTR_BACK	= STR_RETURN;
+		public const int  LOCSTR_OPTIONS	= STR_SETTINGS;
+		public const int  LOCSTR_FILE_BUG	= STR_FILE_BUG;
+		public const int  LOCSTR_FILE_BUG_DETAILS	= STR_FILE_A_BUG;
+		public const int  LOCSTR_BUG_PLACEHOLDER	= STR_ENTER_BUG_DETAILS;
+		public const int  LOCSTR_OPTION_QUIT	= STR_END_GAME;
+		public const int  LOCSTR_END_PLAY_SESSION	= STR_END_GAME_SAVE_PROGRESS;
+		public const int  LOCSTR_END_PLAY_SESSION_EXPLAIN	= STR_YES;
+		public const int  LOCSTR_MENU_GAMEMENU	= ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_GAME_MENU;
+		public const int  LOCSTR_NAME_LEVEL_SETTINGS	= ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_SETTINGS;
+		public const int  LOCSTR_NAME_LEVEL_GAMEMENU_SYSTEM	= ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_GAME_SYSTEM_MENU;
+		public const int  LOCSTR_NAME_LEVEL_FILEBUG	= ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_FILE_BUG;
+		public const int  LOCSTR_NAME_LEVEL_MIDCHOICE	= ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_MID_CHOICE;
+		public const int  LOCSTR_NAME_LEVEL_ENTERPORTRAIT	= ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_CHARACTER_CREATOR;
+		public const int  LOCSTR_MID_END_GAME_CHOICE	= ProjectMage.player.menu.levels.LevelMidChoice.CHOICE_END_GAME;
+
 
 		/// <summary>
 		/// Returns the text for entry i as a string, straight from DialogMgr. Nothing here checks

@@ -52,6 +52,22 @@ namespace Chronicler.missions
 		public const int MISSION_TYPE_BOUNTY_TEMPLATE = 5;
 		public const int MISSION_TYPE_GAUNTLET = 6;
 		/// <summary>
+		/// The type and field names some callers use. The saved game is the world mission the
+		/// player roams between hunts; the faction a quickplay portal joins is the join string.
+		/// </summary>
+		public const int TYPE_QUICKPLAY = MISSION_TYPE_QUICKPLAY;
+		public const int TYPE_SAVED_GAME = MISSION_TYPE_WORLD;
+		public const int FIELD_FACTION = MissionFields.FIELD_JOIN_STRING;
+		/// <summary>
+		/// Journal missions are the named main hunts (a new journal entry); event missions are the
+		/// side hunts that unlock from targets shared with a completed mission.
+		/// </summary>
+		public static class eType
+		{
+			public const int Journal = MISSION_TYPE_MAIN;
+			public const int Event = MISSION_TYPE_SIDE;
+		}
+		/// <summary>
 		/// For bounties, seed and bountySlot identify the completion record. They are never
 		/// serialized, so loaded missions keep the default of zero.
 		/// </summary>

@@ -24,6 +24,16 @@ namespace Chronicler.missions
 		public int targetKillCount;
 		public int targetMageIdx;
 
+		/// <summary>
+		/// Target flags under the names some callers use: an optional target does not complete
+		/// its chapter, and a flag target stands for the mission itself rather than a monster.
+		/// </summary>
+		public static class eTargetFlags
+		{
+			public const int DontCompleteChapter = MissionTargetFlags.FLAG_OPTIONAL;
+			public const int MainMission = MissionTargetFlags.FLAGS_FLAG_TARGET;
+		}
+
 		public MissionTarget()
 		{
 			this.title = new string[13];

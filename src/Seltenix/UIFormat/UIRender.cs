@@ -78,6 +78,12 @@ namespace Seltenix.UIFormat
 		public const int ICON_AMMO = 17;
 		public const int ICON_MATERIALS = 18;
 		public const int ICON_KEYS = 19;
+
+		/// <summary>
+		/// Cell size of the item sheet (itemsTex), 32 cells to a row, and the cell centre.
+		/// </summary>
+		public const int ICON_X = 128, ICON_Y = 128;
+		public const int HALF_X = ICON_X / 2, HALF_Y = ICON_Y / 2;
 		public const int ICON_AMULET_RING_DAGGER = 20;
 		public const int ICON_XP = 21;
 		public const int ICON_SILVER = 22;

@@ -40,6 +40,7 @@ namespace Seltenix.hud
 		public const int ALIGN_LEFT = 0;
 		public const int ALIGN_CENTER = 1;
 		public const int ALIGN_RIGHT = 2;
+		public const int ALGN_LEFT = ALIGN_LEFT, ALGN_CENTER = ALIGN_CENTER, ALGN_RIGHT = ALIGN_RIGHT;
 
 		/// <summary>
 		/// One slot per CHAR_LOOT_n marker (index n-1), holding an index into LootCatalog.lootDef.
@@ -194,6 +195,11 @@ namespace Seltenix.hud
 		public const int REPLACE_ICONS_NO_JP_CIRCLEDOTS = 6;
 		public const int REPLACE_ICONS_ALLOW_SHAKE = 7;
 		public const int REPLACE_ICONS_SPOOKY_ALLOW_SHAKE = 8;
+		/// <summary>
+		/// The tutorial's centred prompts pass this as replaceIcons: their button icons show the
+		/// player's gameplay bindings.
+		/// </summary>
+		public const int JUSTIFY_MIDDLE = REPLACE_ICONS_GAME;
 
 		public static GlyphData glyphData;
 
@@ -448,6 +454,12 @@ namespace Seltenix.hud
 			DrawText(s, loc, color, size, align, null, 0);
 		}
 		/// <summary>
+		/// Centred on loc, as the big game messages are drawn.
+		/// </summary>
+		public static void DrawText(StringBuilder s, Vector2 loc, Color color, float size) {
+			DrawText(s, loc, color, size, ALIGN_CENTER);
+		}
+		/// <summary>
 		/// The main single-line renderer. It rewrites markup, aligns using the measured width, and
 		/// then draws glyphs, button names, loot and skill icons, separators and colour-markup
 		/// characters. When replaceIcons &gt; 0 and p is given, button icons are replaced with the
@@ -532,7 +544,7 @@ namespace Seltenix.hud
 				// Japanese text swaps ASCII '.' and ',' for the ideographic full stop and comma,
 				// which are then drawn from the glyph atlas. REPLACE_ICONS_NO_JP_CIRCLEDOTS keeps
 				// the ASCII forms.
-				if (ProjectMage.Game1.language == ProjectMage.gamestate.Login.LoginState.LANGUAGE_JAPANESE && replaceIcons != REPLACE_ICONS_NO_JP_CIRCLEDOTS) {
+				if (ProjectMage.Game1.language == (int)ProjectMage.Language.Japanese && replaceIcons != REPLACE_ICONS_NO_JP_CIRCLEDOTS) {
 					if (c == '.') c = '。';
 					if (c == ',') c = '、';
 				}
@@ -555,9 +567,9 @@ namespace Seltenix.hud
 					// by the -8 origin. Other glyph fonts use a factor of 1.15. GetStringSpace
 					// applies the same factors so that alignment matches.
 					switch (ProjectMage.Game1.language) {
-						case ProjectMage.gamestate.Login.LoginState.LANGUAGE_CHINESE:
-						case ProjectMage.gamestate.Login.LoginState.LANGUAGE_TAIWANESE:
-						case ProjectMage.gamestate.Login.LoginState.LANGUAGE_KOREAN:
+						case (int)ProjectMage.Language.ChineseSimplified:
+						case (int)ProjectMage.Language.ChineseTraditional:
+						case (int)ProjectMage.Language.Korean:
 							correction = 1.2f;
 							offset = -8;
 							break;
@@ -1076,9 +1088,9 @@ namespace Seltenix.hud
 					float correction = 1.15f;
 
 					switch (ProjectMage.Game1.language) {
-					case ProjectMage.gamestate.Login.LoginState.LANGUAGE_CHINESE:
-					case ProjectMage.gamestate.Login.LoginState.LANGUAGE_TAIWANESE:
-					case ProjectMage.gamestate.Login.LoginState.LANGUAGE_KOREAN:
+					case (int)ProjectMage.Language.ChineseSimplified:
+					case (int)ProjectMage.Language.ChineseTraditional:
+					case (int)ProjectMage.Language.Korean:
 						correction = 1.2f;
 						offset= -8;
 						break;
@@ -1738,9 +1750,9 @@ namespace Seltenix.hud
 					// correction is necessary for some fonts because of their distintive spacing
 					float correction = 1.15f;
 					switch (ProjectMage.Game1.language) {
-					case ProjectMage.gamestate.Login.LoginState.LANGUAGE_CHINESE:
-					case ProjectMage.gamestate.Login.LoginState.LANGUAGE_TAIWANESE:
-					case ProjectMage.gamestate.Login.LoginState.LANGUAGE_KOREAN:
+					case (int)ProjectMage.Language.ChineseSimplified:
+					case (int)ProjectMage.Language.ChineseTraditional:
+					case (int)ProjectMage.Language.Korean:
 						correction = 1.2f;
 						break;
 					default: break;
@@ -2031,19 +2043,19 @@ namespace Seltenix.hud
 			string glyphPath = "glyph";
 			glyphColumns = 32;
 			switch (ProjectMage.Game1.language) {
-			case ProjectMage.gamestate.Login.LoginState.LANGUAGE_CHINESE:
+			case (int)ProjectMage.Language.ChineseSimplified:
 				glyphTexture = Content.Load<Texture2D>("gfx/zhtext");
 				// The Chinese and Taiwanese atlases hold 64 glyphs per row. The Korean and
 				// Japanese atlases keep the default of 32.
 				glyphColumns = 64;
 				glyphPath = "glyph_zh";
 				break;
-			case ProjectMage.gamestate.Login.LoginState.LANGUAGE_TAIWANESE:
+			case (int)ProjectMage.Language.ChineseTraditional:
 				glyphTexture = Content.Load<Texture2D>("gfx/twtext");
 				glyphColumns = 64;
 				glyphPath = "glyph_tw";
 				break;
-			case ProjectMage.gamestate.Login.LoginState.LANGUAGE_KOREAN:
+			case (int)ProjectMage.Language.Korean:
 				glyphTexture = Content.Load<Texture2D>("gfx/kotext");
 				glyphPath = "glyph_ko";
 				break;

@@ -4,7 +4,6 @@ using System.Linq;
 using LootHero.loot;
 using Common;
 using Chronicler.dialog;
-using LootHero.player.equipment;
 using ProjectMage.player.menu.levels;
 
 namespace ProjectMage.player.menu
@@ -167,8 +166,8 @@ namespace ProjectMage.player.menu
                         if (transGoalLineIdx > -1)
                         {
                             talkLineIdx = transGoalLineIdx;
-                            p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).Deactivate();
-                            p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Activate();
+                            p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).Deactivate();
+                            p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Activate();
                             nodeState = NODE_STATE_TALKING;
                             SetDialogLevelText();
                         }
@@ -188,10 +187,10 @@ namespace ProjectMage.player.menu
                                 {
                                     // salvage
 
-                                    LevelSalvage ls = (LevelSalvage)p.menu.GetLevelByScreen(Menu.SCR_SALVAGE);
+                                    LevelSalvage ls = (LevelSalvage)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SALVAGE);
                                     ls.Activate();
                                     ls.CreateList();
-                                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                                     nodeState = NODE_STATE_OPTIONS;
 
                                 }
@@ -199,10 +198,10 @@ namespace ProjectMage.player.menu
                                 {
                                     // split
 
-                                    LevelSplit ls = (LevelSplit)p.menu.GetLevelByScreen(Menu.SCR_SPLIT);
+                                    LevelSplit ls = (LevelSplit)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SPLIT);
                                     ls.Activate();
                                     ls.CreateList();
-                                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                                     nodeState = NODE_STATE_OPTIONS;
 
                                 }
@@ -210,18 +209,18 @@ namespace ProjectMage.player.menu
                                 {
                                     // reroll
 
-                                    LevelReroll ls = (LevelReroll)p.menu.GetLevelByScreen(Menu.SCR_REROLL);
+                                    LevelReroll ls = (LevelReroll)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_REROLL);
                                     ls.Activate();
                                     ls.CreateList();
-                                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                                     nodeState = NODE_STATE_OPTIONS;
 
                                 }
                                 else
                                 {
-                                    ((ProjectMage.player.menu.levels.LevelBuySell)p.menu.GetLevelByScreen(Menu.SCR_BUY_SELL))
+                                    ((ProjectMage.player.menu.levels.LevelBuySell)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BUY_SELL))
                                         .Activate(node.storeScript);
-                                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                                     nodeState = NODE_STATE_OPTIONS;
                                 }
                             }
@@ -242,7 +241,7 @@ namespace ProjectMage.player.menu
                     switch (nodeState)
                     {
                         case NODE_STATE_TALKING:
-                            if (p.menu.GetLevelByScreen(Menu.SCR_DIALOG).CanInput() &&
+                            if (p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).CanInput() &&
                                 (ProjectMage.config.MouseMgr.IsClick(p)
                                 || p.keys.keyAccept
                                 || p.keys.keyCancel))
@@ -262,22 +261,22 @@ namespace ProjectMage.player.menu
                                         transGoalNodeIdx = goto_idx;
                                     }
                                 }
-                                p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                                p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                                 transFrame = 0.1f;
                             }
                             break;
                         case NODE_STATE_OPTIONS:
-                            if (p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).CanInput())
+                            if (p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).CanInput())
                             {
                                 if (p.keys.keyCancel
                                     && npcd.nodes[nodeIdx].bLeave)
                                 {
-                                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).selY = npcd.nodes[nodeIdx].nodeOption.Count - 1;
+                                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).selY = npcd.nodes[nodeIdx].nodeOption.Count - 1;
                                     p.keys.keyCancel = false;
                                     p.keys.keyAccept = true;
                                 }
 
-                                if (p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).queueClick ||
+                                if (p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).queueClick ||
                                     p.keys.keyAccept ||
                                     p.keys.keyStart
                                     )
@@ -287,7 +286,7 @@ namespace ProjectMage.player.menu
                                     transGoalLineIdx = -1;
                                     transGoalNodeIdx = -1;
 
-                                    LevelBase diaOptLvl = p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS);
+                                    LevelBase diaOptLvl = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS);
 
                                     if (diaOptLvl.selY > -1 && diaOptLvl.selY < npcd.nodes[nodeIdx].nodeOption.Count)
                                     {
@@ -346,7 +345,7 @@ namespace ProjectMage.player.menu
                                     if (bDeactivate)
                                     {
 
-                                        p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).Deactivate();
+                                        p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).Deactivate();
                                         transFrame = 0.1f;
                                     }
 
@@ -396,7 +395,7 @@ namespace ProjectMage.player.menu
             }
             if (node.storeScript != null)
             {
-                LevelBuySell buySellLevel = (LevelBuySell)p.menu.GetLevelByScreen(Menu.SCR_BUY_SELL);
+                LevelBuySell buySellLevel = (LevelBuySell)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BUY_SELL);
                 if (buySellLevel.IsActive())
                 {
                     KillDialog();
@@ -405,7 +404,7 @@ namespace ProjectMage.player.menu
                 else
                 {
                     buySellLevel.Activate(node.storeScript);
-                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                     nodeState = NODE_STATE_OPTIONS;
                     return;
                 }
@@ -426,8 +425,8 @@ namespace ProjectMage.player.menu
                 if (node.nodeOption.Count > 0 && nodeState != NODE_STATE_OPTIONS)
                 {
                     nodeState = NODE_STATE_OPTIONS;
-                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).Activate();
-                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).Activate();
+                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                     SetDialogLevelOptions();
                     return;
                 }
@@ -951,8 +950,8 @@ namespace ProjectMage.player.menu
             if (curNode.text[Game1.language].text != null)
             {
                 talkLineIdx = 0;
-                p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).Deactivate();
-                p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Activate();
+                p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).Deactivate();
+                p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Activate();
                 nodeState = NODE_STATE_TALKING;
                 SetDialogLevelText();
             }
@@ -961,8 +960,8 @@ namespace ProjectMage.player.menu
                 if (curNode.nodeOption.Count > 0)
                 {
                     nodeState = NODE_STATE_OPTIONS;
-                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS).Activate();
-                    p.menu.GetLevelByScreen(Menu.SCR_DIALOG).Deactivate();
+                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).Activate();
+                    p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG).Deactivate();
                     SetDialogLevelOptions();
                 }
                 else
@@ -976,7 +975,7 @@ namespace ProjectMage.player.menu
 
         private void SetDialogLevelText()
         {
-            player.menu.levels.LevelDialog ld = (player.menu.levels.LevelDialog)p.menu.GetLevelByScreen(Menu.SCR_DIALOG);
+            player.menu.levels.LevelDialog ld = (player.menu.levels.LevelDialog)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG);
             ProjectMage.character.Character other = ProjectMage.character.CharMgr.character[otherIdx];
             DialogNode node = DialogMgr.npcDialog[other.npcIdx].nodes[nodeIdx];
             ld.SetText(node.text[Game1.language].text[talkLineIdx], other);
@@ -986,7 +985,7 @@ namespace ProjectMage.player.menu
         {
             ProjectMage.character.Character other = ProjectMage.character.CharMgr.character[otherIdx];
             DialogNode node = DialogMgr.npcDialog[other.npcIdx].nodes[nodeIdx];
-            player.menu.levels.LevelDialogOptions ld = (player.menu.levels.LevelDialogOptions)p.menu.GetLevelByScreen(Menu.SCR_DIALOG_OPTIONS);
+            player.menu.levels.LevelDialogOptions ld = (player.menu.levels.LevelDialogOptions)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS);
             List<string> textList = new List<string>();
             for (int i = 0; i < node.nodeOption.Count; i++)
             {

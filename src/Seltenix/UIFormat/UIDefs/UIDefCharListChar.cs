@@ -1,5 +1,3 @@
-using UICommon;
-
 namespace Seltenix.UIFormat.UIDefs
 {
     /// <summary>
@@ -41,12 +39,12 @@ namespace Seltenix.UIFormat.UIDefs
             // The order of this list only sets the editor's field order; GetFloatData and
             // GetIntData look fields up by id, not by position.
             return new System.Collections.Generic.List<UIDefField>()
-                { new UIDefField(FIELD_TYPE, (int)FIELD_TYPES.INT_RGB), new UIDefField(FIELD_BRITE, (int)FIELD_TYPES.FLOAT),
-                new UIDefField(FIELD_ALPHA, (int)FIELD_TYPES.FLOAT), new UIDefField(FIELD_LOC_X, (int)FIELD_TYPES.FLOAT),
-                new UIDefField(FIELD_LOC_Y, (int)FIELD_TYPES.FLOAT),
-                new UIDefField(FIELD_WIDTH, (int)FIELD_TYPES.FLOAT), new UIDefField(FIELD_HEIGHT, (int)FIELD_TYPES.FLOAT),
-                new UIDefField(FIELD_SEL_BOX, (int)FIELD_TYPES.INT_RGB), new UIDefField(FIELD_SEL_ALPHA, (int)FIELD_TYPES.FLOAT),
-                new UIDefField(FIELD_CHAR_WIDTH, (int)FIELD_TYPES.FLOAT) };
+                { new UIDefField(FIELD_TYPE, UIDefField.TYPE_BOX_TYPE), new UIDefField(FIELD_BRITE, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_ALPHA, UIDefField.TYPE_FLOAT), new UIDefField(FIELD_LOC_X, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_LOC_Y, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_WIDTH, UIDefField.TYPE_FLOAT), new UIDefField(FIELD_HEIGHT, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_SEL_BOX, UIDefField.TYPE_BOX_TYPE), new UIDefField(FIELD_SEL_ALPHA, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_CHAR_WIDTH, UIDefField.TYPE_FLOAT) };
         }
 
         public override string GetFieldName(int field)

@@ -1,6 +1,5 @@
 using LootHero.loot;
 using Seltenix.UIFormat;
-using UICommon;
 
 namespace Seltenix.UIFormat.UIDefs
 {
@@ -39,18 +38,18 @@ namespace Seltenix.UIFormat.UIDefs
         public override System.Collections.Generic.List<UIDefField> GetUIDefFields()
         {
             return new System.Collections.Generic.List<UIDefField>()
-                { new UIDefField(FIELD_BOX_TYPE, (int)FIELD_TYPES.INT_RGB),
-                    new UIDefField(FIELD_DATA_IDX,(int)FIELD_TYPES.INT),
-                    new UIDefField(FIELD_SEL_BOX, (int)FIELD_TYPES.INT_RGB),
-                    new UIDefField(FIELD_BRITE, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_ALPHA, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_BOX_ALPHA, (int)FIELD_TYPES.FLOAT), new UIDefField(FIELD_SEL_ALPHA, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_LOC_X, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_LOC_Y, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_WIDTH, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_HEIGHT, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_ITEMS, (int)FIELD_TYPES.INT), new UIDefField(FIELD_VERTICAL, (int)FIELD_TYPES.BOOLEAN),
-                    new UIDefField(FIELD_VERT_WIDTH, (int)FIELD_TYPES.FLOAT)
+                { new UIDefField(FIELD_BOX_TYPE, UIDefField.TYPE_BOX_TYPE),
+                    new UIDefField(FIELD_DATA_IDX,UIDefField.TYPE_INT),
+                    new UIDefField(FIELD_SEL_BOX, UIDefField.TYPE_BOX_TYPE),
+                    new UIDefField(FIELD_BRITE, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_ALPHA, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_BOX_ALPHA, UIDefField.TYPE_FLOAT), new UIDefField(FIELD_SEL_ALPHA, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_LOC_X, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_LOC_Y, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_WIDTH, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_HEIGHT, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_ITEMS, UIDefField.TYPE_INT), new UIDefField(FIELD_VERTICAL, UIDefField.TYPE_BOOLEAN),
+                    new UIDefField(FIELD_VERT_WIDTH, UIDefField.TYPE_FLOAT)
                 };
         }
 
@@ -149,15 +148,15 @@ namespace Seltenix.UIFormat.UIDefs
             // are checked in the order vertical, crafting, upgrade.
             for (int a = 0; a < level.screen.uiComponent.Count; a++)
             {
-                if (level.screen.uiComponent[a].type == (int)UIFormat.UIDefNames.LIST_CRAFTING)
+                if (level.screen.uiComponent[a].type == UIDefCatalog.TYPE_CRAFTING_LIST)
                 {
                     craftIdx = a;
                 }
-                else if (level.screen.uiComponent[a].type == (int)UIFormat.UIDefNames.LIST_INV_UPGRADE)
+                else if (level.screen.uiComponent[a].type == UIDefCatalog.TYPE_UPGRADE_LIST)
                 {
                     invUpgradeIdx = a;
                 }
-                else if (level.screen.uiComponent[a].type == (int)UIFormat.UIDefNames.LIST_VERTICAL)
+                else if (level.screen.uiComponent[a].type == UIDefCatalog.TYPE_ITEM_LIST)
                 {
                     vertIdx = a;
                 }
@@ -176,7 +175,7 @@ namespace Seltenix.UIFormat.UIDefs
                         (int)(vertWidth * scale),
                         (int)(len.Y * scale * 0.5f)),
                         alpha * itemAlpha * uiComponent.GetFloatData(FIELD_BOX_ALPHA) * 0.5f, 
-                        (int)UIGlobals.palette.UI_BOX_COLOR_RGB.BACKGROUND, brite, scale, interfaceTex);
+                        UIRender.BOX_DIAMONDS, brite, scale, interfaceTex);
                 }
                 UIRender.DrawRect(new Common.Rectangle((int)(loc.X + pos.X * scale + len.X * scale * a * horiz), (int)(loc.Y + pos.Y * scale + len.Y * scale * a * vert), (int)(len.X * scale), (int)(len.Y * scale)), alpha * itemAlpha * uiComponent.GetFloatData(FIELD_BOX_ALPHA),
                     uiComponent.GetIntData(FIELD_BOX_TYPE),

@@ -1,6 +1,5 @@
 using LootHero.loot;
 using Seltenix.UIFormat;
-using UICommon;
 
 namespace Seltenix.UIFormat.UIDefs
 {
@@ -34,11 +33,11 @@ namespace Seltenix.UIFormat.UIDefs
         public override System.Collections.Generic.List<UIDefField> GetUIDefFields()
         {
             return new System.Collections.Generic.List<UIDefField>()
-                { new UIDefField(FIELD_DATA_IDX, (int)FIELD_TYPES.INT), new UIDefField(FIELD_LOC_X, (int)FIELD_TYPES.FLOAT), new UIDefField(FIELD_LOC_Y, (int)FIELD_TYPES.FLOAT), 
-                    new UIDefField(FIELD_BOX_TYPE, (int)FIELD_TYPES.INT_RGB), new UIDefField(FIELD_BOX_ALPHA, (int)FIELD_TYPES.FLOAT),
-                    new UIDefField(FIELD_SEL_BOX_TYPE, (int)FIELD_TYPES.INT_RGB), new UIDefField(FIELD_SEL_BOX_ALPHA, (int)FIELD_TYPES.FLOAT), 
-                    new UIDefField(FIELD_COLUMNS, (int)FIELD_TYPES.INT), new UIDefField(FIELD_ROWS, (int)FIELD_TYPES.INT),
-                    new UIDefField(FIELD_COLUMN_WIDTH, (int)FIELD_TYPES.FLOAT), new UIDefField(FIELD_ROW_HEIGHT, (int)FIELD_TYPES.FLOAT)
+                { new UIDefField(FIELD_DATA_IDX, UIDefField.TYPE_INT), new UIDefField(FIELD_LOC_X, UIDefField.TYPE_FLOAT), new UIDefField(FIELD_LOC_Y, UIDefField.TYPE_FLOAT), 
+                    new UIDefField(FIELD_BOX_TYPE, UIDefField.TYPE_BOX_TYPE), new UIDefField(FIELD_BOX_ALPHA, UIDefField.TYPE_FLOAT),
+                    new UIDefField(FIELD_SEL_BOX_TYPE, UIDefField.TYPE_BOX_TYPE), new UIDefField(FIELD_SEL_BOX_ALPHA, UIDefField.TYPE_FLOAT), 
+                    new UIDefField(FIELD_COLUMNS, UIDefField.TYPE_INT), new UIDefField(FIELD_ROWS, UIDefField.TYPE_INT),
+                    new UIDefField(FIELD_COLUMN_WIDTH, UIDefField.TYPE_FLOAT), new UIDefField(FIELD_ROW_HEIGHT, UIDefField.TYPE_FLOAT)
                 };
         }
 

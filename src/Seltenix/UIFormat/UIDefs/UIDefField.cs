@@ -29,6 +29,19 @@ namespace Seltenix.UIFormat.UIDefs
         public const int DATA_TYPE_TOOL = 7;
         public const int DATA_TYPE_LOADOUT_TYPE = 8;
         public const int DATA_TYPE_HUD_BUTTON = 9;
+        /// <summary>
+        /// The names the component definitions declare their default fields with. A select list
+        /// (box style or alignment picked from a list) and a resize switch are stored as an int
+        /// and a bool.
+        /// </summary>
+        public const int TYPE_INT = DATA_TYPE_INT, TY_INT = DATA_TYPE_INT;
+        public const int TYPE_FLOAT = DATA_TYPE_FLOAT, TY_FLOAT = DATA_TYPE_FLOAT;
+        public const int TYPE_TEXT = DATA_TYPE_STRING, TY_STRING = DATA_TYPE_STRING;
+        public const int TYPE_BOOLEAN = DATA_TYPE_BOOLEAN, TYPE_RESIZE = DATA_TYPE_BOOLEAN;
+        public const int TYPE_BOX_TYPE = DATA_TYPE_BOX_TYPE, TY_STYLE = DATA_TYPE_BOX_TYPE, TYPE_SELECT_LIST = DATA_TYPE_BOX_TYPE;
+        public const int TYPE_PROGRESS_TYPE = DATA_TYPE_PROGRESS_TYPE;
+        public const int TY_ALIGNMENT = DATA_TYPE_ALIGNMENT;
+        public const int TY_HUD_BUTTON = DATA_TYPE_HUD_BUTTON;
         public string strData;
         public float fData;
         public int iData;

@@ -40,18 +40,18 @@ namespace Seltenix.UIFormat.UIDefs
         {
             return new List<UIDefField>()
             {
-                new UIDefField(FIELD_DATA_IDX, UIBaseBuiltIn.FIELD_DATA_INT)
-                , new UIDefField(FIELD_STOCKPILE, UIBaseBuiltIn.FIELD_DATA_BOOLEAN)
-                , new UIDefField(FIELD_LOC_X, UIBaseBuiltIn.FIELD_DATA_FLOAT)
-                , new UIDefField(FIELD_LOC_Y, UIBaseBuiltIn.FIELD_DATA_FLOAT)
-                , new UIDefField(FIELD_BOX_TYPE, UIBaseBuiltIn.FIELD_DATA_BOX_TYPE)
-                , new UIDefField(FIELD_BOX_ALPHA, UIBaseBuiltIn.FIELD_DATA_FLOAT)
-                , new UIDefField(FIELD_SEL_BOX_TYPE, UIBaseBuiltIn.FIELD_DATA_BOX_TYPE)
-                , new UIDefField(FIELD_SEL_BOX_ALPHA, UIBaseBuiltIn.FIELD_DATA_FLOAT)
-                , new UIDefField(FIELD_COLUMNS, UIBaseBuiltIn.FIELD_DATA_INT)
-                , new UIDefField(FIELD_ROWS, UIBaseBuiltIn.FIELD_DATA_INT)
-                , new UIDefField(FIELD_COLUMN_WIDTH, UIBaseBuiltIn.FIELD_DATA_FLOAT)
-                , new UIDefField(FIELD_ROW_HEIGHT, UIBaseBuiltIn.FIELD_DATA_FLOAT)
+                new UIDefField(FIELD_DATA_IDX, UIDefField.DATA_TYPE_INT)
+                , new UIDefField(FIELD_STOCKPILE, UIDefField.DATA_TYPE_BOOLEAN)
+                , new UIDefField(FIELD_LOC_X, UIDefField.DATA_TYPE_FLOAT)
+                , new UIDefField(FIELD_LOC_Y, UIDefField.DATA_TYPE_FLOAT)
+                , new UIDefField(FIELD_BOX_TYPE, UIDefField.DATA_TYPE_BOX_TYPE)
+                , new UIDefField(FIELD_BOX_ALPHA, UIDefField.DATA_TYPE_FLOAT)
+                , new UIDefField(FIELD_SEL_BOX_TYPE, UIDefField.DATA_TYPE_BOX_TYPE)
+                , new UIDefField(FIELD_SEL_BOX_ALPHA, UIDefField.DATA_TYPE_FLOAT)
+                , new UIDefField(FIELD_COLUMNS, UIDefField.DATA_TYPE_INT)
+                , new UIDefField(FIELD_ROWS, UIDefField.DATA_TYPE_INT)
+                , new UIDefField(FIELD_COLUMN_WIDTH, UIDefField.DATA_TYPE_FLOAT)
+                , new UIDefField(FIELD_ROW_HEIGHT, UIDefField.DATA_TYPE_FLOAT)
             };
         }
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Common;
+using ConstVals = Seltenix.UIFormat.UIDefs.UIDefField;
 
 using Seltenix;
 
@@ -29,7 +30,7 @@ namespace Seltenix.UIFormat.UIDefs
         {
             return new List<UIDefField>
             {
-                new UIDefField(UIDefMonster.FIELD_TYPE, ConstVals.TYPE_BOXSTYLE),
+                new UIDefField(UIDefMonster.FIELD_TYPE, ConstVals.TYPE_BOX_TYPE),
                 new UIDefField(UIDefMonster.FIELD_BRITE, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefMonster.FIELD_ALPHA, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefMonster.FIELD_LOC_X, ConstVals.TYPE_FLOAT),

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Common;
+using ConstVals = Seltenix.UIFormat.UIDefs.UIDefField;
 
 using Seltenix;
 
@@ -22,7 +23,7 @@ namespace Seltenix.UIFormat.UIDefs
             {
                 new UIDefField(FIELD_NUMBER, ConstVals.TYPE_INT),
                 new UIDefField(UIDefNumber.FIELD_DATA_IDX, ConstVals.TYPE_INT),
-                new UIDefField(UIDefNumber.FIELD_ALIGN, ConstVals.TYPE_ALIGN),
+                new UIDefField(UIDefNumber.FIELD_ALIGN, ConstVals.TY_ALIGNMENT),
                 new UIDefField(UIDefNumber.FIELD_LOC_X, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefNumber.FIELD_LOC_Y, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefNumber.FIELD_WIDTH, ConstVals.TYPE_FLOAT),

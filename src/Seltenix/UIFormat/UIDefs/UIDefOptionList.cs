@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using Common;
+using ConstVals = Seltenix.UIFormat.UIDefs.UIDefField;
 
 using Seltenix;
 
@@ -31,7 +32,7 @@ namespace Seltenix.UIFormat.UIDefs
                 new UIDefField(UIDefOptionList.FIELD_ICON_X, ConstVals.TYPE_FLOAT), 
                 new UIDefField(UIDefOptionList.FIELD_DATA_IDX, ConstVals.TYPE_INT),
                 new UIDefField(UIDefOptionList.FIELD_SIZING_IDX, ConstVals.TYPE_INT),
-                new UIDefField(UIDefOptionList.FIELD_ALIGN, ConstVals.TYPE_ALIGN),
+                new UIDefField(UIDefOptionList.FIELD_ALIGN, ConstVals.TY_ALIGNMENT),
                 new UIDefField(UIDefOptionList.FIELD_TEXT_MARGIN, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefOptionList.FIELD_LOC_X, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefOptionList.FIELD_LOC_Y, ConstVals.TYPE_FLOAT),
@@ -41,7 +42,7 @@ namespace Seltenix.UIFormat.UIDefs
                 new UIDefField(UIDefOptionList.FIELD_LINE_COUNT, ConstVals.TYPE_INT),
                 new UIDefField(UIDefOptionList.FIELD_POINTER_SIZE, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefOptionList.FIELD_POINTER_X, ConstVals.TYPE_FLOAT),
-                new UIDefField(UIDefOptionList.FIELD_SEL_BOX, ConstVals.TYPE_BOXSTYLE),
+                new UIDefField(UIDefOptionList.FIELD_SEL_BOX, ConstVals.TYPE_BOX_TYPE),
                 new UIDefField(UIDefOptionList.FIELD_SEL_ALPHA, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefOptionList.FIELD_SEL_ALPHA_ADD, ConstVals.TYPE_FLOAT), 
                 new UIDefField(UIDefOptionList.FIELD_HORIZONTAL, ConstVals.TYPE_BOOLEAN), 
@@ -83,7 +84,7 @@ namespace Seltenix.UIFormat.UIDefs
                     if (s != null)
                     {
                         float ww;
-                        ww = hud.Text.GetStringSpace(s, 0.6f, null);
+                        ww = hud.Text.GetStringSpace(s, 0.6f, null, 0);
                         ww += uiComponent.GetFloatData(UIDefOptionList.FIELD_TEXT_MARGIN);
                         if (ww > textPad)
                         {
@@ -350,7 +351,7 @@ namespace Seltenix.UIFormat.UIDefs
                             if (s != null)
                             {
                                 float ww;
-                                ww = hud.Text.GetStringSpace(s, 0.6f * scale, null);
+                                ww = hud.Text.GetStringSpace(s, 0.6f * scale, null, 0);
 
                                 // In columns mode the text width is never measured, so boxes keep
                                 // the configured width.
@@ -423,7 +424,7 @@ namespace Seltenix.UIFormat.UIDefs
                 }
 
                 // check mouse hover
-                level.CheckMouseHover(uiComponent, xy, boxW, uiComponent.GetFloatData(UIDefOptionList.FIELD_LINE) * scale, uiComponent.GetBooleanData(FIELD_HORIZONTAL) ? i : -1, !uiComponent.GetBooleanData(FIELD_HORIZONTAL) ? i : -1);
+                level.CheckMouseHover(uiComponent, xy, boxW, uiComponent.GetFloatData(UIDefOptionList.FIELD_LINE) * scale, uiComponent.GetBooleanData(FIELD_HORIZONTAL) ? i : -1, !uiComponent.GetBooleanData(FIELD_HORIZONTAL) ? i : -1, -1);
 
                 if (level.blockText != null && level.blockText.Count > uiComponent.GetDataIdx())
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using Common;
+using ConstVals = Seltenix.UIFormat.UIDefs.UIDefField;
 
 using Seltenix;
 
@@ -28,7 +29,7 @@ namespace Seltenix.UIFormat.UIDefs
                 new UIDefField(UIDefPickupList.FIELD_TEXT, ConstVals.TYPE_TEXT),
                 new UIDefField(UIDefPickupList.FIELD_DATA_IDX, ConstVals.TYPE_INT),
                 new UIDefField(UIDefPickupList.FIELD_SIZING_IDX, ConstVals.TYPE_INT),
-                new UIDefField(UIDefPickupList.FIELD_ALIGN, ConstVals.TYPE_ALIGN),
+                new UIDefField(UIDefPickupList.FIELD_ALIGN, ConstVals.TY_ALIGNMENT),
                 new UIDefField(UIDefPickupList.FIELD_TEXT_MARGIN, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefPickupList.FIELD_LOC_X, ConstVals.TYPE_FLOAT),
                 new UIDefField(UIDefPickupList.FIELD_LOC_Y, ConstVals.TYPE_FLOAT),
@@ -60,7 +61,7 @@ namespace Seltenix.UIFormat.UIDefs
             {
                 float ww;
                 ww = hud.Text.GetStringSpace(level.text[i],
-                       0.6f, level.player);
+                       0.6f, level.player, 0);
                 // A number above -1 for a line means an icon is drawn too, so 48 units are added
                 // for it.
                 if (level.numbers != null)

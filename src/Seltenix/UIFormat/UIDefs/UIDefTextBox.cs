@@ -177,7 +177,7 @@ namespace Seltenix.UIFormat.UIDefs {
                     alphaVal -= (textPos.Y - (pos.Y + cellSize.Y - 10f)) / scale * 0.1f;
                 }
 
-                Seltenix.hud.Text.DrawText(str, textPos, new Color(1f, 1f, 1f, alphaVal), 0.6f * scale, align, uiComponent.GetFloatData(FIELD_WIDTH) * 0.95f * scale, level.player, 2);
+                Seltenix.hud.Text.DrawText(str, textPos, new Color(1f, 1f, 1f, alphaVal), 0.6f * scale, align, uiComponent.GetFloatData(FIELD_WIDTH) * 0.95f * scale, level.player, 2, false, false);
                 // Set after the first line is drawn and cleared once the loop ends, so only the
                 // lines after the first in this box get it.
                 Text.lineColorSave = true;

@@ -125,7 +125,7 @@ namespace Seltenix.UIFormat.UIDefs {
                     if ( textEffect == 7 && level.specialTextMode == 1) {
                         textEffect = 8;
                     }
-                    Seltenix.hud.Text.DrawText(lineText, textPos, new Color(1f, 1f, 1f, alpha), 0.6f * scale, align, uiComponent.GetFloatData(FIELD_WIDTH) * scale, level.player, textEffect);
+                    Seltenix.hud.Text.DrawText(lineText, textPos, new Color(1f, 1f, 1f, alpha), 0.6f * scale, align, uiComponent.GetFloatData(FIELD_WIDTH) * scale, level.player, textEffect, false, false);
                 }
                 else {
                     Seltenix.hud.Text.DrawText(lineText, textPos, new Color(1f, 1f, 1f, alpha), 0.6f * scale, align);

@@ -5,7 +5,6 @@ using ProjectMage;
 using Common;
 using Chronicler.dialog;
 using Seltenix.hud;
-using Seltenix.menu;
 using Seltenix;
 
 namespace Seltenix.UIFormat.UIDefs
@@ -48,18 +47,18 @@ namespace Seltenix.UIFormat.UIDefs
             // List order is independent of the id values. The box style fields come first, then
             // placement, then auto bump.
             List<UIDefField> rtn = new List<UIDefField> {
-                new UIDefField(FIELD_BOX_TYPE, uiFieldType.boxType),
-                new UIDefField(FIELD_BRITE, uiFieldType.slider),
-                new UIDefField(FIELD_ALPHA, uiFieldType.slider),
+                new UIDefField(FIELD_BOX_TYPE, UIDefField.TYPE_BOX_TYPE),
+                new UIDefField(FIELD_BRITE, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_ALPHA, UIDefField.TYPE_FLOAT),
 
-                new UIDefField(FIELD_LOC_X, uiFieldType.slider),
-                new UIDefField(FIELD_LOC_Y, uiFieldType.slider),
-                new UIDefField(FIELD_WIDTH, uiFieldType.slider),
-                new UIDefField(FIELD_HEIGHT, uiFieldType.slider),
+                new UIDefField(FIELD_LOC_X, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_LOC_Y, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_WIDTH, UIDefField.TYPE_FLOAT),
+                new UIDefField(FIELD_HEIGHT, UIDefField.TYPE_FLOAT),
 
-                new UIDefField(FIELD_AUTO_Y_BUMP, uiFieldType.boolean),
-                new UIDefField(FIELD_AUTO_Y_BUMP_IDX, uiFieldType.cycle),
-                new UIDefField(FIELD_AUTO_Y_BUMP_VAL, uiFieldType.slider),
+                new UIDefField(FIELD_AUTO_Y_BUMP, UIDefField.TYPE_BOOLEAN),
+                new UIDefField(FIELD_AUTO_Y_BUMP_IDX, UIDefField.TYPE_INT),
+                new UIDefField(FIELD_AUTO_Y_BUMP_VAL, UIDefField.TYPE_FLOAT),
                 };
             return rtn;
         }

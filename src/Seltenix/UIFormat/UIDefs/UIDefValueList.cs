@@ -143,7 +143,7 @@ namespace Seltenix.UIFormat.UIDefs {
             } else {
               float space = 0;
               if (j == 0) {
-                leftWidth = Text.GetStringSpace(txt, 0.6f * scale, screen.player);
+                leftWidth = Text.GetStringSpace(txt, 0.6f * scale, screen.player, 0);
                 // A label is wrapped narrower to leave 50 for a value and 60 more for a base, so
                 // "12 / 20" fits beside it.
                 if (screen.blockVals[dataIdx].Length > i) {

@@ -86,7 +86,7 @@ namespace ProjectMage.player.menu.levels
 		/// first entry starting with "sell" turns the screen into sell mode, whatever the sell
 		/// argument says.
 		/// </summary>
-		public void Activate(string[] buy, bool sell)
+		public void Activate(string[] buy, bool sell = false)
 		{
 			page = 0;
 			if (buy != null && buy.Length >= 1

@@ -578,11 +578,11 @@ namespace ProjectMage.player.menu.levels
 						    PlayerMgr.player[1].active && PlayerMgr.player[1].inputProfile.gamepadIdx > -1)
 					    {
 						    Player other = PlayerMgr.player[(1 - player.ID)];
-						    if (other.menu.GetLevelByScreen((int)Level.CO_HOST_WAIT).IsActive())
+						    if (other.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_MENU_WAITING).IsActive())
 						    {
-							    other.menu.GetLevelByScreen((int)Level.CO_HOST_WAIT).Deactivate();
-							    other.menu.GetLevelByScreen((int)Level.CO_OP_WAIT).Deactivate();
-							    other.menu.GetLevelByScreen((int)Level.CAST_SELECT).Deactivate();
+							    other.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_MENU_WAITING).Deactivate();
+							    other.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_CHAR_LIST).Deactivate();
+							    other.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_CHARACTER_CREATOR).Deactivate();
 							    GameSessionMgr.gameSession.StartHomeTransition();
 
 							    // Waits up to one second for the save-list lock. If it is not
@@ -592,8 +592,8 @@ namespace ProjectMage.player.menu.levels
 							    {
 								    try
 								    {
-									    LevelMenuWaiting coHostWaitLevel = (LevelMenuWaiting)player.menu.GetLevelByScreen((int)Level.CO_HOST_WAIT);
-									    coHostWaitLevel.parentLevel = (int)Level.CAST_SELECT;
+									    LevelMenuWaiting coHostWaitLevel = (LevelMenuWaiting)player.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_MENU_WAITING);
+									    coHostWaitLevel.parentLevel = (int)PlayerMenu.SCREEN_LEVEL_CHARACTER_CREATOR;
 									    GameSessionMgr.TransitionCoopPlayers();
 								    }
 								    finally
@@ -608,14 +608,14 @@ namespace ProjectMage.player.menu.levels
 						    }
 						    else
 						    {
-							    LevelMenuWaiting coOpWaitLevel = (LevelMenuWaiting)player.menu.GetLevelByScreen((int)Level.CO_HOST_WAIT);
-							    coOpWaitLevel.parentLevel = (int)Level.CAST_SELECT;
+							    LevelMenuWaiting coOpWaitLevel = (LevelMenuWaiting)player.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_MENU_WAITING);
+							    coOpWaitLevel.parentLevel = (int)PlayerMenu.SCREEN_LEVEL_CHARACTER_CREATOR;
 							    coOpWaitLevel.Activate();
 						    }
 					    }
 					    else
                         {
-						    LevelMidChoice midChoice = (LevelMidChoice)player.menu.GetLevelByScreen((int)Level.MID_CHOICE);
+						    LevelMidChoice midChoice = (LevelMidChoice)player.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_MID_CHOICE);
 						    midChoice.SetChoice(0, DialogMgr.GetLocStr(1108),
 							    DialogMgr.GetLocStr(1121),
                                 DialogMgr.GetLocStr(834));
@@ -650,7 +650,7 @@ namespace ProjectMage.player.menu.levels
         void CancelCreate()
         {
             frozen = true;
-            LevelMidChoice midChoice = (LevelMidChoice)player.menu.GetLevelByScreen((int)Level.MID_CHOICE);
+            LevelMidChoice midChoice = (LevelMidChoice)player.menu.GetLevelByScreen((int)PlayerMenu.SCREEN_LEVEL_MID_CHOICE);
             midChoice.SetChoice(1, DialogMgr.GetLocStr(484),
                 DialogMgr.GetLocStr(1121),
                 DialogMgr.GetLocStr(834));

@@ -40,6 +40,11 @@ namespace ProjectMage.player.menu.levels
     public const int CHOICE_OATH_MATCHMAKE = 16;
     public const int CHOICE_SHERIFF_MATCHMAKE = 17;
 
+    /// <summary>
+    /// The PlayerMenu screen this level is registered under.
+    /// </summary>
+    public const int instanceScreenId = PlayerMenu.SCREEN_LEVEL_CHOICE;
+
     public int choice;
     public int missionIdx;
     public int consumableIdx;
@@ -311,7 +316,7 @@ namespace ProjectMage.player.menu.levels
                   {
                     c.anim.SetAnim("artifact");
                     c.draw.consumableIdx = consumableIdx;
-                    c.warp.SetWarp(6, c.loc);
+                    c.warp.SetWarp(6, c.loc, 0, true);
                     Sound.PlaySnd(Sound.sfxIdx, "pwarpout", c.loc);
                   }
                   else if (checkpointCharIdx > -1 && checkpointCharIdx < CharMgr.character.Length)
@@ -323,7 +328,7 @@ namespace ProjectMage.player.menu.levels
                     c.grabLockImAnchor = false;
                     c.face = 1 - from.face;
                     from.anim.SetAnim("checkactivate");
-                    c.warp.SetWarp(6, c.loc);
+                    c.warp.SetWarp(6, c.loc, 0, true);
                     Sound.PlaySnd(Sound.sfxIdx, "pwarpout", c.loc);
                   }
                   // Progress is saved locally before the prompt closes, on either travel path.

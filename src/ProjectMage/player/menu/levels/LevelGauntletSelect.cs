@@ -1,5 +1,4 @@
 using System.Text;
-using Seltenix.screen;
 using Chronicler.dialog;
 using ProjectMage.character;
 using Common;
@@ -58,7 +57,7 @@ namespace ProjectMage.player.menu.levels
                 { 
                     this.PlayCancel();
                     Deactivate();
-                    this.player.menu.GetLevelByScreen(Screen.ARENA_MENU).frozen = false;
+                    this.player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_ARENA_CHECKPOINT).frozen = false;
                 }
                 else if(player.keys.keyAccept)
                 {
@@ -69,14 +68,14 @@ namespace ProjectMage.player.menu.levels
                     {
                         PlayCancel();
                         Deactivate();
-                        this.player.menu.GetLevelByScreen(Screen.ARENA_MENU).frozen = false;
+                        this.player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_ARENA_CHECKPOINT).frozen = false;
                         return;
                     }
                     
-                    int key = Tip.HUD_Tip_GauntletWarp_Start_Choice;
+                    int key = LevelMidChoice.CHOICE_START_MATCHMAKING_COOP;
                     // Row n starts at tier n*5, matching the i+1 labels built in SetDestinations.
                     GameSessionMgr.gameSession.gauntletMgr.startTier = selY * 5;
-                    LevelMidChoice level = ((LevelMidChoice)player.menu.GetLevelByScreen(Screen.MID_MID_CHOICE));
+                    LevelMidChoice level = ((LevelMidChoice)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_MID_CHOICE));
                     level.SetChoice(key, DialogMgr.GetLocStr(1142), DialogMgr.GetLocStr(1121), DialogMgr.GetLocStr(834));
                     level.Activate();
                     // Passes the checkpoint context on to the confirm dialog; this menu stays

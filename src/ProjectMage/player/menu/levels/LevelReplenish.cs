@@ -8,7 +8,6 @@ using ProjectMage.character;
 using ProjectMage.gamestate;
 using LootHero.loot;
 using Chronicler.missions;
-using ProjectMage.menu;
 using ProjectMage.player.menu.levels;
 using Seltenix;
 using Seltenix.UIFormat;
@@ -25,6 +24,15 @@ namespace ProjectMage.player.menu.levels {
         public const int MODE_RESUPPLY = 0;
         public const int MODE_FULL = 1;
         public const int MODE_NO_MATS = 2;
+
+        /// <summary>
+        /// The PlayerMenu screen this level is registered under.
+        /// </summary>
+        public const int instanceScreenId = PlayerMenu.SCREEN_LEVEL_REPLENISH;
+        /// <summary>
+        /// CanReplenishConsumables' answer when nothing stands in the way of a resupply.
+        /// </summary>
+        public const int REPLENISH_NONE = MODE_RESUPPLY;
 
         private float frame;
 
@@ -82,7 +90,7 @@ namespace ProjectMage.player.menu.levels {
             }
 
             MonsterDef monsterDef = MonsterCatalog.monsterDef[character.monsterIdx];
-            SkellingtonCharDef charDef = CharDefMgr.charDefList[monsterDef.gameMonster.defIdx];
+            CharDef charDef = CharDefMgr.charDefList[monsterDef.gameMonster.defIdx];
             Animation animation = charDef.animation[character.anim.anim];
 
             bool resuppliedSet = false;

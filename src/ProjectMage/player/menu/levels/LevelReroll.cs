@@ -281,7 +281,7 @@ namespace ProjectMage.player.menu.levels {
 
                 int selIdx = selX + selY * comp.GetIntData(DATA_IDX_ITEM_LIST);
                 if (selIdx > -1 && selIdx < invItem.Count) {
-                    int subInvIdx = invItem[selIdx];
+                    int subInvIdx = this.invItem[selIdx];
                     PlayerItem invItem = this.player.equipment.invItem[subInvIdx];
                     LootDef lootDef = LootCatalog.lootDef[invItem.lootIdx];
                     totalPages = invItem.GetPageCount(this.player, lootDef);

@@ -365,7 +365,7 @@ namespace ProjectMage.player.menu.levels
                 {
                     if (player.stats.classUnlocks[i] == selItem)
                     {
-                        return Tip.HUD_Tip_BeNewbie_Generic; //lol
+                        return TIP_TYPE_ZOOM_CLOSE; //lol
                     }
                 }
                 bool canGray = this.CanGray(node);
@@ -378,15 +378,15 @@ namespace ProjectMage.player.menu.levels
                     // single-pearl hints.
                     if(blackPearlCount >= node.cost && grayPearlCount >= node.cost && player.stats.treeUnlocks[this.selItem] > 0 && canGray)
                     {
-                        return Tip.HUD_Tip_LevelSkillTree_BlackPearls_Grayout_Local;
+                        return TIP_TYPE_ICONS1_UPGRADE_REFUND_ZOOM_CLOSE;
                     }
                     else if(blackPearlCount >= node.cost)
                     {
-                        return Tip.HUD_Tip_LevelSkillTree_BlackPearls_Local;
+                        return TIP_TYPE_ICONS1_UPGRADE_ZOOM_CLOSE;
                     }
                     else if(grayPearlCount >= node.cost && canGray)
                     {
-                        return Tip.HUD_Tip_LevelSkillTree_GrayPearls_Local;
+                        return TIP_TYPE_ICONS1_REFUND_ZOOM_CLOSE;
                     }
                 }
                 else
@@ -395,19 +395,19 @@ namespace ProjectMage.player.menu.levels
                     Seltenix.hud.Text.lootDefIdx[19] = grayPearlLootIdx;
                     if (blackPearlCount >= node.cost && grayPearlCount >= node.cost && player.stats.treeUnlocks[this.selItem] > 0 && canGray)
                     {
-                        return Tip.HUD_Tip_LevelSkillTree_BlackPearls_Grayout_Remote;
+                        return TIP_TYPE_ICONS2_UPGRADE_REFUND_ZOOM_CLOSE;
                     }
                     else if (blackPearlCount >= node.cost)
                     {
-                        return Tip.HUD_Tip_LevelSkillTree_BlackPearls_Remote;
+                        return TIP_TYPE_ICONS2_UPGRADE_ZOOM_CLOSE;
                     }
                     else if (grayPearlCount >= node.cost && canGray)
                     {
-                        return Tip.HUD_Tip_LevelSkillTree_GrayPearls_Remote;
+                        return TIP_TYPE_ICONS2_REFUND_ZOOM_CLOSE;
                     }
                 }
             }
-            return Tip.HUD_Tip_BeNewbie_Generic; //lol
+            return TIP_TYPE_ZOOM_CLOSE; //lol
         }
         #endregion
 
@@ -593,7 +593,7 @@ namespace ProjectMage.player.menu.levels
             zoomTo *= skillTreeDraw.scale;
             skillTreeDraw.zoom   += (zoomTo - skillTreeDraw.zoom) * frameTime * 10;
 
-            player.menu.infoViewMode = Seltenix.infoview.InfoViewMode.DETAILED;
+            player.menu.infoViewMode = PlayerMenu.INFO_VIEW_MODE_ABILITIES;
             UpdatePlayerValues(DATA_IDX_VALUES, false);
             UpdatePlayerAbilityScores(DATA_IDX_STATS);
             for(int i = 0; i < newStats.Length; i++)
@@ -678,7 +678,7 @@ namespace ProjectMage.player.menu.levels
                     player.stats.UpdateStats();
                     PlayCancel();
                     Deactivate();
-                    player.menu.GetLevelByScreen(Seltenix.screen.Screen.SKILL_TREE_MESSAGE).Activate();
+                    player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN).Activate();
                 }
                 return;
             }
@@ -800,13 +800,13 @@ namespace ProjectMage.player.menu.levels
                                 // the choice IDs differ between the two dialogs.
                                 if (totalPages == 1)
                                 {
-                                    LevelChoice level = ((LevelChoice)player.menu.GetLevelByScreen(Seltenix.screen.Screen.MID_CHOICE));
+                                    LevelChoice level = ((LevelChoice)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CHOICE));
                                     level.SetChoice(15, Chronicler.dialog.LocStrings.GetLocStr(906), Chronicler.dialog.LocStrings.GetLocStr(335), Chronicler.dialog.LocStrings.GetLocStr(479), false);
                                     level.Activate();
                                 }
                                 else
                                 {
-                                    LevelMidChoice level = (LevelMidChoice)player.menu.GetLevelByScreen(Seltenix.screen.Screen.MID_MID_CHOICE);
+                                    LevelMidChoice level = (LevelMidChoice)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_MID_CHOICE);
                                     level.SetChoice(13, Chronicler.dialog.LocStrings.GetLocStr(906), Chronicler.dialog.LocStrings.GetLocStr(335), Chronicler.dialog.LocStrings.GetLocStr(479));
                                     level.Activate();
                                 }
@@ -854,13 +854,13 @@ namespace ProjectMage.player.menu.levels
                                     PlayConfirm();
                                     if (totalPages == 1)
                                     {
-                                        LevelChoice level = ((LevelChoice)player.menu.GetLevelByScreen(Seltenix.screen.Screen.MID_CHOICE));
+                                        LevelChoice level = ((LevelChoice)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CHOICE));
                                         level.SetChoice(14, Chronicler.dialog.LocStrings.GetLocStr(1100), Chronicler.dialog.LocStrings.GetLocStr(335), Chronicler.dialog.LocStrings.GetLocStr(479), false);
                                         level.Activate();
                                     }
                                     else
                                     {
-                                        LevelMidChoice level = (LevelMidChoice)player.menu.GetLevelByScreen(Seltenix.screen.Screen.MID_MID_CHOICE);
+                                        LevelMidChoice level = (LevelMidChoice)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_MID_CHOICE);
                                         level.SetChoice(10, Chronicler.dialog.LocStrings.GetLocStr(1100), Chronicler.dialog.LocStrings.GetLocStr(335), Chronicler.dialog.LocStrings.GetLocStr(479));
                                         level.Activate();
                                     }
@@ -908,7 +908,7 @@ namespace ProjectMage.player.menu.levels
                 player.stats.UpdateStats();
                 PlayCancel();
                 Deactivate();
-                player.menu.GetLevelByScreen(Seltenix.screen.Screen.SKILL_TREE_MESSAGE).Activate();
+                player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN).Activate();
             }
         }
         #endregion

@@ -44,13 +44,13 @@ namespace ProjectMage.player.menu.levels {
                     // Slot 1 is the original piece and slot 2 the base piece; a -1 from the
                     // catalog lookup is skipped.
                     if (lootItem[1] > -1)
-                        this.player.AddItem(lootItem[1]);
+                        this.player.AddItem(lootItem[1], 1);
                     if (lootItem[2] > -1)
-                        this.player.AddItem(lootItem[2]);
+                        this.player.AddItem(lootItem[2], 1);
 
                     // The gear is removed only after the pieces are added, and the split list is
                     // rebuilt since indices shift.
-                    this.player.equipment.RemoveItem(invItemIdx);
+                    this.player.equipment.RemoveItem(invItemIdx, 1);
 
                     LevelSplit levelSplit = (LevelSplit)player.menu.GetLevelByScreen(69);
                     levelSplit.frozen = false;

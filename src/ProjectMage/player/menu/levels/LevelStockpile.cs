@@ -9,7 +9,6 @@ using ProjectMage.character;
 using ProjectMage.gamestate;
 using LootHero.loot;
 using Chronicler.missions;
-using ProjectMage.menu;
 using ProjectMage.player.menu.levels;
 using Seltenix;
 using Seltenix.UIFormat;

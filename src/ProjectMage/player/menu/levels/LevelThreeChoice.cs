@@ -6,7 +6,6 @@ using ProjectMage.character;
 using ProjectMage.gamestate;
 using ProjectMage.hud;
 using Chronicler.missions;
-using ProjectMage.menu;
 using ProjectMage.player.menu.levels;
 using Seltenix;
 using Seltenix.UIFormat;

@@ -144,7 +144,7 @@ namespace ProjectMage.player.menu.levels
 
                     // Screen 65 was frozen while this menu was open, so it must be unfrozen or it
                     // stays unresponsive.
-                    Level menuLevel = this.player.menu.GetLevelByScreen(65);
+                    LevelBase menuLevel = this.player.menu.GetLevelByScreen(65);
                     menuLevel.frozen = false;
 
                 }
@@ -159,7 +159,7 @@ namespace ProjectMage.player.menu.levels
 
                         Deactivate();
 
-                        Level menuLevel = this.player.menu.GetLevelByScreen(65);
+                        LevelBase menuLevel = this.player.menu.GetLevelByScreen(65);
                         menuLevel.frozen = false;
                     }
                     else

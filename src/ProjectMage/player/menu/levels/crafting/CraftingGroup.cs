@@ -2,13 +2,16 @@ using System.Collections.Generic;
 
 namespace ProjectMage.player.menu.levels.crafting {
 	/// <summary>
-	/// Both lists stay null until a caller assigns them. The constructor sets nothing.
+	/// The materials a group of recipes shares and the loot indexes of those recipes. The
+	/// constructor starts both lists empty.
 	/// </summary>
 	public class CraftingGroup {
 		public List<string> materials;
 		public List<int> lootIdx;
 
 		public CraftingGroup() {
+			materials = new List<string>();
+			lootIdx = new List<int>();
 		}
 	}
 }
