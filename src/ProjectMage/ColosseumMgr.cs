@@ -206,8 +206,8 @@ namespace ProjectMage
 					{
 						PlayerMgr.GetMainPlayer().menu.CloseAllNonHud(true);
 
-						LevelMidChoice levelChoice = (LevelMidChoice)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(ProjectMage.player.menu.levels.LevelID.COLOSSEUM_SUMMARY);
-						levelChoice.SetChoice(ProjectMage.player.menu.levels.LevelID.COLOSSEUM_QUEUE, completeMessageSb.ToString(), Chronicler.dialog.DialogMgr.GetLocStr(1121), Chronicler.dialog.DialogMgr.GetLocStr(834));
+						LevelMidChoice levelChoice = (LevelMidChoice)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_MID_CHOICE);
+						levelChoice.SetChoice(LevelMidChoice.CHOICE_COLOSSEUM_COMPLETE, completeMessageSb.ToString(), Chronicler.dialog.DialogMgr.GetLocStr(1121), Chronicler.dialog.DialogMgr.GetLocStr(834));
 						levelChoice.Activate();
 					}
 					break;
@@ -505,7 +505,7 @@ namespace ProjectMage
 		private static void ShowMessage(string message)
 		{
 			LogMessage(message);
-			((LevelNotification)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(ProjectMage.player.menu.levels.LevelID.COLOSSEUM_NOTIFICATION)).Activate(message, 5f);
+			((LevelNotification)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_NOTIFICATION)).Activate(message, 5f);
 		}
 
 		/// <summary>

@@ -53,7 +53,7 @@ namespace ProjectMage
 			}
 			// Drawn only on the main menu or the pause menu. Scale is relative to 1080p, so a
 			// 2160-pixel viewport doubles the 50-pixel margin from the bottom-right corner.
-			if (GameState.state == GameState.STATE_MENU || (GameState.state == GameState.STATE_PLAYING && PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(ProjectMage.player.menu.levels.LevelID.PAUSEMENU).IsActive()))
+			if (GameState.state == GameState.STATE_MENU || (GameState.state == GameState.STATE_PLAYING && PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_GAME_MENU).IsActive()))
 			{
 				var scale = Game1.Instance.GraphicsDevice.Viewport.Height / 1080f;
 				Seltenix.hud.Text.DrawText(sbVersionOnline, new Common.Vector2(Game1.Instance.GraphicsDevice.Viewport.Width - 50f * scale, Game1.Instance.GraphicsDevice.Viewport.Height - 50f * scale), new Common.Color(1f, 1f, 1f, 0.7f), scale * 0.6f, 2);

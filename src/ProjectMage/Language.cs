@@ -1,7 +1,7 @@
 namespace ProjectMage
 {
     /// <summary>
-    /// Values are not contiguous: there are no 9 or 10. Do not use them as dense array indices.
+    /// Values are not contiguous: there is no 10. Do not use them as dense array indices.
     /// </summary>
     public enum Language
     {
@@ -15,6 +15,7 @@ namespace ProjectMage
         Japanese = 6,
         ChineseSimplified = 7,
         Korean = 8,
+        Russian = 9,
         ChineseTraditional = 11
     }
 }

@@ -1027,8 +1027,8 @@ namespace ProjectMage
 				Sound.PlaySnd(Sound.sfxIdx, "summoned", character.loc);
 			}
 
-			if (NetworkMgr.Instance.IsHost() && PlayerMgr.GetMainPlayer().GetCharacter().buffs.buff[(int)BuffType.SlowTimeNoDr].duration > 0) {
-				CharBuff activeBuff = PlayerMgr.GetMainPlayer().GetCharacter().buffs.buff[(int)BuffType.SlowTimeNoDr];
+			if (NetworkMgr.Instance.IsHost() && PlayerMgr.GetMainPlayer().GetCharacter().buffs.buff[CharBuffs.DEBUFF_CENSER].duration > 0) {
+				CharBuff activeBuff = PlayerMgr.GetMainPlayer().GetCharacter().buffs.buff[CharBuffs.DEBUFF_CENSER];
 				CharBuff.ApplyCenserDebuff(character, activeBuff.duration, activeBuff.maxDuration);
 			}
 		}
@@ -1109,7 +1109,7 @@ namespace ProjectMage
 				for (int i = 0; i < character.buffs.buff.Length; ++i) {
 					if (character.buffs.buff[i].duration > 0) {
 						int aux = -1;
-						if (i == (int)BuffType.Chameleon) {
+						if (i == CharBuffs.BUFF_CHAMELEON) {
 							aux = character.buffs.chameleonImg;
 						}
 						OnSetBuff(character.ID, i, character.buffs.buff[i].power, character.buffs.buff[i].duration, character.buffs.buff[i].build, aux, character.buffs.buff[i].maxDuration);
@@ -1138,7 +1138,7 @@ namespace ProjectMage
 
 					if (setBuffPacket.buff < character.buffs.buff.Length) {
 						// chameleon is more complicated so we need aux data
-						if (setBuffPacket.buff == (int)BuffType.Chameleon) {
+						if (setBuffPacket.buff == CharBuffs.BUFF_CHAMELEON) {
 							if (GameSessionMgr.gameSession.mapMgr.smashMgr.imgIdx.Contains(setBuffPacket.aux)) {
 								character.buffs.chameleonImg = setBuffPacket.aux;
 							} else {
@@ -2255,7 +2255,7 @@ namespace ProjectMage
 				NetworkMgr.Instance.LeaveLobby();
 				return false;
 			}
-			if (mapIndex >= GameSessionMgr.gameSession.mapMgr.map.layer[(int)MapLayer.Map].seg.Length) {
+			if (mapIndex >= GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg.Length) {
 				LogError("AddCharacter mapIndex is out of range!", mapIndex);
 				NetworkMgr.Instance.LeaveLobby();
 				return false;
@@ -2267,12 +2267,12 @@ namespace ProjectMage
 			}
 			
 			Character character = CharMgr.character[characterIndex];;
-			character.Init(new Vector2(x, y), mapIndex < 0 ? 0 : 1 - GameSessionMgr.gameSession.mapMgr.map.layer[(int)MapLayer.Map].seg[mapIndex].intFlag, MonsterCatalog.monsterDef[monsterIndex].name, -1);
+			character.Init(new Vector2(x, y), mapIndex < 0 ? 0 : 1 - GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[mapIndex].intFlag, MonsterCatalog.monsterDef[monsterIndex].name, -1);
 			character.iteration = iteration;
 			character.mapIdx = mapIndex;
 			if(character.mapIdx >= 0) {
 				bool checkpoint = (flags & 1) != 0;
-				GameSessionMgr.gameSession.mapMgr.ProcessCharacterMapScript(character, MonsterCatalog.monsterDef[character.monsterIdx], GameSessionMgr.gameSession.mapMgr.map.layer[(int)MapLayer.Map].seg[character.mapIdx], activeMission, true, checkpoint, !checkpoint);
+				GameSessionMgr.gameSession.mapMgr.ProcessCharacterMapScript(character, MonsterCatalog.monsterDef[character.monsterIdx], GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[character.mapIdx], activeMission, true, checkpoint, !checkpoint);
 				character.exists = true;
 				character.removeIfNotVis = false;
 				if (checkpoint) {

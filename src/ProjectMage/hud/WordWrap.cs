@@ -497,7 +497,7 @@ namespace ProjectMage.hud
                 }
             }
 
-            if (Game1.language == Language.RUSSIAN)
+            if (Game1.language == (int)Language.Russian)
             {
                 if (t.Contains("[g?"))
                 {

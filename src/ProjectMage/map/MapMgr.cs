@@ -75,7 +75,7 @@ namespace ProjectMage.map
 
         private const int LAYER_FOREGROUND = 5;
         private const int LAYER_BACKGROUND = 15;
-        private const int LAYER_LEVEL      = 19;
+        public const int LAYER_LEVEL      = 19;
 
         private const int SUBFLAG_INDEX_STRING = 4;
 
