@@ -22,6 +22,11 @@ namespace Bestiary.monsters
         public static MonsterCategory[] category;
 
         /// <summary>
+        /// The mage kills a checkpoint switch requires (MonsterSwitch field).
+        /// </summary>
+        public const int FIELD_POINT_MAGE_KILLS = MonsterSwitch.FIELD_REQUIRED_MAGE_KILLS;
+
+        /// <summary>
         /// Category slots are fixed by position, so an index stored elsewhere relies on this order.
         /// </summary>
         public static void Init()

@@ -46,6 +46,19 @@ namespace Bestiary.monsters
         public int type;
 
         /// <summary>
+        /// Category values (MonsterCategory) under the names the interaction code tests them by:
+        /// checkpoints are switches, clues are harvestables and ziplines are travel points. NPCs
+        /// and the player's "hero" are type 0; TYPE_PLAYER is the other interactable living kind,
+        /// the critters.
+        /// </summary>
+        public const int TYPE_NPC = MonsterCategory.TYPE_NPC;
+        public const int TYPE_PLAYER = MonsterCategory.TYPE_CRITTER;
+        public const int TYPE_CHEST = MonsterCategory.TYPE_CHEST;
+        public const int TYPE_CHECK_POINT = MonsterCategory.TYPE_SWITCH;
+        public const int TYPE_CLUE = MonsterCategory.TYPE_HARVEST;
+        public const int TYPE_ZIPLINE = MonsterCategory.TYPE_TRAVEL;
+
+        /// <summary>
         /// Monster subtype
         /// </summary>
         public int subType;

@@ -8,6 +8,14 @@ namespace ProjectMage.Monsters
 {
     public class GameMonster
     {
+        /// <summary>
+        /// Monster field ids by the names other code reads them with.
+        /// </summary>
+        public static class MonsterFields
+        {
+            public const int HazeburntLairType = Bestiary.monsters.types.MonsterMonster.FIELD_MISSION_AREA;
+        }
+
         MonsterDef mDef;                        //Pointer to the Bestiary Monster Definition this is a form of.
         public int defIdx;                      //The index of this monster in the Bestiary (for non-players)
         public bool longDeath;                  //For large monsters with a longer death animation.
@@ -318,10 +326,10 @@ namespace ProjectMage.Monsters
                             case 69:    maskArms = true;            break;
                             // The four mask flags each set a mask and force element 43 as well.
                             // Another element flag later in the list still replaces that element.
-                            case 70:    maskIdx = (int)Mask.MaskType.BLACK;        monsterElem = 43; break;
-                            case 71:    maskIdx = (int)Mask.MaskType.CROW_BLACK;   monsterElem = 43; break;
-                            case 72:    maskIdx = (int)Mask.MaskType.CROW_RED;     monsterElem = 43; break;
-                            case 73:    maskIdx = (int)Mask.MaskType.CROW_WHITE;   monsterElem = 43; break;
+                            case 70:    maskIdx = 0;        monsterElem = 43; break;
+                            case 71:    maskIdx = 1;   monsterElem = 43; break;
+                            case 72:    maskIdx = 2;     monsterElem = 43; break;
+                            case 73:    maskIdx = 3;   monsterElem = 43; break;
                             case 68:    noBossCol = true;           break;
                             case 66:    canFallOff = true;          break;
                             case 65:    minimalHeight = true;       break;
@@ -1089,12 +1097,12 @@ namespace ProjectMage.Monsters
                     {
                         // Type 1 reads defences from fields 2 to 7, one per damage type. Any other
                         // damage type falls through to 0 with no warp bonus.
-                        case (int)MasterDamageType.DEALT_BLEED: return mDef.monsterField[2].fData + warpDef;
-                        case (int)MasterDamageType.DEALT_FIRE: return mDef.monsterField[3].fData + warpDef;
-                        case (int)MasterDamageType.DEALT_POISON: return mDef.monsterField[4].fData + warpDef;
-                        case (int)MasterDamageType.DEALT_FROST: return mDef.monsterField[5].fData + warpDef;
-                        case (int)MasterDamageType.DEALT_HP: return mDef.monsterField[6].fData + warpDef;
-                        case (int)MasterDamageType.DEALT_ELEC: return mDef.monsterField[7].fData + warpDef;
+                        case 0: return mDef.monsterField[2].fData + warpDef;
+                        case 1: return mDef.monsterField[3].fData + warpDef;
+                        case 2: return mDef.monsterField[4].fData + warpDef;
+                        case 3: return mDef.monsterField[5].fData + warpDef;
+                        case 4: return mDef.monsterField[6].fData + warpDef;
+                        case 5: return mDef.monsterField[7].fData + warpDef;
                     }
                     break;
             }
@@ -1142,7 +1150,7 @@ namespace ProjectMage.Monsters
                                 // Charm stamina plus one for buff 23 gives extra regen while
                                 // blocking, aiming or idle in flight. Example: charm 2 with the
                                 // buff gives 3 * 0.1 = 0.3.
-                                float extraStamina = character.GetPlayer().equipment.GetCharmVal(CharmType.STAMINA);
+                                float extraStamina = character.GetPlayer().equipment.GetCharmVal(12);
                                 if (character.buffs.buff[23].duration > 0)
                                 {
                                     extraStamina++;
@@ -1312,7 +1320,7 @@ namespace ProjectMage.Monsters
                 Player p = c.GetPlayer();
                 // The artifact value is a percentage cut. Example: 20 scales fac by 0.8; it
                 // combines with the weapon's burn adjust below.
-                fac *= 1 - p.equipment.GetArtifactVal(Artifact.WEAPON_30_STAMINA) * 0.01f;
+                fac *= 1 - p.equipment.GetArtifactVal(3) * 0.01f;
                 fac *= p.equipment.GetWeaponStaminaBurnAdjust();
             }
 
@@ -1596,7 +1604,7 @@ namespace ProjectMage.Monsters
                         if (character.playerIdx > -1)
                         {
                             Player p = character.GetPlayer();
-                            float val = p.equipment.GetCharmVal(CharmType.BLOCK_STAMINA) * 0.1f;
+                            float val = p.equipment.GetCharmVal(25) * 0.1f;
                             PlayerItem pItm = p.equipment.GetEquippedPlayerItem(p.equipment.GetWeaponSlotIdx());
                             if (pItm != null)
                             {

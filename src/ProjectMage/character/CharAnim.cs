@@ -13,6 +13,37 @@ namespace ProjectMage.character
 	{
 		public Character character;
 
+		/// <summary>
+		/// Animation names compared with animName and passed to SetAnim.
+		/// </summary>
+		public const string ANIM_JUMP = "jump";
+		public const string ANIM_DBLJUMP = "dbljump";
+		public const string ANIM_FLY = "fly";
+		public const string ANIM_DFLY = "dfly";
+		public const string ANIM_HFLY = "hfly";
+		public const string ANIM_DART = "dart";
+		public const string ANIM_WALL = "wall";
+		public const string ANIM_LAND = "land";
+		public const string ANIM_LANDRUN = "landrun";
+		public const string ANIM_LANDHURT = "landhurt";
+		public const string ANIM_LANDBIGHURT = "landbighurt";
+		public const string ANIM_HITLAND = "hitland";
+		public const string ANIM_BOUNCE = "bounce";
+		public const string ANIM_JHIT = "jhit";
+		public const string ANIM_JMID = "jmid";
+		public const string ANIM_JFALL = "jfall";
+		public const string ANIM_JLIFT = "jlift";
+		public const string ANIM_FGRAB = "fgrab";
+		public const string ANIM_FSTRONG = "fstrong";
+		public const string ANIM_FSTRONGLAND = "fstrongland";
+		public const string ANIM_FSTRONG2 = "fstrong2";
+		public const string ANIM_FSTRONGLAND2 = "fstrongland2";
+		public const string ANIM_RIDERPITCH = "riderpitch";
+		public const string ANIM_PITCHLAND = "pitchland";
+		public const string ANIM_BOUNDPITCH = "boundpitch";
+		public const string ANIM_BOUNDPITCHLAND = "boundpitchland";
+		public const string ANIM_FULLRESTOCK = "fullrestock";
+
 		public int anim;
 		public int key;
 		public byte sequence;
@@ -84,7 +115,7 @@ namespace ProjectMage.character
 			}
 
 			// Speed up idle when pumped
-			if (character.buffs.buff[(int)BuffDef.Type.Pumped].duration > 0.0f && character.playerIdx > -1)
+			if (character.buffs.buff[buffs.CharBuffs.BUFF_STAMINA].duration > 0.0f && character.playerIdx > -1)
 			{
 				if (character.GetPlayer().equipment.anim.IsIdle(character) ||
 					character.anim.animName == "idle")

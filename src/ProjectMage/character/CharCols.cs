@@ -1,6 +1,7 @@
 using SalmonMaps;
 using Common;
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using ProjectMage.Monsters;
 using ProjectMage.particles;
 using ProjectMage.player;
@@ -464,7 +465,7 @@ namespace ProjectMage.character
         /// rotWood only count while falling and with no drop timer active (dropFrame &lt;= 0),
         /// which lets a character drop through them. Blocks 1 and 4 are always solid.
         /// </summary>
-        public static bool TestCol(Vector2 v, bool falling, float dropFrame)
+        public static bool TestCol(Vector2 v, bool falling = false, float dropFrame = 0)
         {
             SalmonMaps.map.Map gameMap = GameSessionMgr.gameSession.mapMgr.map;
             int tX = (int)(v.X / 64f);
@@ -607,7 +608,7 @@ namespace ProjectMage.character
                 if (((right) && (b1.X > loc.X) || (left) && (b1.X < loc.X)) || noDirCheck)
                 {
                     if (showCols)
-                        ParticleManager.AddAdditiveParticle((int)ParticleMgr.ParticleType.sparkFloor2, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
+                        ParticleManager.AddAdditiveParticle(ParticleCatalog.BLOCK_SPARK, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
 
                     if (QuickTestCol(b1))
                         return true;
@@ -616,7 +617,7 @@ namespace ProjectMage.character
                 if (((right) && (b1.X > loc.X) || (left) && (b1.X < loc.X)) || noDirCheck)
                 {
                     if (showCols)
-                        ParticleManager.AddAdditiveParticle((int)ParticleMgr.ParticleType.sparkFloor2, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
+                        ParticleManager.AddAdditiveParticle(ParticleCatalog.BLOCK_SPARK, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
 
                     if (QuickTestCol(b1))
                         return true;
@@ -631,7 +632,7 @@ namespace ProjectMage.character
                 if (((right) && (b1.X > loc.X) || (left) && (b1.X < loc.X)) || noDirCheck)
                 {
                     if (showCols)
-                        ParticleManager.AddAdditiveParticle((int)ParticleMgr.ParticleType.sparkFloor2, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
+                        ParticleManager.AddAdditiveParticle(ParticleCatalog.BLOCK_SPARK, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
 
                     if (QuickTestCol(b1))
                         return true;
@@ -640,7 +641,7 @@ namespace ProjectMage.character
                 if (((right) && (b1.X > loc.X) || (left) && (b1.X < loc.X)) || noDirCheck)
                 {
                     if (showCols)
-                        ParticleManager.AddAdditiveParticle((int)ParticleMgr.ParticleType.sparkFloor2, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
+                        ParticleManager.AddAdditiveParticle(ParticleCatalog.BLOCK_SPARK, b1, new Vector2(), 1f, 0, 0, 16, c.ID);
 
                     if (QuickTestCol(b1))
                         return true;
@@ -672,7 +673,7 @@ namespace ProjectMage.character
                 if (c2.grabSatellite == c.ID)
                 {
                     float grabDist = c2.grabDist;
-                    float grabLoc = c2.face == (int)Character.faceEnum.right ? c2.loc.X + grabDist : c2.loc.X - grabDist;
+                    float grabLoc = c2.face == Character.FACE_RIGHT ? c2.loc.X + grabDist : c2.loc.X - grabDist;
                     c.traj.X = (grabLoc - c.loc.X) * 10;
                     c.ethereal = true;
                 }
@@ -702,16 +703,16 @@ namespace ProjectMage.character
 
             // Characters of these types and flags never push or get pushed. The same list is
             // checked again for the other character below.
-            if ((mDef.type == (int)Character.etypeEnum.emote) ||
-                (mDef.type == (int)Character.etypeEnum.arrow) ||
-                (mDef.type == (int)Character.etypeEnum.crystal) ||
-                (mDef.type == (int)Character.etypeEnum.bossBinding) ||
-                (mDef.type == (int)Character.etypeEnum.stockade) ||
-                (mDef.type == (int)Character.etypeEnum.jailer) ||
+            if ((mDef.type == MonsterCategory.TYPE_CRITTER) ||
+                (mDef.type == MonsterCategory.TYPE_TRAP) ||
+                (mDef.type == MonsterCategory.TYPE_HARVEST) ||
+                (mDef.type == MonsterCategory.TYPE_SWITCH) ||
+                (mDef.type == MonsterCategory.TYPE_TRAVEL) ||
+                (mDef.type == MonsterCategory.TYPE_NPC) ||
                 (gMon.hover) ||
                 (gMon.dummy) ||
                 (gMon.maskArms) ||
-                (c.state == (int)Character.stateEnum.downed))
+                (c.anim.animName == "downed"))
                 return;
 
             if ((gMon.mimic) && (c.anim.animName == "chest"))
@@ -787,34 +788,34 @@ namespace ProjectMage.character
                                         {
                                             // When both characters are under active AI, they are
                                             // pushed only while neither is airborne.
-                                            if ((!oc.charAI.active) || (!c.charAI.active) || ((oc.state != (int)Character.stateEnum.air) && (c.state != (int)Character.stateEnum.air)))
+                                            if ((!oc.charAI.active) || (!c.charAI.active) || ((oc.state != Character.STATE_AIRBORNE) && (c.state != Character.STATE_AIRBORNE)))
                                             {
                                                 if ((!gMon.noBossCol) || (!ocMon.noBossCol))
                                                 {
-                                                    if ((mDef.type != (int)Character.etypeEnum.enemy) || (c.playerIdx >= 0))
+                                                    if ((mDef.type != MonsterCategory.TYPE_MONSTER) || (c.playerIdx >= 0))
                                                     {
-                                                        if ((ocDef.type != (int)Character.etypeEnum.enemy) || (oc.playerIdx >= 0))
+                                                        if ((ocDef.type != MonsterCategory.TYPE_MONSTER) || (oc.playerIdx >= 0))
                                                         {
-                                                            if ((ocDef.type != (int)Character.etypeEnum.emote) &&
-                                                                (ocDef.type != (int)Character.etypeEnum.arrow) &&
-                                                                (ocDef.type != (int)Character.etypeEnum.crystal) &&
-                                                                (ocDef.type != (int)Character.etypeEnum.bossBinding) &&
-                                                                (ocDef.type != (int)Character.etypeEnum.stockade) &&
-                                                                (ocDef.type != (int)Character.etypeEnum.jailer) &&
+                                                            if ((ocDef.type != MonsterCategory.TYPE_CRITTER) &&
+                                                                (ocDef.type != MonsterCategory.TYPE_TRAP) &&
+                                                                (ocDef.type != MonsterCategory.TYPE_HARVEST) &&
+                                                                (ocDef.type != MonsterCategory.TYPE_SWITCH) &&
+                                                                (ocDef.type != MonsterCategory.TYPE_TRAVEL) &&
+                                                                (ocDef.type != MonsterCategory.TYPE_NPC) &&
                                                                 (!ocDef.gameMonster.dummy) &&
                                                                 (!ocMon.hover) &&
                                                                 (!ocMon.maskArms) &&
-                                                                (oc.state != (int)Character.stateEnum.downed))
+                                                                (oc.anim.animName != "downed"))
                                                             {
-                                                                if ((ocDef.type != (int)Character.etypeEnum.chest) ||
+                                                                if ((ocDef.type != MonsterCategory.TYPE_CHEST) ||
                                                                     (!ocDef.gameMonster.mimic) ||
                                                                     (oc.anim.animName != "chest"))
                                                                 {
 
                                                                     if ((!gMon.giant) ||
                                                                         (!ocMon.giant) ||
-                                                                        ((c.state != (int)Character.stateEnum.air) &&
-                                                                        (oc.state != (int)Character.stateEnum.air)))
+                                                                        ((c.state != Character.STATE_AIRBORNE) &&
+                                                                        (oc.state != Character.STATE_AIRBORNE)))
                                                                     {
                                                                         // A giant c is never pushed by a non-giant. Only the
                                                                         // non-giant side gets pushed against a giant,
@@ -888,20 +889,20 @@ namespace ProjectMage.character
                                                                                         // the current job is already an unsheathe job.
                                                                                         if (!c.charAI.GetHostile(oc) && Rand.CoinToss(0.1f))
                                                                                         {
-                                                                                            if (((c.face == (int)Character.faceEnum.left) && (dist.X < 0) && (dist.X > (width / 2) * -1)) ||
-                                                                                                ((c.face == (int)Character.faceEnum.right && (dist.X > 0) && (dist.X < width / 2))))
+                                                                                            if (((c.face == Character.FACE_LEFT) && (dist.X < 0) && (dist.X > (width / 2) * -1)) ||
+                                                                                                ((c.face == Character.FACE_RIGHT && (dist.X > 0) && (dist.X < width / 2))))
                                                                                             {
                                                                                                 switch (c.charAI.job.job)
                                                                                                 {
-                                                                                                    case (int)AIJob.jobEnum.unsheatheLeft:
-                                                                                                    case (int)AIJob.jobEnum.unsheatheRight:
+                                                                                                    case ai.CharAIJob.JOB_PACE_LEFT:
+                                                                                                    case ai.CharAIJob.JOB_PACE_RIGHT:
                                                                                                         if (oc.loc.X > c.loc.X)
                                                                                                         {
-                                                                                                            c.charAI.job.job = (int)AIJob.jobEnum.unsheatheLeft;
+                                                                                                            c.charAI.job.job = ai.CharAIJob.JOB_PACE_LEFT;
                                                                                                         }
                                                                                                         else
                                                                                                         {
-                                                                                                            c.charAI.job.job = (int)AIJob.jobEnum.unsheatheRight;
+                                                                                                            c.charAI.job.job = ai.CharAIJob.JOB_PACE_RIGHT;
                                                                                                         }
                                                                                                         c.charAI.job.jobFrame = Rand.GetRandomFloat(1f, 2.5f);
                                                                                                         break;

@@ -132,7 +132,7 @@ namespace ProjectMage.character
 
 			if(c.playerIdx > -1)
 			{
-				if(c.GetPlayer().equipment.GetCharmVal((int)CharmEffect.STRENGTHEN_GRAPPLE) > 0)
+				if(c.GetPlayer().equipment.GetCharmVal(24) > 0)
 				{
 					midFrame *= 1.3f;
 				}
@@ -154,10 +154,10 @@ namespace ProjectMage.character
 
 			c.update.grappleFrame -= midFrame;
 
-			if(c.face == (int)CharFace.LEFT)
-				c.update.grappleMomentum = (int)CharGrappleMomentum.LEFT;
+			if(c.face == Character.FACE_LEFT)
+				c.update.grappleMomentum = CharUpdate.GRAPPLEMOMENTUM_LEFT;
 			else
-				c.update.grappleMomentum = (int)CharGrappleMomentum.RIGHT;
+				c.update.grappleMomentum = CharUpdate.GRAPPLEMOMENTUM_RIGHT;
 
 			if(startFrame > midPointFrame && c.update.grappleFrame <= midPointFrame)
 			{
@@ -168,7 +168,7 @@ namespace ProjectMage.character
 					// Spray centred straight up, tilted by one radian toward the facing side (face
 					// 0 or 1 gives -1 or +1), plus up to one radian of random spread.
 					float rot = (float)-Math.PI * 0.5f + ((float)c.face - 0.5f) * 2 + Rand.GetRandomFloat(-1f, 1f);
-					ParticleManager.AddAdditiveParticle((int)ParticlePath.GRAPPLE_HIT_GLINT, c.update.grapplePoint, new Vector2((float)Math.Cos(rot), (float)Math.Sin(rot)) * Rand.GetRandomFloat(500, 2000), 1.0f, rot, -1, 0, c.ID);
+					ParticleManager.AddAdditiveParticle(ParticleCatalog.GRAPPLE_GLINT, c.update.grapplePoint, new Vector2((float)Math.Cos(rot), (float)Math.Sin(rot)) * Rand.GetRandomFloat(500, 2000), 1.0f, rot, -1, 0, c.ID);
 				}
 
 				if(c.anim.animName == "grappleatk")
@@ -182,21 +182,21 @@ namespace ProjectMage.character
 					if(c.update.grappleTargIdx > -1)
 					{
 						Character t = CharMgr.character[c.update.grappleTargIdx];
-						HitManager.hitGore.MakeStab(c.update.grapplePoint, new Vector2((float)(c.face == (int)CharFace.RIGHT ? 1 : -1) * 100, -160), c.ID, t);
+						HitManager.hitGore.MakeStab(c.update.grapplePoint, new Vector2((float)(c.face == Character.FACE_RIGHT ? 1 : -1) * 100, -160), c.ID, t);
 
 						if(ConfigMgr.blood)
 						{
 							for(int i = 0; i < 2; i++)
-								ParticleManager.AddThreshParticle((int)ParticlePath.STAB_BLOOD, c.update.grapplePoint, new Vector2((float)(c.face == (int)CharFace.RIGHT ? 1f : -1f) * 2000.0f, 0f) + Rand.GetRandomVec2(-800f, 800f, -1000f, 0f), 0f, 0f, -1, 0, c.ID);
+								ParticleManager.AddThreshParticle(ParticleCatalog.THRESH_BLOOD, c.update.grapplePoint, new Vector2((float)(c.face == Character.FACE_RIGHT ? 1f : -1f) * 2000.0f, 0f) + Rand.GetRandomVec2(-800f, 800f, -1000f, 0f), 0f, 0f, -1, 0, c.ID);
 						}
 						
 						Vector2 pLoc = c.update.grapplePoint + new Vector2(0, -32);
-						int idx = ParticleManager.AddAdditiveParticle((int)ParticlePath.STAB_HIT, pLoc, new Vector2(), 0.0f, 0.0f, (int)ObjectCat.NONE, 0, c.ID);
+						int idx = ParticleManager.AddAdditiveParticle(ParticleCatalog.HIT, pLoc, new Vector2(), 0.0f, 0.0f, 0, 0, c.ID);
 						if(idx > -1)
 						{
 							// A stab particle is spawned only to carry the hit into the damage
 							// calculation, then removed at once so it is never drawn.
-							HitManager.CalculateAndDealDamage(ParticleManager.particleList[ADDITIVE_PARTICLE_LIST].particle[idx], c, t, (int)HitState.NONE);
+							HitManager.CalculateAndDealDamage(ParticleManager.particleList[ADDITIVE_PARTICLE_LIST].particle[idx], c, t, HitManager.BLOCK_NONE);
 							ParticleManager.particleList[ADDITIVE_PARTICLE_LIST].particle[idx].exists = false;
 							// A target with a mageIdx is never left below 3 hp by this strike.
 							if(t.mageIdx > -1 && t.hp < 3f)
@@ -256,7 +256,7 @@ namespace ProjectMage.character
 				{
 					// From 1.1 to 1 the character is thrown forward at 1000 units along its
 					// facing; below 1 the trajectory is left alone.
-					c.traj = new Vector2(1000 * (float)(c.face == (int)CharFace.RIGHT ? 1 : -1), -30);
+					c.traj = new Vector2(1000 * (float)(c.face == Character.FACE_RIGHT ? 1 : -1), -30);
 				}
 			}
 

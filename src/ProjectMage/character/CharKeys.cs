@@ -1,5 +1,4 @@
 using Common;
-using ProjectMage.menu;
 using ProjectMage.player;
 using ProjectMage.gamestate;
 using ProjectMage.config;
@@ -276,60 +275,60 @@ namespace ProjectMage.character
 			InputProfile p = player.inputProfile;
 			p.Update(player.inputProfile.gamepadIdx);
 
-			keyAttack = p.inputMapping[(int)GameButton.ATTACK].pressed && !p.inputMapping[(int)GameButton.ATTACK].prevPressed;
-			keyStrong = p.inputMapping[(int)GameButton.STRONG].pressed && !p.inputMapping[(int)GameButton.STRONG].prevPressed;
-			keyJump = p.inputMapping[(int)GameButton.JUMP].pressed && !p.inputMapping[(int)GameButton.JUMP].prevPressed;
-			keyJumpHold = p.inputMapping[(int)GameButton.JUMP].pressed;
-			keyHoldY = p.inputMapping[(int)GameButton.STRONG].pressed;
-			keyHoldX = p.inputMapping[(int)GameButton.ATTACK].pressed;
-			keyHoldB = p.inputMapping[(int)GameButton.USE].pressed || p.inputMapping[(int)GameButton.HOLD_ITEM].pressed;
+			keyAttack = p.inputMapping[InputProfile.KEY_ATTACK].pressed && !p.inputMapping[InputProfile.KEY_ATTACK].prevPressed;
+			keyStrong = p.inputMapping[InputProfile.KEY_STRONG].pressed && !p.inputMapping[InputProfile.KEY_STRONG].prevPressed;
+			keyJump = p.inputMapping[InputProfile.KEY_JUMP].pressed && !p.inputMapping[InputProfile.KEY_JUMP].prevPressed;
+			keyJumpHold = p.inputMapping[InputProfile.KEY_JUMP].pressed;
+			keyHoldY = p.inputMapping[InputProfile.KEY_STRONG].pressed;
+			keyHoldX = p.inputMapping[InputProfile.KEY_ATTACK].pressed;
+			keyHoldB = p.inputMapping[InputProfile.KEY_USE].pressed || p.inputMapping[InputProfile.KEY_USE_ITEM].pressed;
 
-			keyDpadUp = p.inputMapping[(int)GameButton.DPAD_UP].pressed && !p.inputMapping[(int)GameButton.DPAD_UP].prevPressed;
-			keyDpadDown = p.inputMapping[(int)GameButton.DPAD_DOWN].pressed && !p.inputMapping[(int)GameButton.DPAD_DOWN].prevPressed;
-			keyGesture3 = p.inputMapping[(int)GameButton.GESTURE_3].pressed && !p.inputMapping[(int)GameButton.GESTURE_3].prevPressed;
-			keyGestures = p.inputMapping[(int)GameButton.GESTURES].pressed && !p.inputMapping[(int)GameButton.GESTURES].prevPressed;
-			keySwitchWeapon = p.inputMapping[(int)GameButton.SWITCH_WEAPON].pressed && !p.inputMapping[(int)GameButton.SWITCH_WEAPON].prevPressed;
+			keyDpadUp = p.inputMapping[InputProfile.KEY_GESTURE_QUICK_1].pressed && !p.inputMapping[InputProfile.KEY_GESTURE_QUICK_1].prevPressed;
+			keyDpadDown = p.inputMapping[InputProfile.KEY_GESTURE_QUICK_2].pressed && !p.inputMapping[InputProfile.KEY_GESTURE_QUICK_2].prevPressed;
+			keyGesture3 = p.inputMapping[InputProfile.KEY_GESTURE_QUICK_3].pressed && !p.inputMapping[InputProfile.KEY_GESTURE_QUICK_3].prevPressed;
+			keyGestures = p.inputMapping[InputProfile.KEY_GESTURES].pressed && !p.inputMapping[InputProfile.KEY_GESTURES].prevPressed;
+			keySwitchWeapon = p.inputMapping[InputProfile.KEY_SWITCH_WEAPON].pressed && !p.inputMapping[InputProfile.KEY_SWITCH_WEAPON].prevPressed;
 
-			keyDpadLeft = p.inputMapping[(int)GameButton.DPAD_LEFT].pressed && !p.inputMapping[(int)GameButton.DPAD_LEFT].prevPressed;
-			keyDpadRight = p.inputMapping[(int)GameButton.DPAD_RIGHT].pressed && !p.inputMapping[(int)GameButton.DPAD_RIGHT].prevPressed;
+			keyDpadLeft = p.inputMapping[InputProfile.KEY_ITEM_LEFT].pressed && !p.inputMapping[InputProfile.KEY_ITEM_LEFT].prevPressed;
+			keyDpadRight = p.inputMapping[InputProfile.KEY_ITEM_RIGHT].pressed && !p.inputMapping[InputProfile.KEY_ITEM_RIGHT].prevPressed;
 
-			keyInv = p.inputMapping[(int)GameButton.INV].pressed && !p.inputMapping[(int)GameButton.INV].prevPressed;
-			keyStart = p.inputMapping[(int)GameButton.START].pressed && !p.inputMapping[(int)GameButton.START].prevPressed;
+			keyInv = p.inputMapping[InputProfile.KEY_INVENTORY].pressed && !p.inputMapping[InputProfile.KEY_INVENTORY].prevPressed;
+			keyStart = p.inputMapping[InputProfile.KEY_START].pressed && !p.inputMapping[InputProfile.KEY_START].prevPressed;
 
-			keyItem = p.inputMapping[(int)GameButton.HOLD_ITEM].pressed && !p.inputMapping[(int)GameButton.HOLD_ITEM].prevPressed;
-			keyHoldItem = p.inputMapping[(int)GameButton.HOLD_ITEM].pressed;
-			keyPageLeft = p.inputMapping[(int)GameButton.PAGE_LEFT].pressed && !p.inputMapping[(int)GameButton.PAGE_LEFT].prevPressed;
-			keyPageRight = p.inputMapping[(int)GameButton.PAGE_RIGHT].pressed && !p.inputMapping[(int)GameButton.PAGE_RIGHT].prevPressed;
+			keyItem = p.inputMapping[InputProfile.KEY_USE_ITEM].pressed && !p.inputMapping[InputProfile.KEY_USE_ITEM].prevPressed;
+			keyHoldItem = p.inputMapping[InputProfile.KEY_USE_ITEM].pressed;
+			keyPageLeft = p.inputMapping[InputProfile.KEY_PAGE_LEFT].pressed && !p.inputMapping[InputProfile.KEY_PAGE_LEFT].prevPressed;
+			keyPageRight = p.inputMapping[InputProfile.KEY_PAGE_RIGHT].pressed && !p.inputMapping[InputProfile.KEY_PAGE_RIGHT].prevPressed;
 
-			keyUse = p.inputMapping[(int)GameButton.USE].pressed && !p.inputMapping[(int)GameButton.USE].prevPressed;
+			keyUse = p.inputMapping[InputProfile.KEY_USE].pressed && !p.inputMapping[InputProfile.KEY_USE].prevPressed;
 
-			keyRanged = p.inputMapping[(int)GameButton.AIM].pressed;
-			keyRangedTap = p.inputMapping[(int)GameButton.AIM].pressed && !p.inputMapping[(int)GameButton.AIM].prevPressed;
+			keyRanged = p.inputMapping[InputProfile.KEY_RANGED].pressed;
+			keyRangedTap = p.inputMapping[InputProfile.KEY_RANGED].pressed && !p.inputMapping[InputProfile.KEY_RANGED].prevPressed;
 
-			keyRoll = p.inputMapping[(int)GameButton.DODGE].pressed && !p.inputMapping[(int)GameButton.DODGE].prevPressed;
+			keyRoll = p.inputMapping[InputProfile.KEY_DODGE].pressed && !p.inputMapping[InputProfile.KEY_DODGE].prevPressed;
 
-			keyBlock = p.inputMapping[(int)GameButton.BLOCK].pressed;
-			keyParry = p.inputMapping[(int)GameButton.BLOCK].pressed && !p.inputMapping[(int)GameButton.BLOCK].prevPressed;
+			keyBlock = p.inputMapping[InputProfile.KEY_OFFHAND].pressed;
+			keyParry = p.inputMapping[InputProfile.KEY_OFFHAND].pressed && !p.inputMapping[InputProfile.KEY_OFFHAND].prevPressed;
 
-			keyCatLeft = p.inputMapping[(int)GameButton.CAT_LEFT].pressed && !p.inputMapping[(int)GameButton.CAT_LEFT].prevPressed;
-			keyCatRight = p.inputMapping[(int)GameButton.CAT_RIGHT].pressed && !p.inputMapping[(int)GameButton.CAT_RIGHT].prevPressed;
+			keyCatLeft = p.inputMapping[InputProfile.KEY_CAT_LEFT].pressed && !p.inputMapping[InputProfile.KEY_CAT_LEFT].prevPressed;
+			keyCatRight = p.inputMapping[InputProfile.KEY_CAT_RIGHT].pressed && !p.inputMapping[InputProfile.KEY_CAT_RIGHT].prevPressed;
 
-			keyUp = p.inputMapping[(int)GameButton.MOVE_UP].pressed;
-			keyDown = p.inputMapping[(int)GameButton.MOVE_DOWN].pressed;
-			keyTapLeft = p.inputMapping[(int)GameButton.MOVE_LEFT].pressed && !p.inputMapping[(int)GameButton.MOVE_LEFT].prevPressed;
-			keyTapRight = p.inputMapping[(int)GameButton.MOVE_RIGHT].pressed && !p.inputMapping[(int)GameButton.MOVE_RIGHT].prevPressed;
-			keyTapUp = p.inputMapping[(int)GameButton.MOVE_UP].pressed && !p.inputMapping[(int)GameButton.MOVE_UP].prevPressed;
-			keyTapDown = p.inputMapping[(int)GameButton.MOVE_DOWN].pressed && !p.inputMapping[(int)GameButton.MOVE_DOWN].prevPressed;
+			keyUp = p.inputMapping[InputProfile.KEY_UP].pressed;
+			keyDown = p.inputMapping[InputProfile.KEY_DOWN].pressed;
+			keyTapLeft = p.inputMapping[InputProfile.KEY_LEFT].pressed && !p.inputMapping[InputProfile.KEY_LEFT].prevPressed;
+			keyTapRight = p.inputMapping[InputProfile.KEY_RIGHT].pressed && !p.inputMapping[InputProfile.KEY_RIGHT].prevPressed;
+			keyTapUp = p.inputMapping[InputProfile.KEY_UP].pressed && !p.inputMapping[InputProfile.KEY_UP].prevPressed;
+			keyTapDown = p.inputMapping[InputProfile.KEY_DOWN].pressed && !p.inputMapping[InputProfile.KEY_DOWN].prevPressed;
 
-			keyMenuLeft = p.inputMapping[(int)GameButton.MENU_LEFT].pressed && !p.inputMapping[(int)GameButton.MENU_LEFT].prevPressed;
-			keyMenuRight = p.inputMapping[(int)GameButton.MENU_RIGHT].pressed && !p.inputMapping[(int)GameButton.MENU_RIGHT].prevPressed;
-			keyMenuUp = p.inputMapping[(int)GameButton.MENU_UP].pressed && !p.inputMapping[(int)GameButton.MENU_UP].prevPressed;
-			keyMenuDown = p.inputMapping[(int)GameButton.MENU_DOWN].pressed && !p.inputMapping[(int)GameButton.MENU_DOWN].prevPressed;
+			keyMenuLeft = p.inputMapping[InputProfile.KEY_MENU_LEFT].pressed && !p.inputMapping[InputProfile.KEY_MENU_LEFT].prevPressed;
+			keyMenuRight = p.inputMapping[InputProfile.KEY_MENU_RIGHT].pressed && !p.inputMapping[InputProfile.KEY_MENU_RIGHT].prevPressed;
+			keyMenuUp = p.inputMapping[InputProfile.KEY_MENU_UP].pressed && !p.inputMapping[InputProfile.KEY_MENU_UP].prevPressed;
+			keyMenuDown = p.inputMapping[InputProfile.KEY_MENU_DOWN].pressed && !p.inputMapping[InputProfile.KEY_MENU_DOWN].prevPressed;
 
-			keyMenuHoldLeft = p.inputMapping[(int)GameButton.MENU_LEFT].pressed;
-			keyMenuHoldRight = p.inputMapping[(int)GameButton.MENU_RIGHT].pressed;
-			keyMenuHoldUp = p.inputMapping[(int)GameButton.MENU_UP].pressed;
-			keyMenuHoldDown = p.inputMapping[(int)GameButton.MENU_DOWN].pressed;
+			keyMenuHoldLeft = p.inputMapping[InputProfile.KEY_MENU_LEFT].pressed;
+			keyMenuHoldRight = p.inputMapping[InputProfile.KEY_MENU_RIGHT].pressed;
+			keyMenuHoldUp = p.inputMapping[InputProfile.KEY_MENU_UP].pressed;
+			keyMenuHoldDown = p.inputMapping[InputProfile.KEY_MENU_DOWN].pressed;
 			
 			keyMove.X = 0;
             keyMove.Y = 0;
@@ -339,46 +338,46 @@ namespace ProjectMage.character
 
 			// Of two opposing directions the stronger analog value wins; equal values cancel and
 			// leave the axis at 0.
-			if(p.inputMapping[(int)GameButton.MOVE_LEFT].pressedVal > 0 && p.inputMapping[(int)GameButton.MOVE_LEFT].pressedVal > p.inputMapping[(int)GameButton.MOVE_RIGHT].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_LEFT].pressedVal > 0 && p.inputMapping[InputProfile.KEY_LEFT].pressedVal > p.inputMapping[InputProfile.KEY_RIGHT].pressedVal)
 			{
-				keyMove.X = -p.inputMapping[(int)GameButton.MOVE_LEFT].pressedVal;
+				keyMove.X = -p.inputMapping[InputProfile.KEY_LEFT].pressedVal;
 			}
-			if(p.inputMapping[(int)GameButton.MOVE_RIGHT].pressedVal > 0 && p.inputMapping[(int)GameButton.MOVE_RIGHT].pressedVal > p.inputMapping[(int)GameButton.MOVE_LEFT].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_RIGHT].pressedVal > 0 && p.inputMapping[InputProfile.KEY_RIGHT].pressedVal > p.inputMapping[InputProfile.KEY_LEFT].pressedVal)
 			{
-				keyMove.X = p.inputMapping[(int)GameButton.MOVE_RIGHT].pressedVal;
+				keyMove.X = p.inputMapping[InputProfile.KEY_RIGHT].pressedVal;
 			}
-			if(p.inputMapping[(int)GameButton.MOVE_UP].pressedVal > 0 && p.inputMapping[(int)GameButton.MOVE_UP].pressedVal > p.inputMapping[(int)GameButton.MOVE_DOWN].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_UP].pressedVal > 0 && p.inputMapping[InputProfile.KEY_UP].pressedVal > p.inputMapping[InputProfile.KEY_DOWN].pressedVal)
 			{
-				keyMove.Y = -p.inputMapping[(int)GameButton.MOVE_UP].pressedVal;
+				keyMove.Y = -p.inputMapping[InputProfile.KEY_UP].pressedVal;
 			}
-			if(p.inputMapping[(int)GameButton.MOVE_DOWN].pressedVal > 0 && p.inputMapping[(int)GameButton.MOVE_DOWN].pressedVal > p.inputMapping[(int)GameButton.MOVE_UP].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_DOWN].pressedVal > 0 && p.inputMapping[InputProfile.KEY_DOWN].pressedVal > p.inputMapping[InputProfile.KEY_UP].pressedVal)
 			{
-				keyMove.Y = p.inputMapping[(int)GameButton.MOVE_DOWN].pressedVal;
+				keyMove.Y = p.inputMapping[InputProfile.KEY_DOWN].pressedVal;
 			}
 
 
 			
-			if(p.inputMapping[(int)GameButton.LOOK_LEFT].pressedVal > 0 && p.inputMapping[(int)GameButton.LOOK_LEFT].pressedVal > p.inputMapping[(int)GameButton.LOOK_RIGHT].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_LOOK_LEFT].pressedVal > 0 && p.inputMapping[InputProfile.KEY_LOOK_LEFT].pressedVal > p.inputMapping[InputProfile.KEY_LOOK_RIGHT].pressedVal)
 			{
-				lookVec.X = -p.inputMapping[(int)GameButton.LOOK_LEFT].pressedVal;
+				lookVec.X = -p.inputMapping[InputProfile.KEY_LOOK_LEFT].pressedVal;
 			}
-			if(p.inputMapping[(int)GameButton.LOOK_RIGHT].pressedVal > 0 && p.inputMapping[(int)GameButton.LOOK_RIGHT].pressedVal > p.inputMapping[(int)GameButton.LOOK_LEFT].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_LOOK_RIGHT].pressedVal > 0 && p.inputMapping[InputProfile.KEY_LOOK_RIGHT].pressedVal > p.inputMapping[InputProfile.KEY_LOOK_LEFT].pressedVal)
 			{
-				lookVec.X = p.inputMapping[(int)GameButton.LOOK_RIGHT].pressedVal;
+				lookVec.X = p.inputMapping[InputProfile.KEY_LOOK_RIGHT].pressedVal;
 			}
-			if(p.inputMapping[(int)GameButton.LOOK_UP].pressedVal > 0 && p.inputMapping[(int)GameButton.LOOK_UP].pressedVal > p.inputMapping[(int)GameButton.LOOK_DOWN].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_LOOK_UP].pressedVal > 0 && p.inputMapping[InputProfile.KEY_LOOK_UP].pressedVal > p.inputMapping[InputProfile.KEY_LOOK_DOWN].pressedVal)
 			{
-				lookVec.Y = -p.inputMapping[(int)GameButton.LOOK_UP].pressedVal;
+				lookVec.Y = -p.inputMapping[InputProfile.KEY_LOOK_UP].pressedVal;
 			}
-			if(p.inputMapping[(int)GameButton.LOOK_DOWN].pressedVal > 0 && p.inputMapping[(int)GameButton.LOOK_DOWN].pressedVal > p.inputMapping[(int)GameButton.LOOK_UP].pressedVal)
+			if(p.inputMapping[InputProfile.KEY_LOOK_DOWN].pressedVal > 0 && p.inputMapping[InputProfile.KEY_LOOK_DOWN].pressedVal > p.inputMapping[InputProfile.KEY_LOOK_UP].pressedVal)
 			{
-				lookVec.Y = p.inputMapping[(int)GameButton.LOOK_DOWN].pressedVal;
+				lookVec.Y = p.inputMapping[InputProfile.KEY_LOOK_DOWN].pressedVal;
 			}
 			
-			keyAccept = p.inputMapping[(int)GameButton.ACCEPT].pressed && !p.inputMapping[(int)GameButton.ACCEPT].prevPressed;
-			keyCancel = p.inputMapping[(int)GameButton.CANCEL].pressed && !p.inputMapping[(int)GameButton.CANCEL].prevPressed;
-			keyYOption = p.inputMapping[(int)GameButton.Y_OPTION].pressed && !p.inputMapping[(int)GameButton.Y_OPTION].prevPressed;
-			keyXOption = p.inputMapping[(int)GameButton.X_OPTION].pressed && !p.inputMapping[(int)GameButton.X_OPTION].prevPressed;
+			keyAccept = p.inputMapping[InputProfile.KEY_ACCEPT].pressed && !p.inputMapping[InputProfile.KEY_ACCEPT].prevPressed;
+			keyCancel = p.inputMapping[InputProfile.KEY_CANCEL].pressed && !p.inputMapping[InputProfile.KEY_CANCEL].prevPressed;
+			keyYOption = p.inputMapping[InputProfile.KEY_Y_OPTION].pressed && !p.inputMapping[InputProfile.KEY_Y_OPTION].prevPressed;
+			keyXOption = p.inputMapping[InputProfile.KEY_X_OPTION].pressed && !p.inputMapping[InputProfile.KEY_X_OPTION].prevPressed;
 
 			// Vertical movement input turns off mouse aiming, except for a local co-op player.
 			if(keyMove.Y > 0 || keyMove.Y < 0)
@@ -424,17 +423,17 @@ namespace ProjectMage.character
 
 			// Left is checked before right, so when both have an analog value only left produces
 			// run or walk.
-			if(p.inputMapping[(int)GameButton.MOVE_LEFT].pressedVal > 0)
+			if(p.inputMapping[InputProfile.KEY_LEFT].pressedVal > 0)
 			{
 				// Above 0.5 it is a run. Between 0.3 and 0.5, a run is kept only for the first
 				// 0.15 seconds, after which it becomes a walk. Without a prior run it walks once
 				// 0.15 seconds have passed, so brief light pushes do nothing.
-				if(p.inputMapping[(int)GameButton.MOVE_LEFT].pressedVal > .5f)
+				if(p.inputMapping[InputProfile.KEY_LEFT].pressedVal > .5f)
 				{
 					keyLeftRun = true;
 					walkLeftFrame = 0;
 				}
-				else if(p.inputMapping[(int)GameButton.MOVE_LEFT].pressedVal > .3f)
+				else if(p.inputMapping[InputProfile.KEY_LEFT].pressedVal > .3f)
 				{
 					walkLeftFrame += realTime;
 
@@ -459,14 +458,14 @@ namespace ProjectMage.character
 				else
 					walkLeftFrame = 0;
 			}
-			else if(p.inputMapping[(int)GameButton.MOVE_RIGHT].pressedVal > 0)
+			else if(p.inputMapping[InputProfile.KEY_RIGHT].pressedVal > 0)
 			{
-				if(p.inputMapping[(int)GameButton.MOVE_RIGHT].pressedVal > .5f)
+				if(p.inputMapping[InputProfile.KEY_RIGHT].pressedVal > .5f)
 				{
 					keyRightRun = true;
 					walkRightFrame = 0;
 				}
-				else if(p.inputMapping[(int)GameButton.MOVE_RIGHT].pressedVal > .3f)
+				else if(p.inputMapping[InputProfile.KEY_RIGHT].pressedVal > .3f)
 				{
 					walkRightFrame += realTime;
 
@@ -493,7 +492,7 @@ namespace ProjectMage.character
 			}
 
 
-			if(p.inputMapping[(int)GameButton.SPRINT].pressed && !p.inputMapping[(int)GameButton.SPRINT].prevPressed)
+			if(p.inputMapping[InputProfile.KEY_SPRINT].pressed && !p.inputMapping[InputProfile.KEY_SPRINT].prevPressed)
 			{
 				if(keyLeftRun)
 					keyLeftSprint = true;
@@ -508,7 +507,7 @@ namespace ProjectMage.character
 			
 
 
-			if(ConfigMgr.mouseControl == (int)ConfigMouseControl.MOUSE_ENABLED)
+			if(ConfigMgr.mouseControl == 1)
 			{
 				if(p.keyMouseEnable)
 				{
@@ -546,15 +545,15 @@ namespace ProjectMage.character
 			// A later SetQueuedKey call overwrites an earlier one in the same frame, so the last
 			// matching press here is the one kept.
 			if(keyAttack)
-				SetQueuedKey((int)GameButton.ATTACK);
+				SetQueuedKey(InputProfile.KEY_ATTACK);
 			if(keyStrong)
-				SetQueuedKey((int)GameButton.STRONG);
+				SetQueuedKey(InputProfile.KEY_STRONG);
 			if(keyItem)
-				SetQueuedKey((int)GameButton.HOLD_ITEM);
+				SetQueuedKey(InputProfile.KEY_USE_ITEM);
 			if(keyRoll)
-				SetQueuedKey((int)GameButton.DODGE);
+				SetQueuedKey(InputProfile.KEY_DODGE);
 			if(keyJump)
-				SetQueuedKey((int)GameButton.JUMP);
+				SetQueuedKey(InputProfile.KEY_JUMP);
 
 			// Codes 100 to 103 are combined inputs outside GameButton: block with attack, strong
 			// or use, or aim with attack.

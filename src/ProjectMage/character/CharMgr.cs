@@ -4,6 +4,7 @@ using Common;
 using ProjectMage.particles.particles;
 using ProjectMage.particles.particles.pac;
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using SalmonMaps.map;
 using ProjectMage.gamestate;
 using ProjectMage.gamestate.outro;
@@ -318,7 +319,7 @@ namespace ProjectMage.character
                     {
                         assureDraw = true;
                     }
-                    else if (cha.charAI.active && cha.charAI.job.job == CharJob.ATTACK_VITALS || cha.boss)
+                    else if (cha.charAI.active && cha.charAI.job.job == ai.CharAIJob.JOB_ATTACK || cha.boss)
                     {
                         assureDraw = true;                      //boss hack
                     }
@@ -466,7 +467,7 @@ namespace ProjectMage.character
                 {
                     prismList.Set(CharMgr.character[activeChars.list[a]].ID);
                 }
-                else if ((cha.playerIdx < 0 && cha.state == PlayerState.STATE_LEAP) || cha.state == PlayerState.STATE_GRAPPLE_SEARCH)
+                else if ((cha.playerIdx < 0 && cha.state == Character.STATE_LEAPING) || cha.state == Character.STATE_HOVER)
                 {
                     hoverLeapList.Set(CharMgr.character[activeChars.list[a]].ID);
                 }
@@ -482,15 +483,15 @@ namespace ProjectMage.character
                 {
                     switch (monsterDef.type)
                     {
-                        case MonsterDef.GUY:
-                        case MonsterDef.MAGE:
+                        case MonsterCategory.TYPE_NPC:
+                        case MonsterCategory.TYPE_CRITTER:
                             npcDrawList.Set(CharMgr.character[activeChars.list[a]].ID);
                             break;
-                        case MonsterDef.OBJECT:
-                        case MonsterDef.CHEST:
-                        case MonsterDef.ZIP:
-                        case MonsterDef.DESCRIPTION:
-                        case MonsterDef.MEMORY:
+                        case MonsterCategory.TYPE_CHEST:
+                        case MonsterCategory.TYPE_SWITCH:
+                        case MonsterCategory.TYPE_TRAVEL:
+                        case MonsterCategory.TYPE_HARVEST:
+                        case MonsterCategory.TYPE_TRAP:
                             interactiveList.Set(CharMgr.character[activeChars.list[a]].ID);
                             // A zip's partner is added right after it so the pair draws together
                             // even when the partner itself is out of range; Contains stops a
@@ -569,10 +570,10 @@ namespace ProjectMage.character
             {
                 if (CharMgr.character[i].exists && CharMgr.character[i].monsterIdx > -1 &&
                     CharMgr.character[i].monsterIdx < Bestiary.monsters.MonsterCatalog.monsterDef.Count &&
-                    Bestiary.monsters.MonsterCatalog.monsterDef[CharMgr.character[i].monsterIdx].type == Bestiary.monsters.MonsterDef.CHEST &&
+                    Bestiary.monsters.MonsterCatalog.monsterDef[CharMgr.character[i].monsterIdx].type == MonsterCategory.TYPE_SWITCH &&
                     Bestiary.monsters.MonsterCatalog.monsterDef[CharMgr.character[i].monsterIdx].flags != null
                     && Bestiary.monsters.MonsterCatalog.monsterDef[CharMgr.character[i].monsterIdx].flags.Contains(
-                        Bestiary.monsters.CharacterFlags.TYPE_CHECKPOINT) &&
+                        MonsterSwitch.FLAG_CHECKPOINT) &&
                      CharMgr.character[i].anim.animName == "activated")
                 {
                     return i;
@@ -836,7 +837,7 @@ namespace ProjectMage.character
         internal static void Draw(bool forUI = false)
         {
             // In bystander state the world pass is skipped, while the UI pass still draws.
-            if(GameState.state == STATE.STATE_BYSTANDER && !forUI)
+            if(GameState.state == GameState.STATE_MENU && !forUI)
             {
                 return; // hack - not sure why intro needs drawn, something in GetVis that needs to be clarified
             }
@@ -929,11 +930,11 @@ namespace ProjectMage.character
                 bool pleaseDraw = GetVis(cha);
                 if (pleaseDraw)
                 {
-                    if (!cha.IsGrabSatelliteOfPlayer() && !cha.IsGrabSatelliteOfForeMonster() && cha.state != PlayerState.STATE_LEAP)
+                    if (!cha.IsGrabSatelliteOfPlayer() && !cha.IsGrabSatelliteOfForeMonster() && cha.state != Character.STATE_LEAPING)
                     {
                         cha.Draw(0);
                     }
-                    else if(cha.state == PlayerState.STATE_LEAP)
+                    else if(cha.state == Character.STATE_LEAPING)
                     {
                         hoverLeapPlayers = true;
                     }
@@ -981,7 +982,7 @@ namespace ProjectMage.character
                 {
                     Character cha = CharMgr.character[CharMgr.pcDrawList.list[i]];
                     bool pleaseDraw = GetVis(cha);
-                    if (pleaseDraw && cha.state == PlayerState.STATE_LEAP)
+                    if (pleaseDraw && cha.state == Character.STATE_LEAPING)
                     {
                         cha.Draw(0);
                     }
@@ -1037,7 +1038,7 @@ namespace ProjectMage.character
             Vector2 boxSize = new Vector2(monDef.boxWidth, monDef.boxHeight) * ScrollManager.cannedDepth[0];
             float boxSubHeight = monDef.boxSubHeight * ScrollManager.cannedDepth[0];
 
-            if (monDef.type == MonsterDef.ZIP)
+            if (monDef.type == MonsterCategory.TYPE_TRAVEL)
             {
                 if (character.zipPairIdx > -1)
                 {
@@ -1122,10 +1123,10 @@ namespace ProjectMage.character
                     {
                         switch (refract)
                         {
-                            case ParticleAffectingCircles.TENUOUS:
+                            case ParticleAffectingCircle.EFFECT_SLOW:
                                 affectorScale *= 0.2f;       //void has lesser effect of slowing down time
                                 break;
-                            case ParticleAffectingCircles.CORE:
+                            case ParticleAffectingCircle.EFFECT_STOP:
                                 affectorScale *= 0.02f;         //void core nearly freezes the game for the character
                                 break;
                         }

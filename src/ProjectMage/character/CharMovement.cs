@@ -2,6 +2,7 @@ using System;
 using Common;
 using Bestiary;
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using ProjectMage.gamestate;
 using ProjectMage.player;
 using ProjectMage.hit;
@@ -10,7 +11,6 @@ using ProjectMage.particles;
 using ProjectMage.sfx;
 using SalmonMaps;
 using ProjectMage.character.ai;
-using ProjectMage.entity;
 
 namespace ProjectMage.character
 {
@@ -25,9 +25,9 @@ public class CharMovement
 	{
 		MonsterDef m = MonsterCatalog.monsterDef[c.monsterIdx];
 
-		if (m.type == MonsterType.TYPE_ARENAWALL)
+		if (m.type == MonsterCategory.TYPE_SWITCH)
 		{
-			bool activated = m.flags != null && m.flags.Contains(MonsterDef.MONSTERFLAGS_ARENAWALLNOLUNABASED) &&
+			bool activated = m.flags != null && m.flags.Contains(MonsterSwitch.FLAG_STONE_CIRCLE) &&
 				GameSessionMgr.gameSession.lunaFrame <= 0;
 
 			if (activated && c.anim.animName == "activated")
@@ -138,7 +138,7 @@ public class CharMovement
         if (GameSessionMgr.gameSession.mapMgr.arenas.active > -1 || c.boss)
         {
             int arena = GameSessionMgr.gameSession.mapMgr.arenas.active;
-            if (m.type != MonsterType.TYPE_CORRUPTINGARENAWALL &&
+            if (m.type != MonsterCategory.TYPE_SWITCH &&
                 arena > -1)
             {
                 Rectangle arBox = GameSessionMgr.gameSession.mapMgr.arenas.arena[arena].rect;
@@ -181,7 +181,7 @@ public class CharMovement
 
 
 
-		if (c.state == Character.STATE_INAIR)
+		if (c.state == Character.STATE_AIRBORNE)
 		{
 			if (move.Y != 0)
 			{
@@ -217,7 +217,7 @@ public class CharMovement
 					c.loc.Y += move.Y;
 					//vert test for hitting the ground
 					MonsterDef mCatDef = MonsterCatalog.monsterDef[c.monsterIdx];
-					if (mCatDef.type == MonsterType.TYPE_MAGE)
+					if (mCatDef.type == MonsterCategory.TYPE_NPC)
 					{
                         if (move.X <= 0 && c.face == Character.FACE_LEFT)
 						{
@@ -280,8 +280,8 @@ public class CharMovement
 									int colObj = CharCols.GetCol(c.loc + new Vector2(-x - wLedgeJump, -40 - offF));
 									// Rot dynamics entries in phase 0 or 1 count as code 5
 									// platforms for grabbing.
-									if (colObj >= GameMap.CODE_ROT_DYNAMICS_START && colObj < GameMap.CODE_ROT_DYNAMICS_END &&
-										GameSessionMgr.gameSession.mapMgr.entityMgr.rotWood[colObj-GameMap.CODE_ROT_DYNAMICS_START].phase < 2)
+									if (colObj >= 100 && colObj < 1100 &&
+										GameSessionMgr.gameSession.mapMgr.entityMgr.rotWood[colObj-100].phase < 2)
 									{
 										colObj = 5;
 									}
@@ -289,7 +289,7 @@ public class CharMovement
 									if (colObj == 5 ||
 										colObj == 6 ||
 										colObj == 7 ||
-										(colObj == GameMap.COL_PLATFORM_LUNABASED && GameSessionMgr.gameSession.lunaFrame > 0))
+										(colObj == 21 && GameSessionMgr.gameSession.lunaFrame > 0))
 									{
 										bool mhit = false;
 										// Checks the tile one column inward at three heights 48 px
@@ -380,8 +380,8 @@ public class CharMovement
 								if (c.update.dropFrame <= 0)
 								{
 									int colObj = CharCols.GetCol(c.loc + new Vector2(x + wLedgeJump, -40 - offF));
-									if (colObj >= GameMap.CODE_ROT_DYNAMICS_START && colObj < GameMap.CODE_ROT_DYNAMICS_END &&
-										GameSessionMgr.gameSession.mapMgr.entityMgr.rotWood[colObj-GameMap.CODE_ROT_DYNAMICS_START].phase < 2)
+									if (colObj >= 100 && colObj < 1100 &&
+										GameSessionMgr.gameSession.mapMgr.entityMgr.rotWood[colObj-100].phase < 2)
 									{
 										colObj = 5;
 									}
@@ -390,7 +390,7 @@ public class CharMovement
 									if (colObj == 5 ||
 										colObj == 6 ||
                                         colObj == 7 ||
-                                        (colObj == GameMap.COL_PLATFORM_LUNABASED && GameSessionMgr.gameSession.lunaFrame > 0))
+                                        (colObj == 21 && GameSessionMgr.gameSession.lunaFrame > 0))
 									{
 										bool mhit = false;
 										for (int mld =-1; mld < 2; mld++)
@@ -465,7 +465,7 @@ public class CharMovement
 							c.update.noladderFrame <= 0 && c.grabAnchor < 0)
 						{
 							int col = CharCols.GetCol(c.loc);
-							if (col == GameMap.COL_LADDERTOP || col == GameMap.COL_LADDER)
+							if (col == 10 || col == 11)
 							{
 								if (c.ladder.JumpOnLadder(col))
 								{
@@ -534,7 +534,7 @@ public class CharMovement
 						// Moving up inside an active arena, crossing its top edge puts Y back at
 						// pLoc.Y.
 						if (GameSessionMgr.gameSession.mapMgr.arenas.active > -1 &&
-							m.type != MonsterType.TYPE_CORRUPTINGARENAWALL)
+							m.type != MonsterCategory.TYPE_SWITCH)
 						{
 							Rectangle arBox = GameSessionMgr.gameSession.mapMgr.arenas.arena[
 								GameSessionMgr.gameSession.mapMgr.arenas.active].rect;
@@ -716,7 +716,7 @@ public class CharMovement
 				//legacy grapple test
 				bool actuallyNoTrajLimit = false;
 				// Mid-air against tiles 2, 6 or 8, horizontal velocity is kept.
-				if (c.state == Character.STATE_INAIR)
+				if (c.state == Character.STATE_AIRBORNE)
 				{
 					int grappCol = CharCols.GetCol(c.loc + new Vector2(x,-10*yFac));
 					if (grappCol == 2 ||
@@ -772,7 +772,7 @@ public class CharMovement
             {
 				//legacy grapple tiles test
 				bool actuallyNoTrajLimit = false;
-				if (c.state == Character.STATE_INAIR)
+				if (c.state == Character.STATE_AIRBORNE)
 				{
 					int grappCol = CharCols.GetCol(c.loc + new Vector2(-x,-10*yFac));
 					if (grappCol == 3 ||
@@ -976,7 +976,7 @@ public class CharMovement
         if (c.grabAnchor > -1)
         {
             Character dudeObj = CharMgr.character[c.grabAnchor];
-            if (dudeObj.state == Character.STATE_INAIR || dudeObj.state == Character.STATE_GLIDE)
+            if (dudeObj.state == Character.STATE_AIRBORNE || dudeObj.state == Character.STATE_HOVER)
                 return;
         }
 		MonsterDef mCatDef = MonsterCatalog.monsterDef[c.monsterIdx];
@@ -1069,7 +1069,7 @@ public class CharMovement
 				{
 					c.anim.SetAnim(CharAnim.ANIM_BOUNCE,false,true);
 					c.traj.Y = -1200;
-					c.state = Character.STATE_INAIR;
+					c.state = Character.STATE_AIRBORNE;
 					c.update.lastGroundedLoc = c.loc;
 					c.update.lastGroundedY = c.loc.Y;
 				}
@@ -1114,7 +1114,7 @@ public class CharMovement
 
 		for (int i = 0; i < 5; i++)
 		{
-			ParticleManager.AddNormalParticle(ParticleIndex.Dirt,c.loc + Rand.GetRandomVec2(-50,50,0,0), Rand.GetRandomVec2(-50,50,-50,0), Rand.GetRandomFloat(0.5f,1), 0, 0, 0, c.ID);
+			ParticleManager.AddNormalParticle(ParticleCatalog.SMASH_DUST,c.loc + Rand.GetRandomVec2(-50,50,0,0), Rand.GetRandomVec2(-50,50,-50,0), Rand.GetRandomFloat(0.5f,1), 0, 0, 0, c.ID);
 		}
 	}
 

@@ -1514,7 +1514,7 @@ namespace ProjectMage.character
                         {
                             // The particle is looked up in list 5, so the type 2 particle is
                             // expected to be stored there.
-                            HitManager.CalculateAndDealDamage(ParticleManager.particleList[5].particle[pIdx], c, satellite);
+                            HitManager.CalculateAndDealDamage(ParticleManager.particleList[5].particle[pIdx], c, satellite, HitManager.BLOCK_NONE);
                             ParticleManager.particleList[5].particle[pIdx].exists = false;
                         }
                     }

@@ -89,6 +89,12 @@ namespace ProjectMage.character
 
 		public float grappleFrame;
 
+		/// <summary>
+		/// grappleMomentum is the side the last grapple swung toward: below 0 left, above 0 right.
+		/// </summary>
+		public const int GRAPPLEMOMENTUM_LEFT = -1;
+		public const int GRAPPLEMOMENTUM_NONE = 0;
+		public const int GRAPPLEMOMENTUM_RIGHT = 1;
 		public int grappleMomentum;
 
 		public float rangedCooldown;
@@ -370,11 +376,11 @@ namespace ProjectMage.character
                     }
                     if (character.anim.animName == "die")
                     {
-                        character.anim.SetAnim("diegetup", runOnce: false, reAnimate: true);
+                        character.anim.SetAnim("diegetup", false, true);
                     }
                     else
                     {
-                        character.anim.SetAnim("getup", runOnce: false, reAnimate: true);
+                        character.anim.SetAnim("getup", false, true);
                     }
                     // Ethereal is set here and etherealFrame counts down above; the shown code
                     // does not clear ethereal itself.
@@ -822,7 +828,7 @@ namespace ProjectMage.character
 
 		public void DrawGrappleSpline(Vector2 dest)
 		{
-			updateState.grapple.UpdateSpline(character.face, character.loc, dest);
+			updateState.grapple.UpdateSpline(character.face, character.loc, dest, true);
 		}
 	}
 }

@@ -11,13 +11,14 @@ using ProjectMage.gamestate;
 using ProjectMage.gamestate.mage;
 using ProjectMage.player;
 using ProjectMage.player.menu.levels;
-using ProjectMage.projectile;
+using LootHero.loot.types;
 using ProjectMage.hud;
 using Chronicler.missions;
 using ProjectMage.hit;
 using Steamworks;
 using ProjectMage.config;
 using ProjectMage.character.ai;
+using ProjectMage.character.buffs;
 
 namespace ProjectMage.character
 {
@@ -64,7 +65,7 @@ namespace ProjectMage.character
 		/// </summary>
 		public void Update(float frameTime, CharDef charDef, MonsterDef mDef)
 		{
-			if (mDef.type == MonsterDef.MONSTER_TRAP)
+			if (mDef.type == Bestiary.monsters.types.MonsterCategory.TYPE_TRAP)
 				UpdateTrap(mDef);
 
 			GameMonster gameMonster = mDef.gameMonster;
@@ -196,7 +197,7 @@ namespace ProjectMage.character
 					character.grabAnchor = -1;
 				}
 
-				if (mDef.type == MonsterDef.MONSTER_MISC && mDef.flags.Contains(MonsterDef.FLAG_COLLAPSE))
+				if (mDef.type == Bestiary.monsters.types.MonsterCategory.TYPE_NPC && mDef.flags.Contains(Bestiary.monsters.types.MonsterNPC.FLAG_HAZEBURNT))
 				{
 					if (character.npcIdx < 0)
 					{
@@ -269,7 +270,7 @@ namespace ProjectMage.character
 				character.stamina -= frameTime * staminaDrain;
 			}
 
-			if (!character.charAI.active || character.charAI.job.job != CharAIJob.JOB_AERIAL)
+			if (!character.charAI.active || character.charAI.job.job != CharAIJob.JOB_HOVER_FLYBY)
 			{
 				if (character.anim.animName == "hover")
 				{
@@ -295,7 +296,7 @@ namespace ProjectMage.character
 						character.face = 1;
 					if (character.keys.keyLeftRun)
 						character.face = 0;
-					if (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)
+					if (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)
 					{
 						character.keys.queuedKey = -1;
 						gameMonster.SetAnimAttack(character);
@@ -305,7 +306,7 @@ namespace ProjectMage.character
 							character.charAI.job.Attack();
 						}
 					}
-					else if (character.keys.keyStrong || character.keys.queuedKey == Key.STRONG)
+					else if (character.keys.keyStrong || character.keys.queuedKey == InputProfile.KEY_STRONG)
 					{
 						character.keys.queuedKey = -1;
 						gameMonster.SetAnimStrong(character);
@@ -377,7 +378,7 @@ namespace ProjectMage.character
 				// THROW
 				ProcessThrowInput(gameMonster, runSpeed);
 				// FTHROW
-				if (character.state == Character.STATE_JUMP)
+				if (character.state == Character.STATE_AIRBORNE)
 				{
 					ProcessFThrowInput(gameMonster);
 				}
@@ -391,7 +392,7 @@ namespace ProjectMage.character
 
 		private void UpdateTrap(MonsterDef mDef)
 		{
-			if (character.anim.animName == "trap" && mDef.flags.Contains(MonsterDef.FLAG_TRAP_TRIGGER))
+			if (character.anim.animName == "trap" && mDef.flags.Contains(Bestiary.monsters.types.MonsterTrap.FLAG_TRIPWIRE))
 			{
 				for (int i = 0; i < CharMgr.activeChars.total; i++)
 				{
@@ -424,7 +425,7 @@ namespace ProjectMage.character
 			if (character.playerIdx > -1)
 			{
 				Player player = character.GetPlayer();
-				if (player.inputProfile.rangedMode == InputProfile.RANGED_SEPARATE)
+				if (player.inputProfile.rangedMode == InputProfile.RANGED_TOGGLE)
 				{
 					localCoopInput = true;
 				}
@@ -473,7 +474,7 @@ namespace ProjectMage.character
 				}
 				// The chain below is else-if, so only one action is taken per frame; jump has
 				// priority over everything but sprint and walk.
-				if (character.keys.keyJump || character.keys.queuedKey == Key.JUMP)
+				if (character.keys.keyJump || character.keys.queuedKey == InputProfile.KEY_JUMP)
 				{
 					character.keys.queuedKey = -1;
 					bool jumpOK = true;
@@ -528,7 +529,7 @@ namespace ProjectMage.character
 						}
 					}
 				}
-				else if ((character.keys.keyRoll || character.keys.queuedKey == Key.ROLL) && character.stamina > 0)
+				else if ((character.keys.keyRoll || character.keys.queuedKey == InputProfile.KEY_DODGE) && character.stamina > 0)
 				{
 					character.keys.queuedKey = -1;
 					float staminaCost = 15;
@@ -569,7 +570,7 @@ namespace ProjectMage.character
 						character.anim.SetAnim("dodge", false, true);
 					}
 				}
-				else if (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)
+				else if (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)
 				{
 					character.keys.queuedKey = -1;
 					if (character.anim.animName == "sprint" || character.anim.animName == "sprintstart")
@@ -586,7 +587,7 @@ namespace ProjectMage.character
 						character.charAI.job.Attack();
 					}
 				}
-				else if (character.keys.keyStrong || character.keys.queuedKey == Key.STRONG)
+				else if (character.keys.keyStrong || character.keys.queuedKey == InputProfile.KEY_STRONG)
 				{
 					character.keys.queuedKey = -1;
 
@@ -625,7 +626,7 @@ namespace ProjectMage.character
 				{
 					TryRanged(false, gameMonster);
 				}
-				else if (character.keys.keyItem || character.keys.keyHoldItem || character.keys.queuedKey == Key.ITEM)
+				else if (character.keys.keyItem || character.keys.keyHoldItem || character.keys.queuedKey == InputProfile.KEY_USE_ITEM)
 				{
 					//Use healing item
 					if (character.playerIdx > -1)
@@ -703,7 +704,7 @@ namespace ProjectMage.character
 				if (character.update.grappleMomentum != 0)
 				{
 					// Any steering or attack input cancels the momentum kept from a grapple.
-					if (character.keys.keyRightRun || character.keys.keyLeftRun || character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK || character.keys.keyStrong)
+					if (character.keys.keyRightRun || character.keys.keyLeftRun || character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK || character.keys.keyStrong)
 					{
 						character.update.grappleMomentum = 0;
 					}
@@ -712,12 +713,12 @@ namespace ProjectMage.character
 					character.face = 1;
 				if (character.keys.keyLeftRun)
 					character.face = 0;
-				if (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)
+				if (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)
 				{
 					character.keys.queuedKey = -1;
 					gameMonster.SetAnimFatk(character);
 				}
-				else if (character.keys.keyStrong || character.keys.queuedKey == Key.STRONG)
+				else if (character.keys.keyStrong || character.keys.queuedKey == InputProfile.KEY_STRONG)
 				{
 					character.keys.queuedKey = -1;
 					gameMonster.SetAnimFstrong(character);
@@ -765,7 +766,7 @@ namespace ProjectMage.character
 					}
 				}
 			}
-			else if (character.playerIdx > -1 && character.state == Character.STATE_JUMP)
+			else if (character.playerIdx > -1 && character.state == Character.STATE_AIRBORNE)
 			{
 				if (character.anim.animName == "lroll" || character.anim.animName == "mroll" || character.anim.animName == "roll" || character.anim.animName == "froll" || character.anim.animName == "jlift" || character.anim.animName == "bounce")
 				{
@@ -779,7 +780,7 @@ namespace ProjectMage.character
 			//Wall Slide
 			if (character.anim.animName == "wall")
 			{
-				if (character.keys.keyJump || character.keys.queuedKey == Key.JUMP)
+				if (character.keys.keyJump || character.keys.queuedKey == InputProfile.KEY_JUMP)
 				{
 					character.keys.queuedKey = -1;
 					if (character.playerIdx > -1)
@@ -847,11 +848,11 @@ namespace ProjectMage.character
 
 		private void ConvertQueueToRunicAttack()
 		{
-			if (character.keys.queuedKey == Key.RUNIC_ITEM)
+			if (character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_B)
 				character.keys.keyUse = true;
-			if (character.keys.queuedKey == Key.RUNIC_ATTACK)
+			if (character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_X)
 				character.keys.keyAttack = true;
-			if (character.keys.queuedKey == Key.RUNIC_STRONG)
+			if (character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_Y)
 				character.keys.keyStrong = true;
 		}
 
@@ -866,12 +867,12 @@ namespace ProjectMage.character
 				else
 				{
 					if (character.keys.keyAttack || character.keys.keyStrong ||
-						 character.keys.queuedKey == Key.ATTACK ||
-						 character.keys.queuedKey == Key.STRONG ||
+						 character.keys.queuedKey == InputProfile.KEY_ATTACK ||
+						 character.keys.queuedKey == InputProfile.KEY_STRONG ||
 						 character.keys.keyUse ||
-						 character.keys.queuedKey == Key.RUNIC_ITEM ||
-						character.keys.queuedKey == Key.RUNIC_ATTACK ||
-						character.keys.queuedKey == Key.RUNIC_STRONG)
+						 character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_B ||
+						character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_X ||
+						character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_Y)
 					{
 						// Runic keys must become ordinary keys before the queue is cleared, or the
 						// block attack would not see them.
@@ -900,12 +901,12 @@ namespace ProjectMage.character
 			}
 			else if (gameMonster.IsBlockIdleOrIn(character))
 			{
-				if (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK || 
+				if (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK || 
 					character.keys.keyStrong ||
 				    character.keys.keyUse ||
-					character.keys.queuedKey == Key.RUNIC_ITEM ||
-					character.keys.queuedKey == Key.RUNIC_ATTACK ||
-					character.keys.queuedKey == Key.RUNIC_STRONG)
+					character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_B ||
+					character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_X ||
+					character.keys.queuedKey == InputProfile.SPECIAL_KEY_MAGIC_Y)
 				{
 					ConvertQueueToRunicAttack();
 					character.keys.queuedKey = -1;
@@ -927,7 +928,7 @@ namespace ProjectMage.character
 			if (gameMonster.IsRangedIn(character))
 			{
 				//Ranged In State
-				if (((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK || character.keys.queuedKey == Key.PROJECT))) 
+				if (((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK || character.keys.queuedKey == InputProfile.SPECIAL_KEY_RANGED))) 
 					|| (character.keys.keyItem || (rangedMode == RANGED_RELEASE && !character.keys.keyRanged)))
 				{
 					character.keys.queuedKey = -1;
@@ -937,14 +938,14 @@ namespace ProjectMage.character
 			if (gameMonster.IsRangedIdle(character))
 			{
 				//Ranged Idle State
-				if ((rangedMode == InputProfile.RANGED_NORMAL && !character.keys.keyRanged) || 
-					(rangedMode == InputProfile.RANGED_SEPARATE && character.keys.keyRangedTap))
+				if ((rangedMode == InputProfile.RANGED_DEFAULT && !character.keys.keyRanged) || 
+					(rangedMode == InputProfile.RANGED_TOGGLE && character.keys.keyRangedTap))
 				{
 					gameMonster.SetAnimRangedOut(character);
 					character.draw.rangedDraw = true;
 					character.update.aimDisable = true;
 				}
-				else if ((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK || character.keys.queuedKey == Key.PROJECT)) ||
+				else if ((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK || character.keys.queuedKey == InputProfile.SPECIAL_KEY_RANGED)) ||
 					(rangedMode == RANGED_RELEASE && !character.keys.keyRanged) || 
 					character.keys.keyItem)
 				{
@@ -972,12 +973,12 @@ namespace ProjectMage.character
 				}
 			}
 
-			if (character.state == Character.STATE_JUMP)
+			if (character.state == Character.STATE_AIRBORNE)
 			{
 				if (gameMonster.IsFRangedIn(character))
 				{
 					//Ranged In State
-					if (((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK || character.keys.queuedKey == Key.PROJECT)))
+					if (((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK || character.keys.queuedKey == InputProfile.SPECIAL_KEY_RANGED)))
 						|| character.keys.keyItem || (rangedMode == RANGED_RELEASE && !character.keys.keyRanged))
 					{
 						character.keys.queuedKey = -1;
@@ -987,14 +988,14 @@ namespace ProjectMage.character
 				if (gameMonster.IsFRangedIdle(character))
 				{
 					//Ranged Idle State
-					if ((rangedMode == InputProfile.RANGED_NORMAL && !character.keys.keyRanged) ||
-						(rangedMode == InputProfile.RANGED_SEPARATE && character.keys.keyRangedTap))
+					if ((rangedMode == InputProfile.RANGED_DEFAULT && !character.keys.keyRanged) ||
+						(rangedMode == InputProfile.RANGED_TOGGLE && character.keys.keyRangedTap))
 					{
 						gameMonster.SetAnimFRangedOut(character);
 						character.draw.rangedDraw = true;
 						character.update.aimDisable = true;
 					}
-					else if ((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)) ||
+					else if ((rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)) ||
 						(rangedMode == RANGED_RELEASE && !character.keys.keyRanged) || character.keys.keyItem)
 					{
 						character.keys.queuedKey = -1;
@@ -1003,8 +1004,8 @@ namespace ProjectMage.character
 				}
 				if (gameMonster.GetIdleFlying(character) || (character.update.airCombo && character.traj.Y > -100))
 				{
-					if ((rangedMode != InputProfile.RANGED_SEPARATE && character.keys.keyRanged) ||
-						(rangedMode == InputProfile.RANGED_SEPARATE && character.keys.keyRangedTap))
+					if ((rangedMode != InputProfile.RANGED_TOGGLE && character.keys.keyRanged) ||
+						(rangedMode == InputProfile.RANGED_TOGGLE && character.keys.keyRangedTap))
 					{
 						TryRanged(true, gameMonster);
 					}
@@ -1045,7 +1046,7 @@ namespace ProjectMage.character
 
 		private void ProcessThrowInput(GameMonster gameMonster, float runSpeed)
 		{
-			int rangedMode = InputProfile.RANGED_NORMAL;
+			int rangedMode = InputProfile.RANGED_DEFAULT;
 			if (character.playerIdx > -1)
 			{
 				rangedMode = PlayerMgr.player[character.playerIdx].inputProfile.rangedMode;
@@ -1055,7 +1056,7 @@ namespace ProjectMage.character
 			{
 				//Throw In State
 				if ((rangedMode == RANGED_RELEASE && !character.keys.keyHoldItem) ||
-					(rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)))
+					(rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)))
 				{
 					character.keys.queuedKey = -1;
 					FireItem(gameMonster);
@@ -1065,15 +1066,15 @@ namespace ProjectMage.character
 			else if (gameMonster.IsThrowIdle(character))
 			{
 				//Throw Idle State
-				if ((rangedMode == InputProfile.RANGED_SEPARATE && character.keys.keyItem) ||
-					(rangedMode == InputProfile.RANGED_NORMAL && !character.keys.keyHoldItem))
+				if ((rangedMode == InputProfile.RANGED_TOGGLE && character.keys.keyItem) ||
+					(rangedMode == InputProfile.RANGED_DEFAULT && !character.keys.keyHoldItem))
 				{
 					gameMonster.SetAnimThrowOut(character);
 					character.update.aimDisable = true;
 					return;
 				}
 				else if ((rangedMode == RANGED_RELEASE && !character.keys.keyHoldItem) ||
-							 (rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)))
+							 (rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)))
 				{
 					character.keys.queuedKey = -1;
 					FireItem(gameMonster);
@@ -1102,7 +1103,7 @@ namespace ProjectMage.character
 
 		private void ProcessFThrowInput(GameMonster gameMonster)
 		{
-			int rangedMode = InputProfile.RANGED_NORMAL;
+			int rangedMode = InputProfile.RANGED_DEFAULT;
 			if (character.playerIdx > -1)
 			{
 				rangedMode = PlayerMgr.player[character.playerIdx].inputProfile.rangedMode;
@@ -1112,7 +1113,7 @@ namespace ProjectMage.character
 			{
 				//Throw In State
 				if ((rangedMode == RANGED_RELEASE && !character.keys.keyHoldItem) ||
-					(rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)))
+					(rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)))
 				{
 					character.keys.queuedKey = -1;
 					FireItem(gameMonster, true);
@@ -1122,15 +1123,15 @@ namespace ProjectMage.character
 			else if (gameMonster.IsFThrowIdle(character))
 			{
 				//Throw Idle State
-				if ((rangedMode == InputProfile.RANGED_SEPARATE && character.keys.keyItem) ||
-					(rangedMode == InputProfile.RANGED_NORMAL && !character.keys.keyHoldItem))
+				if ((rangedMode == InputProfile.RANGED_TOGGLE && character.keys.keyItem) ||
+					(rangedMode == InputProfile.RANGED_DEFAULT && !character.keys.keyHoldItem))
 				{
 					gameMonster.SetAnimFThrowOut(character);
 					character.update.aimDisable = true;
 					return;
 				}
 				else if ((rangedMode == RANGED_RELEASE && !character.keys.keyHoldItem) ||
-							 (rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == Key.ATTACK)))
+							 (rangedMode != RANGED_RELEASE && (character.keys.keyAttack || character.keys.queuedKey == InputProfile.KEY_ATTACK)))
 				{
 					character.keys.queuedKey = -1;
 					FireItem(gameMonster, true);
@@ -1230,7 +1231,7 @@ namespace ProjectMage.character
 									// item that is refused still consumes its pulse cost.
 									player.equipment.RemoveItem(player.equipment.equippedItem[PlayerEquipment.SLOT_PULSE], pulseCost);
 								}
-								if (lDef.HasFlag(ItemFlag.TAR))
+								if (lDef.HasFlag(LootConsumable.FLAG_TAR_CLOTH))
 								{
 									if (!player.equipment.CanApplyTarBuff())
 										return;
@@ -1248,19 +1249,19 @@ namespace ProjectMage.character
 						int flag = lDef.flags[k];
 						switch (flag)
 						{
-							case ItemFlag.HEAL_CHAMELEON:
+							case LootConsumable.FLAG_CHAMELEON:
 								character.buffs.chameleonImg = GameSessionMgr.gameSession.mapMgr.smashMgr.GetImg(Rand);
-								character.buffs.SetBuff(Buffs.CHAMELEON, 1, 10);
+								character.buffs.SetBuff(CharBuffs.BUFF_CHAMELEON, 1, 10);
 								player.equipment.RemoveItem(useItemIdx, 1);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.CHAMELEON, 1, 10, 0f, character.buffs.chameleonImg, 0f);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_CHAMELEON, 1, 10, 0f, character.buffs.chameleonImg, 0f);
 								break;
-							case ItemFlag.HEAL_HEALTH:
+							case LootConsumable.FLAG_HEALTH:
 								float health = character.stats.GetMaxHP()*0.5f;
-								character.buffs.SetBuff(Buffs.HEALTH, health, 5, 0);
+								character.buffs.SetBuff(CharBuffs.BUFF_HEALING, health, 5, 0);
 								player.equipment.RemoveItem(useItemIdx, 1);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.HEALTH, health, 5, 0f, -1, 0f);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_HEALING, health, 5, 0f, -1, 0f);
 								break;
-							case ItemFlag.TRUEDEVOUR:
+							case LootConsumable.FLAG_BLIND:
 								int abilityIdx = player.equipment.GetItemIdx("truedevour", false);
 								if (abilityIdx > -1)
 								{
@@ -1269,12 +1270,12 @@ namespace ProjectMage.character
 								player.equipment.RemoveItem(useItemIdx, 1);
 								player.equipment.UpdateAbilityItems(true);
 								break;
-							case ItemFlag.TRUEDEVOUR_ON:
+							case LootConsumable.FLAG_SIGHT:
 								player.AddItem("truedevour", 1, true);
 								player.equipment.RemoveItem(useItemIdx, 1);
 								player.equipment.UpdateAbilityItems(true);
 								break;
-							case ItemFlag.HEAL_MANA:
+							case LootConsumable.FLAG_FOCUS:
 								float mana = character.stats.GetMaxMP()*0.5f;
 								if (mana > 10)
 								{
@@ -1285,11 +1286,11 @@ namespace ProjectMage.character
 								}
 								float pulseBoost = 1 + player.equipment.GetCharmVal(PlayerEquipment.PULSEBOOST)*0.25f;
 								mana *= pulseBoost;
-								character.buffs.SetBuff(Buffs.MANA, mana, 5, 0);
+								character.buffs.SetBuff(CharBuffs.BUFF_MP, mana, 5, 0);
 								player.equipment.RemoveItem(useItemIdx, 1);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.MANA, mana, 5, 0f, -1, 0f);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_MP, mana, 5, 0f, -1, 0f);
 								break;
-							case ItemFlag.LORE_BOMB:
+							case LootConsumable.FLAG_SHOW_MAGE_LOCS:
 								GameSessionMgr.gameSession.roamingMageHintFrame = 2;
 								for (int i = 0; i < GameSessionMgr.gameSession.mageMgr.mage.Length; ++i)
 								{
@@ -1301,7 +1302,7 @@ namespace ProjectMage.character
 									}
 								}
 								break;
-							case ItemFlag.ONCE_AND_DONE:
+							case LootConsumable.FLAG_PORTAL_STONE:
 								// Only consumed when a mission is active outside area 0, outside
 								// the intro, and with no invaders, allies or co-op partners;
 								// otherwise the case does nothing and the item stays in the
@@ -1333,98 +1334,98 @@ namespace ProjectMage.character
 									player.equipment.RemoveItem(useItemIdx, 1);
 								}
 								break;
-							case ItemFlag.HEAL_SYRINGE:
+							case LootConsumable.FLAG_TINY_HEAL:
 								float syHealth = character.stats.GetMaxHP()*0.1f;
-								character.buffs.SetBuff(Buffs.HEALTH, syHealth, 5, 0);
+								character.buffs.SetBuff(CharBuffs.BUFF_HEALING, syHealth, 5, 0);
 								player.equipment.RemoveItem(useItemIdx, 1);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.HEALTH, syHealth, 5, 0f, -1, 0f);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_HEALING, syHealth, 5, 0f, -1, 0f);
 								break;
-							case ItemFlag.HEAL_BOTH:
+							case LootConsumable.FLAG_ANTITOXIN:
 								character.buffs.SoftenBuff(1, 30);
-								character.buffs.SoftenBuff(Buffs.REGEN, 30);
+								character.buffs.SoftenBuff(CharBuffs.DEBUFF_BLEEDING, 30);
 								player.equipment.RemoveItem(useItemIdx, 1);
 								break;
-							case ItemFlag.HEAL_REGEN:
-								character.buffs.SoftenBuff(Buffs.REGEN, 5);
+							case LootConsumable.FLAG_ANTIVENOM:
+								character.buffs.SoftenBuff(CharBuffs.DEBUFF_BLEEDING, 5);
 								player.equipment.RemoveItem(useItemIdx, 1);
 								break;
-							case ItemFlag.DUEL:
+							case LootConsumable.FLAG_PVP_EGG:
 								GameSessionMgr.gameSession.pvpMode = true;
 								NetworkEvents.OnPlayerDuel(true);
 								player.equipment.RemoveItem(useItemIdx, 1);
 								break;
-							case ItemFlag.DELAYED_REVIVE:
+							case LootConsumable.FLAG_RESTORE_REVIVE:
 								player.stats.hazeburnt = false;
 								float revHealth = player.stats.GetMaxHP(true)*0.25f;
-								character.buffs.SetBuff(Buffs.HEALTH, revHealth, 1, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.HEALTH, revHealth, 1, 0f, -1, 0f);
+								character.buffs.SetBuff(CharBuffs.BUFF_HEALING, revHealth, 1, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_HEALING, revHealth, 1, 0f, -1, 0f);
 								player.equipment.RemoveItem(useItemIdx, 1);
 								NetworkEvents.OnPlayerReviveRestored(player);
 								break;
-							case ItemFlag.EXP_TINY:
-							case ItemFlag.EXP_SMALL:
-							case ItemFlag.EXP_MEDIUM:
-							case ItemFlag.EXP_LARGE:
-							case ItemFlag.EXP_HUGE:
-							case ItemFlag.EXP_ENORMOUS:
-							case ItemFlag.EXP_GARGANTUAN:
-							case ItemFlag.EXP_COLOSSAL:
+							case LootConsumable.FLAG_SALT_1:
+							case LootConsumable.FLAG_SALT_2:
+							case LootConsumable.FLAG_SALT_3:
+							case LootConsumable.FLAG_SALT_4:
+							case LootConsumable.FLAG_SALT_5:
+							case LootConsumable.FLAG_SALT_6:
+							case LootConsumable.FLAG_SALT_7:
+							case LootConsumable.FLAG_SALT_8:
 								// Re-reading the flag is redundant with the outer switch value,
 								// but the inner switch relies on it to pick the amount: tiny 100
 								// up to colossal 12000 xp.
 								flag = lDef.flags[k];
 								switch (flag)
 								{
-									case (ItemFlag.EXP_TINY):
+									case (LootConsumable.FLAG_SALT_1):
 										player.stats.xp += 100;
 										break;
-									case (ItemFlag.EXP_SMALL):
+									case (LootConsumable.FLAG_SALT_2):
 										player.stats.xp += 250;
 										break;
-									case (ItemFlag.EXP_MEDIUM):
+									case (LootConsumable.FLAG_SALT_3):
 										player.stats.xp += 500;
 										break;
-									case (ItemFlag.EXP_LARGE):
+									case (LootConsumable.FLAG_SALT_4):
 										player.stats.xp += 1000;
 										break;
-									case (ItemFlag.EXP_HUGE):
+									case (LootConsumable.FLAG_SALT_5):
 										player.stats.xp += 2500;
 										break;
-									case (ItemFlag.EXP_ENORMOUS):
+									case (LootConsumable.FLAG_SALT_6):
 										player.stats.xp += 5000;
 										break;
-									case (ItemFlag.EXP_GARGANTUAN):
+									case (LootConsumable.FLAG_SALT_7):
 										player.stats.xp += 8000;
 										break;
-									case (ItemFlag.EXP_COLOSSAL):
+									case (LootConsumable.FLAG_SALT_8):
 										player.stats.xp += 12000;
 										break;
 								}
 								player.equipment.RemoveItem(useItemIdx, 1);
 								break;
-							case ItemFlag.SILVER_SMALL:
-							case ItemFlag.SILVER_MEDIUM:
-							case ItemFlag.SILVER_LARGE:
+							case LootConsumable.FLAG_SILVER_100:
+							case LootConsumable.FLAG_SILVER_500:
+							case LootConsumable.FLAG_SILVER_1000:
 								flag = lDef.flags[k];
 								switch (flag)
 								{
-									case (ItemFlag.SILVER_SMALL):
+									case (LootConsumable.FLAG_SILVER_100):
 										player.stats.silver += 100;
 										break;
-									case (ItemFlag.SILVER_MEDIUM):
+									case (LootConsumable.FLAG_SILVER_500):
 										player.stats.silver += 500;
 										break;
-									case (ItemFlag.SILVER_LARGE):
+									case (LootConsumable.FLAG_SILVER_1000):
 										player.stats.silver += 1000;
 										break;
 								}
 								player.equipment.RemoveItem(useItemIdx, 1);
 								break;
-							case ItemFlag.QUICK_DEBUG:
+							case LootConsumable.FLAG_CANCEL_QP_SEARCH:
 								GameConsole.WriteLine("Cancel QP Search.", true);
 								PlayerMgr.TryCancelQP(character);
 								break;
-							case ItemFlag.QUICK_DEBUG_RESET:
+							case LootConsumable.FLAG_RESET_QP_TIMER:
 								GameConsole.WriteLine("Reset QP Cooldown.", true);
 								// Cooldown resets are only sent by the host or in remote co-op;
 								// other clients shrug.
@@ -1437,28 +1438,28 @@ namespace ProjectMage.character
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.QUICK_DAWNLIGHT:
+							case LootConsumable.FLAG_HOST_COOP:
 								GameConsole.WriteLine("Host dawnlight.", true);
 								if (!NetworkMgr.Instance.RequestAid())
 								{
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.QUICK_INVASION:
+							case LootConsumable.FLAG_HOST_INVASION:
 								GameConsole.WriteLine("Host invasion.", true);
 								if (!NetworkMgr.Instance.RequestInvader())
 								{
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.JOIN_COOP:
+							case LootConsumable.FLAG_JOIN_COOP:
 								GameConsole.WriteLine("Join coop.", true);
 								if (!NetworkMgr.Instance.FindLobby(PlayerFactions.Dawnlight, "", true))
 								{
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.JOIN_INVASION:
+							case LootConsumable.FLAG_BLUEHEART_INVASION:
 								GameConsole.WriteLine("Blueheart invasion.", true);
 								// Only the invasion lobbies consume the item on success; the co-op
 								// join items are kept whether or not a lobby is found.
@@ -1471,21 +1472,21 @@ namespace ProjectMage.character
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.JOIN_COOP_SHERIFF:
+							case LootConsumable.FLAG_SHERIFF_CANDLE:
 								GameConsole.WriteLine("Sheriff coop.", true);
 								if (!NetworkMgr.Instance.FindLobby(PlayerFactions.Sheriff, "", true))
 								{
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.JOIN_COOP_OATH:
+							case LootConsumable.FLAG_OATH_CANDLE:
 								GameConsole.WriteLine("Oath coop.", true);
 								if (!NetworkMgr.Instance.FindLobby(PlayerFactions.Oathbound, "", true))
 								{
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.INVADE_CHAOS:
+							case LootConsumable.FLAG_CHAOS_INVASION:
 								GameConsole.WriteLine("Chaos invasion.", true);
 								if (NetworkMgr.Instance.FindLobby(PlayerFactions.ChaosEater, "", true))
 								{
@@ -1512,7 +1513,7 @@ namespace ProjectMage.character
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.INVADE_SHROUD:
+							case LootConsumable.FLAG_SHROUD_INVASION:
 								GameConsole.WriteLine("Shroud invasion.", true);
 								if (NetworkMgr.Instance.FindLobby(PlayerFactions.Shroud, "", true))
 								{
@@ -1523,27 +1524,27 @@ namespace ProjectMage.character
 									character.anim.SetAnim("shrug", false, true);
 								}
 								break;
-							case ItemFlag.HEAL_RUNE:
+							case LootConsumable.FLAG_INC_HEAL:
 								float heal = 1+0.25f*player.stats.GetSoftCappedStat(PlayerStats.STAT_INFRA, true);
 								heal *= 25f;
-								character.buffs.SetBuff(Buffs.DEVOUR_REGEN, heal, 10, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.DEVOUR_REGEN, heal, 10, 0f, -1, 0f);
+								character.buffs.SetBuff(CharBuffs.BUFF_HEALING, heal, 10, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_HEALING, heal, 10, 0f, -1, 0f);
 								break;
-							case ItemFlag.HEAL_ARMOR:
+							case LootConsumable.FLAG_EDIBLE:
 								if (character.monsterIdx > -1)
 								{
 									MonsterDef mDef = MonsterCatalog.monsterDef[character.monsterIdx];
 									float maxHP = mDef.gameMonster.GetMaxHP(character);
 									float health2 = maxHP*0.25f;
-									character.buffs.SetBuff(Buffs.HEALTH, health2, 5, 0);
-									NetworkEvents.OnSetBuff(character.ID, Buffs.HEALTH, health2, 5, 0f, -1, 0f);
+									character.buffs.SetBuff(CharBuffs.BUFF_HEALING, health2, 5, 0);
+									NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_HEALING, health2, 5, 0f, -1, 0f);
 								}
 								break;
-							case ItemFlag.HEAL_REGEN_MORPH:
-								character.buffs.SetBuff(Buffs.MORPH_REGEN, 1, 25, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.MORPH_REGEN, 1, 25, 0f, -1, 0f);
+							case LootConsumable.FLAG_INC_BLESS:
+								character.buffs.SetBuff(CharBuffs.BUFF_BLESS, 1, 25, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_BLESS, 1, 25, 0f, -1, 0f);
 								break;
-							case ItemFlag.HEAL_MANA_MORPH:
+							case LootConsumable.FLAG_INC_FOCUS:
 								if (character.monsterIdx > -1)
 								{
 									MonsterDef mDef = MonsterCatalog.monsterDef[character.monsterIdx];
@@ -1555,31 +1556,31 @@ namespace ProjectMage.character
 									{
 										mpHeal = 3;
 									}
-									character.buffs.SetBuff(Buffs.MANA, mpHeal, 5, 0);
-									NetworkEvents.OnSetBuff(character.ID, Buffs.MANA, mpHeal, 5, 0f, -1, 0f);
+									character.buffs.SetBuff(CharBuffs.BUFF_MP, mpHeal, 5, 0);
+									NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_MP, mpHeal, 5, 0f, -1, 0f);
 								}
 								break;
-							case ItemFlag.HEAL_SHIELD_COIL:
-								character.buffs.SetBuff(Buffs.SHIELD_COIL, 1, 8, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.SHIELD_COIL, 1, 8, 0f, -1, 0f);
+							case LootConsumable.FLAG_INCENSE:
+								character.buffs.SetBuff(CharBuffs.BUFF_INVINCIBLE, 1, 8, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_INVINCIBLE, 1, 8, 0f, -1, 0f);
 								break;
-							case ItemFlag.HEAL_SHIELD_RICOCHET:
-								character.buffs.SetBuff(Buffs.SHIELD_RICOCHET, 1, 8, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.SHIELD_RICOCHET, 1, 8, 0f, -1, 0f);
+							case LootConsumable.FLAG_HAWTHORN_INCENSE:
+								character.buffs.SetBuff(CharBuffs.BUFF_HEART, 1, 8, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_HEART, 1, 8, 0f, -1, 0f);
 								break;
-							case ItemFlag.HEAL_CYCLONE:
-								character.buffs.SetBuff(Buffs.BUFF_CYCLONE, 1, 8, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.BUFF_CYCLONE, 1, 8, 0f, -1, 0f);
+							case LootConsumable.FLAG_ETCHED_BONES:
+								character.buffs.SetBuff(CharBuffs.BUFF_VAMPIRE, 1, 8, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_VAMPIRE, 1, 8, 0f, -1, 0f);
 								break;
-							case ItemFlag.HEAL_TELEPORT:
-								character.buffs.SetBuff(Buffs.BUFF_TELEPORT, 1, 8, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.BUFF_TELEPORT, 1, 8, 0f, -1, 0f);
+							case LootConsumable.FLAG_INC_STAMINA:
+								character.buffs.SetBuff(CharBuffs.BUFF_STAMINA, 1, 8, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_STAMINA, 1, 8, 0f, -1, 0f);
 								break;
-							case ItemFlag.HEAL_MAGNET:
-								character.buffs.SetBuff(Buffs.BUFF_MAGNET, 1, 8, 0);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.BUFF_MAGNET, 1, 8, 0f, -1, 0f);
+							case LootConsumable.FLAG_CENSER:
+								character.buffs.SetBuff(CharBuffs.BUFF_BLESS, 1, 8, 0);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_BLESS, 1, 8, 0f, -1, 0f);
 								break;
-							case ItemFlag.DOT_POISON: {
+							case LootConsumable.FLAG_STAB_BLADE: {
 								// Poison deals 7.5% of max HP, but at least three seconds' worth
 								// of the per-second rate: with an INFRA soft-capped value of 0,
 								// 20/4.5 = 4.44 per second, so the floor is 13.3.
@@ -1593,8 +1594,8 @@ namespace ProjectMage.character
 								if (poisonMax < poisonMinHit)
 									poisonMax = poisonMinHit;
 								character.hp -= poisonMax;
-								character.buffs.SetBuff(Buffs.MANA, poisonMin, 5);
-								NetworkEvents.OnSetBuff(character.ID, Buffs.MANA, poisonMin, 5, 0f, -1, 0f);
+								character.buffs.SetBuff(CharBuffs.BUFF_MP, poisonMin, 5);
+								NetworkEvents.OnSetBuff(character.ID, CharBuffs.BUFF_MP, poisonMin, 5, 0f, -1, 0f);
 								// Self-damage from items only kills ordinary monsters; mage or
 								// devourable forms are held at 1 HP instead of dying.
 								if (character.hp <= 0 && character.dyingFrame <= 0)
@@ -1605,7 +1606,7 @@ namespace ProjectMage.character
 										character.hp = 1;
 								}
 							} break;
-							case ItemFlag.HEAL_PARACHARM: {
+							case LootConsumable.FLAG_STAB_FOCUS: {
 								// Needs both a monster form and a player; it also stops when no
 								// pulse item is equipped or its count is already at the consumable
 								// maximum, so no HP is spent for nothing.
@@ -1629,7 +1630,7 @@ namespace ProjectMage.character
 								}
 							} break;
 							case ITEMFLAG_DOUBLE_RAGE:
-							case ItemFlag.HEAL_REGEN_LESSER_GHOST:
+							case LootConsumable.FLAG_STAB_RAGE:
 								if (character.monsterIdx > -1)
 								{
 									float rageGain = 1;

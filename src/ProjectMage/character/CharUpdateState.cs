@@ -6,6 +6,7 @@ using ProjectMage.hud;
 using ProjectMage.Monsters;
 using Cyrira.character.def;
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using ProjectMage.player;
 using ProjectMage.character.buffs;
 
@@ -231,7 +232,7 @@ namespace ProjectMage.character
             {
                 // During PHASETRAVEL, facing stays fixed so that the sweep points below stay on
                 // the same sides.
-                if (!(c.charAI.active && c.charAI.job.job == (int)CharJob.E_JOB.PHASETRAVEL) && c.anim.animName == "hover")
+                if (!(c.charAI.active && c.charAI.job.job == ai.CharAIJob.JOB_HOVER_FLYBY) && c.anim.animName == "hover")
                 {
                     if (c.hoverTraj.X > 0) c.face = 1;
                     if (c.hoverTraj.X < 0) c.face = 0;
@@ -247,7 +248,7 @@ namespace ProjectMage.character
                 Vector2 dist = c.hoverTarg - c.loc;
                 float distMag = dist.Length();
 
-                if (c.charAI.active && c.charAI.job.job == (int)CharJob.E_JOB.PHASETRAVEL)
+                if (c.charAI.active && c.charAI.job.job == ai.CharAIJob.JOB_HOVER_FLYBY)
                 {
                     // jobProg counts up as jobFrame counts down. Before 2 the character heads to
                     // the first sweep point, before 6 to the opposite one, and after that to
@@ -303,14 +304,14 @@ namespace ProjectMage.character
                                 if (c.loc.Y > arena.rect.Bottom - padding)
                                     c.loc.Y = arena.rect.Bottom - padding;
 
-                                if (c.charAI.job.job == (int)CharJob.E_JOB.HOVER_ARENCY)
+                                if (c.charAI.job.job == ai.CharAIJob.JOB_HOVER_TOP_SPECIAL)
                                 {
                                     if (c.loc.X > arena.rect.Center.X)
                                         c.face = 0;
                                     else
                                         c.face = 1;
                                 }
-                                else if (c.charAI.job.job == (int)CharJob.E_JOB.HOVER_ARCH && c.charAI.job.jobFrame > 1 && c.charAI.targetIdx > -1)
+                                else if (c.charAI.job.job == ai.CharAIJob.JOB_HOVER_SIDE_STRONG && c.charAI.job.jobFrame > 1 && c.charAI.targetIdx > -1)
                                 {
                                     Character t = CharMgr.character[c.charAI.targetIdx];
                                     if (t.loc.X < arena.rect.Center.X)
@@ -369,7 +370,7 @@ namespace ProjectMage.character
             if (c.playerIdx > -1)
                 c.GetPlayer().stats.lastXPGroundVec = c.loc;
 
-            if (monsterDef.type == (int)MonsterDef.E_MONSTER_TYPE.SITTING)
+            if (monsterDef.type == MonsterCategory.TYPE_SWITCH)
                 return;
 
             if(monsterDef.gameMonster.maskArms)
@@ -388,7 +389,7 @@ namespace ProjectMage.character
             if ((int)(GameSessionMgr.gameSession.mapMgr.map.delta * 15f) != (int)(GameSessionMgr.gameSession.mapMgr.map.pDelta * 15f)
                 && CharCols.GetCol(c.loc + new Vector2(0, -12)) == 15)
             {
-                c.buffs.SetBuff(CharBuffs.BUFF.BUFF_SKID, GameSessionMgr.gameSession.missionTierAdjustor.GetAttackAdjust(null), 60f, 0.5f);
+                c.buffs.SetBuff(CharBuffs.DEBUFF_POISONED, GameSessionMgr.gameSession.missionTierAdjustor.GetAttackAdjust(null), 60f, 0.5f);
             }
 
             int col;
@@ -643,7 +644,7 @@ namespace ProjectMage.character
                             c.anim.animName == "stagger" ||
                             CharCols.GetCol(c.loc + new Vector2(0, wallStandDist)) == 21)
                         {
-                            c.state = (int)CharDef.STATE.FALLING;
+                            c.state = Character.STATE_AIRBORNE;
                             // A small upward nudge starts the fall.
                             c.traj.Y = -10;
 
@@ -682,7 +683,7 @@ namespace ProjectMage.character
                     }
 
                     // Get close to block once landing
-                    if (c.state == (int)CharDef.STATE.GROUNDED)
+                    if (c.state == Character.STATE_GROUNDED)
                     {
                         noLeft = !CharCols.TestCol(c.loc + new Vector2(-30, wallStandDist), true);
                         noRight = !CharCols.TestCol(c.loc + new Vector2(30, wallStandDist), true);

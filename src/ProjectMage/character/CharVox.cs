@@ -1,4 +1,5 @@
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using ProjectMage.sfx;
 
 namespace ProjectMage.character
@@ -43,29 +44,29 @@ namespace ProjectMage.character
 
         public void Growl()
         {
-            PlayMonsterSound((int)MonsterDef.E_MONSTER_FIELDS.Vox_Growl);
+            PlayMonsterSound(MonsterMonster.FIELD_VOX_GROWL);
         }
 
         internal void Laugh()
         {
-            PlayMonsterSound((int)MonsterDef.E_MONSTER_FIELDS.Vox_Laugh);
+            PlayMonsterSound(MonsterMonster.FIELD_VOX_LAUGH);
         }
 
         internal void Scream()
         {
-            PlayMonsterSound((int)MonsterDef.E_MONSTER_FIELDS.Vox_Scream);
+            PlayMonsterSound(MonsterMonster.FIELD_VOX_SCREAM);
         }
 
         internal void Die()
         {
-            PlayMonsterSound((int)MonsterDef.E_MONSTER_FIELDS.Vox_Die);
+            PlayMonsterSound(MonsterMonster.FIELD_VOX_DIE);
         }
 
         internal void Hit()
         {
             if (hitCooldown <= 0)
             {
-                PlayMonsterSound((int)MonsterDef.E_MONSTER_FIELDS.Vox_Injured);
+                PlayMonsterSound(MonsterMonster.FIELD_VOX_HIT);
                 // Injured voice plays at most once per second of frameTime.
                 hitCooldown = 1;
             }
@@ -73,12 +74,12 @@ namespace ProjectMage.character
 
         internal void Fierce()
         {
-            PlayMonsterSound((int)MonsterDef.E_MONSTER_FIELDS.Vox_Fierce);
+            PlayMonsterSound(MonsterMonster.FIELD_VOX_FIERCE);
         }
 
         internal void Jab()
         {
-            PlayMonsterSound((int)MonsterDef.E_MONSTER_FIELDS.Vox_Jab);
+            PlayMonsterSound(MonsterMonster.FIELD_VOX_JAB);
         }
     }
 }

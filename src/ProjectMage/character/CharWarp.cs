@@ -9,6 +9,8 @@ using ProjectMage.player;
 using Bestiary.monsters;
 using ProjectMage.gamestate.mage;
 using ProjectMage.sfx;
+using ProjectMage.particles.particles.debris;
+using Cartographer.TextureSheet;
 
 namespace ProjectMage.character
 {
@@ -213,7 +215,7 @@ namespace ProjectMage.character
 
                     ParticleManager.AddAdditiveParticle(20, c.loc + Rand.GetRandomVec2(mDef.shadowWidth * -0.5f, mDef.shadowWidth * 0.5f, mDef.shadowHeight * -1f, mDef.shadowHeight * -0.1f), new Vector2(), mDef.shadowHeight * 0.2f, 0f, -1, elem + 128, c.ID);
 
-                    ParticleManager.AddRefractParticle(41, c.loc + Rand.GetRandomVec2(mDef.shadowWidth * -0.5f, mDef.shadowWidth * 0.5f, mDef.shadowHeight * -1f, mDef.shadowHeight * -0.1f), new Vector2(), mDef.shadowHeight * 0.002f + 0.2f, 0f, -1, (int)Sparkling.REGULAR, c.ID);
+                    ParticleManager.AddRefractParticle(41, c.loc + Rand.GetRandomVec2(mDef.shadowWidth * -0.5f, mDef.shadowWidth * 0.5f, mDef.shadowHeight * -1f, mDef.shadowHeight * -0.1f), new Vector2(), mDef.shadowHeight * 0.002f + 0.2f, 0f, -1, ChaosWisp.AUX_WARP, c.ID);
                 }
             }
         }
@@ -398,7 +400,7 @@ namespace ProjectMage.character
                             {
                                 // A cell qualifies when it is solid, the cell above it is open,
                                 // and the open cell is on the same layer as the target.
-                                if ((GameSessionMgr.gameSession.mapMgr.map.col[x, y].col != Behavior.PASSIVE) && (GameSessionMgr.gameSession.mapMgr.map.col[x, y - 1].col == Behavior.PASSIVE) && (GameSessionMgr.gameSession.mapMgr.map.col[x, y - 1].layer == layer))
+                                if ((GameSessionMgr.gameSession.mapMgr.map.col[x, y].col != 0) && (GameSessionMgr.gameSession.mapMgr.map.col[x, y - 1].col == 0) && (GameSessionMgr.gameSession.mapMgr.map.col[x, y - 1].layer == layer))
                                 {
                                     // Centre of the open cell above, then snapped to the ground.
                                     bestLoc = new Vector2(x * 64f + 32f, y * 48f - 48f);
@@ -568,7 +570,7 @@ namespace ProjectMage.character
 
             float alpha = GetWarpAlpha();
 
-            Tex t = Textures.tex[ParticleManager.spritesTexIdx];
+            XTexture t = Textures.tex[ParticleManager.spritesTexIdx];
             // The glow's brightness is premultiplied by alpha because the draw is additive.
             t.Draw(ScrollManager.GetScreenLoc(c.loc, 0), 0, ScrollManager.cannedDepth[0] * mDef.boxWidth * (new Vector2(1f, h))* 0.008f, c.update.shadowRotation, clr.X * alpha, clr.Y * alpha, clr.Z * alpha, 1f, 0.65005004f);
 
@@ -619,7 +621,7 @@ namespace ProjectMage.character
             if (c.playerIdx > -1)
             {
                 Player p = PlayerMgr.player[c.playerIdx];
-                if ((p.faction.useNetworkFaction == true) && (p.faction.GetFaction() != PlayerFaction.PALADIN))
+                if ((p.faction.useNetworkFaction == true) && (p.faction.GetFaction() != PlayerFactions.None))
                 {
                     // Below alpha 0.25, network-faction non-paladin players blend toward a
                     // darkened faction colour with tint 0.1. factor is 1 at alpha 0 and 0 at 0.25.

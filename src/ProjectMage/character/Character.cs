@@ -52,6 +52,8 @@ namespace ProjectMage.character
 
         public int ID;
         public bool removeIfNotVis;
+        public const int FACE_LEFT = 0;
+        public const int FACE_RIGHT = 1;
         public int face;
         public float hp;
         public float stamina;
@@ -78,6 +80,10 @@ namespace ProjectMage.character
         public const int STATE_LEAPING = 3;
         public const int STATE_LADDER = 4;
         public const int STATE_ZIPLINE = 5;
+        /// <summary>
+        /// Launched into the air: the airborne state, under the name the prompt code uses.
+        /// </summary>
+        public const int STATE_FLY = STATE_AIRBORNE;
         public int state = STATE_GROUNDED;
 
         public bool floating;
@@ -182,7 +188,7 @@ namespace ProjectMage.character
         /// Spawns this slot as the named monster. If the name is unknown, it returns early after
         /// setting loc, and exists keeps its previous value.
         /// </summary>
-        public void Init( Vector2 loc, int face, string monster, int playerIdx )
+        public void Init( Vector2 loc, int face, string monster, int playerIdx = -1 )
         {
             this.loc = loc;
             this.traj = new Vector2();

@@ -10,6 +10,7 @@ using ProjectMage.gamestate;
 using ProjectMage.gamestate.outro;
 using ProjectMage.character;
 using ProjectMage.character.draw;
+using ProjectMage.character.buffs;
 using ProjectMage.director;
 using ProjectMage.player;
 using ProjectMage.player.save;
@@ -19,6 +20,7 @@ using ProjectMage.texturesheet;
 using Common;
 using LootHero.loot;
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using Seltenix.UIFormat;
 
 namespace Cyrira.character.draw
@@ -218,18 +220,18 @@ namespace Cyrira.character.draw
         public bool GetTexturesLoading(Player p, MonsterDef mDef, bool noMinions = false)
         {
             bool loading = false;
-            if (p != null || mDef.type == MonsterType.PONY)
+            if (p != null || mDef.type == MonsterCategory.TYPE_NPC)
             {
                 // Eight slots are checked. The two weapon slots are remapped to equipment indices
                 // 103 and 105; every other slot passes its own index through.
                 for (int i = 0; i < 8; i++)
                 {
                     int equipIdx = i;
-                    if (i == CharClothesMap.WEAPON_HAND_SLOT)
+                    if (i == CharClothesMap.TEX_WEAP)
                     {
                         equipIdx = 103;
                     }
-                    else if (i == CharClothesMap.WEAPON_SLOT)
+                    else if (i == CharClothesMap.TEX_AUX)
                     {
                         equipIdx = 105;
                     }
@@ -434,7 +436,7 @@ namespace Cyrira.character.draw
                 PlayerItem weaponItem = p.equipment.GetEquippedPlayerItem(p.equipment.GetWeaponSlotIdx()); 
                 if (weaponItem != null)
                 {
-                    if (LootCatalog.lootDef[weaponItem.lootIdx].subType == LootType.TWOHAND)
+                    if (LootCatalog.lootDef[weaponItem.lootIdx].subType == 8)
                     {
                         useClothGradient = false;
                     }
@@ -442,9 +444,9 @@ namespace Cyrira.character.draw
                 // The faction aura draws only while Amplify is inactive and Fel Arrow is either
                 // nearly over or within its first second. That mirrors the window where the Fel
                 // Arrow glow below is not fully hidden.
-                if (p.faction.useNetworkFaction && p.faction.GetFaction() != Faction.Type.NONE && character.buffs.buff[(int)BuffType.AMPLIFY].duration <= 0)
+                if (p.faction.useNetworkFaction && p.faction.GetFaction() != PlayerFactions.None && character.buffs.buff[CharBuffs.BUFF_CHAMELEON].duration <= 0)
                 {
-                    if (character.buffs.buff[(int)BuffType.FELARROW].duration <= 1 || character.buffs.buff[(int)BuffType.FELARROW].duration > character.buffs.buff[(int)BuffType.FELARROW].maxDuration - 1)
+                    if (character.buffs.buff[CharBuffs.BUFF_INVISIBLE].duration <= 1 || character.buffs.buff[CharBuffs.BUFF_INVISIBLE].duration > character.buffs.buff[CharBuffs.BUFF_INVISIBLE].maxDuration - 1)
                     {
                         charDrawAura.Draw(p.faction.GetFaction(), frame);
                         tintDrawMode = true;
@@ -611,7 +613,7 @@ namespace Cyrira.character.draw
                         {
                             switch (part.idx - CONSUMABLE_DEFAULT)
                             {
-                                case Equipment.PORTAL_CORE:
+                                case Triggers.TRIGGER_PICKUP:
                                     
                                     if (character.pickupIdx > -1)
                                     {
@@ -624,8 +626,8 @@ namespace Cyrira.character.draw
                                         RestartCharacterEffect(true);
                                     }
                                     break;
-                                case Equipment.FIREBALLIN:
-                                case Equipment.FIREBALLIN2:
+                                case Triggers.TRIGGER_MAGIC_ATK_STREAM:
+                                case Triggers.TRIGGER_MAGIC_STREAM_NONCONTINUOUS:
 
                                     SpriteTools.End();
                                     SpriteTools.BeginAdditive();
@@ -667,7 +669,7 @@ namespace Cyrira.character.draw
                             }
                             else if (part.idx < 640)
                             {
-                                xTex = charTexture.GetEquipmentXTexture(Equipment.CANDLE, p, mDef);
+                                xTex = charTexture.GetEquipmentXTexture(PlayerEquipment.EQUIPMENT_WEAPON_OR_RANGED, p, mDef);
                                 if (consumableIdx > -1)
                                 {
                                     xTex = Textures.tex[LootCatalog.consumablesTexIdx];
@@ -724,11 +726,11 @@ namespace Cyrira.character.draw
                                 int specialDrawMode = xTex.GetDrawSpecial(drawSpecial, ref location, ref drawScale, ref rotation, partIdx, drawDelta, scale, flip, extraTint, useWispEffect);
                                 switch (specialDrawMode)
                                 {
-                                    case MonsterMeta.drawClock:
+                                    case XTexture.DRAW_WAIST:
                                         this.drawWaist = ScrollManager.GetRealLoc(location);
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawHourHand1D:
+                                    case XTexture.DRAW_CLOCK_H:
                                         // Clock hands follow local wall-clock time. Subtracting
                                         // half pi puts 12 at the top, and facing left adds pi. For
                                         // example, 3 o'clock gives 3/12 × 2π − π/2 = 0, pointing
@@ -740,7 +742,7 @@ namespace Cyrira.character.draw
                                         }
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawMinHand1D:
+                                    case XTexture.DRAW_CLOCK_M:
                                         rotation = ((DateTime.Now.Minute) / 60f) * Trig.TWOPI - Trig.halfPI;
                                         if (face == FACE_LEFT)
                                         {
@@ -748,7 +750,7 @@ namespace Cyrira.character.draw
                                         }
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawSecHand1D:
+                                    case XTexture.DRAW_CLOCK_S:
                                         rotation = ((DateTime.Now.Second) / 60f) * Trig.TWOPI - Trig.halfPI;
                                         if (face == FACE_LEFT)
                                         {
@@ -756,7 +758,7 @@ namespace Cyrira.character.draw
                                         }
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawHeadVec:
+                                    case XTexture.DRAW_HEAD:
                                         headVec = ScrollManager.GetRealLoc(location);
                                         Vector2 nudgeVec = origin - (new Vector2(rect.Center.X, rect.Center.Y) - new Vector2(rect.Left, rect.Top));
                                         // The head point is pushed along the part's up axis by an
@@ -766,21 +768,21 @@ namespace Cyrira.character.draw
                                             + new Vector2((float)Math.Cos(rotation), (float)Math.Sin(rotation)) * nudgeVec.X * -1.0f;
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawAimVec:
+                                    case XTexture.DRAW_EYE:
                                         // The part aims at the AI target only while AI is active
                                         // and has a target. Otherwise the animated rotation is
                                         // kept.
                                         if (character.charAI.active && character.charAI.targetIdx > -1)
                                         {
                                             rotation = Trig.GetAngle(CharMgr.character[character.charAI.targetIdx].loc, character.loc);
-                                            if (character.face == Face.RIGHT)
+                                            if (character.face == Character.FACE_RIGHT)
                                             {
                                                 rotation = Trig.PI + rotation;
                                             }
                                         }
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawBellyA:
+                                    case XTexture.DRAW_CHEST:
                                      
                                         rotation += (float)Math.Cos(delta) * 0.1f;
                                         if (mDef.gameMonster.mage && character.mageIdx > -1)
@@ -791,7 +793,7 @@ namespace Cyrira.character.draw
 
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawShudders:
+                                    case XTexture.DRAW_WATCHER_BODY:
                                         // Outro shudder brightness stays at 0 until outro frame
                                         // 29, then rises by 0.05 per frame. It is capped at 0.075
                                         // until frame 36, after which the cap grows by 0.1 per
@@ -813,7 +815,7 @@ namespace Cyrira.character.draw
                                         color = new Color((float)tintVal2, (float)tintVal2, (float)tintVal2, alpha);
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.flash:
+                                    case XTexture.DRAW_WATCHER_EYE:
                                         // The outro flash rises by 0.15 per frame after frame 25
                                         // and reaches full white from frame 32 on.
                                         tintVal2 = 0;
@@ -828,20 +830,20 @@ namespace Cyrira.character.draw
                                         color = new Color((float)tintVal2, (float)tintVal2, (float)tintVal2, alpha);
                                         specialDrawMode = -1;
                                         break;
-                                    case MonsterMeta.drawMask0:
-                                    case MonsterMeta.drawMask1:
-                                    case MonsterMeta.drawMask2:
-                                    case MonsterMeta.drawMask3:
+                                    case XTexture.DRAW_MASK_1:
+                                    case XTexture.DRAW_MASK_2:
+                                    case XTexture.DRAW_MASK_3:
+                                    case XTexture.DRAW_MASK_4:
                                         int maskIdx = 0;
                                         switch (specialDrawMode)
                                         {
-                                            case MonsterMeta.drawMask1:
+                                            case XTexture.DRAW_MASK_2:
                                                 maskIdx = 1;
                                                 break;
-                                            case MonsterMeta.drawMask2:
+                                            case XTexture.DRAW_MASK_3:
                                                 maskIdx = 2;
                                                 break;
-                                            case MonsterMeta.drawMask3:
+                                            case XTexture.DRAW_MASK_4:
                                                 maskIdx = 3;
                                                 break;
                                         }
@@ -862,7 +864,7 @@ namespace Cyrira.character.draw
                                             }
                                         }
                                         break;
-                                    case MonsterMeta.drawFrag:
+                                    case XTexture.DRAW_CANDLE_PAGE:
                                         // Fragments scale with mp. A fragment whose position
                                         // fraction is below mp is full size, one within 0.1 above
                                         // mp shrinks linearly, and any higher is hidden. For
@@ -884,11 +886,11 @@ namespace Cyrira.character.draw
                                         specialDrawMode = -1;
                                         break;
                                 }
-                                if (specialDrawMode == MonsterMeta.drawWeapRot)
+                                if (specialDrawMode == XTexture.DRAW_GLOW_SPECIAL)
                                 {
                                     StartGlowWeapEffect(tex, partIdx); 
                                 }
-                                else if (specialDrawMode == MonsterMeta.drawBellyB)
+                                else if (specialDrawMode == XTexture.DRAW_GLOW_NEON)
                                 {
                                     SpriteTools.End();
                                     SpriteTools.BeginAdditive();
@@ -904,7 +906,7 @@ namespace Cyrira.character.draw
                                         color = new Color(1f, 1f, 1f, 1f - character.warp.GetWarpAlpha());
                                     }
                                 }
-                                else if (specialDrawMode == MonsterMeta.drawFanged)
+                                else if (specialDrawMode == XTexture.DRAW_PENDULUM)
                                 {
                                     // drawChest is set a tenth of the sprite height along the
                                     // part's up axis. The sign depends on whether the origin lies
@@ -918,18 +920,18 @@ namespace Cyrira.character.draw
                                     }
                                     specialDrawMode = -1;
                                 }
-                                else if (specialDrawMode == MonsterMeta.drawEffect) 
+                                else if (specialDrawMode == XTexture.DRAW_BUFF) 
                                 {
                                     // The weapon shader runs only while one of these buffs or a
                                     // parry is active. Otherwise the mode is cleared and the part
                                     // draws normally with no batch restart.
-                                    if ((character.buffs.buff[(int)BuffType.PARRYADEPT].duration) > 0 ||
-                                        (character.buffs.buff[(int)BuffType.UNDERTOW].duration > 0) ||
-                                        (character.buffs.buff[(int)BuffType.SHRIEKING].duration > 0) ||
-                                        (character.buffs.buff[(int)BuffType.SHADOWFEINT].duration > 0) ||
-                                        (character.buffs.buff[(int)BuffType.FELDAGGER].duration > 0) ||
-                                        (character.buffs.buff[(int)BuffType.INVIS].duration > 0) ||
-                                        (character.buffs.buff[(int)BuffType.EQUIP_INVIS].duration > 0) ||
+                                    if ((character.buffs.buff[CharBuffs.BUFF_AMPED_WEAPON].duration) > 0 ||
+                                        (character.buffs.buff[CharBuffs.BUFF_ELEM_WEAPON].duration > 0) ||
+                                        (character.buffs.buff[CharBuffs.BUFF_TAR_FIRE].duration > 0) ||
+                                        (character.buffs.buff[CharBuffs.BUFF_TAR_COLD].duration > 0) ||
+                                        (character.buffs.buff[CharBuffs.BUFF_TAR_POISON].duration > 0) ||
+                                        (character.buffs.buff[CharBuffs.BUFF_TAR_LIGHT].duration > 0) ||
+                                        (character.buffs.buff[CharBuffs.BUFF_TAR_DARK].duration > 0) ||
                                         (character.update.parryFrame > 0)
                                         )
                                     {
@@ -977,7 +979,7 @@ namespace Cyrira.character.draw
                                     // batch is restored right after the draw. Heads and houses are
                                     // left alone. Particles spawn only on frames without such a
                                     // switch.
-                                    if (specialDrawMode > -1 && specialDrawMode != MonsterMeta.drawHouse && specialDrawMode != MonsterMeta.drawHeadVec)
+                                    if (specialDrawMode > -1 && specialDrawMode != XTexture.DRAW_FACE && specialDrawMode != XTexture.DRAW_HEAD)
                                     {
                                         RestartCharacterEffect(true);
                                     }
@@ -995,7 +997,7 @@ namespace Cyrira.character.draw
                                     // Cloth and rope sets attached to this part are drawn right
                                     // after it, so they layer between it and the next part. Layer
                                     // 1, cloth layer 4 and rope layer −1 are drawn elsewhere.
-                                    for (int ci = 0; ci < CharPhysicsSet.MAX_CLOTH_SETS; ci++)
+                                    for (int ci = 0; ci < CharPhysicsSet.TOTAL_CLOTH_SETS; ci++)
                                     {
                                         if (charPhysics.clothSet[ci] != null)
                                         {
@@ -1036,12 +1038,12 @@ namespace Cyrira.character.draw
                                     {
                                         // For held items, physics comes from the weapon-hand slot.
                                         // Ranged or consumable poses use the weapon slot instead.
-                                        int checkIdx = CharClothesMap.WEAPON_HAND_SLOT; // weapon hand item or weapon
+                                        int checkIdx = CharClothesMap.TEX_WEAP; // weapon hand item or weapon
                                         if (rangedDraw || consumableIdx > -1)
                                         {
-                                            checkIdx = CharClothesMap.WEAPON_SLOT; // used for handheld items such a scroll and bottle.
+                                            checkIdx = CharClothesMap.TEX_AUX; // used for handheld items such a scroll and bottle.
                                         }
-                                        for (int i = 0; i < CharPhysicsSet.MAX_CLOTH_SETS; i++)
+                                        for (int i = 0; i < CharPhysicsSet.TOTAL_CLOTH_SETS; i++)
                                         {
                                             if (charClothesMap.charPhysics[checkIdx].clothSet[i] != null)
                                             {
@@ -1049,7 +1051,7 @@ namespace Cyrira.character.draw
                                                 {
                                                     if (charClothesMap.charPhysics[checkIdx].clothSet[i].active)
                                                     {
-                                                        XTexture hxTex = charTexture.GetEquipmentXTexture(Equipment.CANDLE, p, mDef);
+                                                        XTexture hxTex = charTexture.GetEquipmentXTexture(PlayerEquipment.EQUIPMENT_WEAPON_OR_RANGED, p, mDef);
                                                         if (hxTex != null)
                                                         {
                                                             if (charClothesMap.charPhysics[checkIdx].clothSet[i].partIdx == partIdx)
@@ -1069,7 +1071,7 @@ namespace Cyrira.character.draw
                                                 {
                                                     if (charClothesMap.charPhysics[checkIdx].ropeSet[i].drawLayer != 1)
                                                     {
-                                                        XTexture hxTex = consumableIdx > -1 ? Textures.tex[LootCatalog.consumablesTexIdx] : charTexture.GetEquipmentXTexture(Equipment.CANDLE, p, mDef);
+                                                        XTexture hxTex = consumableIdx > -1 ? Textures.tex[LootCatalog.consumablesTexIdx] : charTexture.GetEquipmentXTexture(PlayerEquipment.EQUIPMENT_WEAPON_OR_RANGED, p, mDef);
                                                         if (hxTex != null)
                                                         {
                                                             if (charClothesMap.charPhysics[checkIdx].ropeSet[i].partIdx == partIdx)
@@ -1118,10 +1120,10 @@ namespace Cyrira.character.draw
                 // The Fel Arrow glow fades out during the first second, stays hidden through the
                 // middle, and fades back in during the final second. For example, duration 0.25
                 // gives a factor of 0.75.
-                if (character.buffs.buff[(int)BuffType.FELARROW].duration > 0)
+                if (character.buffs.buff[CharBuffs.BUFF_INVISIBLE].duration > 0)
                 {
-                    float duration = character.buffs.buff[(int)BuffType.FELARROW].duration;
-                    float maxDuration = character.buffs.buff[(int)BuffType.FELARROW].maxDuration;
+                    float duration = character.buffs.buff[CharBuffs.BUFF_INVISIBLE].duration;
+                    float maxDuration = character.buffs.buff[CharBuffs.BUFF_INVISIBLE].maxDuration;
                     if (duration < 1)
                     {
                         tintVal2 *= (1f - duration);
@@ -1138,7 +1140,7 @@ namespace Cyrira.character.draw
                 tintVal2 *= 0.5f;
                 // The glow height scales with the monster's box height: 2% of it times the draw
                 // scale.
-                GameSessionMgr.gameSession.mapMgr.glowMgr.Add(GlowParticleMgr.HORIZONTAL_GLOW, screenLoc, tintVal2, tintVal2, tintVal2, scale * mDef.boxHeight * 0.02f, 0);
+                GameSessionMgr.gameSession.mapMgr.glowMgr.Add(0, screenLoc, tintVal2, tintVal2, tintVal2, scale * mDef.boxHeight * 0.02f, 0);
             }
             if (tintDrawMode)
             {
@@ -1176,7 +1178,7 @@ namespace Cyrira.character.draw
                     foreach (XSpriteSubFlag xSubFlag in xSprite.subFlags)
                     {
                         SubFlagDef flagDef = SubFlagDefCatalog.flagDefs[xSubFlag.flagDefIdx];
-                        if (flagDef.indexType0 == (int)AnchorType.CONSUMABLE_ANCHOR)
+                        if (flagDef.indexType0 == SubFlagDef.INT_DATA_TYPE_LIST)
                         {
                             // The anchor kind comes from the first entry of the subflag's item
                             // row.
@@ -1215,7 +1217,7 @@ namespace Cyrira.character.draw
                                     }
                                     break;
                                 case "-Heart":
-                                    pIdx = Equipment.GUTS;
+                                    pIdx = part.idx - 384;
                                     if (p != null)
                                     {
                                         if (GameSessionMgr.gameSession.gauntletMgr.phase != 0 || p.isLocal)
@@ -1291,7 +1293,7 @@ namespace Cyrira.character.draw
                         LootDef equippedLootDef = pSave.equipment.GetLoot(pSave.equipment.GetWeaponSlotIdx());
                         if (equippedLootDef != null)
                         {
-                            if (equippedLootDef.flags.Contains((int)Mod.Type.SIDEMETA))
+                            if (equippedLootDef.flags.Contains(54))
                             {
                                 return true;
                             }
@@ -1309,7 +1311,7 @@ namespace Cyrira.character.draw
                 LootDef equippedLootDef = p.equipment.GetLoot(p.equipment.GetWeaponSlotIdx());
                 if (equippedLootDef != null)
                 {
-                    if (equippedLootDef.flags.Contains((int)Mod.Type.SIDEMETA))
+                    if (equippedLootDef.flags.Contains(54))
                     {
                         return true;
                     }
@@ -1348,30 +1350,30 @@ namespace Cyrira.character.draw
         {
             switch(ci)
             {
-                case CharClothesMap.TATTOO:
-                    return Equipment.TATTOO;
-                case CharClothesMap.SPECIAL:
-                    return Equipment.HAT_SPECIAL;
+                case CharClothesMap.TEX_BEARD:
+                    return PlayerEquipment.COSMETIC_IDX + 5;
+                case CharClothesMap.TEX_HAIR:
+                    return PlayerEquipment.COSMETIC_IDX + 3;
                 
-                case CharClothesMap.LEGS:
-                    return Equipment.PANTS;
-                case CharClothesMap.TORSO:
-                    return Equipment.SHIRT;
-                case CharClothesMap.SHOULDERS:
-                    return Equipment.SHOULDER;
-                case CharClothesMap.HEAD:
-                    return Equipment.EYE;
+                case CharClothesMap.TEX_BOOTS:
+                    return PlayerEquipment.EQUIPMENT_BOOTS;
+                case CharClothesMap.TEX_ARMOR:
+                    return PlayerEquipment.EQUIPMENT_ARMOR;
+                case CharClothesMap.TEX_GLOVES:
+                    return PlayerEquipment.EQUIPMENT_GLOVES;
+                case CharClothesMap.TEX_HELM:
+                    return PlayerEquipment.EQUIPMENT_HELM;
 
-                case CharClothesMap.WEAPON_HAND_SLOT:
+                case CharClothesMap.TEX_WEAP:
                     if (p != null)
                     {
                         return p.equipment.GetWeaponSlotIdx();
                     }
-                    return Equipment.CLOAK;
-                case CharClothesMap.WEAPON_SLOT:
-                    return Equipment.COSTUME;
+                    return PlayerEquipment.EQUIPMENT_WEAPON_1;
+                case CharClothesMap.TEX_AUX:
+                    return PlayerEquipment.EQUIPMENT_WEAPON_OR_RANGED;
             }
-            return Equipment.EYE;
+            return PlayerEquipment.EQUIPMENT_HELM;
         }
 
         public void Update(float frameTime)
@@ -1394,7 +1396,7 @@ namespace Cyrira.character.draw
                     invis = character.invispawnInFrame;
                 }
             }
-            if (character.state == CharState.ACTIVE)
+            if (character.state == Character.STATE_GROUNDED)
             {
                 string animName = character.anim.animName;
                 // Ledge animations report no ground (−1) because the character is not standing on
@@ -1513,15 +1515,15 @@ namespace Cyrira.character.draw
                     int drawMeta = xTex.GetDrawSpecial(attached.weapIdx, ref srcScale, ref drawScale, ref attached.weapRot, 0, drawDelta, scale, false, 0f, false);
 
                     bool shaderDraw = false;
-                    if (drawMeta == MonsterMeta.drawEffect)
+                    if (drawMeta == XTexture.DRAW_BUFF)
                     {
-                        if ((character.buffs.buff[(int)BuffType.PARRYADEPT].duration) > 0 ||
-                            (character.buffs.buff[(int)BuffType.UNDERTOW].duration > 0) ||
-                            (character.buffs.buff[(int)BuffType.SHRIEKING].duration > 0) ||
-                            (character.buffs.buff[(int)BuffType.SHADOWFEINT].duration > 0) ||
-                            (character.buffs.buff[(int)BuffType.FELDAGGER].duration > 0) ||
-                            (character.buffs.buff[(int)BuffType.INVIS].duration > 0) ||
-                            (character.buffs.buff[(int)BuffType.EQUIP_INVIS].duration > 0) ||
+                        if ((character.buffs.buff[CharBuffs.BUFF_AMPED_WEAPON].duration) > 0 ||
+                            (character.buffs.buff[CharBuffs.BUFF_ELEM_WEAPON].duration > 0) ||
+                            (character.buffs.buff[CharBuffs.BUFF_TAR_FIRE].duration > 0) ||
+                            (character.buffs.buff[CharBuffs.BUFF_TAR_COLD].duration > 0) ||
+                            (character.buffs.buff[CharBuffs.BUFF_TAR_POISON].duration > 0) ||
+                            (character.buffs.buff[CharBuffs.BUFF_TAR_LIGHT].duration > 0) ||
+                            (character.buffs.buff[CharBuffs.BUFF_TAR_DARK].duration > 0) ||
                             (character.update.parryFrame > 0)
                             )
                         {
@@ -1548,11 +1550,11 @@ namespace Cyrira.character.draw
                     // so layer 1 sits underneath.
                     for (int j = 0; j < 2; j++)
                     {
-                        for (int k = 0; k < charClothesMap.charPhysics[CharClothesMap.WEAPON_HAND_SLOT].ropeSet.Length; k++)
+                        for (int k = 0; k < charClothesMap.charPhysics[CharClothesMap.TEX_WEAP].ropeSet.Length; k++)
                         {
-                            if (charClothesMap.charPhysics[CharClothesMap.WEAPON_HAND_SLOT].ropeSet[k] != null)
+                            if (charClothesMap.charPhysics[CharClothesMap.TEX_WEAP].ropeSet[k] != null)
                             {
-                                CharPhysicsSetRope ropeSetCur = charClothesMap.charPhysics[CharClothesMap.WEAPON_HAND_SLOT].ropeSet[k];
+                                CharPhysicsSetRope ropeSetCur = charClothesMap.charPhysics[CharClothesMap.TEX_WEAP].ropeSet[k];
                                 if (ropeSetCur.active)
                                 {
                                     if ((j == 0 && ropeSetCur.drawLayer == 1) || (j == 1 && ropeSetCur.drawLayer != 1))

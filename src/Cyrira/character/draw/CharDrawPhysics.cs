@@ -236,7 +236,7 @@ namespace Cyrira.character.draw
 					int cellIdx = p.idx;
 					if (xTex.cell.Length > cellIdx)
 					{
-						XSpriteSubFlag[] subFlags = xTex.cell[(cellIdx > -1) ? cellIdx : 0].subFlags;
+						XSpriteSubFlag[] subFlags = xTex.cell[(cellIdx > -1) ? cellIdx : 0].subFlags.ToArray();
 						for (int i = 0; i < subFlags.Length; i++)
 						{
 							XSpriteSubFlag xSpriteSubFlag = subFlags[i];
@@ -330,7 +330,7 @@ namespace Cyrira.character.draw
 							// Only slot 0 (boots) can start the skirt mesh.
 							if (clothesIdx == 0)
 							{
-								XSpriteSubFlag[] subFlags = xTexture.cell[cellIdx].subFlags;
+								XSpriteSubFlag[] subFlags = xTexture.cell[cellIdx].subFlags.ToArray();
 								for (int k = 0; k < subFlags.Length; k++)
 								{
 									XSpriteSubFlag xSpriteSubFlag = subFlags[k];

@@ -638,7 +638,7 @@ namespace Cyrira.character.physics
 
                         Vector2 projScale = new Vector2(1f, 1f);
                         Vector2 sizeScale = new Vector2(1, 1);
-                        int angleConv = cTex.GetDrawSpecial(cellIdx[0], ref sizeScale, ref projScale, ref bobRot, 0, charDraw.drawDelta, scale);
+                        int angleConv = cTex.GetDrawSpecial(cellIdx[0], ref sizeScale, ref projScale, ref bobRot, 0, charDraw.drawDelta, scale, false, 0f, false);
                         bool pushFrame = false;
                         // For this draw-special result, the weapon effect is started while any of
                         // the listed buffs or a parry frame is active, and it is restarted after
@@ -655,7 +655,7 @@ namespace Cyrira.character.physics
                                 || charDraw.character.update.parryFrame > 0)
                             {
                                 pushFrame = true;
-                                charDraw.StartWeapEffect(cTex, cellIdx[0] + 6 * 64);
+                                charDraw.StartWeapEffect(cTex, cellIdx[0] + 6 * 64, false);
                             }
                         }
                         pBobFlip = bobFlip;

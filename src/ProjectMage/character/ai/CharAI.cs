@@ -6,6 +6,7 @@ using ProjectMage.player;
 using ProjectMage.gamestate;
 using ProjectMage.gamestate.arenastate;
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using ProjectMage.Monsters;
 using ProjectMage.map.arena;
 
@@ -123,7 +124,7 @@ namespace ProjectMage.character.ai
 				        if (targetIdx > -1) {
 						    alertState = ALERT_STATE_ALERTED;
                             alertFrame = Rand.GetRandomFloat(10,20);							
-                            job.job = CharAIJob.JOB_FOLLOW_TARG;
+                            job.job = CharAIJob.JOB_FOLLOW;
                             job.jobFrame = Rand.GetRandomFloat(5,10);
 					
 				        }
@@ -143,7 +144,7 @@ namespace ProjectMage.character.ai
                         if (GameSessionMgr.gameSession.mapMgr.arenas.IsActiveBoss(character) && targetIdx < 0) {
                             this.targetIdx = FindNearestTarg(true);
 					        if (this.targetIdx < 0) this.targetIdx = PlayerMgr.GetRandomActivePlayerCharacterTarg(character.boss);
-					        if (targetIdx >= 0 && job.job == CharAIJob.JOB_FOLLOW_TARG) {
+					        if (targetIdx >= 0 && job.job == CharAIJob.JOB_FOLLOW) {
 						        job.jobFrame = Rand.GetRandomFloat(5f,10f);
 					        }
                         }
@@ -156,7 +157,7 @@ namespace ProjectMage.character.ai
                         if (targetIdx < 0) {
                             this.targetIdx = FindNearestTarg(false);
 					        if (targetIdx < 0) this.targetIdx = PlayerMgr.GetRandomActivePlayerCharacterTarg(character.boss);
-                            if (targetIdx >= 0 && job.job == CharAIJob.JOB_FOLLOW_TARG) {
+                            if (targetIdx >= 0 && job.job == CharAIJob.JOB_FOLLOW) {
                                 job.jobFrame = Rand.GetRandomFloat(5f,10f);
                             }
                         }
@@ -199,7 +200,7 @@ namespace ProjectMage.character.ai
             {
                 this.alertState = ALERT_STATE_ALERTED;
                 this.alertFrame = Rand.GetRandomFloat(10,20);
-                this.job.InitJob(CharAIJob.JOB_FOLLOW_TARG);
+                this.job.InitJob(CharAIJob.JOB_FOLLOW);
             } else if (character.IsPlayer()) {
 
                 // Only the first seven character slots are scanned, and a later match overwrites
@@ -287,12 +288,12 @@ namespace ProjectMage.character.ai
                         MonsterDef targMonster = MonsterCatalog.monsterDef[targ.monsterIdx];
 
                         //NPCs are never targeted.
-                        if (targMonster.type == MonsterType.NPC)
+                        if (targMonster.type == MonsterCategory.TYPE_TRAP)
                         {
                             testTrue = false;
                         }
                         if (beam) {
-                            if (targMonster.type != MonsterType.Monster) {
+                            if (targMonster.type != MonsterCategory.TYPE_MONSTER) {
                                 testTrue = false;
                             } else {
                                 if ( targMonster.gameMonster.beamBuff ) {
@@ -316,7 +317,7 @@ namespace ProjectMage.character.ai
 
                         //Leap ai.
                         //Prioritize the target it's leaping to.
-                        if (this.character.state == Character.STATE_JUMPING)
+                        if (this.character.state == Character.STATE_AIRBORNE)
                         {
                             if (this.character.traj.Y < 0)
                             {
@@ -498,37 +499,37 @@ namespace ProjectMage.character.ai
 
 
             switch ( meDef.type ) {
-                case MonsterType.Animal:
+                case MonsterCategory.TYPE_CRITTER:
                     //Animals that fly away treat players as hostile.
                     if(meGameMonster.fliesAway && other.playerIdx > -1) {
                         return true;
                     }
                 
                 break;
-                case MonsterType.NPC:
+                case MonsterCategory.TYPE_TRAP:
                     // NPCs turn on player-controlled characters, and on monsters unless the NPC is
                     // friendly to monsters.
                     switch ( otherDef.type  ) {
-                        case MonsterType.Player:
+                        case MonsterCategory.TYPE_NPC:
                             if ( other.IsPlayer() ) {
                                 return true;
                             } else {
                                 return false;
                             }
-                        case MonsterType.Monster:
+                        case MonsterCategory.TYPE_MONSTER:
                             if ( meGameMonster.friendlyToMonsters ) {
                                 return false;
                             }
                             return true;
-                        case MonsterType.Animal:
+                        case MonsterCategory.TYPE_CRITTER:
                         break;
-                        case MonsterType.NPC:
+                        case MonsterCategory.TYPE_TRAP:
                         break;
                     } 
                 break;
-                case MonsterType.Player:
+                case MonsterCategory.TYPE_NPC:
                     switch ( otherDef.type ) {
-                        case MonsterType.Monster:
+                        case MonsterCategory.TYPE_MONSTER:
                                 
                             // BlueHeart players are neutral to refract wraiths. Shadow players are
                             // never hostile to monsters from this side, though GetHostile still
@@ -542,9 +543,9 @@ namespace ProjectMage.character.ai
                             return false;
                     }
                 break;
-                case MonsterType.Monster:
+                case MonsterCategory.TYPE_MONSTER:
                     switch (otherDef.type){
-                        case MonsterType.Player:									
+                        case MonsterCategory.TYPE_NPC:									
                             if ( other.IsPlayer()) {
 
                                 if ( meGameMonster.refractWraith ) { //Refract wraiths are neutral to BH wizards, hostile to anyone else.
@@ -557,7 +558,7 @@ namespace ProjectMage.character.ai
                                 return PlayerMgr.player[other.playerIdx].faction.GetIsHostileToMonsters(me.boss);
                             }
                         break;
-                        case MonsterType.Monster:
+                        case MonsterCategory.TYPE_MONSTER:
                             // Rules for minions, mages and mobs. In gauntlet mode minions and
                             // mages do not fight each other.
                             if (meGameMonster.minion) {

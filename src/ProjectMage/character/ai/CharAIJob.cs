@@ -25,6 +25,14 @@ namespace ProjectMage.character.ai
         public const int JOB_FLIES_AWAY = 11;
         public const int JOB_BEAM_BUFF = 12;
 
+        /// <summary>
+        /// Jobs by the names the arena code tests them with: the flyby sweeps beyond the arena.
+        /// </summary>
+        public static class Types
+        {
+            public const int SpellBlaster = JOB_HOVER_FLYBY;
+        }
+
         // ATTACK
         public int job;
         /// <summary>
@@ -188,7 +196,7 @@ namespace ProjectMage.character.ai
                     jobFrame = Rand.GetRandomFloat(10f, 11f);
                     break;
                 case JOB_HOVER_FLYBY:
-                    c.state = Character.STATE_AIR;
+                    c.state = Character.STATE_HOVER;
                     jobFrame = HOVER_JOB_DURATION;
                     c.hoverTarg = c.loc;
                     if (charAI.targetIdx > -1)
@@ -864,7 +872,7 @@ namespace ProjectMage.character.ai
                             c.AsMage().UpdatePursuit(c, monsterDef);
                         }
 
-                        if (c.state == Character.STATE_AIR)
+                        if (c.state == Character.STATE_HOVER)
                         {
                             if (!c.update.hoverLock)
                             {
@@ -983,7 +991,7 @@ namespace ProjectMage.character.ai
                         // Lands by snapping to ground found from 100 units higher, as InitJob does
                         // for the hover point.
                         c.loc.Y = CharCols.GetGround(c.loc + new Vector2(0f, -100f));
-                        c.state = Character.STATE_NORMAL;
+                        c.state = Character.STATE_GROUNDED;
                         c.anim.SetAnim("hoverland", false, true);
                         // Think about attacking when in position!
                         InitJob(JOB_ATTACK);

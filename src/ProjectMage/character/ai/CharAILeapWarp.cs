@@ -255,7 +255,7 @@ namespace ProjectMage.character.ai
                     }
 
                     traj = new Vector2((this.pincerTarg.X - boss1.loc.X) / frame, jumpPower); 
-                    boss1.state = Character.STATE_JUMPING;
+                    boss1.state = Character.STATE_AIRBORNE;
                     boss1.anim.SetAnim("jump", false, true);
                     boss1.traj = traj;
                 }

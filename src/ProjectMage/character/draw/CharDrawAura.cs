@@ -8,7 +8,6 @@ using ProjectMage.player;
 using ProjectMage.texturesheet;
 using Cyrira.character;
 using Cyrira.character.def;
-using Cyrira.character.draw.modify;
 using Cyrira.character.draw;
 
 namespace ProjectMage.character.draw
@@ -86,7 +85,7 @@ namespace ProjectMage.character.draw
 
             Vector3 color = PlayerFaction.GetFactionColor(faction);
 
-            if (charDraw.character.state == (int)Character.State.Active)
+            if (charDraw.character.state == Character.STATE_GROUNDED)
             {
                 DrawShadow(color);
             }
@@ -108,7 +107,7 @@ namespace ProjectMage.character.draw
             {
                 Part part = frame.GetPart(i);
                 // Only real part indices get a glow. Sprite cells 9 to 16 repeat every 8 parts.
-                if (part.idx > -1 && part.idx < (int)Part.e.count)
+                if (part.idx > -1 && part.idx < 384)
                 {
                     Vector2 drawLoc = ScrollManager.GetScreenLoc(charDraw.character.loc + part.drawLoc, (int)ScrollManager.eLayer.Level);
 

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Bestiary.monsters;
+using Bestiary.monsters.types;
 using Chronicler.missions;
 using Common;
 using LootHero.loot;
 using ProjectMage.character;
 using ProjectMage.player;
 using Cyrira.character;
-using Cyrira.character.draw.modify;
 using ProjectMage.gamestate;
 using ProjectMage.player.menu.levels;
 using Chronicler.dialog;
@@ -31,7 +31,7 @@ namespace ProjectMage.character.script
         {
             // Home and boss creatures never drop loot. They may only unlock the mission tied to
             // the creature's flag, and the method returns early.
-            if (mDef.flags.Contains((int)MonsterFlags.e.Home) || mDef.flags.Contains((int)MonsterFlags.e.Boss))
+            if (mDef.flags.Contains(MonsterHarvest.FLAG_MAGECLUE) || mDef.flags.Contains(MonsterHarvest.FLAG_SIDECLUE))
             {
                 if (c.flag != null)
                 {
@@ -71,16 +71,16 @@ namespace ProjectMage.character.script
                         if (process)
                         {
                             PlayerMgr.SetPlayersFlags(c.flag, 0, false);
-                            LevelJournalChoice level = (LevelJournalChoice)p.menu.GetLevelByScreen((int)ProjectMage.player.menu.MenuScreen.e.Journal);
+                            LevelJournalChoice level = (LevelJournalChoice)p.menu.GetLevelByScreen(ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_JOURNAL_CHOICE);
                             level.missionIdx = missionIdx;
                             if (m.GetMissionType() == Mission.eType.Journal)
                             {
                                 // These returned strings are not used here.
-                                DialogMgr.GetLocStr((int)MenuText.e.NewJournalEntry);
+                                DialogMgr.GetLocStr(LocStrings.STR_JOURNAL);
                             }
                             else
                             {
-                                DialogMgr.GetLocStr((int)MenuText.e.NewQuestReceived);
+                                DialogMgr.GetLocStr(LocStrings.STR_0RUNE_QUEST);
                             }
                             level.SetMission(m);
                             level.Activate();
@@ -91,7 +91,7 @@ namespace ProjectMage.character.script
                 }
                 return;
             }
-            else if (mDef.flags.Contains((int)MonsterFlags.e.Haze))
+            else if (mDef.flags.Contains(MonsterHarvest.FLAG_HAZEBURNT))
             {
                 // Blue Heart players run the haze ritual and get no loot. Other factions charge
                 // haze, get charm buffs, and then fall through to the loot rolls.
@@ -103,9 +103,9 @@ namespace ProjectMage.character.script
                 else
                 {
                     GameSessionMgr.gameSession.hazeburntMgr.AddHazeCharge();
-                    float cheaperHazeCharm = p.equipment.GetCharmVal(Charm.eType.CheaperHaze);
-                    float mpBoost = p.equipment.GetCharmVal(Charm.eType.HazeMP);
-                    float hpBoost = p.equipment.GetCharmVal(Charm.eType.HazeHP);
+                    float cheaperHazeCharm = p.equipment.GetCharmVal(21);
+                    float mpBoost = p.equipment.GetCharmVal(22);
+                    float hpBoost = p.equipment.GetCharmVal(23);
 
                     // This local shadows the field c. The buffs go to the harvesting player's
                     // character, which may differ from the slain creature.
@@ -116,12 +116,12 @@ namespace ProjectMage.character.script
                         {
                             // Each CheaperHaze point grants 10% of base max HP as a buff with
                             // argument 5. IncMP below works the same way.
-                            c.buffs.SetBuff((int)Buffs.e.IncHP, p.stats.GetMaxHP(false) * 0.1f * cheaperHazeCharm, 5);
+                            c.buffs.SetBuff(buffs.CharBuffs.BUFF_HEALING, p.stats.GetMaxHP(false) * 0.1f * cheaperHazeCharm, 5);
                         }
 
                         if (mpBoost > 0)
                         {
-                            c.buffs.SetBuff((int)Buffs.e.IncMP, p.stats.GetMaxMP(false) * 0.1f * mpBoost, 5);
+                            c.buffs.SetBuff(buffs.CharBuffs.BUFF_MP, p.stats.GetMaxMP(false) * 0.1f * mpBoost, 5);
                         }
 
                         if (hpBoost > 0)
@@ -148,29 +148,29 @@ namespace ProjectMage.character.script
                 switch (k)
                 {
                     case 0:
-                        start = (int)MonsterDef.eGeneral.HarvestItem1;
-                        prob = (int)MonsterDef.eGeneral.HarvestProb1;
-                        num = (int)MonsterDef.eGeneral.HarvestNum1;
+                        start = MonsterHarvest.FIELD_LOOT_1_TYPE;
+                        prob = MonsterHarvest.FIELD_LOOT_1_PROB;
+                        num = MonsterHarvest.FIELD_LOOT_1_COUNT;
                         break;
                     case 1:
-                        start = (int)MonsterDef.eGeneral.HarvestItem2;
-                        prob = (int)MonsterDef.eGeneral.HarvestProb2;
-                        num = (int)MonsterDef.eGeneral.HarvestNum2;
+                        start = MonsterHarvest.FIELD_LOOT_2_TYPE;
+                        prob = MonsterHarvest.FIELD_LOOT_2_PROB;
+                        num = MonsterHarvest.FIELD_LOOT_2_COUNT;
                         break;
                     case 2:
-                        start = (int)MonsterDef.eGeneral.HarvestItem3;
-                        prob = (int)MonsterDef.eGeneral.HarvestProb3;
-                        num = (int)MonsterDef.eGeneral.HarvestNum3;
+                        start = MonsterHarvest.FIELD_LOOT_3_TYPE;
+                        prob = MonsterHarvest.FIELD_LOOT_3_PROB;
+                        num = MonsterHarvest.FIELD_LOOT_3_COUNT;
                         break;
                     case 3:
-                        start = (int)MonsterDef.eGeneral.HarvestItem4;
-                        prob = (int)MonsterDef.eGeneral.HarvestProb4;
-                        num = (int)MonsterDef.eGeneral.HarvestNum4;
+                        start = MonsterHarvest.FIELD_LOOT_4_TYPE;
+                        prob = MonsterHarvest.FIELD_LOOT_4_PROB;
+                        num = MonsterHarvest.FIELD_LOOT_4_COUNT;
                         break;
                     case 4:
-                        start = (int)MonsterDef.eGeneral.HarvestItem5;
-                        prob = (int)MonsterDef.eGeneral.HarvestProb5;
-                        num = (int)MonsterDef.eGeneral.HarvestNum5;
+                        start = MonsterHarvest.FIELD_LOOT_5_TYPE;
+                        prob = MonsterHarvest.FIELD_LOOT_5_PROB;
+                        num = MonsterHarvest.FIELD_LOOT_5_COUNT;
                         break;
                 }
                 // A slot with an empty item name is skipped, and so is a name not found in the

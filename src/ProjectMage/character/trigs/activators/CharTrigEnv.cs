@@ -14,10 +14,8 @@ using ProjectMage.map.arena;
 using ProjectMage.particles;
 using ProjectMage.particles.particles.debris;
 using ProjectMage.player;
-using ProjectMage.player.menu.talent;
 using ProjectMage.player.menu.levels;
 using ProjectMage.character.buffs;
-using ProjectMage.projectile;
 using ProjectMage.sfx;
 
 namespace ProjectMage.character.trigs.activators

@@ -6,7 +6,6 @@ using ProjectMage.particles;
 using ProjectMage.hit;
 using Cyrira.character.def;
 using ProjectMage.director;
-using Cyrira.character.anim;
 using ProjectMage.player;
 using ProjectMage.sfx;
 using ProjectMage.gamestate;
@@ -49,7 +48,7 @@ namespace ProjectMage.character.trigs.activators
 						// The gore particle is only a carrier: MakeGore reads it and it is then
 						// killed at once, so it never updates or draws.
 						Particle p = ParticleManager.particleList[4].particle[pIdx];
-						ParticleCatalog.particle[p.type].MakeGore(p, target, HitManager.hitGore);
+						ParticleCatalog.particle[p.type].MakeGore(p, target, HitManager.hitGore, HitManager.BLOCK_NONE);
 						p.exists = false;
 					}
 
@@ -88,7 +87,7 @@ namespace ProjectMage.character.trigs.activators
 						// nothing lingers.
 						HitManager.CalculateAndDealDamage(ParticleManager.particleList[5].particle[pidx2],
 						                                  c,
-						                                  target);
+						                                  target, HitManager.BLOCK_NONE);
 						ParticleManager.particleList[5].particle[pidx2].exists = false;
 
 						// A target with a mageIdx is floored at 3 hp after the hit, so this damage
@@ -136,7 +135,7 @@ namespace ProjectMage.character.trigs.activators
 
 						if (lift)
 						{
-							target.state = CharState.Airborn;
+							target.state = Character.STATE_AIRBORNE;
 							target.traj.Y = -300f;
 						}
 
@@ -240,7 +239,7 @@ namespace ProjectMage.character.trigs.activators
 						// During any gauntlet phase every player's screen shakes; outside one,
 						// only a local player's action does. The shake always goes to the main
 						// player's camera.
-						if(GameSessionMgr.gameSession.gauntletMgr.phase != GauntletPhase.None || c.GetPlayer().isLocal)
+						if(GameSessionMgr.gameSession.gauntletMgr.phase != 0 || c.GetPlayer().isLocal)
 						{
 							Player localPlayer = PlayerMgr.GetMainPlayer();
 							localPlayer.camMgr.quake.SetQuake(.3f, location);
@@ -279,7 +278,7 @@ namespace ProjectMage.character.trigs.activators
 
 					for(int i = 0; i < 10; i++)
 					{
-						float ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+						float ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 						float power = Rand.GetRandomFloat(1f, 2f);
 
 						ParticleManager.AddSubtractiveParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*50f,
@@ -287,13 +286,13 @@ namespace ProjectMage.character.trigs.activators
 						ParticleManager.AddSubtractiveParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*200f,
 						                                       Rand.GetRandomFloat(.125f, .25f), 0f, 0, 5, c.ID);
 
-						ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+						ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 						power = Rand.GetRandomFloat(1f, 2f);
 
 						ParticleManager.AddSubtractiveParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
 						                                       Rand.GetRandomFloat(.5f, .75f), 0f, 0, 9, c.ID);
 
-						ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+						ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 						power = Rand.GetRandomFloat(1f, 2f);
 
 						ParticleManager.AddAdditiveParticle(6, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
@@ -301,7 +300,7 @@ namespace ProjectMage.character.trigs.activators
 
 						if(ConfigMgr.blood)
 						{
-							ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+							ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 							power = Rand.GetRandomFloat(1f, 2f);
 
 							ParticleManager.AddThreshParticle(103, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
@@ -331,18 +330,18 @@ namespace ProjectMage.character.trigs.activators
 
 				for(int i = 0; i < 10; i++)
 				{
-					float ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+					float ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 					float power = Rand.GetRandomFloat(0.1f, 2f);
 					
 					ParticleManager.AddSubtractiveParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
 					                                       Rand.GetRandomFloat(.35f, .5f), 0f, 0, 2, c.ID);
 
-					ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+					ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 					power = Rand.GetRandomFloat(0.1f, 2f);
 				    ParticleManager.AddBackRefractParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
 					                                       Rand.GetRandomFloat(.35f, .5f), 0f, 0, 5, c.ID);
 
-					ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+					ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 					power = Rand.GetRandomFloat(0.1f, 2f);
 
 					// The blood-gated branch also rerolls the angle and power, so with blood off
@@ -352,25 +351,25 @@ namespace ProjectMage.character.trigs.activators
 						ParticleManager.AddThreshParticle(103, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*800f,
 					                                       Rand.GetRandomFloat(.35f, .5f), 0f, 0, 3, c.ID);
 
-						ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+						ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 						power = Rand.GetRandomFloat(0.1f, 2f);
 					}
 
 					ParticleManager.AddAdditiveParticle(6, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
 					                                       Rand.GetRandomFloat(.5f, .75f), 0f, -1, 2, c.ID);
 					
-					ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+					ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 					power = Rand.GetRandomFloat(0.1f, 2f);
 					
 					ParticleManager.AddBackRefractParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f, 0.5f, 0f, 0, 6, c.ID);
 					ParticleManager.AddRefractParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f, 0.5f, 0f, 0, 11, c.ID);
 
-					ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+					ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 					power = Rand.GetRandomFloat(0f, 4f);
 					ParticleManager.AddBackSubtractiveParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
 					                                       Rand.GetRandomFloat(1f, 1.2f), 0f, 0, 8, c.ID);
 					
-					ang = Rand.GetRandomFloat(0f, Mathaf.Pi2);
+					ang = Rand.GetRandomFloat(0f, Trig.TWOPI);
 					power = Rand.GetRandomFloat(0f, 3f);
 					ParticleManager.AddSubtractiveParticle(16, location, new Vector2((float)Math.Cos(ang), (float)Math.Sin(ang))*power*400f,
 					                                       Rand.GetRandomFloat(1f, 1.2f), 0f, 0, 8, c.ID);
@@ -428,7 +427,7 @@ namespace ProjectMage.character.trigs.activators
 					Bestiary.monsters.MonsterDef targetDef = Bestiary.monsters.MonsterCatalog.monsterDef[target.monsterIdx];
 					// Only a mage kill adds bestiary kills, saves dying players and gives
 					// experience; other targets just die here.
-					if(targetDef.gameMonster.monsterElem == Monster.Mage)
+					if(targetDef.gameMonster.mage)
 					{
 						
 						PlayerMgr.GetMainPlayer().bestiary.AddKill(target);

@@ -6,6 +6,7 @@ using Bestiary.monsters;
 using Chronicler.missions;
 using Chronicler.dialog;
 using LootHero.loot;
+using LootHero.loot.types;
 using ProjectMage.director;
 using ProjectMage.gamestate;
 using ProjectMage.gamestate.chaosgifts;
@@ -14,10 +15,8 @@ using ProjectMage.map.arena;
 using ProjectMage.particles;
 using ProjectMage.particles.particles.debris;
 using ProjectMage.player;
-using ProjectMage.player.menu.talent;
 using ProjectMage.player.menu.levels;
 using ProjectMage.character.buffs;
-using ProjectMage.projectile;
 using ProjectMage.sfx;
 
 namespace ProjectMage.character.trigs.activators
@@ -55,7 +54,7 @@ namespace ProjectMage.character.trigs.activators
                                 if (c.IsLocalPlayer())
                                 {
                                     Player p = PlayerMgr.player[c.playerIdx];
-                                    PlayerItem pitem = p.equipment.GetEquippedPlayerItem((int)PlayerInventory.PlayerInventoryTypes.TOOL + p.equipment.selTool);
+                                    PlayerItem pitem = p.equipment.GetEquippedPlayerItem(PlayerEquipment.TOOLS_IDX + p.equipment.selTool);
                                     if (pitem != null)
                                     {
                                         LootDef ldef = LootCatalog.lootDef[pitem.lootIdx];
@@ -215,15 +214,15 @@ namespace ProjectMage.character.trigs.activators
                                 {
                                     PlayerItem pitem = p.equipment.invItem[idx];
                                     LootDef lDef = LootCatalog.lootDef[pitem.lootIdx];
-                                    if (lDef.flags.Contains((int)LootFlag.GOOD))
+                                    if (lDef.flags.Contains(LootConsumable.FLAG_CHAOSGIFT_GOOD))
                                     {
                                         ctype = ChaosGiftType.Good;
                                     }
-                                    if (lDef.flags.Contains((int)LootFlag.EVIL))
+                                    if (lDef.flags.Contains(LootConsumable.FLAG_CHAOSGIFT_BAD))
                                     {
                                         ctype = ChaosGiftType.Evil;
                                     }
-                                    if (lDef.flags.Contains((int)LootFlag.INSTABILITY))
+                                    if (lDef.flags.Contains(LootConsumable.FLAG_CHAOSGIFT_SURPRISE))
                                     {
                                         ctype = Rand.CoinToss(0.5f) ? ChaosGiftType.Good : ChaosGiftType.Evil;
                                     }
@@ -406,7 +405,7 @@ namespace ProjectMage.character.trigs.activators
                                     // several bursts.
                                     foreach (int flag in lDef.flags)
                                     {
-                                        if (flag == (int)LootFlag.DEATH_GLOBE)
+                                        if (flag == LootConsumable.FLAG_RESTORE_REVIVE)
                                         {
                                             BlastMgr.SetBlast(location, 1f, 0.5f);
                                             Sound.PlaySnd(Sound.sfxIdx, "retrieve", location, false, -1);

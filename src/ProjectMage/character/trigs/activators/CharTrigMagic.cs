@@ -9,7 +9,7 @@ using Cyrira;
 using ProjectMage.sfx;
 using ProjectMage.player;
 using ProjectMage.director;
-using ProjectMage.gameMgr.monsterTypes;
+using ProjectMage.character.buffs;
 using LootHero.loot.types;
 
 namespace ProjectMage.character.trigs.activators
@@ -29,7 +29,7 @@ namespace ProjectMage.character.trigs.activators
 		{
 			switch(trig)
 			{
-				case CharTrigRef.MUZZLE_FLARE:
+				case Triggers.TRIGGER_RUNIC_ATTACK:
 					if (c.IsLocalPlayer())
 					{
 						Player player = PlayerMgr.player[c.playerIdx];
@@ -37,8 +37,8 @@ namespace ProjectMage.character.trigs.activators
 						if (weapon != null)
 						{
 							int elem = LootWeapon.GetElem(weapon);
-							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleRef.MUZZLE_FLASH].GetList(elem), ParticleRef.MUZZLE_FLASH, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
-							NetworkEvents.OnAddParticle(ParticleCatalog.particle[ParticleRef.MUZZLE_FLASH].GetList(elem), ParticleRef.MUZZLE_FLASH, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
+							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleCatalog.RUNIC_ATTACK].GetList(elem), ParticleCatalog.RUNIC_ATTACK, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
+							NetworkEvents.OnAddParticle(ParticleCatalog.particle[ParticleCatalog.RUNIC_ATTACK].GetList(elem), ParticleCatalog.RUNIC_ATTACK, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
 						}
 					}
 					else
@@ -51,11 +51,11 @@ namespace ProjectMage.character.trigs.activators
 							// Monster elements are offset by 100 so they use a particle list
 							// separate from player weapon elements. For example, a monster element
 							// of 3 selects list 103.
-							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleRef.MUZZLE_FLASH].GetList(100 + elem), ParticleRef.MUZZLE_FLASH, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, 100 + elem, c.ID);
+							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleCatalog.RUNIC_ATTACK].GetList(100 + elem), ParticleCatalog.RUNIC_ATTACK, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, 100 + elem, c.ID);
 						}
 					}
 				break;
-				case CharTrigRef.CAST_FLARE:
+				case Triggers.TRIGGER_MAGIC_FLASH:
 					if (c.IsLocalPlayer())
 					{
 						Player player = PlayerMgr.player[c.playerIdx];
@@ -68,7 +68,7 @@ namespace ProjectMage.character.trigs.activators
 							// restore stamina.
 							float burnedStamina = 12;
 							
-							burnedStamina *= 1 - ( player.equipment.GetArtifactVal( ArtifactMgr.STAMINA_EFFICIENT) * 0.01f);
+							burnedStamina *= 1 - ( player.equipment.GetArtifactVal( 3) * 0.01f);
 							burnedStamina *= player.equipment.GetWeaponStaminaBurnAdjust();
 							c.stamina -= burnedStamina;
 							// Marks that stamina was burned this update, for the character's own
@@ -76,8 +76,8 @@ namespace ProjectMage.character.trigs.activators
 							c.update.burnedStamina = true;
 							
 							int elem = LootWeapon.GetElem(weapon);
-							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleRef.MAGIC_FLARE].GetList(elem), ParticleRef.MAGIC_FLARE, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
-							NetworkEvents.OnAddParticle(ParticleCatalog.particle[ParticleRef.MAGIC_FLARE].GetList(elem), ParticleRef.MAGIC_FLARE, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
+							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleCatalog.MAGIC_FLASH].GetList(elem), ParticleCatalog.MAGIC_FLASH, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
+							NetworkEvents.OnAddParticle(ParticleCatalog.particle[ParticleCatalog.MAGIC_FLASH].GetList(elem), ParticleCatalog.MAGIC_FLASH, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, elem, c.ID);
 							QuakeManager.SetQuake(0.5f, c.loc + new Vector2( 0, 10));
 						}
 					}
@@ -86,11 +86,11 @@ namespace ProjectMage.character.trigs.activators
 						if (c.playerIdx < 0)
 						{
 							int elem = mDef.gameMonster.GetElem(c);
-							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleRef.MAGIC_FLARE].GetList(100 + elem), ParticleRef.MAGIC_FLARE, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, 100 + elem, c.ID);
+							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleCatalog.MAGIC_FLASH].GetList(100 + elem), ParticleCatalog.MAGIC_FLASH, c.loc + new Vector2( 0, -90), new Vector2(), 1f, 0f, 0, 100 + elem, c.ID);
 						}
 					}
 				break;
-				case CharTrigRef.MIST_CAST:
+				case Triggers.TRIGGER_START_BREATH:
 					if (c.playerIdx > -1)
 					{
 						Player player = PlayerMgr.player[c.playerIdx];
@@ -105,19 +105,19 @@ namespace ProjectMage.character.trigs.activators
 							{
 								switch(f)
 								{
-									case LootFlagRef.FLAG_WIND:
+									case LootConsumable.FLAG_BREATH_AERO:
 										Sound.PlaySnd( Sound.sfxIdx, "windblast", location, false, -1);
 									break;
-									case LootFlagRef.FLAG_FIRE:
+									case LootConsumable.FLAG_BREATH_DRACO:
 										Sound.PlaySnd( Sound.sfxIdx, "firebreath", location, false, -1);
 									break;
-									case LootFlagRef.FLAG_FORCE:
+									case LootConsumable.FLAG_BREATH_KINETO:
 										Sound.PlaySnd( Sound.sfxIdx, "forceblast", location, false, -1);
 									break;
-									case LootFlagRef.FLAG_FIGHT:
+									case LootConsumable.FLAG_BREATH_NECRO:
 										Sound.PlaySnd( Sound.sfxIdx, "skullshort", location, false, -1);
 									break;
-									case LootFlagRef.FLAG_FUNGUS:
+									case LootConsumable.FLAG_BREATH_TERRA:
 										Sound.PlaySnd( Sound.sfxIdx, "fungusmine", location, false, -1);
 									break;
 								}
@@ -125,7 +125,7 @@ namespace ProjectMage.character.trigs.activators
 						}
 					}
 				break;
-				case CharTrigRef.MIST_FLARE:
+				case Triggers.TRIGGER_BREATH:
 					if (continuous && c.playerIdx > -1)
 					{
 						Player player = PlayerMgr.player[c.playerIdx];
@@ -141,50 +141,50 @@ namespace ProjectMage.character.trigs.activators
 							{
 								switch(f)
 								{
-									case LootFlagRef.FLAG_WIND:
+									case LootConsumable.FLAG_BREATH_AERO:
 										elem = 13;
 									break;
-									case LootFlagRef.FLAG_FIRE:
+									case LootConsumable.FLAG_BREATH_DRACO:
 										elem = 11;
 									break;
-									case LootFlagRef.FLAG_FORCE:
+									case LootConsumable.FLAG_BREATH_KINETO:
 										elem = 15;
 									break;
-									case LootFlagRef.FLAG_FIGHT:
+									case LootConsumable.FLAG_BREATH_NECRO:
 										elem = 19;
 									break;
-									case LootFlagRef.FLAG_FUNGUS:
+									case LootConsumable.FLAG_BREATH_TERRA:
 										elem = 5;
 									break;
 								}
 							}
-							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleRef.CAST_FLARE].GetList(elem ), ParticleRef.CAST_FLARE, location, straj * 50, 1f, rotation, 0, elem, c.ID);
-							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleRef.CAST_FLARE_STREAK].GetList(elem ), ParticleRef.CAST_FLARE_STREAK, location, straj * 50 + Rand.GetRandomVec2( -1, 1, -1, 1) * 300, 1f, rotation, 0, elem, c.ID);
+							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleCatalog.BREATH].GetList(elem ), ParticleCatalog.BREATH, location, straj * 50, 1f, rotation, 0, elem, c.ID);
+							ParticleManager.AddParticle( ParticleCatalog.particle[ParticleCatalog.BREATH_SPIT].GetList(elem ), ParticleCatalog.BREATH_SPIT, location, straj * 50 + Rand.GetRandomVec2( -1, 1, -1, 1) * 300, 1f, rotation, 0, elem, c.ID);
 							QuakeManager.SetQuake(0.5f,location);
 							BlastMgr.SetBlast(location, 0.01f, 1);
 						}
 					}
 				break;
-				case CharTrigRef.FIRE_PINPOINT:
-				case CharTrigRef.ELEC_PINPOINT:
-				case CharTrigRef.ELEC_CHARGE:
+				case Triggers.TRIGGER_MAGIC_BUILD:
+				case Triggers.TRIGGER_MAGIC_BUILD_2:
+				case Triggers.TRIGGER_MAGIC_BUILD_NONCONTINUOUS:
 					bool okToDo = false;
 					// ELEC_CHARGE fires only on the first frame of the trigger, while the pinpoint
 					// triggers fire only on continuous frames.
-					if (trig == CharTrigRef.ELEC_CHARGE && !continuous)
+					if (trig == Triggers.TRIGGER_MAGIC_BUILD_NONCONTINUOUS && !continuous)
 					{
 						okToDo = true;
 					}
 					// The non-short-circuit & gives the same result as && here because both sides
 					// are plain bools.
-					if ( (trig == CharTrigRef.FIRE_PINPOINT || trig == CharTrigRef.ELEC_PINPOINT) & continuous)
+					if ( (trig == Triggers.TRIGGER_MAGIC_BUILD || trig == Triggers.TRIGGER_MAGIC_BUILD_2) & continuous)
 					{
 						okToDo = true;
 					}
 					if (okToDo)
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.PIN_POINT].GetList(elem);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_BUILD].GetList(elem);
 						int cur = -1;
 						if (c.draw.aiming)
 						{
@@ -193,12 +193,12 @@ namespace ProjectMage.character.trigs.activators
 						for (int i = 0; i < ParticleManager.particleList[ lst].totalParticles; i++)
 						{
 							Particle p = ParticleManager.particleList[ lst].particle[i];
-							if (p.exists && p.type == ParticleRef.PIN_POINT && p.owner == c.ID)
+							if (p.exists && p.type == ParticleCatalog.MAGIC_BUILD && p.owner == c.ID)
 							{
 								// PIN_AWAKE splits the pinpoint's aux value. Fire adopts a dormant
 								// pin below PIN_AWAKE, electric adopts an awake one, and charge
 								// adopts any pin. The last match in the list wins.
-								if ( (trig == CharTrigRef.FIRE_PINPOINT && p.aux < ParticleCatalog.PIN_AWAKE) || (trig == CharTrigRef.ELEC_PINPOINT && p.aux >= ParticleCatalog.PIN_AWAKE) || trig == CharTrigRef.ELEC_CHARGE)
+								if ( (trig == Triggers.TRIGGER_MAGIC_BUILD && p.aux < ParticleCatalog.PIN_AWAKE) || (trig == Triggers.TRIGGER_MAGIC_BUILD_2 && p.aux >= ParticleCatalog.PIN_AWAKE) || trig == Triggers.TRIGGER_MAGIC_BUILD_NONCONTINUOUS)
 								{
 									cur = i;
 								}
@@ -222,11 +222,11 @@ namespace ProjectMage.character.trigs.activators
 						{
 							// Electric pins are created already awake by adding PIN_AWAKE to their
 							// aux value.
-							ParticleManager.particleList[ lst].AddParticle( ParticleRef.PIN_POINT, location, new Vector2(), scaling.X + scaling.Y, 0f, 0, elem + ( (trig == CharTrigRef.ELEC_PINPOINT) ? ParticleCatalog.PIN_AWAKE:0), c.ID);
+							ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_BUILD, location, new Vector2(), scaling.X + scaling.Y, 0f, 0, elem + ( (trig == Triggers.TRIGGER_MAGIC_BUILD_2) ? ParticleCatalog.PIN_AWAKE:0), c.ID);
 						}
 					}
 				break;
-				case CharTrigRef.BIG_EXPLODE:
+				case Triggers.TRIGGER_AURA_FARM:
 					// Host-authority rule used by most burst cases: the host spawns effects for
 					// non-player characters and each client spawns its own local player's effects,
 					// then broadcasts them. Without this guard, every peer would spawn its own
@@ -234,49 +234,49 @@ namespace ProjectMage.character.trigs.activators
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.PIN_POINT].GetList(elem);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_BUILD].GetList(elem);
 						for (int i = 0; i < 6; i++)
 						{
 							float sz = Rand.GetRandomFloat(0,1);
-							ParticleManager.particleList[ lst].AddParticle(ParticleRef.EXPLODE_CIR, location + straj * sz * 1.8f * new Vector2( 1, -1), straj * sz * 25 * new Vector2( 1, -1) + Rand.GetRandomVec2(-scaling.Y, scaling.Y, -scaling.Y, scaling.Y) * 100, scaling.Y, 0f,0, elem, c.ID);
-							NetworkEvents.OnAddParticle(lst, ParticleRef.EXPLODE_CIR, location + straj * sz * 1.8f * new Vector2( 1, -1), straj * sz * 25 * new Vector2( 1, -1) + Rand.GetRandomVec2(-scaling.Y, scaling.Y, -scaling.Y, scaling.Y) * 100, scaling.Y, 0f,0, elem, c.ID);
+							ParticleManager.particleList[ lst].AddParticle(ParticleCatalog.AURA_BIT, location + straj * sz * 1.8f * new Vector2( 1, -1), straj * sz * 25 * new Vector2( 1, -1) + Rand.GetRandomVec2(-scaling.Y, scaling.Y, -scaling.Y, scaling.Y) * 100, scaling.Y, 0f,0, elem, c.ID);
+							NetworkEvents.OnAddParticle(lst, ParticleCatalog.AURA_BIT, location + straj * sz * 1.8f * new Vector2( 1, -1), straj * sz * 25 * new Vector2( 1, -1) + Rand.GetRandomVec2(-scaling.Y, scaling.Y, -scaling.Y, scaling.Y) * 100, scaling.Y, 0f,0, elem, c.ID);
 						}
 					}
 				break;
-				case CharTrigRef.CRYSTAL:
+				case Triggers.TRIGGER_BUFF_BEAM:
 					if (continuous)
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.CRYSTAL_GLEAM].GetList(elem);
+						int lst = ParticleCatalog.particle[ParticleCatalog.BUFF_BEAM].GetList(elem);
 						// Removes the caster's previous gleam before adding a new one, so only one
 						// gleam per caster exists.
 						for (int i = 0; i < ParticleManager.particleList[ lst].totalParticles; i++)
 						{
-							if (ParticleManager.particleList[ lst].particle[i].exists && ParticleManager.particleList[ lst].particle[i].owner == c.ID && ParticleManager.particleList[ lst].particle[i].type == ParticleRef.CRYSTAL_GLEAM)
+							if (ParticleManager.particleList[ lst].particle[i].exists && ParticleManager.particleList[ lst].particle[i].owner == c.ID && ParticleManager.particleList[ lst].particle[i].type == ParticleCatalog.BUFF_BEAM)
 							{
 								ParticleManager.particleList[ lst].particle[i].exists = false;
 							}
 						}
 						// Rotation is turned by pi when facing left (face 1) so the gleam points
 						// the way the caster faces.
-						ParticleManager.particleList[ lst].AddParticle( ParticleRef.CRYSTAL_GLEAM, location, new Vector2( 0,0), 0f, ( (c.face == 1)?(float)Math.PI:0) + rotation, 0, elem, c.ID);
+						ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.BUFF_BEAM, location, new Vector2( 0,0), 0f, ( (c.face == 1)?(float)Math.PI:0) + rotation, 0, elem, c.ID);
 					}
 				break;
-				case CharTrigRef.LASER:
+				case Triggers.TRIGGER_MAGIC_ATK_LASER:
 					if (continuous && c.charAI.active && c.charAI.targetIdx > -1)
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int debuff = BuffRef.BUFF_MAG;
+						int debuff = CharBuffs.DEBUFF_CONFUSED;
 						// Element 41 lasers debuff melee instead of magic.
 						if (elem == 41)
 						{
-							debuff = BuffRef.BUFF_MELEE;
+							debuff = CharBuffs.DEBUFF_CURSED;
 						}
 						// The debuff is reapplied on every continuous frame while the beam holds
 						// its target.
 						CharMgr.character[c.charAI.targetIdx].buffs.SetBuff(debuff, 1f, 0.5f);
 
-						int lst = ParticleCatalog.particle[ParticleRef.CRYSTAL_GLEAM].GetList(elem);
+						int lst = ParticleCatalog.particle[ParticleCatalog.BUFF_BEAM].GetList(elem);
 						if (c.draw.aiming)
 						{
 							location = c.loc + part.drawLoc;
@@ -285,7 +285,7 @@ namespace ProjectMage.character.trigs.activators
 						bool notFirst = false;
 						for (int i = 0; i < ParticleManager.particleList[ lst].totalParticles; i++)
 						{
-							if (ParticleManager.particleList[ lst].particle[i].exists && ParticleManager.particleList[ lst].particle[i].owner == c.ID && ParticleManager.particleList[ lst].particle[i].type == ParticleRef.CRYSTAL_LASER)
+							if (ParticleManager.particleList[ lst].particle[i].exists && ParticleManager.particleList[ lst].particle[i].owner == c.ID && ParticleManager.particleList[ lst].particle[i].type == ParticleCatalog.MAGIC_LASER)
 							{
 								// Carries the old beam's size into its replacement, so the beam
 								// keeps its accumulated size across frames instead of restarting.
@@ -301,26 +301,26 @@ namespace ProjectMage.character.trigs.activators
 							Sound.PlaySnd( Sound.sfxIdx, "basslaser", location, false, -1);
 						} else
 						{
-							if (Sound.CanPlayTimerSnd( SoundRef.BASS_LOOP_TIMER))
+							if (Sound.CanPlayTimerSnd( Sound.TIMER_BASS_LASER))
 							{
 								Sound.PlaySnd( Sound.sfxIdx, "bassloop", location, false, -1);
-								Sound.SetTimer( SoundRef.BASS_LOOP_TIMER, 0.3f);
+								Sound.SetTimer( Sound.TIMER_BASS_LASER, 0.3f);
 							}
 						}
 						
 						// The beam's target index travels in the particle's third argument.
-						ParticleManager.particleList[ lst].AddParticle( ParticleRef.CRYSTAL_LASER, location, new Vector2( 0,0), cnt, 0f, c.charAI.targetIdx, elem, c.ID);
+						ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_LASER, location, new Vector2( 0,0), cnt, 0f, c.charAI.targetIdx, elem, c.ID);
 					}
 				break;
 				
-				case CharTrigRef.FIRE_CAST:
-				case CharTrigRef.FIRE_FORCECAST:
+				case Triggers.TRIGGER_MAGIC_ATK_STREAM:
+				case Triggers.TRIGGER_MAGIC_STREAM_NONCONTINUOUS:
 					int elemFire = mDef.gameMonster.GetElem(c);
 					// && binds tighter than ||, so this reads as continuous FIRE_CAST or
 					// first-frame FIRE_FORCECAST.
-					if (continuous && trig == CharTrigRef.FIRE_CAST || (!continuous && trig == CharTrigRef.FIRE_FORCECAST))
+					if (continuous && trig == Triggers.TRIGGER_MAGIC_ATK_STREAM || (!continuous && trig == Triggers.TRIGGER_MAGIC_STREAM_NONCONTINUOUS))
 					{
-						int lst = ParticleCatalog.particle[ParticleRef.FLAME].GetList(elemFire);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_STREAM].GetList(elemFire);
 						if (elemFire == 27)
 						{
 							// For element 27, dist is 1% of the throw length, so a straj length of
@@ -329,7 +329,7 @@ namespace ProjectMage.character.trigs.activators
 							QuakeManager.SetQuake(1f,location);
 							for (int i = 0; i < 3; i++)
 							{
-								ParticleManager.AddAdditiveParticle( ParticleRef.EXPLODE_CIR, location + straj * dist * new Vector2(1, -1), straj * Rand.GetRandomFloat(1,50) * new Vector2( 1, -1), dist * 2, rotation, 0, 27, c.ID);
+								ParticleManager.AddAdditiveParticle( ParticleCatalog.AURA_BIT, location + straj * dist * new Vector2(1, -1), straj * Rand.GetRandomFloat(1,50) * new Vector2( 1, -1), dist * 2, rotation, 0, 27, c.ID);
 								float ang = rotation + Rand.GetRandomFloat(-0.5f, 0.5f);
 								if (face == 1)
 								{
@@ -338,14 +338,14 @@ namespace ProjectMage.character.trigs.activators
 								// The Y axis is flipped here and throughout because straj and the
 								// angles are y-up while particle space is y-down.
 								Vector2 off = new Vector2( (float)Math.Cos(ang), (float)Math.Sin(ang)) * 32 * new Vector2( 1, -1);
-								ParticleManager.AddAdditiveParticle( ParticleRef.STEAM_PUFF, location + off * dist, off * Rand.GetRandomFloat(25,50) * new Vector2( 1, -1), dist, ang, 0, 27, c.ID);
+								ParticleManager.AddAdditiveParticle( ParticleCatalog.SMOKE, location + off * dist, off * Rand.GetRandomFloat(25,50) * new Vector2( 1, -1), dist, ang, 0, 27, c.ID);
 							}
 							// Jitters the throw by up to 20 on each axis before the flame is
 							// spawned.
 							straj += Rand.GetRandomVec2(-20,20,-20,20);
 						}
 						float sz = scaling.X + scaling.Y;
-						int n = ParticleManager.particleList[ lst].AddParticle( ParticleRef.FLAME, location, straj * 25 * new Vector2( 1, -1) + Rand.GetRandomVec2(-sz, sz, -sz, sz) * 100, 0f, 0f, 0, elemFire, c.ID);
+						int n = ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_STREAM, location, straj * 25 * new Vector2( 1, -1) + Rand.GetRandomVec2(-sz, sz, -sz, sz) * 100, 0f, 0f, 0, elemFire, c.ID);
 						if (n > -1)
 						{
 							// Links the new flame to the previous one through its face field,
@@ -354,7 +354,7 @@ namespace ProjectMage.character.trigs.activators
 							if (lastFlame > -1)
 							{
 								Particle ll = ParticleManager.particleList[ lst].particle[ lastFlame];
-								if (ll.exists && ll.owner == c.ID && ll.type == ParticleRef.FLAME)
+								if (ll.exists && ll.owner == c.ID && ll.type == ParticleCatalog.MAGIC_STREAM)
 								{
 									ParticleManager.particleList[ lst].particle[ n].face = lastFlame;
 								}
@@ -364,13 +364,13 @@ namespace ProjectMage.character.trigs.activators
 						}
 					}
 				break;
-				case CharTrigRef.SPARK_EXPLODE:
+				case Triggers.TRIGGER_MAGIC_ATK_BLAST:
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.ARC_SHOOT].GetList(elem);
-						ParticleManager.particleList[ lst].AddParticle( ParticleRef.ARC_SHOOT, location, straj * new Vector2( 1, -1), 0f,0f, 0, elem, c.ID);
-						NetworkEvents.OnAddParticle( lst, ParticleRef.ARC_SHOOT, location, straj * new Vector2( 1, -1), 0f,0f, 0, elem, c.ID);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_BLAST_FARM].GetList(elem);
+						ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_BLAST_FARM, location, straj * new Vector2( 1, -1), 0f,0f, 0, elem, c.ID);
+						NetworkEvents.OnAddParticle( lst, ParticleCatalog.MAGIC_BLAST_FARM, location, straj * new Vector2( 1, -1), 0f,0f, 0, elem, c.ID);
 					}
 				break;
 				case TRIG_BOLT_SHOT:
@@ -382,26 +382,26 @@ namespace ProjectMage.character.trigs.activators
 						NetworkEvents.OnAddParticle( lst, PARTICLE_BOLT_SHOT, location, straj * new Vector2( 1, -1), 0f,0f, 0, elem, c.ID);
 					}
 				break;
-				case CharTrigRef.ARROW_TRIPLE:
+				case Triggers.TRIGGER_MAGIC_ATK_SEEKER:
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.ARROW].GetList(elem);
-						ParticleManager.particleList[ lst].AddParticle( ParticleRef.ARROW, location, straj * new Vector2( 1, -1), 0f, Trig.GetAngle(straj * new Vector2( 1, -1), new Vector2()), 0, elem, c.ID);
-						NetworkEvents.OnAddParticle( lst, ParticleRef.ARROW, location, straj * new Vector2( 1, -1), 0f, Trig.GetAngle(straj * new Vector2( 1, -1), new Vector2()), 0, elem, c.ID);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_SEEKER_FARM].GetList(elem);
+						ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_SEEKER_FARM, location, straj * new Vector2( 1, -1), 0f, Trig.GetAngle(straj * new Vector2( 1, -1), new Vector2()), 0, elem, c.ID);
+						NetworkEvents.OnAddParticle( lst, ParticleCatalog.MAGIC_SEEKER_FARM, location, straj * new Vector2( 1, -1), 0f, Trig.GetAngle(straj * new Vector2( 1, -1), new Vector2()), 0, elem, c.ID);
 					}
 				break;
-				case CharTrigRef.ARROW_TRACE:
-					ParticleManager.AddParticle( ParticleCatalog.particle[ParticleRef.ARROW_WHITE].GetList(mDef.gameMonster.GetElem(c)), ParticleRef.ARROW_WHITE, location, new Vector2(), 1f, 0f, -1, mDef.gameMonster.GetElem(c), c.ID);
+				case Triggers.TRIGGER_SWAPPER:
+					ParticleManager.AddParticle( ParticleCatalog.particle[ParticleCatalog.SWAPPER].GetList(mDef.gameMonster.GetElem(c)), ParticleCatalog.SWAPPER, location, new Vector2(), 1f, 0f, -1, mDef.gameMonster.GetElem(c), c.ID);
 				break;
-				case CharTrigRef.ARROW_SWAP:
+				case Triggers.TRIGGER_SWAP_DEST:
 					c.update.swapDest = location;
 				break;
-				case CharTrigRef.GROUND_BURST:
+				case Triggers.TRIGGER_MAGIC_ATK_AREA:
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.BOOM_RISE].GetList(elem);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_AREA_FARM].GetList(elem);
 						// Ground bursts draw on the background list, except element 26, which
 						// stays on its own list.
 						int backLst = ParticleManager.GetBackList(lst);
@@ -409,46 +409,46 @@ namespace ProjectMage.character.trigs.activators
 						{
 							backLst = lst;
 						}
-						ParticleManager.particleList[ backLst].AddParticle( ParticleRef.BOOM_RISE, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
-						NetworkEvents.OnAddParticle( backLst, ParticleRef.BOOM_RISE, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
+						ParticleManager.particleList[ backLst].AddParticle( ParticleCatalog.MAGIC_AREA_FARM, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
+						NetworkEvents.OnAddParticle( backLst, ParticleCatalog.MAGIC_AREA_FARM, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
 					}
 				break;
-				case CharTrigRef.GRAV_BOLT:
+				case Triggers.TRIGGER_MAGIC_ATK_METEORS:
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.GRAV_BOLT_EXPLODE].GetList(elem);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_METEOR_FARM].GetList(elem);
 						int backLst = ParticleManager.GetBackList(lst);
-						if (ParticleCatalog.particle[ParticleRef.GRAV_BOLT_EXPLODE].NeverOverrideWithBackList(elem))
+						if (ParticleCatalog.particle[ParticleCatalog.MAGIC_METEOR_FARM].NeverOverrideWithBackList(elem))
 						{
 							backLst = lst;
 						}
-						ParticleManager.particleList[ backLst].AddParticle( ParticleRef.GRAV_BOLT_EXPLODE, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
-						NetworkEvents.OnAddParticle( backLst, ParticleRef.GRAV_BOLT_EXPLODE, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
+						ParticleManager.particleList[ backLst].AddParticle( ParticleCatalog.MAGIC_METEOR_FARM, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
+						NetworkEvents.OnAddParticle( backLst, ParticleCatalog.MAGIC_METEOR_FARM, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
 					}
 				break;
-				case CharTrigRef.FORK_BURST:
+				case Triggers.TRIGGER_MAGIC_ATK_BOMBS:
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleManager.GetBackList(ParticleCatalog.particle[ParticleRef.FORK_BURST].GetList(elem));
-						ParticleManager.particleList[ lst].AddParticle( ParticleRef.FORK_BURST, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
-						NetworkEvents.OnAddParticle( lst, ParticleRef.FORK_BURST, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
+						int lst = ParticleManager.GetBackList(ParticleCatalog.particle[ParticleCatalog.MAGIC_BOMB_FARM].GetList(elem));
+						ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_BOMB_FARM, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
+						NetworkEvents.OnAddParticle( lst, ParticleCatalog.MAGIC_BOMB_FARM, location, new Vector2(), scaling.Y, 0f, 0, elem, c.ID);
 					}
 				break;
-				case CharTrigRef.FIRE_PILLAR:
+				case Triggers.TRIGGER_MAGIC_ATK_COLUMN:
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleCatalog.particle[ParticleRef.FLAME_PILLAR].GetList(elem);
+						int lst = ParticleCatalog.particle[ParticleCatalog.MAGIC_COLUMN_FARM].GetList(elem);
 						// The back list is looked up but not used, so the pillar goes to the front
 						// list.
 						ParticleManager.GetBackList(lst);
-						ParticleManager.particleList[ lst].AddParticle( ParticleRef.FLAME_PILLAR, location, straj, scaling.Y, 0f, 0, elem, c.ID);
-						NetworkEvents.OnAddParticle( lst, ParticleRef.FLAME_PILLAR, location, straj, scaling.Y, 0f, 0, elem, c.ID);
+						ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_COLUMN_FARM, location, straj, scaling.Y, 0f, 0, elem, c.ID);
+						NetworkEvents.OnAddParticle( lst, ParticleCatalog.MAGIC_COLUMN_FARM, location, straj, scaling.Y, 0f, 0, elem, c.ID);
 					}
 				break;
-				case CharTrigRef.ELEC_MINION:
+				case Triggers.TRIGGER_SPECIAL_SUMMON:
 					// Only the host spawns minions. They reach clients through OnCharacterSpawn.
 					if (NetworkMgr.Instance.IsHost())
 					{
@@ -491,15 +491,15 @@ namespace ProjectMage.character.trigs.activators
 						}
 					}
 				break;
-				case CharTrigRef.CAST_BURST:
+				case Triggers.TRIGGER_RUNIC_BUILD:
 					if ( (!c.IsPlayer() && NetworkMgr.Instance.IsHost()) || (c.IsLocalPlayer()))
 					{
 						int elem = mDef.gameMonster.GetElem(c);
-						int lst = ParticleManager.GetBackList(ParticleCatalog.particle[ParticleRef.CAST_BURST].GetList(elem));
+						int lst = ParticleManager.GetBackList(ParticleCatalog.particle[ParticleCatalog.MAGIC_BUILD].GetList(elem));
 						// ELEM_BURST is added to the element so the burst variant is selected
 						// within the list.
-						ParticleManager.particleList[ lst].AddParticle( ParticleRef.CAST_BURST, location, new Vector2(), scaling.Y, 0f, 0, elem + ParticleCatalog.ELEM_BURST, c.ID);
-						NetworkEvents.OnAddParticle( lst, ParticleRef.CAST_BURST, location, new Vector2(), scaling.Y, 0f, 0, elem + ParticleCatalog.ELEM_BURST, c.ID);
+						ParticleManager.particleList[ lst].AddParticle( ParticleCatalog.MAGIC_BUILD, location, new Vector2(), scaling.Y, 0f, 0, elem + ParticleCatalog.ELEM_BURST, c.ID);
+						NetworkEvents.OnAddParticle( lst, ParticleCatalog.MAGIC_BUILD, location, new Vector2(), scaling.Y, 0f, 0, elem + ParticleCatalog.ELEM_BURST, c.ID);
 					}
 				break;
 				default:

@@ -2,7 +2,6 @@ using System;
 using Common;
 using Cyrira.character;
 using Cyrira.character.def;
-using Cyrira.character.motion.solver;
 using Cyrira.character.script;
 using Cyrira.character.draw;
 using ProjectMage.player;
@@ -35,7 +34,7 @@ namespace ProjectMage.character.trigs.activators
                         mDef.gameMonster.BurnStamina(c);
                         c.update.burnedStamina = true;
                     }
-                    if (ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, 3, location, scaling, 1, rotation, trig, flip ? 1 : 0, c.ID) < 0)
+                    if (ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, 3, location, scaling, 1, rotation, trig, flip ? 1 : 0, c.ID) < 0)
                     {
                         break;
                     }
@@ -69,7 +68,7 @@ namespace ProjectMage.character.trigs.activators
                     if (c.playerIdx > -1)
                     {
                         Player player = c.GetPlayer();
-                        width += player.equipment.GetArtifactVal(Artifact.eType.PowerMaxRangeExpand) * 0.01f;
+                        width += player.equipment.GetArtifactVal(11) * 0.01f;
                         location = c.loc + (location - c.loc) * new Vector2(width, 1);
                         if (player.equipment.GetWeaponWideGlaive())
                         {
@@ -78,7 +77,7 @@ namespace ProjectMage.character.trigs.activators
                             Vector2 addVec = new Vector2((float)Math.Cos(rotation + (float)Math.PI * 0.5f), (float)Math.Sin(rotation + (float)Math.PI * 0.5f)) * 80f;
                             for (int i = 0; i < 2; i++)
                             {
-                                ParticleManager.AddHiPriParticle((int)Particle.eType.HitScan, (int)HitScanParticle.e.BeamChange, location + (i * 2 - 1) * addVec, straj, 1, rotation, trig, flip ? 1 : 0, c.ID);
+                                ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.HIT, location + (i * 2 - 1) * addVec, straj, 1, rotation, trig, flip ? 1 : 0, c.ID);
                             }
                         }
                     }
@@ -88,7 +87,7 @@ namespace ProjectMage.character.trigs.activators
                         mDef.gameMonster.BurnStamina(c);
                         c.update.burnedStamina = true;
                     }
-                    if (ParticleManager.AddHiPriParticle((int)Particle.eType.HitScan, (int)HitScanParticle.e.BeamChange, location, straj, 1, rotation, trig, flip ? 1 : 0, c.ID) < 0)
+                    if (ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.HIT, location, straj, 1, rotation, trig, flip ? 1 : 0, c.ID) < 0)
                     {
                         break;
                     }
@@ -99,7 +98,7 @@ namespace ProjectMage.character.trigs.activators
                     int i2 = ParticleManager.AddNormalParticle(2, location, straj, 0, rotation, trig, flip ? 1 : 0, c.ID);
                     if (i2 > -1)
                     {
-                        Particle p = ParticleManager.particleList[(int)Particle.eType.Hazard].particle[i2];
+                        Particle p = ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[i2];
                         GameSessionMgr.gameSession.mapMgr.smashMgr.CheckHit(p);
                         p.exists = false;
                     }
@@ -107,23 +106,23 @@ namespace ProjectMage.character.trigs.activators
                 case 30:
                     {
                         int elem = mDef.gameMonster.GetElem(c);
-                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.DobbsHandle, location, new Vector2(500, 0), 0.5f, 0, 0, elem, c.ID);
-                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.DobbsHandle, location, new Vector2(-500, 0), 0.5f, 0, 0, elem, c.ID);
+                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.MEGA_SMASH_FARM, location, new Vector2(500, 0), 0.5f, 0, 0, elem, c.ID);
+                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.MEGA_SMASH_FARM, location, new Vector2(-500, 0), 0.5f, 0, 0, elem, c.ID);
                         break;
                     }
                 case 31:
                     {
                         int elem = mDef.gameMonster.GetElem(c);
-                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.DobbsHandle, location, new Vector2(500, 0), 0.25f, 0, 0, elem, c.ID);
-                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.DobbsHandle, location, new Vector2(-500, 0), 0.25f, 0, 0, elem, c.ID);
+                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.MEGA_SMASH_FARM, location, new Vector2(500, 0), 0.25f, 0, 0, elem, c.ID);
+                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.MEGA_SMASH_FARM, location, new Vector2(-500, 0), 0.25f, 0, 0, elem, c.ID);
                         break;
                     }
                 case 32:
                     {
                         int elem = mDef.gameMonster.GetElem(c);
                         // The single handle is thrown at 600, opposite to the facing value R.
-                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.DobbsHandle, location,
-                            new Vector2(600 * (c.face == (int)Cyrira.character.CharFace.R ? -1 : 1), 0), 
+                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.MEGA_SMASH_FARM, location,
+                            new Vector2(600 * (c.face == Character.FACE_RIGHT ? -1 : 1), 0), 
                             0.5f, 0, 0, elem, c.ID);
                         break;
                     }

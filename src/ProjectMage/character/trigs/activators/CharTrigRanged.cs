@@ -3,14 +3,15 @@ using System.Linq;
 using Common;
 using Cyrira.character;
 using Cyrira.character.def;
-using Cyrira.character.motion.solver;
 using Cyrira.character.script;
-using Cyrira.character.draw.modify;
 using Cyrira.character.draw;
 using ProjectMage.player;
 using ProjectMage.particles;
 using Bestiary.monsters;
 using LootHero.loot;
+using LootHero.loot.types;
+using Bestiary.monsters.types;
+using ProjectMage.particles.particles.ranged;
 using ProjectMage.gamestate;
 using ProjectMage.map;
 
@@ -123,7 +124,7 @@ namespace ProjectMage.character.trigs.activators
                                 // flipped.
                                 straj = new Vector2((float)Math.Cos(part.drawRotation), (float)Math.Sin(part.drawRotation));
                                 location = c.loc + part.drawLoc;
-                                if (c.face == (int)CharFace.L)
+                                if (c.face == Character.FACE_LEFT)
                                 {
                                     straj *= -1;
                                 }
@@ -138,38 +139,38 @@ namespace ProjectMage.character.trigs.activators
                                 // flags are present, the last one in the list wins.
                                 foreach (int lootFlag in lootDef.flags)
                                 {
-                                    if (lootFlag == (int)LootFlags.e.N)
+                                    if (lootFlag == LootConsumable.FLAG_INCENDIARY_AMMO)
                                     {
-                                        dir2 = (int)Particle.eDir.N;
+                                        dir2 = Firebomb.AUX_INCENDIARY_AMMO;
                                     }
-                                    else if(lootFlag == (int)LootFlags.e.NE)
+                                    else if(lootFlag == LootConsumable.FLAG_EXPLOSIVE_AMMO)
                                     {
-                                        dir2 = (int)Particle.eDir.NE;
+                                        dir2 = Firebomb.AUX_EXPLOSIVE_AMMO;
                                     }
-                                    else if (lootFlag == (int)LootFlags.e.NW)
+                                    else if (lootFlag == LootConsumable.FLAG_POISON_AMMO)
                                     {
-                                        dir2 = (int)Particle.eDir.NW;
+                                        dir2 = Firebomb.AUX_POISON_AMMO;
                                     }
-                                    else if (lootFlag == (int)LootFlags.e.S)
+                                    else if (lootFlag == LootConsumable.FLAG_CRYO_AMMO)
                                     {
-                                        dir2 = (int)Particle.eDir.S;
+                                        dir2 = Firebomb.AUX_CRYO_AMMO;
                                     }
-                                    else if (lootFlag == (int)LootFlags.e.SE)
+                                    else if (lootFlag == LootConsumable.FLAG_DIVINE_AMMO)
                                     {
-                                        dir2 = (int)Particle.eDir.SE;
+                                        dir2 = Firebomb.AUX_DIVINE_AMMO;
                                     }
-                                    else if (lootFlag == (int)LootFlags.e.SW)
+                                    else if (lootFlag == LootConsumable.FLAG_CURSED_AMMO)
                                     {
-                                        dir2 = (int)Particle.eDir.SW;
+                                        dir2 = Firebomb.AUX_CURSED_AMMO;
                                     }
-                                    else if (lootFlag == (int)LootFlags.e.Cone )
+                                    else if (lootFlag == LootConsumable.FLAG_FIREBOMB)
                                     {
                                         // Only Cone-flagged tools spawn anything, as hazard
                                         // reference 52. A tool without Cone is not thrown and is
                                         // not consumed.
-                                        refVal = 52;
+                                        refVal = ParticleCatalog.FIREBOMB;
                                     }
-                                    else if ( lootFlag == (int)LootFlags.e.CurveLeft)
+                                    else if ( lootFlag == LootConsumable.FLAG_ALCHEMY)
                                     {
                                         flipSign = true;
                                     }
@@ -178,17 +179,17 @@ namespace ProjectMage.character.trigs.activators
                                 {
                                     // CurveLeft adds the FlipSign bit to the direction, which only
                                     // takes effect together with Cone.
-                                    if (refVal == 52 && flipSign)
+                                    if (refVal == ParticleCatalog.FIREBOMB && flipSign)
                                     {
-                                        dir2 += (int)Particle.eDir.FlipSign;
+                                        dir2 += Firebomb.AUX_ALCHEMY_MOD;
                                     }
                                     // Only the authority spawns and broadcasts the projectile: the
                                     // host for monsters, or the local owner for players. This
                                     // keeps copies from being duplicated over the network.
                                     if ((c.playerIdx < 0 && NetworkMgr.Instance.IsHost()) || (c.playerIdx > -1 && PlayerMgr.player[c.playerIdx].isLocal))
                                     {
-                                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, refVal, location, straj * toolSpeed, 1, rotation, particle2, dir2, c.ID);
-                                        NetworkEvents.OnAddParticle((int)Particle.eType.Hazard, refVal, location, straj * toolSpeed, 1, rotation, particle2, dir2, c.ID);
+                                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, refVal, location, straj * toolSpeed, 1, rotation, particle2, dir2, c.ID);
+                                        NetworkEvents.OnAddParticle(ParticleManager.FORE_NORMAL, refVal, location, straj * toolSpeed, 1, rotation, particle2, dir2, c.ID);
                                         // One tool is used up for each throw, and only while the
                                         // slot still holds an item.
                                         if (c.playerIdx > -1 && player.equipment.equippedItem[9 + player.equipment.selTool] > -1)
@@ -207,13 +208,13 @@ namespace ProjectMage.character.trigs.activators
                     // The burst only plays for boss Aberrations or for Bhuta flagged Du: one
                     // central particle and 13 fragments at random angles, each at 500 to 1500
                     // speed.
-                    if ((mDef.type == (int)MonsterDef.eType.Aberration && mDef.flags.Contains((int)MonsterFlags.e.Boss)) || (mDef.type == (int)MonsterDef.eType.Bhuta && mDef.flags.Contains((int)MonsterFlags.e.Du)))
+                    if ((mDef.type == MonsterCategory.TYPE_MONSTER && mDef.flags.Contains(MonsterMonster.FLAG_BOSS)) || (mDef.type == MonsterCategory.TYPE_TRAP && mDef.flags.Contains(MonsterTrap.FLAG_MECHANO)))
                     {
-                        ParticleManager.AddNormalParticle(72, location, Vector2.Zero, 0f, 0f, 0, (int)Particle.eDir.Down, c.ID);
+                        ParticleManager.AddNormalParticle(72, location, Vector2.Zero, 0f, 0f, 0, 8, c.ID);
                         for (int i = 0; i < 13; i++)
                         {
                             float a = Rand.GetRandomFloat(0, (float)Math.PI * 2f);
-                            ParticleManager.AddNormalParticle(73, location, new Vector2((float)Math.Cos(a), (float)Math.Sin(a)) * Rand.GetRandomFloat(500f, 1500f), 0f, 0f, 0, (int)Particle.eDir.Down, c.ID);
+                            ParticleManager.AddNormalParticle(73, location, new Vector2((float)Math.Cos(a), (float)Math.Sin(a)) * Rand.GetRandomFloat(500f, 1500f), 0f, 0f, 0, 8, c.ID);
                         }
                     }
                     break;
@@ -223,7 +224,7 @@ namespace ProjectMage.character.trigs.activators
                         // event, so each client makes its own three paws.
                         straj = new Vector2((float)Math.Cos(part.drawRotation), (float)Math.Sin(part.drawRotation));
                         location = c.loc + part.drawLoc;
-                        if (c.face == (int)CharFace.L)
+                        if (c.face == Character.FACE_LEFT)
                         {
                             straj *= -1;
                         }
@@ -231,7 +232,7 @@ namespace ProjectMage.character.trigs.activators
                         {
                             // The three paws fly at 200, 300 and 400 along the same line, so they
                             // spread out as they travel.
-                            ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.SpiritPaw, location, straj * (i + 2) * 100, 1f, rotation, 0, 0, c.ID);
+                            ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.CHANNEL_POWDER, location, straj * (i + 2) * 100, 1f, rotation, 0, 0, c.ID);
                         }
                     }
                     break;
@@ -254,42 +255,42 @@ namespace ProjectMage.character.trigs.activators
                     switch (trig)
                     {
                         case 26:
-                            dir = (int)Particle.eDir.Right;
+                            dir = Ranged.AUX_ARROW;
                             speed = 1;
                             break;
                         case 42:
-                            dir = (int)Particle.eDir.NW;
+                            dir = Ranged.AUX_DAGGERS;
                             break;
                         case 44:
-                            dir = (int)Particle.eDir.SW;
+                            dir = Ranged.AUX_BALLISTA;
                             break;
                         case 43:
-                            dir = (int)Particle.eDir.NE;
+                            dir = Ranged.AUX_FLINT;
                             break;
                         case 41:
-                            dir = (int)Particle.eDir.Left;
+                            dir = Ranged.AUX_BOLT;
                             speed = 1;
                             break;
                         case 45:
-                            dir = (int)Particle.eDir.SE;
+                            dir = Ranged.AUX_RIFLE;
                             break;
                         case 49:
-                            dir = (int)Particle.eDir.Up;
+                            dir = Ranged.AUX_THROW_AXE;
                             break;
                         case 51:
-                            dir = (int)Particle.eDir.UpLeft;
+                            dir = Ranged.AUX_CROOKED_JAVELIN;
                             break;
                         case 58:
-                            dir = (int)Particle.eDir.DownLeft;
+                            dir = Ranged.AUX_CROOKED_DAGGER;
                             break;
                         case 77:
-                            dir = (int)Particle.eDir.DownUpLeft;
+                            dir = Ranged.AUX_BLOWGUN;
                             break;
                         case 68:
-                            dir = (int)Particle.eDir.DownUpRight;
+                            dir = Ranged.AUX_CHANNEL_BLAST;
                             break;
                         case 79:
-                            dir = (int)Particle.eDir.SmallDown;
+                            dir = Ranged.AUX_THROWN;
                             break;
                     }
                     c.update.useRangedCooldown = false;
@@ -311,7 +312,7 @@ namespace ProjectMage.character.trigs.activators
                             {
                                 for (int g = 0; g < animation.keyFrame[f].script.Count; g++)
                                 {
-                                    if (animation.keyFrame[f].scriptCommand[g].command == (int)CharScriptCommand.e.Activate)
+                                    if (animation.keyFrame[f].scriptCommand[g].command == ScriptCommandParser.COMMAND_ACTIVATE_SWITCH)
                                     {
                                         foundOne = true;
                                         break;
@@ -335,43 +336,43 @@ namespace ProjectMage.character.trigs.activators
                     {
                         Player player = PlayerMgr.player[c.playerIdx];
                         // This result is discarded; the stamina cost below is read separately.
-                        player.equipment.GetLoot((int)Equipment.eType.Ranged);
+                        player.equipment.GetLoot(PlayerEquipment.EQUIPMENT_RANGED);
                         float cost = player.equipment.GetRangedStamina();
                         // Each artifact point cuts the stamina cost by 1%. For example, a value of
                         // 25 scales the cost by 0.75.
-                        cost *= 1 - (player.equipment.GetArtifactVal(Artifact.eType.RangedStamina) * 0.01f);
+                        cost *= 1 - (player.equipment.GetArtifactVal(3) * 0.01f);
                         c.stamina -= cost;
                         c.update.burnedStamina = true;
-                        LootDef lDef = player.equipment.GetLoot((int)Equipment.eType.RangedAmmo);
+                        LootDef lDef = player.equipment.GetLoot(PlayerEquipment.EQUIPMENT_AMMUNITION);
                         if (lDef != null)
                         {
                             // Flags on the equipped ammo select a direction, which is passed as
                             // the particle's image argument. The last matching flag wins.
                             foreach (int lootFlag in lDef.flags)
                             {
-                                if (lootFlag == (int)LootFlags.e.N)
+                                if (lootFlag == LootConsumable.FLAG_INCENDIARY_AMMO)
                                 {
-                                    particle = (int)Particle.eDir.N;
+                                    particle = Ranged.FLAG_INCENDIARY_AMMO;
                                 }
-                                else if (lootFlag == (int)LootFlags.e.NE)
+                                else if (lootFlag == LootConsumable.FLAG_EXPLOSIVE_AMMO)
                                 {
-                                    particle = (int)Particle.eDir.NE;
+                                    particle = Ranged.FLAG_EXPLOSIVE_AMMO;
                                 }
-                                else if (lootFlag == (int)LootFlags.e.NW)
+                                else if (lootFlag == LootConsumable.FLAG_POISON_AMMO)
                                 {
-                                    particle = (int)Particle.eDir.NW;
+                                    particle = Ranged.FLAG_POISON_AMMO;
                                 }
-                                else if (lootFlag == (int)LootFlags.e.S)
+                                else if (lootFlag == LootConsumable.FLAG_CRYO_AMMO)
                                 {
-                                    particle = (int)Particle.eDir.S;
+                                    particle = Ranged.FLAG_CRYO_AMMO;
                                 }
-                                else if (lootFlag == (int)LootFlags.e.SE)
+                                else if (lootFlag == LootConsumable.FLAG_DIVINE_AMMO)
                                 {
-                                    particle = (int)Particle.eDir.SE;
+                                    particle = Ranged.FLAG_DIVINE_AMMO;
                                 }
-                                else if (lootFlag == (int)LootFlags.e.SW)
+                                else if (lootFlag == LootConsumable.FLAG_CURSED_AMMO)
                                 {
-                                    particle = (int)Particle.eDir.SW;
+                                    particle = Ranged.FLAG_CURSED_AMMO;
                                 }
                             }
                         }
@@ -387,27 +388,27 @@ namespace ProjectMage.character.trigs.activators
 
                     straj = new Vector2((float)Math.Cos(part.drawRotation), (float)Math.Sin(part.drawRotation));
                     location = c.loc + part.drawLoc;
-                    if (c.face == (int)CharFace.L)
+                    if (c.face == Character.FACE_LEFT)
                     {
                         straj *= -1;
                     }
 
                     if ((c.playerIdx < 0 && NetworkMgr.Instance.IsHost()) || (c.playerIdx > -1 && PlayerMgr.player[c.playerIdx].isLocal))
                     {
-                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.HideSmallFullForward, location, straj * speed, 1, rotation, particle, dir, c.ID);
-                        NetworkEvents.OnAddParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.HideSmallFullForward, location, straj * speed, 1, rotation, particle, dir, c.ID);
+                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.RANGED, location, straj * speed, 1, rotation, particle, dir, c.ID);
+                        NetworkEvents.OnAddParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.RANGED, location, straj * speed, 1, rotation, particle, dir, c.ID);
 
                         if (c.playerIdx > -1)
                         {
                             Player player = PlayerMgr.player[c.playerIdx];
                             // The RangedStock artifact gives a percent chance to keep the ammo.
                             // For example, a value of 20 leaves an 80% chance that one is removed.
-                            if (player.equipment.equippedItem[(int)Equipment.eType.RangedAmmo] > -1)
+                            if (player.equipment.equippedItem[PlayerEquipment.EQUIPMENT_AMMUNITION] > -1)
                             {
-                                float chance = player.equipment.GetArtifactVal(Artifact.eType.RangedStock) * 0.01f;
+                                float chance = player.equipment.GetArtifactVal(27) * 0.01f;
                                 if (!Rand.CoinToss(chance))
                                 {
-                                    player.equipment.RemoveItem(player.equipment.equippedItem[(int)Equipment.eType.RangedAmmo], 1);
+                                    player.equipment.RemoveItem(player.equipment.equippedItem[PlayerEquipment.EQUIPMENT_AMMUNITION], 1);
                                 }
                             }
                         }
@@ -417,7 +418,7 @@ namespace ProjectMage.character.trigs.activators
                     // The element picks both the particle list and the fan layout: the range [min,
                     // max) of spread indices and the angle step between them.
                     int elem = mDef.gameMonster.GetElem(c);
-                    int type = ParticleCatalog.particle[(int)HazardParticle.e.HitHandle].GetList(elem);
+                    int type = ParticleCatalog.particle[ParticleCatalog.MAGIC_RANGED].GetList(elem);
                     float speed3 = 1600;
 
                     while (part.drawRotation > Math.PI)
@@ -429,18 +430,18 @@ namespace ProjectMage.character.trigs.activators
                         part.drawRotation += (float)Math.PI * 2f;
                     }
 
-                    int startMulti = ParticleCatalog.particle[(int)HazardParticle.e.HitHandle].GetRangedArrayMin(elem);
-                    int maxMulti = ParticleCatalog.particle[(int)HazardParticle.e.HitHandle].GetRangedArrayMax(elem);
+                    int startMulti = ParticleCatalog.particle[ParticleCatalog.MAGIC_RANGED].GetRangedArrayMin(elem);
+                    int maxMulti = ParticleCatalog.particle[ParticleCatalog.MAGIC_RANGED].GetRangedArrayMax(elem);
 
                     // A Manj caster with a target aims straight at the target's middle, half its
                     // shadow height above its feet. When facing right the angle is turned by pi
                     // because the direction gets mirrored below. This assignment also sets
                     // location.
-                    if (elem == (int)Elements.e.Manj && c.charAI.active && c.charAI.targetIdx > -1)
+                    if (elem == (int)ParticleManager.magicRangedAux.blue_dragon_fire_ranged && c.charAI.active && c.charAI.targetIdx > -1)
                     {
                         Character manjTargetChar = CharMgr.character[c.charAI.targetIdx];
                         part.drawRotation = Trig.GetAngle(location = c.loc + part.drawLoc, manjTargetChar.loc + new Vector2(0, MonsterCatalog.monsterDef[manjTargetChar.monsterIdx].shadowHeight * -0.5f));
-                        if (c.face == (int)CharFace.R)
+                        if (c.face == Character.FACE_RIGHT)
                         {
                             part.drawRotation += (float)Math.PI;
                         }
@@ -451,28 +452,28 @@ namespace ProjectMage.character.trigs.activators
                     for (int a = startMulti; a < maxMulti; a++)
                     {
                         float angle = part.drawRotation;
-                        angle += a * ParticleCatalog.particle[(int)HazardParticle.e.HitHandle].GetRangedArraySpread(elem);
+                        angle += a * ParticleCatalog.particle[ParticleCatalog.MAGIC_RANGED].GetRangedArraySpread(elem);
 
                         straj = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
                         location = c.loc + part.drawLoc;
-                        if (c.face == (int)CharFace.L)
+                        if (c.face == Character.FACE_LEFT)
                         {
                             straj *= -1;
                         }
 
                         if ((c.playerIdx < 0 && NetworkMgr.Instance.IsHost()) || (c.playerIdx > -1 && PlayerMgr.player[c.playerIdx].isLocal))
                         {
-                            ParticleManager.AddHiPriParticle(type, (int)HazardParticle.e.HitHandle, location, straj * speed3, 1, rotation, 0, elem, c.ID);
-                            NetworkEvents.OnAddParticle(type, (int)HazardParticle.e.HitHandle, location, straj * speed3, 1, rotation, 0, elem, c.ID);
+                            ParticleManager.AddHiPriParticle(type, ParticleCatalog.MAGIC_RANGED, location, straj * speed3, 1, rotation, 0, elem, c.ID);
+                            NetworkEvents.OnAddParticle(type, ParticleCatalog.MAGIC_RANGED, location, straj * speed3, 1, rotation, 0, elem, c.ID);
 
                             // The fan uses one ammo per projectile and has no RangedStock chance
                             // to keep it.
                             if (c.playerIdx > -1 )
                             {
                                 Player player = PlayerMgr.player[c.playerIdx];
-                                if (player.equipment.equippedItem[(int)Equipment.eType.RangedAmmo] > -1)
+                                if (player.equipment.equippedItem[PlayerEquipment.EQUIPMENT_AMMUNITION] > -1)
                                 {
-                                    player.equipment.RemoveItem(player.equipment.equippedItem[(int)Equipment.eType.RangedAmmo], 1);
+                                    player.equipment.RemoveItem(player.equipment.equippedItem[PlayerEquipment.EQUIPMENT_AMMUNITION], 1);
                                 }
                             }
                         }
@@ -481,7 +482,7 @@ namespace ProjectMage.character.trigs.activators
                     break;
                 case 50:
                     int elem2 = mDef.gameMonster.GetElem(c);
-                    int type2 = ParticleCatalog.particle[(int)HazardParticle.e.HitHandle].GetList(elem2);
+                    int type2 = ParticleCatalog.particle[ParticleCatalog.MAGIC_RANGED].GetList(elem2);
                     float speed2 = 1000;
 
                     while (part.drawRotation > Math.PI)
@@ -495,15 +496,15 @@ namespace ProjectMage.character.trigs.activators
 
                     straj = new Vector2((float)Math.Cos(part.drawRotation), (float)Math.Sin(part.drawRotation));
                     location = c.loc + part.drawLoc;
-                    if (c.face == (int)CharFace.L)
+                    if (c.face == Character.FACE_LEFT)
                     {
                         straj *= -1;
                     }
 
                     if ((c.playerIdx < 0 && NetworkMgr.Instance.IsHost()) || (c.playerIdx > -1 && PlayerMgr.player[c.playerIdx].isLocal))
                     {
-                        ParticleManager.AddHiPriParticle(type2, (int)HazardParticle.e.HideBlock, location, straj * speed2, 1, rotation, 0, elem2, c.ID);
-                        NetworkEvents.OnAddParticle(type2, (int)HazardParticle.e.HideBlock, location, straj * speed2, 1, rotation, 0, elem2, c.ID);
+                        ParticleManager.AddHiPriParticle(type2, ParticleCatalog.MAGIC_LOBBED, location, straj * speed2, 1, rotation, 0, elem2, c.ID);
+                        NetworkEvents.OnAddParticle(type2, ParticleCatalog.MAGIC_LOBBED, location, straj * speed2, 1, rotation, 0, elem2, c.ID);
                     }
 
                     break;                
@@ -529,15 +530,15 @@ namespace ProjectMage.character.trigs.activators
 
                     straj = new Vector2((float)Math.Cos(part.drawRotation), (float)Math.Sin(part.drawRotation));
                     location = c.loc + part.drawLoc;
-                    if (c.face == (int)CharFace.L)
+                    if (c.face == Character.FACE_LEFT)
                     {
                         straj *= -1;
                     }
 
                     if ((c.playerIdx < 0 && NetworkMgr.Instance.IsHost()) || (c.playerIdx > -1 && PlayerMgr.player[c.playerIdx].isLocal))
                     {
-                        ParticleManager.AddHiPriParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.HideArrowQuad, location, straj * speed4, 1, rotation, 0, type3, c.ID);
-                        NetworkEvents.OnAddParticle((int)Particle.eType.Hazard, (int)HazardParticle.e.HideArrowQuad, location, straj * speed4, 1, rotation, 0, type3, c.ID);
+                        ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.THROW_POTION, location, straj * speed4, 1, rotation, 0, type3, c.ID);
+                        NetworkEvents.OnAddParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.THROW_POTION, location, straj * speed4, 1, rotation, 0, type3, c.ID);
                     }
                     break;
                 default:
