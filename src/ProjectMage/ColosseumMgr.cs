@@ -206,7 +206,7 @@ namespace ProjectMage
 					{
 						PlayerMgr.GetMainPlayer().menu.CloseAllNonHud(true);
 
-						LevelMidChoice levelChoice = (LevelMidChoice)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_MID_CHOICE);
+						LevelMidChoice levelChoice = (LevelMidChoice)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_MID_CHOICE);
 						levelChoice.SetChoice(LevelMidChoice.CHOICE_COLOSSEUM_COMPLETE, completeMessageSb.ToString(), Chronicler.dialog.DialogMgr.GetLocStr(1121), Chronicler.dialog.DialogMgr.GetLocStr(834));
 						levelChoice.Activate();
 					}
@@ -505,7 +505,7 @@ namespace ProjectMage
 		private static void ShowMessage(string message)
 		{
 			LogMessage(message);
-			((LevelNotification)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_NOTIFICATION)).Activate(message, 5f);
+			((LevelNotification)PlayerMgr.GetMainPlayer().menu.GetLevelByScreen(ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_NOTIFICATION)).Activate(message, 5f);
 		}
 
 		/// <summary>

@@ -73,6 +73,37 @@ namespace ProjectMage.player
 
         public int[] cosmetic;
 
+        /// <summary>
+        /// Slots of cosmetic, the Bestiary.cosmetics.Cosmetics ids.
+        /// </summary>
+        public enum Cosmetic
+        {
+            SexIdx = Bestiary.cosmetics.Cosmetics.COSMETIC_SEX,
+            AncestryIdx = Bestiary.cosmetics.Cosmetics.COSMETIC_ANCESTRY,
+            EyeColor = Bestiary.cosmetics.Cosmetics.COSMETIC_EYE_COLOR,
+            HairIdx = Bestiary.cosmetics.Cosmetics.COSMETIC_HAIR,
+            HairColorIdx = Bestiary.cosmetics.Cosmetics.COSMETIC_HAIR_COLOR,
+            FacialHairIdx = Bestiary.cosmetics.Cosmetics.COSMETIC_BEARD,
+            FacialHairColor = Bestiary.cosmetics.Cosmetics.COSMETIC_BEARD_COLOR,
+            EyebrowColor = Bestiary.cosmetics.Cosmetics.COSMETIC_EYEBROW_COLOR,
+            HeroClass = Bestiary.cosmetics.Cosmetics.COSMETIC_CLASS,
+            CrimeIdx = Bestiary.cosmetics.Cosmetics.COSMETIC_CRIME,
+        }
+        public static class cosIndex
+        {
+            public const int crime = Bestiary.cosmetics.Cosmetics.COSMETIC_CRIME;
+        }
+
+        /// <summary>
+        /// Slots of stats.classUnlocks, the class's three unlocks.
+        /// </summary>
+        public enum Stat
+        {
+            STR = 0,
+            DEX = 1,
+            MAG = 2,
+        }
+
         public bool drawAiming;
 
         public int pickupMessageIdx;
@@ -527,14 +558,14 @@ namespace ProjectMage.player
                 // haze buff infinite duration
                 if (stats.hazeburnt)
                 {
-                    if (character.buffs.buff[(int)BuffType.Haze].duration <= 0)
+                    if (character.buffs.buff[ProjectMage.character.buffs.CharBuffs.BUFF_HAZEBURNT].duration <= 0)
                     {
-                        character.buffs.SetBuff((int)BuffType.Haze, 1f, 1f, 0f);
+                        character.buffs.SetBuff(ProjectMage.character.buffs.CharBuffs.BUFF_HAZEBURNT, 1f, 1f, 0f);
                     }
                 }
 
                 // poll monster stat caps
-                if (!menu.GetLevelByScreen((int)MenuScreen.GameMenu).IsActive() && character.monsterIdx > -1)
+                if (!menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GAME_MENU).IsActive() && character.monsterIdx > -1)
                 {
                     Bestiary.monsters.MonsterDef mosDef = Bestiary.monsters.MonsterCatalog.monsterDef[character.monsterIdx];
                     float maxHP = mosDef.gameMonster.GetMaxHP(character);
@@ -555,7 +586,7 @@ namespace ProjectMage.player
                 // playerMarkers: 3 shows always, 1 only in local co-op, 2 in local or remote
                 // co-op. Remote players are marked only when the local faction is Horde. Outside
                 // co-op only setting 3 draws, and only for the local player.
-                if ((isLocal || faction.GetFaction() == PlayerFactionType.Horde) &&
+                if ((isLocal || faction.GetFaction() == PlayerFactions.None) &&
                     (ConfigMgr.playerMarkers == 3 ||
                     (ConfigMgr.playerMarkers == 1 && PlayerMgr.IsLocalCoopMode()) ||
                     (ConfigMgr.playerMarkers == 2 && PlayerMgr.IsLocalOrRemoteCoopMode())))
@@ -575,7 +606,7 @@ namespace ProjectMage.player
         internal void Draw()
         {
             // draw icons if local or if faction icon, no modal game menus up and the character is visible
-            if (isLocal || (PlayerMgr.IsLocalOrRemoteCoopMode() && faction.GetFaction() == PlayerFactionType.Horde &&
+            if (isLocal || (PlayerMgr.IsLocalOrRemoteCoopMode() && faction.GetFaction() == PlayerFactions.None &&
                 !PlayerMgr.GetMainPlayer().menu.IsModalNonGesturesActive() && CharMgr.GetVis(GetCharacter(), false)
                 ))
             {
@@ -689,7 +720,7 @@ namespace ProjectMage.player
                     Vector2 textLoc = new Vector2();
 
                     // char over-coat
-                    bool drawCharOverCoat = CharMgr.GetVis(chr, false) && (chr.buffs.buff[(int)BuffType.Invis].duration <= 1f || chr.buffs.buff[(int)BuffType.Invis].duration > chr.buffs.buff[(int)BuffType.Invis].maxDuration - 1f);
+                    bool drawCharOverCoat = CharMgr.GetVis(chr, false) && (chr.buffs.buff[ProjectMage.character.buffs.CharBuffs.BUFF_INVISIBLE].duration <= 1f || chr.buffs.buff[ProjectMage.character.buffs.CharBuffs.BUFF_INVISIBLE].duration > chr.buffs.buff[ProjectMage.character.buffs.CharBuffs.BUFF_INVISIBLE].maxDuration - 1f);
                     if (drawCharOverCoat)
                     {
                         float uiScreenScale = screenHeight / ScrollManager.screenSize.Y;
@@ -778,7 +809,7 @@ namespace ProjectMage.player
             bestiary = new PlayerBestiary(this);
             vibration = new PlayerVibration(this);
 
-            cosmetic = new int[(int)CharAppearanceTypes.Max];
+            cosmetic = new int[Bestiary.cosmetics.Cosmetics.TOTAL_COSMETICS];
 
             isLocal = true;
 

@@ -52,6 +52,32 @@ namespace ProjectMage.player
         public const int EQUIPMENT_WEAPON_OR_RANGED = 31;
         public const int EQUIPMENT_ACTIVE_WEAPON = 32;
 
+        /// <summary>
+        /// Slot names the character code uses: ammunition also pays the pulse cost of items that
+        /// use ammo, and the three quick gestures are the first three gesture slots.
+        /// </summary>
+        public const int SLOT_AMMO = EQUIPMENT_AMMUNITION;
+        public const int SLOT_PULSE = EQUIPMENT_AMMUNITION;
+        public const int SLOT_WEAPON_RNG = EQUIPMENT_RANGED;
+        public const int SLOT_TAUNT_UP = EQUIPMENT_GESTURE_1;
+        public const int SLOT_TAUNT_DN = EQUIPMENT_GESTURE_2;
+        public const int SLOT_TAUNT_3 = EQUIPMENT_GESTURE_3;
+
+        /// <summary>
+        /// Loot types kept once each; gestures are type 8.
+        /// </summary>
+        public enum UniqueType
+        {
+            gestures = LootDef.TYPE_GESTURE,
+        }
+
+        /// <summary>
+        /// Charms (GetCharmVal): stamina coverage cheapens the roll, focus regain strengthens the
+        /// focus potion.
+        /// </summary>
+        public const int WARPSTEP = 47;
+        public const int PULSEBOOST = 33;
+
         public const int TOOLS_IDX = 9;
         public const int COSMETIC_IDX = 100;
 
@@ -74,6 +100,7 @@ namespace ProjectMage.player
         public const int ABILITY_ITEM_UNUSED = 4;
         public const int ABILITY_ITEM_TRUE_DEVOUR = 5;
         public const int TOTAL_ABILITY_ITEMS = 6;
+        public const int ABILITY_CANOPY = ABILITY_ITEM_PARACHUTE;
         private bool[] abilityItems;
         public int abilityItemBits;
         public int networkMaxUpgrade;
@@ -1589,7 +1616,7 @@ namespace ProjectMage.player
                 // An ability is then unlocked only if every such player has it.
                 foreach (KeyValuePair<NetworkingCommon.INetworkPlayer, NetworkMgr.RemotePlayerData> kvp in NetworkMgr.Instance.RemotePlayers) {
                     Player remotePlayer = NetworkMgr.Instance.GetRemotePlayer(kvp.Key);
-                    if (remotePlayer != null && remotePlayer.faction.GetFaction() == PlayerFactions.NPC) {
+                    if (remotePlayer != null && remotePlayer.faction.GetFaction() == PlayerFactions.None) {
                         npcAbility &= remotePlayer.equipment.abilityItemBits;
                         if (kvp.Key.IsHost && kvp.Value.player2Id > -1) {
                             Player remotePlayer2 = NetworkMgr.Instance.GetRemotePlayer(kvp.Key, 1);

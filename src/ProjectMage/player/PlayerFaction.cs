@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common;
 using ProjectMage.hud;
 using ProjectMage.gamestate;
-using ProjectMage.weather;
 using ProjectMage.character;
 using ProjectMage.player.trophies;
 
@@ -391,7 +390,7 @@ namespace ProjectMage.player
                     // Upgrades are cleared only on the first pass (i == 0) so the loot catalog
                     // check runs once per item rather than eight times; upgrades flagged
                     // PERMADEATH keep their count.
-                    if (i == 0 && l.type == LootHero.loot.LootType.Upgrade && !l.flags.Contains(LootHero.loot.LootFlags.PERMADEATH))
+                    if (i == 0 && l.type == LootHero.loot.LootDef.TYPE_UPGRADE && !l.flags.Contains(LootHero.loot.LootFlags.PERMADEATH))
                         itm.count = 0;
                 }
             }

@@ -13,7 +13,6 @@ using ProjectMage.player.menu.levels;
 using NetworkingCommon;
 using System.Collections.Generic;
 using System.Linq;
-using ProjectMage.particles.particles.debris;
 
 namespace ProjectMage.player
 {
@@ -143,7 +142,7 @@ namespace ProjectMage.player
 			for (int i = 0; i < player.Length; i++)
 				player[i].Update(frameTime, realTime);
 
-            if (GameState.state == (int)GameStates.ProjectMage)
+            if (GameState.state == GameState.STATE_PLAYING)
             {
                 CreateMultiplayerHints(frameTime);
             }
@@ -246,7 +245,7 @@ namespace ProjectMage.player
 
                         Vector2 particleLoc = targChar.loc + targOff;
 
-                        ParticleManager.AddBackAdditiveParticle((int)ParticleDefCatalog.ParticleDefs.HazeBurntAnchor, particleLoc, new Vector2(), Rand.GetRandomFloat(0.25f, 0.5f), 0, 0, 4, targChar.ID);
+                        ParticleManager.AddBackAdditiveParticle(ParticleCatalog.FACTION_HINT, particleLoc, new Vector2(), Rand.GetRandomFloat(0.25f, 0.5f), 0, 0, 4, targChar.ID);
                     }
                 }
 
@@ -297,7 +296,7 @@ namespace ProjectMage.player
                                 doIt = true;
                                 break;
                             case PlayerFactions.BlueHeart:
-                                if (otherFaction == PlayerFactions.None && mainPlayer.faction.hazeRituals >= (int)HazeRitual.NumRituals)
+                                if (otherFaction == PlayerFactions.None && mainPlayer.faction.hazeRituals >= PlayerFaction.RITUALS_TO_HUNT)
                                 {
                                     doIt = true;
                                 }
@@ -371,7 +370,7 @@ namespace ProjectMage.player
                                     if (!(targOff.X > -farthestOffX && targOff.X < farthestOffX && targOff.Y > -farthestOffY && targOff.Y < farthestOffY))
                                     {
                                         float speed = 0;
-                                        int particleDef = (int)ParticleDefCatalog.ParticleDefs.HintAbstract;
+                                        int particleDef = (int)PlayerFactions.None;
                                         // angle points back from the other player to the target;
                                         // it is used both as particle rotation and as the velocity
                                         // direction.
@@ -382,17 +381,17 @@ namespace ProjectMage.player
 
                                             case PlayerFactions.BlueHeart:
                                                 offCopy *= Rand.GetRandomFloat(0.6f, 1.1f);
-                                                particleDef = (int)ParticleDefCatalog.ParticleDefs.HintBlueHeart;
+                                                particleDef = (int)PlayerFactions.BlueHeart;
                                                 break;
                                             case PlayerFactions.Shroud:
                                                 offCopy *= Rand.GetRandomFloat(0.2f, 0.6f);
                                                 speed = Rand.GetRandomFloat(100, 300);
-                                                particleDef = (int)ParticleDefCatalog.ParticleDefs.HintShroud;
+                                                particleDef = (int)PlayerFactions.Shroud;
                                                 break;
                                             case PlayerFactions.ChaosEater:
                                                 offCopy *= Rand.GetRandomFloat(0.2f, 0.6f);
                                                 speed = Rand.GetRandomFloat(100, 300);
-                                                particleDef = (int)ParticleDefCatalog.ParticleDefs.HintChaos;
+                                                particleDef = (int)PlayerFactions.ChaosEater;
                                                 angle += Rand.GetRandomFloat(-0.15f, 0.15f);
                                                 break;
                                             default:
@@ -408,12 +407,12 @@ namespace ProjectMage.player
                                         if (j == 0)
                                         {
                                             Vector2 vel = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * speed;
-                                            ParticleManager.AddAdditiveParticle((int)ParticleDefCatalog.ParticleDefs.POE, particleLoc, vel, Rand.GetRandomFloat(1, 2), angle, 0, (int)type, otherChar.ID);
+                                            ParticleManager.AddAdditiveParticle(ParticleCatalog.FACTION_HINT, particleLoc, vel, Rand.GetRandomFloat(1, 2), angle, 0, (int)type, otherChar.ID);
                                         }
                                         else
                                         {
                                             Vector2 vel = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * speed;
-                                            ParticleManager.AddRefractParticle((int)ParticleDefCatalog.ParticleDefs.POE, particleLoc, vel, Rand.GetRandomFloat(1, 2), angle, 0, particleDef, otherChar.ID);
+                                            ParticleManager.AddRefractParticle(ParticleCatalog.FACTION_HINT, particleLoc, vel, Rand.GetRandomFloat(1, 2), angle, 0, particleDef, otherChar.ID);
                                         }
 
                                     }
@@ -460,9 +459,9 @@ namespace ProjectMage.player
 
                 // Keeps the hunted power buff running by topping it up to 2 whenever it drops
                 // below 1.
-                if (user.buffs.buff[(int)BuffCounters.BuffTypes.UmbralHuntedPower].duration < 1)
+                if (user.buffs.buff[ProjectMage.character.buffs.CharBuffs.BUFF_SHADOW].duration < 1)
                 {
-                    user.buffs.buff[(int)BuffCounters.BuffTypes.UmbralHuntedPower].duration = 2;
+                    user.buffs.buff[ProjectMage.character.buffs.CharBuffs.BUFF_SHADOW].duration = 2;
                 }
 
 
@@ -543,14 +542,14 @@ namespace ProjectMage.player
 		{
             // Order sets layering: HUD elements, then markers and nameplates, then players, intro
             // and outro, regions, and menus drawn last on top.
-            if (GameState.state == (int)GameStates.Intro)
+            if (GameState.state == GameState.STATE_MENU)
             {
                 ProjectMage.loader.LogoDraw.DrawMenu();
             }
 
 			GameSessionMgr.gameSession.mapMgr.entityMgr.DrawHUDElements();
 
-			if (GameState.state == (int)GameStates.ProjectMage)
+			if (GameState.state == GameState.STATE_PLAYING)
 			{
 				for (int i = 0; i < player.Length; i++)
 				{
@@ -599,9 +598,9 @@ namespace ProjectMage.player
                     // empty catch skips that player so a graphics reset goes on for the rest.
                     try
                     {
-                        (player[i].menu.GetLevelByScreen((int)Screens.BowmasterSkillTree) as LevelSkillTree).skillTreeTarg = null;
-                        (player[i].menu.GetLevelByScreen((int)Screens.GunSkillTree) as LevelSkillTree).skillTreeTarg = null;
-                        (player[i].menu.GetLevelByScreen((int)Screens.Bestiary) as LevelBestiary).beastTarg = null;
+                        (player[i].menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SKILL_TREE) as LevelSkillTree).skillTreeTarg = null;
+                        (player[i].menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SKILL_TREE_SINGLE) as LevelSkillTree).skillTreeTarg = null;
+                        (player[i].menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BESTIARY) as LevelBestiary).beastTarg = null;
                     }
                     catch
                     {
@@ -621,17 +620,17 @@ namespace ProjectMage.player
 
                     // Only open skill trees and bestiary pages are prepared, so hidden menus don't
                     // render each frame.
-                    if (menu.GetLevelByScreen((int)Screens.BowmasterSkillTree).IsActive())
+                    if (menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SKILL_TREE).IsActive())
                     {
-                        (player[i].menu.GetLevelByScreen((int)Screens.BowmasterSkillTree) as LevelSkillTree).Prepare(graphicsDevice);
+                        (player[i].menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SKILL_TREE) as LevelSkillTree).Prepare(graphicsDevice);
                     }
-                    if (menu.GetLevelByScreen((int)Screens.GunSkillTree).IsActive())
+                    if (menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SKILL_TREE_SINGLE).IsActive())
                     {
-                        (player[i].menu.GetLevelByScreen((int)Screens.GunSkillTree) as LevelSkillTree).Prepare(graphicsDevice);
+                        (player[i].menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SKILL_TREE_SINGLE) as LevelSkillTree).Prepare(graphicsDevice);
                     }
-                    if (menu.GetLevelByScreen((int)Screens.Bestiary).IsActive())
+                    if (menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BESTIARY).IsActive())
                     {
-                        (player[i].menu.GetLevelByScreen((int)Screens.Bestiary) as LevelBestiary).Prepare(graphicsDevice);
+                        (player[i].menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BESTIARY) as LevelBestiary).Prepare(graphicsDevice);
                     }
                 }
 			}
@@ -639,7 +638,7 @@ namespace ProjectMage.player
 
 		internal static void DrawXPPiles()
 		{
-            if (GameState.state != (int)GameStates.ProjectMage)
+            if (GameState.state != GameState.STATE_PLAYING)
                 return;
 
 			for (int i = 0; i < player.Length; i++)
@@ -684,7 +683,7 @@ namespace ProjectMage.player
 			if (IsLocalCoopMode())
 				setRemote |= GetLocalCoopPlayer().flags.SetFlag(flag, !setRemote);
 			else if (!localOnly && IsRemoteCoopMode())
-				GetLocalOrRemoteCoopPlayer().flags.SetFlag(flag, set: false);
+				GetLocalOrRemoteCoopPlayer().flags.SetFlag(flag, false);
 
 			NetworkEvents.OnFlagSet(flag, !localOnly, itemCount);
         }
@@ -692,7 +691,7 @@ namespace ProjectMage.player
         internal static void SetPlayersMissionFlags(Chronicler.missions.Mission mission, int itemCount = 0, bool localOnly = false)
         {
 			// GMD missions are kept off the network: no remote copy and no packet.
-			bool dontSendPacket = mission.GetMissionType() == (int)Chronicler.missions.MissionTypes.GMD;
+			bool dontSendPacket = mission.GetMissionType() == Chronicler.missions.Mission.MISSION_TYPE_GAUNTLET;
 
             if (GameSessionMgr.gameSession.mainPlayerIdx > -1)
                 mission.SetMissionFlag(player[GameSessionMgr.gameSession.mainPlayerIdx]);
@@ -700,7 +699,7 @@ namespace ProjectMage.player
 			if (IsLocalCoopMode())
 				mission.SetMissionFlag(GetLocalCoopPlayer());
 			else if (!localOnly && IsRemoteCoopMode() && !dontSendPacket)
-				GetLocalOrRemoteCoopPlayer().flags.SetFlag(mission.GetMissionFlag(), set: false);
+				GetLocalOrRemoteCoopPlayer().flags.SetFlag(mission.GetMissionFlag(), false);
 
 			if (!dontSendPacket)
 				NetworkEvents.OnFlagSet(mission.GetMissionFlag(), !localOnly, itemCount);
@@ -816,12 +815,12 @@ namespace ProjectMage.player
 
         internal static bool IsLocalOrRemoteCoopMode()
         {
-            return GameState.state == (int)GameStates.ProjectMage && (IsLocalCoopMode() || NetworkMgr.Instance.IsRemoteCoopMode());
+            return GameState.state == GameState.STATE_PLAYING && (IsLocalCoopMode() || NetworkMgr.Instance.IsRemoteCoopMode());
         }
 
         internal static bool IsRemoteCoopMode()
         {
-            return GameState.state == (int)GameStates.ProjectMage && NetworkMgr.Instance.IsRemoteCoopMode();
+            return GameState.state == GameState.STATE_PLAYING && NetworkMgr.Instance.IsRemoteCoopMode();
         }
 
         internal static bool IsLocalCoopMode()

@@ -89,7 +89,7 @@ namespace ProjectMage.player
         public void Update(float frameTime)
         {
             int maxItems = 6;
-            LevelBase lb = p.menu.GetLevelByScreen(LevelTypes.PlayerPickupsMenu);
+            LevelBase lb = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_PICKUP);
             if (lb.IsActive())
             {
                 frame -= frameTime;

@@ -58,7 +58,7 @@ namespace ProjectMage.player
 				drawVecScreen = screenSize/2 + (drawVecScreen - ScrollManager.screenSize/2)*(screenSize/ScrollManager.screenSize);
 				
 				// Text scale is tied to viewport height, so 0.6 at 1080 rows and 0.4 at 720 rows.
-				Seltenix.hud.Text.DrawText(InteractString(), drawVecScreen, new Color(1f, 1f, 1f, 1f), screenSize.Y / 1080f *0.6f, LineMetrics.ALIGN_CENTER, p);
+				Seltenix.hud.Text.DrawText(InteractString(), drawVecScreen, new Color(1f, 1f, 1f, 1f), screenSize.Y / 1080f *0.6f, Seltenix.hud.Text.ALIGN_CENTER, p, Seltenix.hud.Text.REPLACE_ICONS_GAME);
 			}
 		}
 
@@ -176,7 +176,7 @@ namespace ProjectMage.player
 				}
 			}
 
-			LevelBase prompt = p.menu.GetLevelByScreen(GameScreens.INTERACT);
+			LevelBase prompt = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_INTERACT);
 			
 			// Inventory, pause and gesture keys only work when no dialog or modal menu is open,
 			// and none of them work during the intro tutorial phase.
@@ -187,7 +187,7 @@ namespace ProjectMage.player
 				{				
 					if (c.keys.keyInv)
 					{
-						LevelLoadout loadout = (LevelLoadout)p.menu.GetLevelByScreen(GameScreens.LOADOUT);
+						LevelLoadout loadout = (LevelLoadout)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LOADOUT);
 						loadout.quickVersion = true;
 						loadout.equipMode = -1;
 						loadout.Activate();
@@ -197,15 +197,15 @@ namespace ProjectMage.player
 					//pause menu
 					if (c.keys.keyStart && GameSessionMgr.gameSession.obliteratedState == 0)
 					{					
-						p.menu.GetLevelByScreen(GameScreens.PAUSE).Activate();
-						p.menu.GetLevelByScreen(GameScreens.PAUSE).PlayAccept();					
+						p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GAME_MENU).Activate();
+						p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GAME_MENU).PlayAccept();					
 					}
 					
 					//open gestures menu
 					if (c.keys.keyGestures && !c.keys.keyBlock)
 					{
-						p.menu.GetLevelByScreen(GameScreens.GESTURE_WHEEL).Activate();
-						p.menu.GetLevelByScreen(GameScreens.GESTURE_WHEEL).PlayAccept();
+						p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GESTURES).Activate();
+						p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GESTURES).PlayAccept();
 					}
 				}
 			}
@@ -320,7 +320,7 @@ namespace ProjectMage.player
 								}
 								else
 								{
-									PlayerMgr.player[pIdx].AddItem("silver_10");										
+									PlayerMgr.player[pIdx].AddItem("silver_10", 1);										
 								}
 							}
 						}
@@ -498,28 +498,28 @@ namespace ProjectMage.player
 							switch (triggers.trigger[triggerIdx].type)
 							{
 								case MapTrigger.TYPE_STOCKPILE:
-									LevelStockpile stockPile = (LevelStockpile)p.menu.GetLevelByScreen(GameScreens.STOCKPILE);
+									LevelStockpile stockPile = (LevelStockpile)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_STOCKPILE);
 									stockPile.CreateList();
 									// Some screens are activated before their list is built and
 									// others after; this order is kept for each screen.
 									stockPile.Activate();
 									break;
 								case MapTrigger.TYPE_STORAGECHEST:
-									LevelEnhance enhance = (LevelEnhance)p.menu.GetLevelByScreen(GameScreens.ENHANCE);
+									LevelEnhance enhance = (LevelEnhance)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_ENHANCE);
 									enhance.Activate();
 									enhance.CreateList();
 									break;
 								case MapTrigger.TYPE_IDOL:
-									((LevelIdolMain)p.menu.GetLevelByScreen(GameScreens.IDOL_MENU)).Activate();
+									((LevelIdolMain)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN)).Activate();
 									c.anim.SetAnim("pray", false, true);
 									break;
 								case MapTrigger.TYPE_UPGRADE:
-									LevelUpgrades upgrades = (LevelUpgrades)p.menu.GetLevelByScreen(GameScreens.UPGRADE_STORE);
+									LevelUpgrades upgrades = (LevelUpgrades)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_UPGRADES);
 									upgrades.Activate();
 									upgrades.CreateList();
 									break;
 								case MapTrigger.TYPE_CRAFTING:
-									LevelCrafting crafting = (LevelCrafting)p.menu.GetLevelByScreen(GameScreens.CRAFTING);
+									LevelCrafting crafting = (LevelCrafting)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CRAFTING);
 									crafting.Activate();
 									crafting.CreateList();
 									break;
@@ -532,16 +532,16 @@ namespace ProjectMage.player
 									}
 									if (NetworkMgr.Instance.CanPlayOnline())
 									{
-										if (p.runes.coopState == PlayerRunes.COOP_HOST)
+										if (p.runes.coopState == PlayerRunes.COOP_STATE_HOSTING)
 										{
 											// Only the co-op host creates an arena and kills its
 											// mission runes first. Every other state joins.
 											p.runes.KillMissionRunes();
-											p.menu.GetLevelByScreen(GameScreens.CREATE_ARENA).Activate();
+											p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_COOP_BOX).Activate();
 										}
 										else
 										{
-											p.menu.GetLevelByScreen(GameScreens.JOIN_ARENA).Activate();
+											p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_COOP_BOX).Activate();
 										}
 									}
 									break;
@@ -554,13 +554,13 @@ namespace ProjectMage.player
 										// In local co-op the partner's rune box is also filled,
 										// unless it is already open, so both screens show the same
 										// list.
-										missionBox = (LevelRuneBox)PlayerMgr.GetOtherPlayer(p).menu.GetLevelByScreen(GameScreens.RUNE_MISSIONS);
+										missionBox = (LevelRuneBox)PlayerMgr.GetOtherPlayer(p).menu.GetLevelByScreen(PlayerMenu.SCREEN_RUNE_BOX);
 										if (!missionBox.IsActive())
 										{
 											missionBox.CreateMissions(true);
 										}
 									}
-									missionBox = (LevelRuneBox)p.menu.GetLevelByScreen(GameScreens.RUNE_MISSIONS);
+									missionBox = (LevelRuneBox)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_RUNE_BOX);
 									missionBox.CreateMissions(true);
 									missionBox.Activate();
 									break;
@@ -569,13 +569,13 @@ namespace ProjectMage.player
 									LevelRuneBox messageBox;
 									if (PlayerMgr.IsLocalCoopMode())
 									{
-										messageBox = (LevelRuneBox)PlayerMgr.GetOtherPlayer(p).menu.GetLevelByScreen(GameScreens.RUNE_MISSIONS);
+										messageBox = (LevelRuneBox)PlayerMgr.GetOtherPlayer(p).menu.GetLevelByScreen(PlayerMenu.SCREEN_RUNE_BOX);
 										if (!messageBox.IsActive())
 										{
 											messageBox.CreateMissions(false);
 										}
 									}
-									messageBox = (LevelRuneBox)p.menu.GetLevelByScreen(GameScreens.RUNE_MISSIONS);
+									messageBox = (LevelRuneBox)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_RUNE_BOX);
 									messageBox.CreateMissions(false);
 									messageBox.Activate();
 									break;
@@ -655,7 +655,7 @@ namespace ProjectMage.player
 						c.loc.Y = CharCols.GetGround(c.loc);
 						c.anim.SetAnim("readpost", false, true);
 
-						LevelReadMessage lrm = (LevelReadMessage)p.menu.GetLevelByScreen(GameScreens.READ_MESSAGE);
+						LevelReadMessage lrm = (LevelReadMessage)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_READ_MESSAGE);
 						lrm.SetMessage(GameSessionMgr.gameSession.messagePostMgr.messagePost[messagePickupIdx].words,
 							GameSessionMgr.gameSession.messagePostMgr.messagePost[messagePickupIdx].wordCount);
 						lrm.Activate();
@@ -699,9 +699,9 @@ namespace ProjectMage.player
 		{
 			// Shows the sprite of the equipped consumable on the character. With no consumable
 			// equipped, the current sprite is left unchanged.
-			if (player.equipment.equippedItem[PlayerEquipment.SLOT_CONSUMABLE] > -1)
+			if (player.equipment.equippedItem[PlayerEquipment.EQUIPMENT_DAGGER] > -1)
 			{
-				int invItemIdx = player.equipment.equippedItem[PlayerEquipment.SLOT_CONSUMABLE];
+				int invItemIdx = player.equipment.equippedItem[PlayerEquipment.EQUIPMENT_DAGGER];
 				PlayerItem item = player.equipment.invItem[invItemIdx];
 				LootDef consDef = LootCatalog.lootDef[item.lootIdx];
 				c.draw.consumableIdx = consDef.altImg;
@@ -855,7 +855,7 @@ namespace ProjectMage.player
 									{
 										c.face = other.face;
 										
-										LevelSideChoice lvl = (LevelSideChoice)player.menu.GetLevelByScreen(GameScreens.SIDE_CHOICE);
+										LevelSideChoice lvl = (LevelSideChoice)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SIDE_CHOICE);
 										List<string> sides = new List<string>();
 										sides.Add(LocStrings.GetLocStr(560));
 										sides.Add(LocStrings.GetLocStr(607));
@@ -893,7 +893,7 @@ namespace ProjectMage.player
 					// message for LOCK_NOKEY, otherwise a missing-key message.
 					if (other.lockIdx > -1)
 					{
-						LevelNotification note = (LevelNotification)player.menu.GetLevelByScreen(GameScreens.NOTIFICATION);
+						LevelNotification note = (LevelNotification)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_NOTIFICATION);
 						if (activate)
 						{
 							note.Activate(DialogMgr.GetLocStr(1103) + " " + LootCatalog.lootDef[other.lockIdx].title[Game1.language], 3);
@@ -961,19 +961,19 @@ namespace ProjectMage.player
 							{
 								if (MonsterCatalog.monsterDef[other.monsterIdx].flags.Contains(MonsterFlags.FAST_TRAVEL))
 								{
-									LevelArenaCheckpoint travel = (LevelArenaCheckpoint)player.menu.GetLevelByScreen(GameScreens.ARENA_CHECKPOINT);
+									LevelArenaCheckpoint travel = (LevelArenaCheckpoint)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_ARENA_CHECKPOINT);
 									travel.Init(other.ID, true);
 									travel.Activate();
 								}
 								else if (MonsterCatalog.monsterDef[other.monsterIdx].flags.Contains(MonsterFlags.BLUEHEART_CHARGE))
 								{
-									LevelArenaCheckpoint travel = (LevelArenaCheckpoint)player.menu.GetLevelByScreen(GameScreens.ARENA_CHECKPOINT);
+									LevelArenaCheckpoint travel = (LevelArenaCheckpoint)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_ARENA_CHECKPOINT);
 									travel.Init(other.ID, false);
 									travel.Activate();
 								}
 								else
 								{
-									LevelCheckpoint checkpoint = (LevelCheckpoint)player.menu.GetLevelByScreen(GameScreens.CHECKPOINT);
+									LevelCheckpoint checkpoint = (LevelCheckpoint)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CHECKPOINT);
 									checkpoint.Activate();
 									checkpoint.Init(other.ID);
 								}
@@ -1046,7 +1046,7 @@ namespace ProjectMage.player
 					}
 					else if (mageKillReq > 0)
 					{
-						LevelNotification note = (LevelNotification)player.menu.GetLevelByScreen(GameScreens.NOTIFICATION);
+						LevelNotification note = (LevelNotification)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_NOTIFICATION);
 
 						// diff is the number of named mage kills still needed. The message key
 						// depends on whether none were made yet and whether more than one remains.
@@ -1195,8 +1195,8 @@ namespace ProjectMage.player
 
 		static void ResetCheckpoints()
 		{
-			// Starts at IDX_NETWORK_UNIQUE_MAX, so slots below it are never reset.
-			for (int i = MapCatalog.IDX_NETWORK_UNIQUE_MAX; i < CharMgr.MAX_CHARS; i++)
+			// Starts at CHARACTER_START_IDX, so slots below it are never reset.
+			for (int i = CharMgr.CHARACTER_START_IDX; i < CharMgr.MAX_CHARACTERS; i++)
 			{
 				if (CharMgr.character[i].exists)
 				{
@@ -1434,7 +1434,7 @@ namespace ProjectMage.player
 								// be used in Luna sessions.
 								if (def.flags.Contains(MonsterFlags.HEAVY_ARMAMENTS))
 								{
-									if (PlayerEquipment.IsAbilityUnlocked(PlayerEquipment.UNEQUIPABLE_HEAVY_BLOW) && !GameSessionMgr.gameSession.IsLuna())
+									if (PlayerEquipment.IsAbilityUnlocked(PlayerEquipment.ABILITY_ITEM_CIRCLE_STONE) && !GameSessionMgr.gameSession.IsLuna())
 									{
 										colliding = true;
 									}
@@ -1566,7 +1566,7 @@ namespace ProjectMage.player
 										// This check only runs when an arena is active. Even then,
 										// the NPC is blocked while the local partner already has
 										// the side choice open.
-										if (colliding && PlayerMgr.IsLocalCoopMode() && PlayerMgr.GetOtherPlayer(p).menu.GetLevelByScreen(GameScreens.SIDE_CHOICE).IsActive())
+										if (colliding && PlayerMgr.IsLocalCoopMode() && PlayerMgr.GetOtherPlayer(p).menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_SIDE_CHOICE).IsActive())
 										{
 											colliding = false;
 										}
@@ -1575,7 +1575,7 @@ namespace ProjectMage.player
 							}
 							break;
 						case MonsterDef.TYPE_ZIPLINE:
-							if (def.flags.Contains(MonsterFlags.INACTIVE) && check.anim.animName == "switch" && NetworkMgr.Instance.CanUseSwitch() && PlayerEquipment.IsAbilityUnlocked(PlayerEquipment.UNEQUIPABLE_OIL_JAR))
+							if (def.flags.Contains(MonsterFlags.INACTIVE) && check.anim.animName == "switch" && NetworkMgr.Instance.CanUseSwitch() && PlayerEquipment.IsAbilityUnlocked(PlayerEquipment.ABILITY_ITEM_ZIPLINE_STONE))
 							{
 								colliding = true;
 							}

@@ -31,6 +31,10 @@ namespace ProjectMage.player
 		public const int STAT_RESOLVE = 7;
 		public const int STAT_LUCK = 8;
 		public const int TOTAL_STATS = 9;
+		/// <summary>
+		/// The stat that scales the heal and poison runes, as RunicAttack's restore runes use it.
+		/// </summary>
+		public const int STAT_INFRA = STAT_ARCANA;
 		public int[] stat;
 		public int[] scaledStat;
 		
@@ -623,7 +627,7 @@ namespace ProjectMage.player
 
 			// The class cosmetic is looked up but not used below.
 			int p2ClassIdx = p.cosmetic[8];
-			ClassCosmetic p2Class = Bestiary.cosmetics.ClassCatalog.cosmeticClass[p2ClassIdx];
+			Bestiary.cosmetics.CosmeticClass p2Class = Bestiary.cosmetics.ClassCatalog.cosmeticClass[p2ClassIdx];
 
 			int totalStats = 0;
 

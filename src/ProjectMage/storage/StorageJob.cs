@@ -129,12 +129,13 @@ namespace ProjectMage.storage {
 
 			// Mount drive for writing
 			String saveDir = null;
-			// Only character-save jobs mount a save dir. Last-char jobs throw, and ThreadedWork
-			// catches the exception.
+			// Character-save and last-char jobs mount a save dir.
 			switch (job) {
 				case JOB_WRITE_CHAR_SAVE:
 				case JOB_READ_CHAR_SAVE:
                 case JOB_WRITE_DELETE_CHAR:
+				case JOB_READ_LAST_CHAR:
+				case JOB_WRITE_LAST_CHAR:
                     saveDir = PlatformMgr.Instance.MountSave(PlayerMgr.player[playerIdx], GetSaveDir());
 
                     if (string.IsNullOrEmpty(saveDir)) {
@@ -152,9 +153,6 @@ namespace ProjectMage.storage {
 						return;
 					}
 					break;
-				case JOB_READ_LAST_CHAR:
-				case JOB_WRITE_LAST_CHAR:
-					throw new Exception("Unexpected!");
 				case JOB_WRITE_CONFIG:
 				case JOB_READ_CONFIG:
 					break;
@@ -283,6 +281,13 @@ namespace ProjectMage.storage {
 					break;
 				case JOB_READ_CONFIG:
 					break;
+				case JOB_READ_LAST_CHAR:
+					if (File.Exists(Path.Combine(saveDir, "last.dat"))) {
+						BinaryReader br = PlatformMgr.Instance.OpenFileReader(Path.Combine(saveDir, "last.dat"));
+						PlayerMgr.player[playerIdx].playerSaveList.lastDataIdx = br.ReadInt32();
+						br.Close();
+					}
+					break;
 				case JOB_WRITE_LAST_CHAR:
 					committed = true;					
 					GameStateManager.Saving();
@@ -300,6 +305,8 @@ namespace ProjectMage.storage {
 				case JOB_WRITE_CHAR_SAVE:
 				case JOB_READ_CHAR_SAVE:
 				case JOB_WRITE_DELETE_CHAR:
+				case JOB_READ_LAST_CHAR:
+				case JOB_WRITE_LAST_CHAR:
 					// Reads unmount too. A mount failure returns early, before reaching this
 					// unmount.
 					if (committed) {

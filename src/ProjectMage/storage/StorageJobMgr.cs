@@ -71,8 +71,23 @@ namespace ProjectMage.storage {
 		}
 
 		public static void ReadLastChar(int gamepadIdx) {
+			AddJob(StorageJob.JOB_READ_LAST_CHAR, GetPlayerIdx(gamepadIdx));
 		}
 		public static void SaveLastChar(int gamepadIdx, int lastChar) {
+			AddJob(StorageJob.JOB_WRITE_LAST_CHAR, GetPlayerIdx(gamepadIdx), lastChar);
+		}
+
+		/// <summary>
+		/// The player holding the gamepad, whose save storage keeps its last.dat; the main player
+		/// when no player holds it.
+		/// </summary>
+		private static int GetPlayerIdx(int gamepadIdx) {
+			for (int i = 0; i < PlayerMgr.player.Length; i++) {
+				if (PlayerMgr.player[i].inputProfile.gamepadIdx == gamepadIdx) {
+					return i;
+				}
+			}
+			return PlayerMgr.GetMainPlayer().ID;
 		}
 
 		public static void AddJob(int job, int playerIdx, int dataIdx, Player player) {

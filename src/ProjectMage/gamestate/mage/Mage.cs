@@ -705,7 +705,7 @@ namespace ProjectMage.gamestate.mage
 
             // A wretch-element mage starts at its final cycle, already in Battle 2 and flagged as
             // boss.
-            if (mageDef.gameMonster.GetElem(character) == Elements.wretch)
+            if (mageDef.gameMonster.GetElem(character) == ProjectMage.particles.particles.magic.Magic.ELEM_HAZEWRAITH)
             {
                 cycle = totalCycles;
                 SetPhase(MAGE_PHASE_BATTLE_2);

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace ProjectMage.player.trophies
+{
+	/// <summary>
+	/// Trophies earned by setting a flag: when a listed trophy's flag is set for a local player,
+	/// the platform unlocks it under its flag key, with the list position as its id.
+	/// </summary>
+	public class TrophyMgr
+	{
+		public static List<Trophy> trophy = new List<Trophy>();
+
+		public static void CheckFlag(string flag, Player p, bool unlock)
+		{
+			if (!unlock)
+			{
+				return;
+			}
+			for (int i = 0; i < trophy.Count; i++)
+			{
+				if (trophy[i].flag == flag)
+				{
+					PlatformMgr.Instance.UnlockTrophy(p, trophy[i].flag, i);
+				}
+			}
+		}
+	}
+}
