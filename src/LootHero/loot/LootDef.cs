@@ -31,6 +31,13 @@ namespace LootHero.loot
 		public const int TYPE_GESTURE = 8;
 		public const int TOTAL_TYPES = 9;
 		/// <summary>
+		/// The item kinds the character creator hands out: crime evidence is a key, an animated
+		/// item an artifact whose subtype picks its slot, a consumable a stack of its base count.
+		/// </summary>
+		public enum LootType { CRIMESCENE_EVIDENCE = TYPE_KEY, ANIMATEDITEM = TYPE_ARTIFACT, CONSUMABLE = TYPE_CONSUMABLE }
+		public enum InfoField { AMOUNT = LootConsumable.FIELD_BASE_REPLENISH_COUNT }
+		public enum ItemSubType { SINGLE, SINGLE_ACTIVE, RANGED, OFF = SUBTYPE_LAMP, SINGLE_COSMETIC = SUBTYPE_NECKLACE, POTION = SUBTYPE_RING, HELM, ARMOR, GLOVES, BOOTS, WEAPON }
+		/// <summary>
 		/// MapPickup names the third gear type a shield and CharUpdateAnim names consumables the
 		/// use type.
 		/// </summary>

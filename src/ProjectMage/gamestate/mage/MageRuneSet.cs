@@ -1,4 +1,5 @@
 using Common;
+using ProjectMage.particles.particles.magic;
 using Common.gamestate;
 using ProjectMage.texturesheet;
 using ProjectMage.player;
@@ -87,24 +88,24 @@ namespace ProjectMage.gamestate.mage
 
             switch (runeType)
             {
-                case (int)PlayerFactions.Undead:
+                case Magic.ELEM_UNDEAD:
                     r = 0.55f; g = 0.38f; b = 0.2f;
                     break;
-                case (int)PlayerFactions.SkyFolk:
+                case Magic.ELEM_SKY:
                     r = 0.7f; g = 0.55f; b = 0.55f;
                     mainRuneType = 8;
                     flickerOffsets = new Vector2(1.2f, 1.3f);
                     scale *= 0.95f;
                     break;
-                case (int)PlayerFactions.Brigand:
+                case Magic.ELEM_BLOOD:
                     r = 1f; g = 0.8f; b = 0.6f;
                     break;
-                case (int)PlayerFactions.Norm:
+                case Magic.ELEM_NONE:
                     r = 0.65f; g = 0.65f; b = 0.7f;
                     mainRuneType = 8;
                     flickerOffsets = new Vector2(1.2f, 1.3f);
                     break;
-                case (int)PlayerFactions.NormSmith:
+                case Magic.ELEM_FORCE:
                     r = 0.4f; g = 0.5f; b = 0.4f;
                     scale *= 1.4f;
                     mainRuneType = 9;
@@ -116,93 +117,93 @@ namespace ProjectMage.gamestate.mage
                     mainRuneType = 8;
                     flickerOffsets = new Vector2(1.2f, 1.5f);
                     break;
-                case (int)PlayerFactions.Forest:
+                case Magic.ELEM_FUNGUS:
                     r = 0.5f; g = 1f; b = 0.5f;
                     mainRuneType = 8;
                     flickerOffsets = new Vector2(1.2f, 1.3f);
                     break;
-                case (int)PlayerFactions.Automaton:
+                case Magic.ELEM_MECH:
                     r = 0.5f; g = 0.45f; b = 0.4f;
                     mainRuneType = 7;
                     flickerOffsets = new Vector2(1.2f, 0.9f);
                     break;
-                case (int)PlayerFactions.Fire:
+                case Magic.ELEM_FIRE:
                     r = 1f; g = 0f; b = 0.25f;
                     scale *= 1.05f;
                     flickerOffsets = new Vector2(1.1f, 1f);
                     break;
-                case (int)PlayerFactions.Kingdom:
+                case Magic.ELEM_DIVINE:
                     r = 0.4f; g = 0.4f; b = 0.4f;
                     scale *= 0.95f;
                     flickerOffsets = new Vector2(0.9f, 0.9f);
                     break;
-                case (int)PlayerFactions.Nature:
+                case Magic.ELEM_EARTH:
                     r = 0.2f; g = 0.35f; b = 0.5f;
                     scale *= 1.4f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.Element:
+                case Magic.ELEM_LIT:
                     r = 0.3f; g = 0.2f; b = 0.3f;
                     scale *= 0.9f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.SandFolk:
+                case Magic.ELEM_MUMMY:
                     r = 0.3f; g = 0.2f; b = 0.1f;
                     scale *= 0.9f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.Aberration:
+                case Magic.ELEM_FLESH:
                     r = 0.18f; g = 0.2f; b = 0.19f;
                     scale *= 1.0f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.Wind:
+                case Magic.ELEM_AIR:
                     r = 0.35f; g = 0.325f; b = 0.315f;
                     scale *= 1.2f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.Gramarye:
+                case Magic.ELEM_BOOKS:
                     r = 0.35f; g = 0f; b = 0.15f;
                     scale *= 0.8f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.SnowFolk:
+                case Magic.ELEM_WATER:
                     r = 0.65f; g = 0.625f; b = 0.6f;
                     scale *= 0.8f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.Jungle:
+                case Magic.ELEM_DRAGON:
                     r = 0.1f; g = 1f; b = 0.1f;
                     scale *= 0.8f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.5f, 1.7f);
                     break;
-                case (int)PlayerFactions.Pirate:
+                case Magic.ELEM_GHOST:
                     r = 0.3f; g = 0.3f; b = 0.3f;
                     scale *= 1.0f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.0f, 1.25f);
                     break;
-                case (int)PlayerFactions.Poison:
+                case Magic.ELEM_HAG:
                     r = 0.2f; g = 0.2f; b = 0.3f;
                     scale *= 1.0f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.0f, 1.25f);
                     break;
-                case (int)PlayerFactions.Ice:
+                case Magic.ELEM_ICE:
                     r = 0.6f; g = 0.55f; b = 0.45f;
                     scale *= 1.0f;
                     mainRuneType = 9;
                     flickerOffsets = new Vector2(1.0f, 1.25f);
                     break;
-                case (int)PlayerFactions.Spider:
+                case Magic.ELEM_DARK:
                     r = 0.6f; g = 0.55f; b = 0.6f;
                     scale *= 0.8f;
                     mainRuneType = 9;

@@ -342,7 +342,7 @@ namespace Seltenix.UIFormat.UIDefs
 
                         if (weapon != null)
                         {
-                            if (weapon.flags.Contains(LootHero.loot.LootFlags.ADD_BUBBLES))
+                            if (weapon.flags.Contains(LootHero.loot.LootFlags.AFFIXED_FIRE))
                             {
                                 R = 1;
                                 G = 0.5f;
