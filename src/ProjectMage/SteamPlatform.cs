@@ -52,7 +52,7 @@ namespace ProjectMage {
             // True when the game was not launched through Steam. Steam then relaunches it, so this
             // process exits and reports failure.
             if (SteamAPI.RestartAppIfNecessary((AppId_t)titleId)) {
-                Game1.Instance.Exit();
+                Environment.Exit(1);
                 return false;
             } else {
                 // Handlers are kept in fields because a Callback object that gets
