@@ -33,7 +33,7 @@ namespace ProjectMage.gamestate.messageposts
             }
             // Sorted by display text for the word picker. Keys remain the word ids.
             words = locStrings.OrderBy(x => x.Value).ToDictionary(x => x.Key, x => x.Value);
-            wordsHash = ((System.Collections.IStructuralEquatable)stringAry).GetHashCode(EqualityComparer<string>.Default);
+            wordsHash = BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(string.Join("\n", stringAry))), 0);
         }
     }
 }
