@@ -182,6 +182,12 @@ namespace ProjectMage.gamestate
                     isRecordng = false;
                 }
             }
+            else if (inputRecording.recordDataFlags == 0)
+            {
+                // The first change of a recording writes no record: the frames before it are
+                // dropped, not added to the run that change begins.
+                inputRecording.frames = 0;
+            }
         }
 
         public static bool IsEnabled()
