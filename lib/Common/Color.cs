@@ -1,12 +1,10 @@
-using System;
-
 namespace Common
 {
 	/// <summary>
 	/// An RGBA colour of four bytes with XNA/MonoGame semantics: the float constructors take
 	/// 0..1 and clamp to 0..255 (truncating), the int constructors clamp to 0..255.
 	/// </summary>
-	public struct Color : IEquatable<Color>
+	public struct Color
 	{
 		public byte R;
 		public byte G;
@@ -21,11 +19,6 @@ namespace Common
 		public static Color Black
 		{
 			get { return new Color(0, 0, 0, 255); }
-		}
-
-		public Color(int r, int g, int b)
-			: this(r, g, b, 255)
-		{
 		}
 
 		public Color(int r, int g, int b, int a)
@@ -57,31 +50,6 @@ namespace Common
 		private static byte ClampByte(float v)
 		{
 			return (byte)(v < 0f ? 0f : (v > 255f ? 255f : v));
-		}
-
-		public static bool operator ==(Color a, Color b)
-		{
-			return a.R == b.R && a.G == b.G && a.B == b.B && a.A == b.A;
-		}
-
-		public static bool operator !=(Color a, Color b)
-		{
-			return !(a == b);
-		}
-
-		public bool Equals(Color other)
-		{
-			return this == other;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is Color c && this == c;
-		}
-
-		public override int GetHashCode()
-		{
-			return HashCode.Combine(R, G, B, A);
 		}
 
 		public override string ToString()

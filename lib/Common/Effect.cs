@@ -56,7 +56,7 @@ namespace Common
 	{
 		public string Name;
 		/// <summary>
-		/// The value last set (float, Vector2, Vector3, Vector4, Matrix or Texture2D), or null.
+		/// The value last set (float, Vector2, Vector3, Matrix or Texture2D), or null.
 		/// </summary>
 		public object Value;
 		private Effect effect;
@@ -84,11 +84,6 @@ namespace Common
 		}
 
 		public void SetValue(Vector3 value)
-		{
-			Set(value);
-		}
-
-		public void SetValue(Vector4 value)
 		{
 			Set(value);
 		}

@@ -195,8 +195,6 @@ namespace Common
 
 	public enum GamePadDeadZone
 	{
-		None = 0,
-		IndependentAxes = 1,
 		Circular = 2
 	}
 }

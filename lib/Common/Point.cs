@@ -21,11 +21,6 @@ namespace Common
 			return new Point(a.X + b.X, a.Y + b.Y);
 		}
 
-		public static Point operator -(Point a, Point b)
-		{
-			return new Point(a.X - b.X, a.Y - b.Y);
-		}
-
 		public static bool operator ==(Point a, Point b)
 		{
 			return a.X == b.X && a.Y == b.Y;

@@ -1,12 +1,10 @@
-using System;
-
 namespace Common
 {
 	/// <summary>
 	/// An integer rectangle with XNA/MonoGame semantics: Right and Bottom are exclusive
 	/// (X + Width, Y + Height), and Contains tests X &lt;= x &lt; Right, Y &lt;= y &lt; Bottom.
 	/// </summary>
-	public struct Rectangle : IEquatable<Rectangle>
+	public struct Rectangle
 	{
 		public int X;
 		public int Y;
@@ -49,31 +47,6 @@ namespace Common
 		public bool Contains(Vector2 v)
 		{
 			return X <= v.X && v.X < X + Width && Y <= v.Y && v.Y < Y + Height;
-		}
-
-		public static bool operator ==(Rectangle a, Rectangle b)
-		{
-			return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
-		}
-
-		public static bool operator !=(Rectangle a, Rectangle b)
-		{
-			return !(a == b);
-		}
-
-		public bool Equals(Rectangle other)
-		{
-			return this == other;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is Rectangle r && this == r;
-		}
-
-		public override int GetHashCode()
-		{
-			return HashCode.Combine(X, Y, Width, Height);
 		}
 
 		public override string ToString()

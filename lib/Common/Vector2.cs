@@ -11,7 +11,6 @@ namespace Common
 		public float Y;
 
 		public static readonly Vector2 Zero = new Vector2(0f, 0f);
-		public static readonly Vector2 One = new Vector2(1f, 1f);
 
 		public Vector2(float x, float y)
 		{

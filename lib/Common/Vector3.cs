@@ -5,7 +5,7 @@ namespace Common
 	/// <summary>
 	/// A 3D vector with XNA/MonoGame semantics.
 	/// </summary>
-	public struct Vector3 : IEquatable<Vector3>
+	public struct Vector3
 	{
 		public float X;
 		public float Y;
@@ -51,22 +51,7 @@ namespace Common
 			return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
 		}
 
-		public static Vector3 operator -(Vector3 a)
-		{
-			return new Vector3(-a.X, -a.Y, -a.Z);
-		}
-
-		public static Vector3 operator *(Vector3 a, Vector3 b)
-		{
-			return new Vector3(a.X * b.X, a.Y * b.Y, a.Z * b.Z);
-		}
-
 		public static Vector3 operator *(Vector3 a, float s)
-		{
-			return new Vector3(a.X * s, a.Y * s, a.Z * s);
-		}
-
-		public static Vector3 operator *(float s, Vector3 a)
 		{
 			return new Vector3(a.X * s, a.Y * s, a.Z * s);
 		}
@@ -75,31 +60,6 @@ namespace Common
 		{
 			float f = 1f / s;
 			return new Vector3(a.X * f, a.Y * f, a.Z * f);
-		}
-
-		public static bool operator ==(Vector3 a, Vector3 b)
-		{
-			return a.X == b.X && a.Y == b.Y && a.Z == b.Z;
-		}
-
-		public static bool operator !=(Vector3 a, Vector3 b)
-		{
-			return !(a == b);
-		}
-
-		public bool Equals(Vector3 other)
-		{
-			return this == other;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is Vector3 v && this == v;
-		}
-
-		public override int GetHashCode()
-		{
-			return HashCode.Combine(X, Y, Z);
 		}
 
 		public override string ToString()

@@ -36,11 +36,6 @@ namespace Common
 			}
 		}
 
-		public Rectangle Bounds
-		{
-			get { return new Rectangle(X, Y, Width, Height); }
-		}
-
 		/// <summary>
 		/// Projects a world point through world * view * projection to screen pixels (y down).
 		/// </summary>

@@ -141,9 +141,6 @@ namespace CommonMonoGame
 				case Common.Vector3 v3:
 					p.SetValue(MonoGameConvert.ToXna(v3));
 					break;
-				case Common.Vector4 v4:
-					p.SetValue(MonoGameConvert.ToXna(v4));
-					break;
 				case Common.Matrix m:
 					p.SetValue(MonoGameConvert.ToXna(m));
 					break;

@@ -38,11 +38,6 @@ namespace CommonMonoGame
 			return new Xna.Vector3(v.X, v.Y, v.Z);
 		}
 
-		public static Xna.Vector4 ToXna(Common.Vector4 v)
-		{
-			return new Xna.Vector4(v.X, v.Y, v.Z, v.W);
-		}
-
 		public static Xna.Rectangle ToXna(Common.Rectangle r)
 		{
 			return new Xna.Rectangle(r.X, r.Y, r.Width, r.Height);

@@ -91,10 +91,6 @@ namespace Common.physics
 		public float groundAbsorptionConstant;
 		public float groundHeight;
 
-		public RopeSimulation()
-		{
-		}
-
 		public RopeSimulation(int numOfMasses, float m, float springConstant, float springLength, float springFrictionConstant,
 			Vector2 gravitation, float airFrictionConstant, float groundRepulsionConstant, float groundFrictionConstant,
 			float groundAbsorptionConstant, float groundHeight)

@@ -13,7 +13,7 @@ namespace ProjectMage.Tests.CommonLayer
 		{
 			Color c = new Color(1.5f, -0.2f, 0.5f, 0.999f);
 			Assert.Equal(new Color(255, 0, 127, 254), c);
-			Assert.Equal(new Color(300, -5, 10), new Color(255, 0, 10, 255));
+			Assert.Equal(new Color(300, -5, 10, 255), new Color(255, 0, 10, 255));
 		}
 
 		[Fact]

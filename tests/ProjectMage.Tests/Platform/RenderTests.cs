@@ -53,7 +53,7 @@ namespace ProjectMage.Tests.Platform
 				FrameworkImpl.GraphicsDevice.Clear(Common.Color.Black);
 				SpriteTools.Init(FrameworkImpl.SpriteBatch);
 				SpriteTools.BeginAlpha(effect);
-				SpriteTools.sprite.Draw(texture, new Common.Vector2(0, 0), Common.Color.White);
+				SpriteTools.sprite.Draw(texture, new Common.Rectangle(0, 0, 2, 2), Common.Color.White);
 				SpriteTools.End();
 				SpriteTools.BeginAdditive();
 				SpriteTools.sprite.Draw(texture, new Common.Rectangle(2, 0, 2, 2), new Common.Rectangle(0, 0, 1, 1), new Common.Color(1f, 1f, 1f, 0.5f));
