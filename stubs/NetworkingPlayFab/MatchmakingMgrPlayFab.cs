@@ -126,19 +126,11 @@ namespace NetworkingPlayFab
 		}
 
 		/// <summary>
-		/// Also takes away any ticket of this player still waiting in a queue.
+		/// A player has one ticket at most: FindMatch replaces it, and a new login is a new player.
 		/// </summary>
 		public override void CancelAllMatchmakingTickets()
 		{
 			CancelMatchTicket();
-			foreach (string file in Directory.GetFiles(LocalService.Dir("tickets"), "*.json"))
-			{
-				Ticket other = ReadTicket(file);
-				if (other != null && other.playerId == PlayerId)
-				{
-					File.Delete(file);
-				}
-			}
 		}
 
 		public override void Update(float frameTime)

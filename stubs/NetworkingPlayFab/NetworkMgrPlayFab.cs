@@ -449,12 +449,7 @@ namespace NetworkingPlayFab
 			{
 				File.Delete(LobbyFile(lobby.LobbyId));
 			}
-			foreach (WaitingJoin join in waitingJoins)
-			{
-				Refuse(join.connection);
-			}
-			waitingJoins.Clear();
-			expectedJoins.Clear();
+			ClearPendingNetworkJoins();
 			lobby = null;
 			lobbyState = LobbyState.None;
 
@@ -551,20 +546,6 @@ namespace NetworkingPlayFab
 					break;
 				}
 
-				case MSG_REFUSE:
-				{
-					if (connection == joinConnection)
-					{
-						Lobby refused = lobby;
-						Close(connection);
-						joinConnection = null;
-						lobby = null;
-						lobbyState = LobbyState.None;
-						callback.OnLobbyJoinComplete(refused, NetworkResult.Failure);
-					}
-					break;
-				}
-
 				case MSG_HELLO:
 				{
 					string lobbyId = r.ReadString();
@@ -590,6 +571,7 @@ namespace NetworkingPlayFab
 					break;
 				}
 
+				case MSG_REFUSE:
 				case MSG_BYE:
 				{
 					OnClosed(connection);
@@ -599,7 +581,7 @@ namespace NetworkingPlayFab
 		}
 
 		/// <summary>
-		/// The other end left or went away.
+		/// The other end left, turned our join away, or went away.
 		/// </summary>
 		private void OnClosed(Connection connection)
 		{

@@ -188,11 +188,6 @@ namespace SimpleJSON
 			return (d == null) ? 0 : d.AsInt;
 		}
 
-		public static implicit operator float(JSONNode d)
-		{
-			return (d == null) ? 0 : d.AsFloat;
-		}
-
 		public static implicit operator bool(JSONNode d)
 		{
 			return (d == null) ? false : d.AsBool;
