@@ -14,15 +14,6 @@ namespace Chronicler.missions
 	{
 		public static List<Mission> mission;
 
-		/// <summary>
-		/// Mission types as some callers name them; AREA is the world mission of an area.
-		/// </summary>
-		public enum MissionTypes
-		{
-			AREA = Mission.MISSION_TYPE_WORLD,
-			GAUNTLET = Mission.MISSION_TYPE_GAUNTLET
-		}
-
 		public static void Init()
 		{
 			mission = new List<Mission>();

@@ -46,7 +46,6 @@ namespace ProjectMage.config
         private int ID;
 
         public const int RANGED_DEFAULT = 0, RANGED_TOGGLE=1, RANGED_RELEASE=2;
-        public const int RANGED_NORMAL = RANGED_DEFAULT, RANGED_SEPARATE = RANGED_TOGGLE;
 
         public int rangedMode, vibration;
         private const string RANGED_MODE_STRING = "ranged_mode";

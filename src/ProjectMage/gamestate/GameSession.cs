@@ -45,11 +45,6 @@ namespace ProjectMage.gamestate
         public const int MISSION_READY_TO_ACTIVATE = MISSION_STATE_CHOSEN;
         public const int MISSION_ACTIVATE_PORTAL = MISSION_STATE_ENTER_PORTAL;
         public const int MISSION_ACTIVATE_QUICKPLAY = MISSION_STATE_QUICKPLAY_SEARCHING;
-
-        public static class MissionState
-        {
-            public const int Playing = MISSION_STATE_FIELD;
-        }
         public float worldWarpFrame;
         public float worldWarpOutFrame;
         public int pWorldWarpArea;

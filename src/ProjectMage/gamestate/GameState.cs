@@ -27,22 +27,11 @@ namespace ProjectMage.gamestate
 
         /// <summary>
         /// Other names the callers use for the states: the menu state is the one that loads a
-        /// game, and the main menu; the pause menu is shown while playing.
+        /// game.
         /// </summary>
         public const int StatePlay = STATE_PLAYING;
         public const int STATE_GAME = STATE_PLAYING;
         public const int StateLoad = STATE_MENU;
-
-        public static class GAME_STATE
-        {
-            public const int MAINMENU = STATE_MENU;
-            public const int INGAMEMENU = STATE_PLAYING;
-        }
-
-        public static class State
-        {
-            public const int Game = STATE_PLAYING;
-        }
 
         public const float GRAVITY = 2500.0f;
 

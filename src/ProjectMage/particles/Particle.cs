@@ -1,6 +1,5 @@
 using Common;
 using ProjectMage.hit;
-using ProjectMage.particles.particles.ranged;
 
 namespace ProjectMage.particles
 {
@@ -42,26 +41,6 @@ namespace ProjectMage.particles
 		/// Kind of the marker a chaos invasion call leaves over the caller: the red faction hint.
 		/// </summary>
 		public const int TYPE_CHAOS_CALL = ParticleCatalog.FACTION_HINT;
-
-		/// <summary>
-		/// Lists the character triggers put their hazards (thrown and shot) and hit-scan beams in.
-		/// </summary>
-		public enum eType { Hazard = ParticleManager.FORE_NORMAL, HitScan = ParticleManager.FORE_ADD }
-
-		/// <summary>
-		/// What the ranged triggers pass on with a shot: a monster's Ranged kind (Right the arrow, Left
-		/// the crossbow bolt, ...), the ammo kind 1 to 6 of a player's shot or thrown Firebomb with
-		/// FlipSign as the Firebomb's flag bit, and Down, the burst MagicLobbedBit and MagicLobbedTrail
-		/// share.
-		/// </summary>
-		public enum eDir
-		{
-			Right = Ranged.AUX_ARROW, SW = Ranged.AUX_BALLISTA, Left = Ranged.AUX_BOLT, NE = Ranged.AUX_FLINT,
-			SE = Ranged.AUX_RIFLE, NW = Ranged.AUX_DAGGERS, Up = Ranged.AUX_THROW_AXE, UpLeft = Ranged.AUX_CROOKED_JAVELIN,
-			DownLeft = Ranged.AUX_CROOKED_DAGGER, DownUpRight = Ranged.AUX_CHANNEL_BLAST, DownUpLeft = Ranged.AUX_BLOWGUN,
-			SmallDown = Ranged.AUX_THROWN, N = Ranged.FLAG_EXPLOSIVE_AMMO, S = Ranged.FLAG_CURSED_AMMO, Down = 8,
-			FlipSign = Firebomb.AUX_ALCHEMY_MOD
-		}
 
 		public Particle(int ID, int particleType)
 		{

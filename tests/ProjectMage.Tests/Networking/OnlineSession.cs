@@ -52,6 +52,8 @@ namespace ProjectMage.Tests.Networking
 			host.Initialize();
 			host.Login("host", true, null);
 			host.CreateLobby(5);
+			// The host leaves when the test run ends, so its lobby file does not outlive it.
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => host.LeaveLobby();
 			host.OnFindPlayerComplete(new PlayerMatch { playerId = NetworkMgr.Instance.LocalPlayerId, displayName = "Guest", playerFaction = (int)PlayerFactions.Shroud, playerRole = "INVADER" });
 
 			NetworkMgr.Instance.JoinLobby(host.CurrentLobby.LobbyId, host.LocalPlayerId, PlayerFactions.Shroud, "Host");

@@ -12,11 +12,6 @@ namespace ProjectMage.particles.particles.pac
     {
         public ParticleAffectingCircle[] particleAffectingCircle;
         public const int TOTAL_CIRCLES = 8;
-        /// <summary>
-        /// What CheckWithin returns for a character in a slowing circle and in a stopping one.
-        /// </summary>
-        public const int TENUOUS = ParticleAffectingCircle.EFFECT_SLOW;
-        public const int CORE = ParticleAffectingCircle.EFFECT_STOP;
         
         public int totalCircles;
 
