@@ -15,13 +15,21 @@ namespace Steamworks
 		static uint lastTicket;
 
 		/// <summary>
-		/// The account of the user running the game: an individual account id (base
-		/// 76561197960265728) whose account number comes from the user name, so it stays the
-		/// same from run to run.
+		/// The local account's name: STEAM_STANDIN_ACCOUNT where it is set, so that several games
+		/// on one machine sign in as different accounts, else the user running the game.
+		/// </summary>
+		internal static string AccountName
+		{
+			get { return Environment.GetEnvironmentVariable("STEAM_STANDIN_ACCOUNT") is string name && name != "" ? name : Environment.UserName; }
+		}
+
+		/// <summary>
+		/// The account: an individual account id (base 76561197960265728) whose account number
+		/// comes from the account name, so it stays the same from run to run.
 		/// </summary>
 		internal static void SignIn()
 		{
-			uint accountNumber = BitConverter.ToUInt32(SHA256.HashData(Encoding.UTF8.GetBytes(Environment.UserName)), 0);
+			uint accountNumber = BitConverter.ToUInt32(SHA256.HashData(Encoding.UTF8.GetBytes(AccountName)), 0);
 			steamId = new CSteamID(76561197960265728UL + accountNumber);
 		}
 
@@ -54,7 +62,7 @@ namespace Steamworks
 	{
 		public static string GetPersonaName()
 		{
-			return Environment.UserName;
+			return SteamUser.AccountName;
 		}
 
 		/// <summary>
