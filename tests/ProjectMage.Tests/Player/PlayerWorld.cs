@@ -26,6 +26,7 @@ namespace ProjectMage.Tests.Player
 			// before any player exists.
 			GC.KeepAlive(NetworkMgr.Instance);
 			MonsterCatalog.monsterDef = new List<MonsterDef>();
+			MonsterCatalog.indexLookup = new Dictionary<string, int>();
 			SkillTree.nodes = new SkillNode[0];
 			SubFlagDefCatalog.flagDefs = new List<SubFlagDef>();
 			GameSessionMgr.gameSession = new GameSession();

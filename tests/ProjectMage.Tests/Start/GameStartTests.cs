@@ -1,41 +1,34 @@
-using System;
-using System.IO;
 using Common;
 using Common.gamestate;
 using ProjectMage.config;
-using Steamworks;
+using ProjectMage.gamestate;
+using ProjectMage.loader;
+using ProjectMage.player;
 using Xunit;
 
 namespace ProjectMage.Tests.Start
 {
 	/// <summary>
-	/// Runs the game itself on a real window (xvfb-run in CI), from behind the store's launch check.
+	/// The game itself on a real window (xvfb-run in CI), from behind the store's launch check.
 	/// </summary>
+	[Collection("Game")]
 	public class GameStartTests
 	{
 		[Fact]
-		public void StartRunsInitializeThroughToLoadContent()
+		public void StartLoadsEveryFileAndReachesTheTitle()
 		{
-			SteamAPI.SetLaunchedThroughStoreForTests(true);
-			try
+			GameRun.Do(() =>
 			{
-				using (Game1 game = new Game1(new string[0]))
-				{
-					Exception thrown = Record.Exception(() => game.RunOneFrame());
-					// Initialize: the framework layer, the log, the config and the graphics mode.
-					Assert.NotNull(FrameworkImpl.GraphicsDevice);
-					Assert.Contains(GameLog.GetAllLogsDump(), line => line.Contains("Game Version: 2.0.0.0"));
-					Assert.Equal(ConfigMgr.displayWidth, (int)ScrollManager.screenSize.X);
-					// LoadContent: the sprite batch is set, then the first data file is asked for.
-					Assert.NotNull(SpriteTools.sprite);
-					Assert.IsAssignableFrom<IOException>(thrown);
-					Assert.Contains("flagdefs.zfd", thrown.Message);
-				}
-			}
-			finally
-			{
-				SteamAPI.SetLaunchedThroughStoreForTests(false);
-			}
+				// Initialize: the framework layer, the log, the config and the graphics mode.
+				Assert.NotNull(FrameworkImpl.GraphicsDevice);
+				Assert.Contains(GameLog.GetAllLogsDump(), line => line.Contains("Game Version: 2.0.0.0"));
+				Assert.Equal(ConfigMgr.displayWidth, (int)ScrollManager.screenSize.X);
+				// The loader read every file, the menu map is read and "Press Start" (screen 5) is up.
+				Assert.True(Loader.isLoadComplete);
+				Assert.Equal(GameState.STATE_MENU, GameState.state);
+				Assert.Contains(GameLog.GetAllLogsDump(), line => line.Contains("ReadMap Map/data/menu.zax"));
+				Assert.True(PlayerMgr.player[0].menu.GetLevelByScreen(5).IsActive());
+			});
 		}
 	}
 }

@@ -8,31 +8,25 @@ using Xunit;
 
 namespace ProjectMage.Tests.World
 {
+	[Collection("Game")]
 	public class ConfigTests
 	{
 		[Fact]
-		public void StartReadsConfigByItsRulesAndWriteDataReadsBack()
+		public void ConfigIsReadByItsRulesAndWriteDataReadsBack()
 		{
-			// The save folder lies under Documents; point Documents at a temp folder meanwhile.
-			string docs = Path.Combine(Path.GetTempPath(), "tworld_docs_" + Guid.NewGuid().ToString("N"));
-			string prevDocs = Environment.GetEnvironmentVariable("XDG_DOCUMENTS_DIR");
-			ProjectMage.player.Player[] prevPlayers = PlayerMgr.player;
-			Directory.CreateDirectory(docs);
-			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", docs);
-			SteamAPI.SetLaunchedThroughStoreForTests(true);
-			try
+			// On the running game: its config.ini is swapped for one with bad and out-of-range
+			// lines, read as the start reads it and applied, then put back.
+			Game1 game = GameRun.Game;
+			GameRun.Do(() =>
 			{
-				string configDir = Path.Combine(PlatformMgr.Instance.GetSavePath(), "config");
-				Assert.StartsWith(docs, configDir);
-				Directory.CreateDirectory(configDir);
-				string file = Path.Combine(configDir, "config.ini");
-				File.WriteAllLines(file, new[] { "fullscreen=0", "frameratelock=30", "multiplayerpassword=a b-c!9", "camzoom=-30", "camzoom_handheld=-2", "debug=1", "sfx=loud", "key_p0_jump=70|-14|0" });
-
-				using (Game1 game = new Game1(new string[0]))
+				string file = Path.Combine(PlatformMgr.Instance.GetSavePath(), "config", "config.ini");
+				string[] gameConfig = File.ReadAllLines(file);
+				ProjectMage.player.Player[] prevPlayers = PlayerMgr.player;
+				try
 				{
-					// Initialize reads the config and sets the frame rate; LoadContent then stops
-					// for want of data.
-					Record.Exception(() => game.RunOneFrame());
+					File.WriteAllLines(file, new[] { "fullscreen=0", "frameratelock=30", "multiplayerpassword=a b-c!9", "camzoom=-30", "camzoom_handheld=-2", "debug=1", "sfx=loud", "key_p0_jump=70|-14|0" });
+					ConfigMgr.Read(null);
+					game.InitGraphics();
 					Assert.Equal(60, ConfigMgr.frameRateLock);
 					Assert.Equal(TimeSpan.FromTicks(10000000L / 60), game.TargetElapsedTime);
 					Assert.Equal("abc9", ConfigMgr.multiplayerPassword);
@@ -54,19 +48,14 @@ namespace ProjectMage.Tests.World
 					ConfigMgr.Read(null);
 					Assert.Equal(3, ConfigMgr.sfx);
 				}
-			}
-			finally
-			{
-				ConfigMgr.sfx = 10;
-				ConfigMgr.multiplayerPassword = "";
-				PlayerMgr.player = prevPlayers;
-				SteamAPI.SetLaunchedThroughStoreForTests(false);
-				Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", prevDocs);
-				if (Directory.Exists(docs))
+				finally
 				{
-					Directory.Delete(docs, true);
+					PlayerMgr.player = prevPlayers;
+					File.WriteAllLines(file, gameConfig);
+					ConfigMgr.Read(null);
+					game.InitGraphics();
 				}
-			}
+			});
 		}
 
 		[Fact]
