@@ -288,7 +288,7 @@ namespace ProjectMage.character.ai
                         MonsterDef targMonster = MonsterCatalog.monsterDef[targ.monsterIdx];
 
                         //NPCs are never targeted.
-                        if (targMonster.type == MonsterCategory.TYPE_TRAP)
+                        if (targMonster.type == MonsterCategory.TYPE_NPC)
                         {
                             testTrue = false;
                         }
