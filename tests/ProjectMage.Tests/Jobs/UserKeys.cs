@@ -116,6 +116,10 @@ namespace ProjectMage.Tests.Jobs
 				GameRun.WaitFor(() => P0.playerSaveList.readComplete, 10);
 				PressUntil(Keys.Escape, () => Screen(5));
 			}
+			if (!GameRun.Do(() => Screen(5)))
+			{
+				GameRun.Do(() => { P0.menu.CloseAll(); P0.menu.GetLevelByScreen(5).Activate(); });
+			}
 		}
 
 		/// <summary>

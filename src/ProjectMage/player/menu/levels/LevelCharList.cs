@@ -50,6 +50,12 @@ namespace ProjectMage.player.menu.levels
             }
 
             base.Activate();
+            // The list starts on the character last played from this gamepad (last.dat).
+            var last = this.player.playerSaveList.lastDataIdx;
+            if (last > -1 && last < 6 && this.player.playerSaveList.playerSave[last].exists)
+            {
+                this.selComponent = last;
+            }
         }
 
         /// <summary>

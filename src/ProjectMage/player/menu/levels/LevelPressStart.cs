@@ -99,6 +99,7 @@ namespace ProjectMage.player.menu.levels
                     {
                         Deactivate();
                         StorageJobMgr.ReadCharSave(player);
+                        StorageJobMgr.ReadLastChar(player.inputProfile.gamepadIdx);
                         player.menu.GetLevelByScreen(25).Activate();
                         PlayConfirm();
                     }
@@ -189,6 +190,7 @@ namespace ProjectMage.player.menu.levels
                             {
                                 Deactivate();
                                 StorageJobMgr.ReadCharSave(player);
+                                StorageJobMgr.ReadLastChar(player.inputProfile.gamepadIdx);
                                 player.menu.GetLevelByScreen(25).Activate();
                                 PlayConfirm();
                                 // Player 0 joining also activates player 2 as character 1, with no
