@@ -124,7 +124,7 @@ namespace ProjectMage.character.ai
 				        if (targetIdx > -1) {
 						    alertState = ALERT_STATE_ALERTED;
                             alertFrame = Rand.GetRandomFloat(10,20);							
-                            job.job = CharAIJob.JOB_FOLLOW;
+                            job.job = CharAIJob.JOB_ATTACK;
                             job.jobFrame = Rand.GetRandomFloat(5,10);
 					
 				        }
@@ -144,7 +144,7 @@ namespace ProjectMage.character.ai
                         if (GameSessionMgr.gameSession.mapMgr.arenas.IsActiveBoss(character) && targetIdx < 0) {
                             this.targetIdx = FindNearestTarg(true);
 					        if (this.targetIdx < 0) this.targetIdx = PlayerMgr.GetRandomActivePlayerCharacterTarg(character.boss);
-					        if (targetIdx >= 0 && job.job == CharAIJob.JOB_FOLLOW) {
+					        if (targetIdx >= 0 && job.job == CharAIJob.JOB_ATTACK) {
 						        job.jobFrame = Rand.GetRandomFloat(5f,10f);
 					        }
                         }
@@ -157,7 +157,7 @@ namespace ProjectMage.character.ai
                         if (targetIdx < 0) {
                             this.targetIdx = FindNearestTarg(false);
 					        if (targetIdx < 0) this.targetIdx = PlayerMgr.GetRandomActivePlayerCharacterTarg(character.boss);
-                            if (targetIdx >= 0 && job.job == CharAIJob.JOB_FOLLOW) {
+                            if (targetIdx >= 0 && job.job == CharAIJob.JOB_ATTACK) {
                                 job.jobFrame = Rand.GetRandomFloat(5f,10f);
                             }
                         }
@@ -200,7 +200,7 @@ namespace ProjectMage.character.ai
             {
                 this.alertState = ALERT_STATE_ALERTED;
                 this.alertFrame = Rand.GetRandomFloat(10,20);
-                this.job.InitJob(CharAIJob.JOB_FOLLOW);
+                this.job.InitJob(CharAIJob.JOB_ATTACK);
             } else if (character.IsPlayer()) {
 
                 // Only the first seven character slots are scanned, and a later match overwrites
