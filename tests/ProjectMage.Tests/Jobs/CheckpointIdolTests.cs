@@ -1,0 +1,61 @@
+using System.Linq;
+using Bestiary.monsters;
+using ProjectMage.character;
+using ProjectMage.gamestate;
+using ProjectMage.player;
+using ProjectMage.player.menu;
+using Xunit;
+using K = Common.Keys;
+
+namespace ProjectMage.Tests.Jobs
+{
+	/// <summary>
+	/// The camp's checkpoint and idol, from a character standing in the camp, with menu keys as
+	/// the platform hands them on.
+	/// </summary>
+	[Collection("Game")]
+	public class CheckpointIdolTests
+	{
+		static bool Up(ProjectMage.player.Player p, int screen)
+		{
+			return GameRun.Do(() => p.menu.GetLevelByScreen(screen).IsActive());
+		}
+
+		[Fact]
+		public void CheckpointRestRestocksAfterTravelIsRefusedWithNoOtherCheckpoint()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			GameRun.Do(() =>
+			{
+				Character chk = CharMgr.character.First(ch => ch.exists && ch.monsterIdx > -1 && MonsterCatalog.monsterDef[ch.monsterIdx].name == "checkpoint");
+				Character c = p.GetCharacter();
+				c.loc.X = chk.loc.X - 120;
+				c.hp = 1;
+				// Three potions drunk, ten more kept in the stockpile.
+				p.equipment.RemoveItem(p.equipment.GetItemIdx("health_potion"), 3);
+				p.equipment.invItem.Add(new PlayerItem("health_potion", 10) { stockPiled = true });
+				PlayerPrompts.UseCharacter(p, chk);
+			});
+			Assert.True(Up(p, PlayerMenu.SCREEN_LEVEL_CHECKPOINT));
+			GameRun.Frames(1);
+			// Travel with no other checkpoint lit: refused with a notice.
+			KeyInput.Press(K.Down);
+			KeyInput.Press(K.Space);
+			KeyInput.Press(K.Space);
+			Assert.False(Up(p, 78));
+			Assert.True(Up(p, PlayerMenu.SCREEN_LEVEL_CHECKPOINT));
+			// Rest.
+			KeyInput.Press(K.Up, K.Space);
+			GameRun.Frames(3);
+			GameRun.Do(() =>
+			{
+				Character c = p.GetCharacter();
+				Assert.False(p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CHECKPOINT).IsActive());
+				Assert.Equal(c.stats.GetMaxHP(), c.hp);
+				// The rest animation's restock fills the carried potions from the stockpile.
+				Assert.Equal(5, p.equipment.GetItemCount("health_potion", true));
+				Assert.Equal(7, p.equipment.invItem.Where(i => i.stockPiled && LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "health_potion").Sum(i => i.count));
+			});
+		}
+	}
+}
