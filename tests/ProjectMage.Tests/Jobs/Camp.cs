@@ -43,6 +43,11 @@ namespace ProjectMage.Tests.Jobs
 			return GameRun.Do(() => GameLog.GetAllLogsDump().Skip(from).ToArray());
 		}
 
+		public static string Screens(ProjectMage.player.Player p)
+		{
+			return GameRun.Do(() => string.Join(",", Enumerable.Range(0, 81).Where(i => { try { return p.menu.GetLevelByScreen(i).IsActive(); } catch { return false; } })));
+		}
+
 		public static int LogCount()
 		{
 			return GameRun.Do(() => GameLog.GetAllLogsDump().Count());

@@ -57,5 +57,47 @@ namespace ProjectMage.Tests.Jobs
 				Assert.Equal(7, p.equipment.invItem.Where(i => i.stockPiled && LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "health_potion").Sum(i => i.count));
 			});
 		}
+	
+		[Fact]
+		public void IdolLevelUpPaysXpForAPearlAndOpensTheSkillTree()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			int level = 0;
+			long cost = 0;
+			GameRun.Do(() =>
+			{
+				p.stats.xp = 0;
+				p.equipment.invItem.RemoveAll(i => LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "black_pearl");
+				level = p.stats.level;
+				cost = PlayerStats.xpToLevel[level];
+				((ProjectMage.player.menu.levels.LevelIdolMain)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN)).Activate();
+			});
+			GameRun.Frames(0.5);
+			// Level up with no xp: no confirm.
+			KeyInput.Press(K.Space);
+			Assert.True(Up(p, 61));
+			KeyInput.Press(K.Right, K.Space);
+			Assert.False(Up(p, 62));
+			GameRun.Do(() => p.stats.xp = cost + 7);
+			KeyInput.Press(K.Right, K.Space);
+			Assert.True(Up(p, 62));
+			KeyInput.Press(K.Space);
+			GameRun.Do(() =>
+			{
+				Assert.Equal(level + 1, p.stats.level);
+				Assert.Equal(7, p.stats.xp);
+				Assert.Equal(1, p.equipment.GetItemCount("black_pearl"));
+			});
+			// The skill tree opens from the idol.
+			GameRun.Do(() =>
+			{
+				p.menu.CloseAllNonHud(false);
+				((ProjectMage.player.menu.levels.LevelIdolMain)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN)).Activate();
+			});
+			GameRun.Frames(0.5);
+			KeyInput.Press(K.Down, K.Space);
+			int tree = GameRun.Do(() => ProjectMage.player.menu.levels.LevelSkillTree.UseSingleNarrowTree() ? 59 : 80);
+			Assert.True(Up(p, tree));
+		}
 	}
 }

@@ -43,7 +43,8 @@ namespace ProjectMage.Tests.Jobs
 				GameRun.Do(() => installed.down.Add(key));
 				FrameCount(3);
 				GameRun.Do(() => installed.down.Remove(key));
-				FrameCount(3);
+				// a screen fades in before it takes keys
+				GameRun.Frames(0.4);
 			}
 		}
 
