@@ -36,6 +36,16 @@ namespace ProjectMage.Tests.Jobs
 		}
 
 		/// <summary>
+		/// Back to "Press Start" on the title, through the game's own exit to the menu, for the
+		/// tests that expect the game where it started.
+		/// </summary>
+		public static void Leave()
+		{
+			GameRun.Do(() => GameSessionMgr.gameSession.StartMenuTransition());
+			GameRun.WaitFor(() => GameState.state == GameState.STATE_MENU && PlayerMgr.player[0].menu.GetLevelByScreen(5).IsActive(), 20);
+		}
+
+		/// <summary>
 		/// Lines the game logged since the given count of lines.
 		/// </summary>
 		public static string[] LogSince(int from)

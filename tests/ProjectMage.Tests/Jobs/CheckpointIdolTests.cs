@@ -14,8 +14,13 @@ namespace ProjectMage.Tests.Jobs
 	/// the platform hands them on.
 	/// </summary>
 	[Collection("Game")]
-	public class CheckpointIdolTests
+	public class CheckpointIdolTests : System.IDisposable
 	{
+		public void Dispose()
+		{
+			Camp.Leave();
+		}
+
 		static bool Up(ProjectMage.player.Player p, int screen)
 		{
 			return GameRun.Do(() => p.menu.GetLevelByScreen(screen).IsActive());
