@@ -53,7 +53,7 @@ namespace ProjectMage
 			Common.Rectangle rectangle = new Common.Rectangle(Window.ClientBounds.X, Window.ClientBounds.Y, Window.ClientBounds.Width, Window.ClientBounds.Height);
 			rectangle.Width += rectangle.X;
 			rectangle.Height += rectangle.Y;
-			ClipCursor(ref rectangle);
+			if (OperatingSystem.IsWindows()) { ClipCursor(ref rectangle); }
 			isClippingMouse = true;
 		}
 
@@ -69,7 +69,7 @@ namespace ProjectMage
 		protected override void OnDeactivated(object sender, EventArgs e)
 		{
 			base.OnActivated(sender, e);
-			ClipCursor(IntPtr.Zero);
+			if (OperatingSystem.IsWindows()) { ClipCursor(IntPtr.Zero); }
 			isClippingMouse = false;
 		}
 

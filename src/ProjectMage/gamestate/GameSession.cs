@@ -707,6 +707,7 @@ namespace ProjectMage.gamestate
             }
             missionState = GameSession.MISSION_STATE_COMPLETE;
             postMissionGraceFrame = 30f;
+            PlayerMgr.SetPlayersMissionFlags(mission, 0, true);
             PlayerMgr.CompleteMission(activeMission);
             Telemetry.Instance.MissionSuccess();
             stateFrame = 0f;
