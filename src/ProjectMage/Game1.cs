@@ -151,6 +151,7 @@ namespace ProjectMage
 				this.graphics.PreferredBackBufferWidth = num;
 				this.graphics.PreferredBackBufferHeight = num2;
 				this.graphics.PreferredBackBufferFormat = Microsoft.Xna.Framework.Graphics.SurfaceFormat.Color;
+				this.graphics.SynchronizeWithVerticalRetrace = ConfigMgr.vSync != 0;
 				this.graphics.ApplyChanges();
 				director.GameDraw.CreateTargets(FrameworkImpl.GraphicsDevice, ConfigMgr.surfaceFormat);
 				// One second is 10,000,000 ticks, so a lock of 60 gives 166,666 ticks per frame. A

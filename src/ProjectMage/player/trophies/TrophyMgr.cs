@@ -8,7 +8,18 @@ namespace ProjectMage.player.trophies
 	/// </summary>
 	public class TrophyMgr
 	{
-		public static List<Trophy> trophy = new List<Trophy>();
+		public static List<Trophy> trophy = new List<Trophy>
+		{
+			new Trophy("$1ntr0", "Intro"),
+			new Trophy("mdc_give_hp", "Medic"),
+			new Trophy("elder_met", "Elder"),
+			new Trophy("@misn_h_village_skelbling", "Skelbling Hunt"),
+			new Trophy("@misn_s_wastes_skelbling", "Wastes Skelblings"),
+			new Trophy("end_boss", "End Boss"),
+			new Trophy("crft_frst_crft", "First Craft"),
+			new Trophy("crft_max_upgrd", "Max Upgrade"),
+			new Trophy("messiah", "Ending"),
+		};
 
 		public static void CheckFlag(string flag, Player p, bool unlock)
 		{
