@@ -146,7 +146,7 @@ namespace ProjectMage.Tests.Jobs
 			using var json = System.Text.Json.JsonDocument.Parse(File.ReadAllText("D:/dataexport.json"));
 			Assert.Contains(json.RootElement.GetProperty("npcs").EnumerateArray(), n => n.ToString().Contains("Herbalist Shenna"));
 			Assert.True(json.RootElement.GetProperty("items").GetArrayLength() > 0);
-			Assert.Contains(json.RootElement.GetProperty("monsters").EnumerateArray(), m => m.ToString().Contains("skelbling"));
+			Assert.Contains(json.RootElement.GetProperty("monsters").EnumerateArray(), m => m.ToString().Contains("Skelbling"));
 		}
 
 		[Fact]
@@ -180,6 +180,44 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(SteamUserStats.GetAchievement("mdc_give_hp", out bool got) && got);
 			// Nothing listed for a flag no trophy names.
 			Assert.DoesNotContain(TrophyMgr.trophy, x => x.flag == "cp_camp");
+		}
+			[Fact]
+		public void EndSessionFromTheSystemScreenWarpsToTheTitleAndWritesTheSave()
+		{
+			Game1 game = GameRun.Game;
+			DateTime start = DateTime.UtcNow.AddSeconds(-1);
+			ProjectMage.player.Player p = GameRun.Do(() => PlayerMgr.player[0]);
+			// Into the camp as "Press Start" and a finished intro would: the player takes the keys,
+			// the intro and the medic's flags are set.
+			GameRun.Do(() =>
+			{
+				p.menu.GetLevelByScreen(5).Deactivate();
+				p.active = true;
+				p.inputProfile.gamepadIdx = 0;
+				PlatformMgr.Instance.AddPlayer(p);
+				p.playerSaveList.activeDataIdx = p.playerSaveList.GetFreeSaveIdx();
+				p.flags.SetFlag("$1ntr0", true, true);
+				p.flags.SetFlag("mdc_give_hp", true, true);
+				gamestate.GameSessionMgr.gameSession.StartHomeTransition();
+			});
+			bool inCamp = GameRun.WaitFor(() => gamestate.GameState.state == gamestate.GameState.STATE_PLAYING && !gamestate.IntroManager.active, 60);
+			Assert.True(inCamp, GameRun.Do(() => "state " + gamestate.GameState.state + " intro " + gamestate.IntroManager.active + " flag " + p.flags.HasFlag("$1ntr0") + " warp " + gamestate.GameSessionMgr.gameSession.worldWarpFrame));
+			// The game menu's system screen: its seventh row asks, and yes ends the session.
+			GameRun.Do(() =>
+			{
+				var settings = (LevelSettings)p.menu.GetLevelByScreen(54);
+				settings.Activate(23);
+				Assert.Equal(7, settings.blockText[0].Length);
+				var choice = (LevelMidChoice)p.menu.GetLevelByScreen(26);
+				choice.SetChoice(2, "", "", "");
+				choice.Activate();
+			});
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(26).CanInput(), 5));
+			GameRun.Do(() => { p.keys.keyAccept = true; p.menu.GetLevelByScreen(26).Update(p.GetCharacter(), 0.016f); p.keys.keyAccept = false; });
+			Assert.True(GameRun.WaitFor(() => gamestate.GameState.state == gamestate.GameState.STATE_MENU, 30));
+			Assert.Contains(GameLog.GetAllLogsDump(), l => l.Contains("StartMenuTransition"));
+			string saves = Path.Combine(PlatformMgr.Instance.GetSavePath(), "savedata");
+			Assert.Contains(Directory.GetFiles(saves), f => File.GetLastWriteTimeUtc(f) >= start);
 		}
 	}
 }
