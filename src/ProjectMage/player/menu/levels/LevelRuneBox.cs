@@ -282,7 +282,7 @@ namespace ProjectMage.player.menu.levels
 
 		private bool IsSelected(int componentIdx)
 		{
-			return componentIdx > -1 && selComponent < selComponentIdx.Count && selComponentIdx[selComponent] == componentIdx;
+			return componentIdx > -1 && selComponentIdx != null && selComponent < selComponentIdx.Count && selComponentIdx[selComponent] == componentIdx;
 		}
 
 		internal override int GetTipType()
