@@ -2673,6 +2673,7 @@ namespace ProjectMage
                     RemotePlayers[networkPlayer].playerId = nextFreePlayer.ID;
                     RemotePlayers[networkPlayer].charIdx = nextFreePlayer.charIdx;
                     RemotePlayers[networkPlayer].faction = (PlayerFactions)networkPlayer.MatchMadeFaction;
+                    UpdatePlayerRoleCharacter(nextFreePlayer, nextFreePlayer.charIdx, RemotePlayers[networkPlayer].faction, false, false);
                     if (RemotePlayers[networkPlayer].faction == PlayerFactions.Dawnlight)
                     {
                         SetInvasionCooldown(initialInvaderCooldown);
