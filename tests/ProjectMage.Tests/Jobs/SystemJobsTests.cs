@@ -128,12 +128,12 @@ namespace ProjectMage.Tests.Jobs
 			{
 				NetworkMgr.Instance.OnGetConfigComplete(NetworkResult.Success);
 				Telemetry.Instance.Update(0f);
-				GameConsole.WriteLine("tjob before the bug", false);
 				Telemetry.Instance.OnFileBug("tjob the door sticks");
 			});
 			string sent = GameLog.GetAllLogsDump().Last(l => l.Contains("Telemetry game_bug"));
 			Assert.Contains("\"msg\":\"tjob the door sticks\"", sent);
-			Assert.Contains("tjob before the bug", sent);
+			// The log goes with it from its first line, as far as the event's size allows.
+			Assert.Contains("Game Version: 2.0.0.0", sent);
 		}
 
 		[Fact]

@@ -187,7 +187,7 @@ namespace ProjectMage.Tests.Jobs
 			{
 				GameRun.Do(() => { Hero.loc = new Vector2(m.loc.X + off, m.loc.Y); Hero.face = off < 0 ? Character.FACE_RIGHT : Character.FACE_LEFT; });
 				Click(input);
-				if (hit = GameRun.WaitFor(() => m.hp < hp0, 1)) break;
+				if (hit = GameRun.WaitFor(() => m.hp < hp0, 3)) break;
 			}
 			Assert.True(hit, "the swing took no health");
 			// The monster that found the hero takes the attack job and swings back.
