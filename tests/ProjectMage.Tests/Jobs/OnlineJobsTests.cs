@@ -19,26 +19,6 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class OnlineJobsTests
 	{
-		/// <summary>
-		/// The joining game's side (a second stand-in in this process): it only takes the calls.
-		/// </summary>
-		class JoinerSide : INetworkMgrCallback
-		{
-			public void OnLoginComplete(NetworkResult result) { }
-			public void OnGetConfigComplete(NetworkResult result) { }
-			public void OnLobbyJoinComplete(ILobby lobby, NetworkResult result) { }
-			public void OnLobbyLeaveComplete(bool wasHost, NetworkResult result, LeaveLobbyReason reason) { }
-			public void OnPlayerJoined(INetworkPlayer networkPlayer) { }
-			public void OnPlayerLeft(INetworkPlayer networkPlayer) { }
-			public bool OnPacketReceived(uint dataSize, byte[] data, int buffLocation, INetworkPlayer sender, byte channel) { return true; }
-			public void OnFindLobbyComplete(LobbyMatch match, NetworkResult result) { }
-			public void OnFindPlayerComplete(PlayerMatch match, NetworkResult result) { }
-			public void OnMatchTimeout() { }
-			public void OnPlayerJoinTimeout(PlayerMatch match) { }
-			public void LogMatchmakingTicket(JSONObject data) { }
-			public void LogMatchmakingTicketStatus(string status, JSONObject attributes) { }
-		}
-
 		[Fact]
 		public void TheCoopWordHostsALobbyAJoinerGetsAHeroAndTheHostPlaysOnAloneWhenTheyLeave()
 		{
@@ -62,7 +42,7 @@ namespace ProjectMage.Tests.Jobs
 			});
 			Assert.True(GameRun.WaitFor(() => NetworkMgr.Instance.CurrentLobby != null && NetworkMgr.Instance.CurrentLobby.IsHost, 10));
 
-			NetworkMgrPlayFab joiner = new NetworkMgrPlayFab(new JoinerSide(), null);
+			NetworkMgrPlayFab joiner = new NetworkMgrPlayFab(new ProjectMage.Tests.Networking.OnlineSession.QuietSide(), null);
 			GameRun.Do(() =>
 			{
 				joiner.Initialize();

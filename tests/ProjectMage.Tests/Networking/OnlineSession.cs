@@ -48,7 +48,7 @@ namespace ProjectMage.Tests.Networking
 			NetworkMgr.Instance.Login();
 			Pump(() => NetworkMgr.Instance.IsLoggedIn);
 
-			host = new NetworkMgrPlayFab(new HostSide(), null);
+			host = new NetworkMgrPlayFab(new QuietSide(), null);
 			host.Initialize();
 			host.Login("host", true, null);
 			host.CreateLobby(5);
@@ -77,9 +77,9 @@ namespace ProjectMage.Tests.Networking
 		}
 
 		/// <summary>
-		/// The hosting game's side: it only needs to take the calls.
+		/// A game's side that only takes the calls: the host here, the joiner in the online jobs.
 		/// </summary>
-		class HostSide : INetworkMgrCallback
+		internal class QuietSide : INetworkMgrCallback
 		{
 			public void OnLoginComplete(NetworkResult result) { }
 			public void OnGetConfigComplete(NetworkResult result) { }
