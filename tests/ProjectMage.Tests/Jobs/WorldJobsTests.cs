@@ -105,10 +105,9 @@ namespace ProjectMage.Tests.Jobs
 				ProjectMage.player.Player p = Main;
 				p.flags.SetFlag("$1ntr0", true);
 				p.flags.SetFlag("mdc_give_hp", true);
-				if (p.equipment.GetItemIdx("katana_steel", true) < 0)
-				{
-					p.equipment.equippedItem[4] = p.AddItem("katana_steel", 1);
-				}
+				// Whatever another test left in the hand, the katana is the weapon drawn.
+				int katana = p.equipment.GetItemIdx("katana_steel");
+				p.equipment.equippedItem[4] = katana < 0 ? p.AddItem("katana_steel", 1) : katana;
 				p.equipment.currentWeaponSlot = 0;
 				if (GameState.state != GameState.STATE_PLAYING)
 				{
