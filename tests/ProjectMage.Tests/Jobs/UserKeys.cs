@@ -56,6 +56,21 @@ namespace ProjectMage.Tests.Jobs
 		}
 
 		/// <summary>
+		/// Presses and lets go of each key in turn, a few frames each, as a user would.
+		/// </summary>
+		public static void Press(params Keys[] keys)
+		{
+			foreach (Keys key in keys)
+			{
+				Hold(key, true);
+				Frames(3);
+				Hold(key, false);
+				// a screen fades in before it takes keys
+				GameRun.Frames(0.4);
+			}
+		}
+
+		/// <summary>
 		/// Presses and releases the key until the condition holds (a screen that has just opened
 		/// takes no input for a moment); false if it never did.
 		/// </summary>

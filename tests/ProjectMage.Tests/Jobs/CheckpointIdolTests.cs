@@ -1,0 +1,108 @@
+using System.Linq;
+using Bestiary.monsters;
+using ProjectMage.character;
+using ProjectMage.gamestate;
+using ProjectMage.player;
+using ProjectMage.player.menu;
+using Xunit;
+using K = Common.Keys;
+
+namespace ProjectMage.Tests.Jobs
+{
+	/// <summary>
+	/// The camp's checkpoint and idol, from a character standing in the camp, with menu keys as
+	/// the platform hands them on.
+	/// </summary>
+	[Collection("Game")]
+	public class CheckpointIdolTests : System.IDisposable
+	{
+		public void Dispose()
+		{
+			Camp.Leave();
+		}
+
+		static bool Up(ProjectMage.player.Player p, int screen)
+		{
+			return GameRun.Do(() => p.menu.GetLevelByScreen(screen).IsActive());
+		}
+
+		[Fact]
+		public void CheckpointRestRestocksAfterTravelIsRefusedWithNoOtherCheckpoint()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			GameRun.Do(() =>
+			{
+				Character chk = CharMgr.character.First(ch => ch.exists && ch.monsterIdx > -1 && MonsterCatalog.monsterDef[ch.monsterIdx].name == "checkpoint");
+				Character c = p.GetCharacter();
+				c.loc.X = chk.loc.X - 120;
+				c.hp = 1;
+				// Three potions drunk, ten more kept in the stockpile.
+				p.equipment.RemoveItem(p.equipment.GetItemIdx("health_potion"), 3);
+				p.equipment.invItem.Add(new PlayerItem("health_potion", 10) { stockPiled = true });
+				PlayerPrompts.UseCharacter(p, chk);
+			});
+			Assert.True(Up(p, PlayerMenu.SCREEN_LEVEL_CHECKPOINT));
+			GameRun.Frames(1);
+			// Travel with no other checkpoint lit: refused with a notice.
+			UserKeys.Press(K.Down);
+			UserKeys.Press(K.Space);
+			UserKeys.Press(K.Space);
+			Assert.False(Up(p, 78));
+			Assert.True(Up(p, PlayerMenu.SCREEN_LEVEL_CHECKPOINT));
+			// Rest.
+			UserKeys.Press(K.Up, K.Space);
+			GameRun.Frames(3);
+			GameRun.Do(() =>
+			{
+				Character c = p.GetCharacter();
+				Assert.False(p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CHECKPOINT).IsActive());
+				Assert.Equal(c.stats.GetMaxHP(), c.hp);
+				// The rest animation's restock fills the carried potions from the stockpile.
+				Assert.Equal(5, p.equipment.GetItemCount("health_potion", true));
+				Assert.Equal(7, p.equipment.invItem.Where(i => i.stockPiled && LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "health_potion").Sum(i => i.count));
+			});
+		}
+	
+		[Fact]
+		public void IdolLevelUpPaysXpForAPearlAndOpensTheSkillTree()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			int level = 0;
+			long cost = 0;
+			GameRun.Do(() =>
+			{
+				p.stats.xp = 0;
+				p.equipment.invItem.RemoveAll(i => LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "black_pearl");
+				level = p.stats.level;
+				cost = PlayerStats.xpToLevel[level];
+				((ProjectMage.player.menu.levels.LevelIdolMain)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN)).Activate();
+			});
+			GameRun.Frames(0.5);
+			// Level up with no xp: no confirm.
+			UserKeys.Press(K.Space);
+			Assert.True(Up(p, 61));
+			UserKeys.Press(K.Right, K.Space);
+			Assert.False(Up(p, 62));
+			GameRun.Do(() => p.stats.xp = cost + 7);
+			UserKeys.Press(K.Right, K.Space);
+			Assert.True(Up(p, 62));
+			UserKeys.Press(K.Space);
+			GameRun.Do(() =>
+			{
+				Assert.Equal(level + 1, p.stats.level);
+				Assert.Equal(7, p.stats.xp);
+				Assert.Equal(1, p.equipment.GetItemCount("black_pearl"));
+			});
+			// The skill tree opens from the idol.
+			GameRun.Do(() =>
+			{
+				p.menu.CloseAllNonHud(false);
+				((ProjectMage.player.menu.levels.LevelIdolMain)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN)).Activate();
+			});
+			GameRun.Frames(0.5);
+			UserKeys.Press(K.Down, K.Space);
+			int tree = GameRun.Do(() => ProjectMage.player.menu.levels.LevelSkillTree.UseSingleNarrowTree() ? 59 : 80);
+			Assert.True(Up(p, tree));
+		}
+	}
+}
