@@ -19,7 +19,7 @@ namespace ProjectMage.Tests.Jobs
 	{
 		public void Dispose()
 		{
-			ToTitle();
+			Camp.Leave();
 		}
 
 		/// <summary>
@@ -93,6 +93,30 @@ namespace ProjectMage.Tests.Jobs
 			Assert.Equal(new byte[4], File.ReadAllBytes(Path.Combine(StorageJob.GetSaveDir(), "char1.slv")));
 			ToMainMenu();
 			Assert.True(GameRun.Do(() => P0.playerSaveList.playerSave[0].exists && !P0.playerSaveList.playerSave[1].exists));
+		}
+
+		[Fact]
+		public void ASaveWhoseDigestDoesNotMatchIsReadFromItsBackup()
+		{
+			Assert.NotNull(GameRun.Game);
+			ToTitle();
+			ClearSaves();
+			SaveAs(0, "Dara", 2);
+			SaveAs(0, "Dara", 5);
+			string fn = Path.Combine(StorageJob.GetSaveDir(), "char0.slv");
+			Assert.True(File.Exists(fn + "b"));
+
+			// The last byte of the digest that ends the save.
+			byte[] bytes = File.ReadAllBytes(fn);
+			bytes[bytes.Length - 1] ^= 0xff;
+			File.WriteAllBytes(fn, bytes);
+
+			// The title's Accept reads the list: the slot holds the backup, the earlier save.
+			int from = Camp.LogCount();
+			ToMainMenu();
+			Assert.True(GameRun.WaitFor(() => !StorageJobMgr.busy && P0.playerSaveList.readComplete && GameLog.GetAllLogsDump().Skip(from).Any(line => line.Contains("Save digest mismatch")), 10));
+			Assert.Equal("Dara", GameRun.Do(() => P0.playerSaveList.playerSave[0].name));
+			Assert.Equal(2, GameRun.Do(() => P0.playerSaveList.playerSave[0].stats.level));
 		}
 
 		[Fact]

@@ -20,11 +20,12 @@ namespace ProjectMage.Tests.Jobs
 	public class NewCharacterTests : System.IDisposable
 	{
 		/// <summary>
-		/// The shared game is left on the title, where it starts.
+		/// The shared game is left on the title, the held Use key let go.
 		/// </summary>
 		public void Dispose()
 		{
-			ToTitle();
+			Hold(Keys.C, false);
+			Camp.Leave();
 		}
 
 		static int[] Kit(int heroClass)
