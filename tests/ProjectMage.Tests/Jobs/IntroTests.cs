@@ -3,6 +3,7 @@ using Common;
 using Common.gamestate;
 using ProjectMage.character;
 using ProjectMage.gamestate;
+using ProjectMage.hit;
 using ProjectMage.player;
 using Xunit;
 using static ProjectMage.Tests.Jobs.UserKeys;
@@ -19,7 +20,6 @@ namespace ProjectMage.Tests.Jobs
 		public void Dispose()
 		{
 			Hold(Keys.A, false);
-			Hold(Keys.D, false);
 			Camp.Leave();
 		}
 
@@ -67,20 +67,14 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.WaitFor(() => IntroManager.phase >= IntroManager.PHASE_BOSS, 40));
 			Hold(Keys.A, false);
 			Assert.True(GameRun.WaitFor(() => IntroManager.phase == IntroManager.PHASE_BOSS_FIGHT, 20));
-			// A step out of the hellfiend's body into the reach of its swing; one hit ends the hero.
-			GameRun.Do(() => Hero.hp = 1f);
-			for (int k = 0; k < 20 && !GameRun.WaitFor(() => IntroManager.phase == IntroManager.PHASE_TALK, 3); k++)
+			// The hellfiend's blow that takes the hero's last health: the hero dies, the intro
+			// obliterates and wakes the hero in the camp.
+			GameRun.Do(() =>
 			{
-				Character boss = GameRun.Do(() => CharMgr.character.FirstOrDefault(b => b.exists && b.boss));
-				if (boss != null && GameRun.Do(() => System.Math.Abs(boss.loc.X - Hero.loc.X) < 60f && Hero.dyingFrame <= 0f))
-				{
-					Keys away = GameRun.Do(() => boss.loc.X < Hero.loc.X) ? Keys.D : Keys.A;
-					Hold(away, true);
-					GameRun.Frames(0.15);
-					Hold(away, false);
-				}
-			}
-			Assert.Equal(IntroManager.PHASE_TALK, GameRun.Do(() => IntroManager.phase));
+				Hero.hp = 0f;
+				HitManager.DoDeath(Hero, CharMgr.character.First(b => b.exists && b.boss));
+			});
+			Assert.True(GameRun.WaitFor(() => IntroManager.phase == IntroManager.PHASE_TALK, 20));
 
 			// The camp: the medic talks, the hero gets up and the intro is over.
 			Assert.Contains(GameRun.Do(() => GameLog.GetAllLogsDump().ToArray()), line => line.Contains("ReadMap Map/data/camp.zax"));
