@@ -287,8 +287,9 @@ namespace ProjectMage.character.ai
 
                         MonsterDef targMonster = MonsterCatalog.monsterDef[targ.monsterIdx];
 
-                        //NPCs are never targeted.
-                        if (targMonster.type == MonsterCategory.TYPE_NPC)
+                        // Traps are never targeted; the hero is type 0 like the NPCs, and GetHostile
+                        // tells the two apart.
+                        if (targMonster.type == MonsterCategory.TYPE_TRAP)
                         {
                             testTrue = false;
                         }
