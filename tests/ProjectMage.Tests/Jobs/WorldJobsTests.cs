@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Bestiary.monsters;
 using Chronicler.missions;
@@ -11,82 +10,77 @@ using ProjectMage.gamestate;
 using ProjectMage.hit;
 using ProjectMage.particles;
 using ProjectMage.player;
+using ProjectMage.player.menu;
+using ProjectMage.player.menu.levels;
 using Xunit;
 
 namespace ProjectMage.Tests.Jobs
 {
 	/// <summary>
-	/// The jobs of a character in the world, on the running game: keys and clicks go in as the
-	/// platform hands them on, through the input the framework layer reads.
+	/// The jobs of a character in the world, on the running game: keys through UserKeys, the left
+	/// button through the small mouse below, each test from a character new in the camp.
 	/// </summary>
 	[Collection("Game")]
 	public class WorldJobsTests : IDisposable
 	{
+		Mouse mouse;
+
 		/// <summary>
-		/// After each test: the platform's own input back, and the game back at the title as the
-		/// game menu's quit does, for the tests that start there.
+		/// The platform's input back as it was (UserKeys), and the game back at the title.
 		/// </summary>
 		public void Dispose()
 		{
-			GameRun.Do(() =>
+			if (mouse != null)
 			{
-				if (FrameworkImpl.input is HeldInput held)
-				{
-					FrameworkImpl.input = held.real;
-				}
-				GameSessionMgr.gameSession.StartMenuTransition();
-			});
-			GameRun.WaitFor(() => GameState.state == GameState.STATE_MENU && PlayerMgr.player[0].menu.GetLevelByScreen(5).IsActive(), 60);
+				GameRun.Do(() => { if (FrameworkImpl.input == mouse) FrameworkImpl.input = mouse.inner; });
+			}
+			Camp.Leave();
 		}
 
-		/// <summary>The platform's input with keys and the left button held on top.</summary>
-		class HeldInput : IInput
+		/// <summary>
+		/// The mouse as the platform hands it on, over the keys: the left button held, the pointer
+		/// moved by dx. UserKeys has no mouse; this sits on top of it only while a test clicks.
+		/// </summary>
+		class Mouse : IInput
 		{
-			public IInput real;
-			public HashSet<Keys> keys = new HashSet<Keys>();
+			public IInput inner;
 			public bool left;
 			public int dx;
 
-			public KeyboardState GetKeyboardState() { return new KeyboardState(real.GetKeyboardState().GetPressedKeys().Concat(keys).ToArray()); }
+			public KeyboardState GetKeyboardState() { return inner.GetKeyboardState(); }
 
 			public MouseState GetMouseState()
 			{
-				MouseState m = real.GetMouseState();
+				MouseState m = inner.GetMouseState();
 				return new MouseState(m.X + dx, m.Y, m.ScrollWheelValue, left ? ButtonState.Pressed : m.LeftButton, m.MiddleButton, m.RightButton, m.XButton1, m.XButton2);
 			}
 
-			public GamePadState GetGamePadState(int index, GamePadDeadZone deadZone) { return real.GetGamePadState(index, deadZone); }
-			public void SetVibration(int index, float leftMotor, float rightMotor) { real.SetVibration(index, leftMotor, rightMotor); }
+			public GamePadState GetGamePadState(int index, GamePadDeadZone deadZone) { return inner.GetGamePadState(index, deadZone); }
+			public void SetVibration(int index, float leftMotor, float rightMotor) { inner.SetVibration(index, leftMotor, rightMotor); }
 		}
 
-		static HeldInput Input()
+		void Click()
 		{
-			return GameRun.Do(() =>
+			if (mouse == null)
 			{
-				HeldInput held = FrameworkImpl.input as HeldInput ?? new HeldInput { real = FrameworkImpl.input };
-				held.keys.Clear();
-				held.left = false;
-				FrameworkImpl.input = held;
-				return held;
-			});
-		}
-
-		static void Press(HeldInput input, Keys key, double seconds = 0.15)
-		{
-			GameRun.Do(() => input.keys.Add(key));
-			GameRun.Frames(seconds);
-			GameRun.Do(() => input.keys.Remove(key));
-			GameRun.Frames(0.1);
-		}
-
-		static void Click(HeldInput input)
-		{
+				// UserKeys first, so the mouse sits on top of it and Dispose gives it back.
+				UserKeys.Hold(Keys.None, false);
+				mouse = GameRun.Do(() => { Mouse m = new Mouse { inner = FrameworkImpl.input }; FrameworkImpl.input = m; return m; });
+			}
 			// The mouse moves before it clicks, as a hand does: a move turns the mouse profile on.
-			GameRun.Do(() => input.dx += 8);
+			GameRun.Do(() => mouse.dx += 8);
 			GameRun.Frames(0.1);
-			GameRun.Do(() => input.left = true);
+			GameRun.Do(() => mouse.left = true);
 			GameRun.Frames(0.15);
-			GameRun.Do(() => input.left = false);
+			GameRun.Do(() => mouse.left = false);
+			GameRun.Frames(0.1);
+		}
+
+		static void Hold(Keys key, double seconds)
+		{
+			UserKeys.Hold(key, true);
+			GameRun.Frames(seconds);
+			UserKeys.Hold(key, false);
 			GameRun.Frames(0.1);
 		}
 
@@ -94,50 +88,36 @@ namespace ProjectMage.Tests.Jobs
 		static Character Hero { get { return PlayerMgr.GetMainPlayer().GetCharacter(); } }
 
 		/// <summary>
-		/// From whatever state: a character past the intro with the swordsman's katana (as the
-		/// creator's class kit gives it) in the village hunt, the skelblings standing, no menu up.
+		/// A character new in the camp with the swordsman's katana (as the creator's class kit
+		/// gives it) drawn.
 		/// </summary>
-		static void ToVillage()
+		static void ToCamp()
 		{
-			GC.KeepAlive(GameRun.Game);
+			Camp.Enter();
 			GameRun.Do(() =>
 			{
 				ProjectMage.player.Player p = Main;
-				p.flags.SetFlag("$1ntr0", true);
-				p.flags.SetFlag("mdc_give_hp", true);
-				// Whatever another test left in the hand, the katana is the weapon drawn.
 				int katana = p.equipment.GetItemIdx("katana_steel");
 				p.equipment.equippedItem[4] = katana < 0 ? p.AddItem("katana_steel", 1) : katana;
 				p.equipment.currentWeaponSlot = 0;
-				if (GameState.state != GameState.STATE_PLAYING)
-				{
-					GameSessionMgr.gameSession.StartHomeTransition();
-				}
 			});
-			Assert.True(GameRun.WaitFor(() => GameState.state == GameState.STATE_PLAYING && !GameSessionMgr.gameSession.IsTransitionInProgress(), 60));
-			bool there = false;
-			for (int i = 0; i < 3 && !there; i++)
-			{
-				GameRun.Do(() => GameSessionMgr.gameSession.StartTransition(MissionCatalog.GetMissionIdxFromStr("h_village_skelbling")));
-				there = GameRun.WaitFor(() => GameSessionMgr.gameSession.currentArea == 1 && !GameSessionMgr.gameSession.IsTransitionInProgress() && Hero.exists && Hero.hp > 0
-					&& CharMgr.character.Any(c => c.exists && c.dyingFrame <= 0f && MonsterCatalog.monsterDef[c.monsterIdx].name == "skelbling"), 30);
-			}
-			Assert.True(there);
-			GameRun.Do(() => { Main.dialog.active = false; });
-			GameRun.Frames(1);
 		}
 
-		/// <summary>The hero on the floor beside the first skelbling, facing it.</summary>
-		static Character BesideSkelbling()
+		/// <summary>
+		/// From the camp into the village hunt through the game's own mission transition, the
+		/// skelblings standing.
+		/// </summary>
+		static void ToVillage()
 		{
-			return GameRun.Do(() =>
-			{
-				Character m = Skelbling();
-				Hero.loc = new Vector2(m.loc.X - 70, m.loc.Y);
-				Hero.face = Character.FACE_RIGHT;
-				m.face = Character.FACE_LEFT;
-				return m;
-			});
+			ToCamp();
+			// The camp's fade-in first: a transition begun during it loads a map without its monsters.
+			GameRun.WaitFor(() => GameSessionMgr.gameSession.worldWarpOutFrame <= 0f, 5);
+			GameRun.Do(() => GameSessionMgr.gameSession.StartTransition(MissionCatalog.GetMissionIdxFromStr("h_village_skelbling")));
+			// Keys count once the village has faded in.
+			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.currentArea == 1 && !GameSessionMgr.gameSession.IsTransitionInProgress() && GameSessionMgr.gameSession.worldWarpOutFrame <= 0f
+				&& Hero.exists && Hero.hp > 0 && CharMgr.character.Any(c => c.exists && c.dyingFrame <= 0f && MonsterCatalog.monsterDef[c.monsterIdx].name == "skelbling"), 30));
+			GameRun.Do(() => { Main.dialog.active = false; });
+			GameRun.Frames(0.5);
 		}
 
 		static bool ParticleAlive(string name)
@@ -150,19 +130,23 @@ namespace ProjectMage.Tests.Jobs
 			return CharMgr.character.First(c => c.exists && c.dyingFrame <= 0f && MonsterCatalog.monsterDef[c.monsterIdx].name == "skelbling");
 		}
 
+		static LevelBase.Bar HudBar(int bar)
+		{
+			return Main.menu.GetLevelByScreen(PlayerMenu.SCREEN_HEALTH_BARS).bars[bar];
+		}
+
 		[Fact]
 		public void WalkSprintJumpRollAndTheCameraFollowsAtTheConfigZoom()
 		{
 			ToVillage();
-			HeldInput input = Input();
 			float x0 = GameRun.Do(() => Hero.loc.X);
-			Press(input, Keys.D, 1);
+			Hold(Keys.D, 1);
 			float x1 = GameRun.Do(() => Hero.loc.X);
 			Assert.True(x1 > x0 + 200, $"walked {x0} -> {x1}");
-			Press(input, Keys.Space, 0.3);
+			Hold(Keys.Space, 0.3);
 			Assert.True(GameRun.WaitFor(() => Hero.state == Character.STATE_AIRBORNE || Hero.loc.Y < 1400, 1));
 			Assert.True(GameRun.WaitFor(() => Hero.state == Character.STATE_GROUNDED && Hero.anim.animName != "fly", 3));
-			Press(input, Keys.LeftShift);
+			Hold(Keys.LeftShift, 0.15);
 			Assert.True(GameRun.WaitFor(() => Hero.anim.animName.EndsWith("roll"), 1));
 			GameRun.Frames(1.5);
 			GameRun.Do(() =>
@@ -171,37 +155,31 @@ namespace ProjectMage.Tests.Jobs
 				Assert.Equal(ConfigMgr.CamZoom, Main.camMgr.zoom, 0);
 			});
 		}
-	
+
+		/// <summary>
+		/// The skelbling sees the hero, comes up and swings where it stands: the hero's health
+		/// and the HUD's health bar drop. Clicks facing it kill it for xp and silver.
+		/// </summary>
 		[Fact]
-		public void ClicksOnTheSkelblingTakeItsHealthItFightsBackAndDiesForXpAndSilver()
+		public void TheSkelblingComesAndItsSwingLandsThenClicksKillItForXpAndSilver()
 		{
 			ToVillage();
-			HeldInput input = Input();
-			Character m = BesideSkelbling();
-			float hp0 = GameRun.Do(() => m.hp);
+			Character m = GameRun.Do(() => Skelbling());
+			float hp0 = GameRun.Do(() => { Hero.loc = new Vector2(m.loc.X - 300, m.loc.Y); Hero.face = Character.FACE_RIGHT; return Hero.hp; });
+			Assert.True(GameRun.WaitFor(() => Hero.hp < hp0, 20), "the skelbling's swing never landed");
+			Assert.InRange(GameRun.Do(() => Math.Abs(m.loc.X - Hero.loc.X)), 0f, GameRun.Do(() => m.charAI.job.attackRangeMax) + 30f);
+			Assert.True(GameRun.WaitFor(() => HudBar(0).prog == Hero.hp && HudBar(0).prog < hp0, 2));
+
+			GameRun.Do(() => { Hero.hp = Hero.stats.GetMaxHP(); });
 			long xp0 = GameRun.Do(() => Main.stats.xp), silver0 = GameRun.Do(() => Main.stats.silver);
-			// The swing reaches a step ahead: from either side, near or a step away, one lands.
-			bool hit = false;
-			foreach (float off in new float[] { -70, 70, -40, 40, -100, 100 })
+			float mhp0 = GameRun.Do(() => m.hp);
+			for (int i = 0; i < 20 && GameRun.Do(() => m.dyingFrame <= 0f); i++)
 			{
-				GameRun.Do(() => { Hero.loc = new Vector2(m.loc.X + off, m.loc.Y); Hero.face = off < 0 ? Character.FACE_RIGHT : Character.FACE_LEFT; });
-				Click(input);
-				if (hit = GameRun.WaitFor(() => m.hp < hp0, 3)) break;
+				GameRun.Do(() => { Hero.face = m.loc.X > Hero.loc.X ? Character.FACE_RIGHT : Character.FACE_LEFT; });
+				Click();
+				GameRun.Frames(0.3);
 			}
-			Assert.True(hit, "the swing took no health");
-			// The monster that found the hero takes the attack job and swings back.
-			Assert.True(GameRun.WaitFor(() => m.charAI.job.job == ProjectMage.character.ai.CharAIJob.JOB_ATTACK && m.anim.animName == "attack", 10));
-			for (int i = 0; i < 10 && GameRun.Do(() => m.dyingFrame <= 0f); i++)
-			{
-				float hp = GameRun.Do(() => m.hp);
-				foreach (float off in new float[] { -70, 70, -40, 40 })
-				{
-					GameRun.Do(() => { Hero.loc = new Vector2(m.loc.X + off, m.loc.Y); Hero.face = off < 0 ? Character.FACE_RIGHT : Character.FACE_LEFT; });
-					Click(input);
-					if (GameRun.WaitFor(() => m.hp < hp || m.dyingFrame > 0f, 0.8)) break;
-				}
-				GameRun.Frames(0.4);
-			}
+			Assert.True(GameRun.Do(() => m.dyingFrame > 0f || m.hp < mhp0), "the clicks took no health");
 			Assert.True(GameRun.WaitFor(() => Main.stats.xp > xp0 && Main.stats.silver > silver0, 10));
 		}
 
@@ -209,53 +187,108 @@ namespace ProjectMage.Tests.Jobs
 		public void SwitchWeaponAndCastTheKatanasRunicArtForItsCost()
 		{
 			ToVillage();
-			HeldInput input = Input();
-			Press(input, Keys.R);
+			Hold(Keys.R, 0.15);
 			Assert.Equal(1, GameRun.Do(() => Main.equipment.currentWeaponSlot));
 			GameRun.Frames(1);
-			Press(input, Keys.R);
+			Hold(Keys.R, 0.15);
 			Assert.Equal(0, GameRun.Do(() => Main.equipment.currentWeaponSlot));
 			float mp0 = GameRun.Do(() => Hero.mp);
-			GameRun.Do(() => input.keys.Add(Keys.LeftControl));
+			UserKeys.Hold(Keys.LeftControl, true);
 			GameRun.Frames(0.4);
-			Click(input);
+			Click();
 			Assert.True(GameRun.WaitFor(() => ParticleAlive("RunicAttack") || ParticleAlive("MagicBuild"), 2));
-			GameRun.Do(() => input.keys.Remove(Keys.LeftControl));
+			UserKeys.Hold(Keys.LeftControl, false);
 			// katana_steel pays with mana (flag 22); its first art costs 0.
 			LootDef art = GameRun.Do(() => LootCatalog.lootDef[LootCatalog.lootDef[LootCatalog.GetLootIdx("katana_steel")].magicIdx[0]]);
 			Assert.Equal(mp0 - art.lootField[0].fData, GameRun.Do(() => Hero.mp), 0);
+		}
+
+		/// <summary>
+		/// Tab readies the offhand (the class kit's throwing axe), a click throws it: the axe
+		/// flies, an ammo is paid, stamina is spent and the HUD's stamina bar shows it.
+		/// </summary>
+		[Fact]
+		public void TabReadiesTheOffhandAndAClickThrowsItForAmmoAndStamina()
+		{
+			ToCamp();
+			int ammo0 = GameRun.Do(() => Main.equipment.invItem[Main.equipment.equippedItem[PlayerEquipment.SLOT_AMMO]].count);
+			float sta0 = GameRun.Do(() => Hero.stamina);
+			UserKeys.Hold(Keys.Tab, true);
+			GameRun.Frames(0.5);
+			Click();
+			Assert.True(GameRun.WaitFor(() => ParticleAlive("Ranged"), 2));
+			Assert.True(GameRun.WaitFor(() => HudBar(1).prog < sta0 && HudBar(1).prog == Hero.stamina, 2));
+			UserKeys.Hold(Keys.Tab, false);
+			Assert.Equal(ammo0 - 1, GameRun.Do(() => Main.equipment.invItem[Main.equipment.equippedItem[PlayerEquipment.SLOT_AMMO]].count));
 		}
 
 		[Fact]
 		public void FDrinksAHealthPotion()
 		{
 			ToVillage();
-			HeldInput input = Input();
 			int count0 = GameRun.Do(() => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count);
 			GameRun.Do(() => { Hero.hp = 20; });
-			Press(input, Keys.F);
+			Hold(Keys.F, 0.15);
 			Assert.True(GameRun.WaitFor(() => Hero.hp > 40, 6));
 			Assert.Equal(count0 - 1, GameRun.Do(() => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count));
+		}
+
+		/// <summary>
+		/// A drop at the hero's feet, as a monster's death leaves one (CharDeath): C picks it up
+		/// and the pickup HUD lists it by its title.
+		/// </summary>
+		[Fact]
+		public void CPicksUpADropAndThePickupHudListsIt()
+		{
+			ToCamp();
+			int herbs0 = GameRun.Do(() => Main.equipment.GetItemCount("valley_herb"));
+			GameRun.Do(() => GameSessionMgr.gameSession.mapMgr.pickups.AddPickup(Hero.loc + new Vector2(0, -90), "valley_herb", 1, 0));
+			GameRun.Frames(1);
+			Assert.True(UserKeys.PressUntil(Keys.C, () => Main.equipment.GetItemCount("valley_herb") > herbs0));
+			string title = GameRun.Do(() => LootCatalog.GetLoot("valley_herb").title[Game1.language]);
+			Assert.True(GameRun.WaitFor(() => Main.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_PICKUP).IsActive()
+				&& Main.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_PICKUP).text.Any(t => t.ToString() == title), 2));
+		}
+
+		/// <summary>
+		/// A hunt accepted from the journal choice a clue opens (CharHarvest) starts with the
+		/// big start message; in the hunt's map the haze charges up to the count that is tracked.
+		/// </summary>
+		[Fact]
+		public void AHuntAcceptedFromItsClueStartsWithTheBigMessageAndTheHazeChargesInItsMap()
+		{
+			ToCamp();
+			int hunt = GameRun.Do(() => MissionCatalog.GetMissionIdxFromStr("h_village_skelbling"));
+			GameRun.Do(() =>
+			{
+				LevelJournalChoice level = (LevelJournalChoice)Main.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_JOURNAL_CHOICE);
+				level.missionIdx = hunt;
+				level.SetMission(MissionCatalog.mission[hunt]);
+				level.Activate();
+			});
+			Assert.True(UserKeys.PressUntil(Keys.Space, () => GameSessionMgr.gameSession.activeMission == hunt));
+			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.bigGameMessage.messageState.messageType == BigGameMessage.MessageType.Start, 5));
+			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.currentArea == 1 && !GameSessionMgr.gameSession.IsTransitionInProgress()
+				&& GameSessionMgr.gameSession.hazeburntMgr.hazeCharge == GameSessionMgr.gameSession.hazeburntMgr.chargeToTrack, 40));
 		}
 
 		[Fact]
 		public void DeathRespawnsAtTheCheckpointUsedLast()
 		{
 			ToVillage();
-			HeldInput input = Input();
 			// C at the village checkpoint (x 2000) makes it the respawn point.
 			GameRun.Do(() => { Hero.loc = new Vector2(2000, Hero.loc.Y); });
 			GameRun.Frames(1);
-			Press(input, Keys.C);
+			UserKeys.Press(Keys.C);
 			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.hasCheckpoint, 3));
-			GameRun.Do(() => Main.menu.GetLevelByScreen(ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_CHECKPOINT).Deactivate());
+			GameRun.Do(() => Main.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CHECKPOINT).Deactivate());
 			GameRun.Do(() => { Hero.loc = new Vector2(3000, Hero.loc.Y); Hero.hp = 0; HitManager.DoDeath(Hero, Skelbling()); });
 			Assert.True(GameRun.WaitFor(() => Hero.anim.animName == "die", 2));
 			// Space on the death screen once it is up.
 			for (int i = 0; i < 15 && GameRun.Do(() => Hero.anim.animName == "die"); i++)
 			{
 				GameRun.Frames(2);
-				Press(input, Keys.Space);
+				UserKeys.Press(Keys.Space);
 			}
 			Assert.True(GameRun.WaitFor(() => !GameSessionMgr.gameSession.IsTransitionInProgress() && Hero.hp > 0 && Hero.anim.animName != "die", 30));
 			GameRun.Frames(1);
@@ -265,7 +298,7 @@ namespace ProjectMage.Tests.Jobs
 		[Fact]
 		public void TheEndingBossSplashesWhenTheHeroEntersItsArena()
 		{
-			ToVillage();
+			ToCamp();
 			GameRun.Do(() => GameSessionMgr.gameSession.StartTransition(MissionCatalog.GetMissionIdxFromStr("w_nowhere")));
 			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.currentArea == 6 && !GameSessionMgr.gameSession.IsTransitionInProgress(), 60));
 			GameRun.Do(() => { Hero.loc = new Vector2(11500, 1440); });
@@ -273,16 +306,21 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.Do(() => CharMgr.character.Any(c => c.exists && c.boss)));
 		}
 
+		/// <summary>
+		/// A new character owns the six gestures in its gesture slots (the creator gives them
+		/// with every class kit); G opens the wheel and Accept plays the first.
+		/// </summary>
 		[Fact]
 		public void GOpensTheGestureWheelAndAcceptPlaysTheGesture()
 		{
-			ToVillage();
-			HeldInput input = Input();
-			GameRun.Do(() => { Main.equipment.equippedItem[ProjectMage.player.PlayerEquipment.EQUIPMENT_GESTURE_1] = Main.AddItem("gesture_wave", 1); });
-			Press(input, Keys.G);
-			Assert.True(GameRun.Do(() => Main.menu.GetLevelByScreen(ProjectMage.player.menu.PlayerMenu.SCREEN_LEVEL_GESTURES).IsActive()));
-			string anim = GameRun.Do(() => LootCatalog.lootDef[LootCatalog.GetLootIdx("gesture_wave")].lootField[0].strData);
-			Press(input, Keys.Space);
+			ToCamp();
+			string[] owned = GameRun.Do(() => Enumerable.Range(PlayerEquipment.EQUIPMENT_GESTURE_1, 6)
+				.Select(s => Main.equipment.equippedItem[s] < 0 ? "" : LootCatalog.lootDef[Main.equipment.invItem[Main.equipment.equippedItem[s]].lootIdx].name).ToArray());
+			Assert.Equal(new[] { "gesture_point", "gesture_wave", "gesture_whistle", "gesture_sit", "gesture_shrug", "gesture_shake" }, owned);
+			UserKeys.Press(Keys.G);
+			Assert.True(GameRun.Do(() => Main.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GESTURES).IsActive()));
+			string anim = GameRun.Do(() => LootCatalog.lootDef[LootCatalog.GetLootIdx("gesture_point")].lootField[0].strData);
+			UserKeys.Press(Keys.Space);
 			Assert.True(GameRun.WaitFor(() => Hero.anim.animName == anim, 2));
 		}
 	}
