@@ -34,7 +34,8 @@ namespace ProjectMage.Tests.Jobs
 					GameSessionMgr.NewGame();
 				});
 			}
-			else if (GameRun.Do(() => GameSessionMgr.gameSession.currentArea != 0))
+			// The debug start reads the camp map but leaves the area the title's menu map set.
+			if (GameRun.Do(() => GameSessionMgr.gameSession.currentArea != 0))
 			{
 				GameRun.Do(() => GameSessionMgr.gameSession.StartHomeTransition());
 			}

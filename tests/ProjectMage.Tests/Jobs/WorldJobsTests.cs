@@ -204,13 +204,23 @@ namespace ProjectMage.Tests.Jobs
 		}
 
 		/// <summary>
-		/// Tab readies the offhand (the class kit's throwing axe), a click throws it: the axe
+		/// Tab readies the offhand (a class kit's throwing axe), a click throws it: the axe
 		/// flies, an ammo is paid, stamina is spent and the HUD's stamina bar shows it.
 		/// </summary>
 		[Fact]
 		public void TabReadiesTheOffhandAndAClickThrowsItForAmmoAndStamina()
 		{
 			ToCamp();
+			// The heavy class kit's offhand, whatever class the new character drew, and its arrows.
+			GameRun.Do(() =>
+			{
+				int axe = Main.equipment.GetItemIdx("throwing_axe");
+				Main.equipment.equippedItem[PlayerEquipment.SLOT_WEAPON_RNG] = axe < 0 ? Main.AddItem("throwing_axe", 1) : axe;
+				if (Main.equipment.equippedItem[PlayerEquipment.SLOT_AMMO] < 0)
+				{
+					Main.equipment.equippedItem[PlayerEquipment.SLOT_AMMO] = Main.AddItem("arrow", 20);
+				}
+			});
 			int ammo0 = GameRun.Do(() => Main.equipment.invItem[Main.equipment.equippedItem[PlayerEquipment.SLOT_AMMO]].count);
 			float sta0 = GameRun.Do(() => Hero.stamina);
 			UserKeys.Hold(Keys.Tab, true);
@@ -226,6 +236,18 @@ namespace ProjectMage.Tests.Jobs
 		public void FDrinksAHealthPotion()
 		{
 			ToVillage();
+			// The potion is the selected tool, as Q/E would pick it among what the class kit equips.
+			GameRun.Do(() =>
+			{
+				int potion = Main.equipment.GetItemIdx("health_potion", true);
+				int slot = Array.IndexOf(Main.equipment.equippedItem, potion, PlayerEquipment.EQUIPMENT_TOOL_1, 10);
+				if (slot < 0)
+				{
+					slot = PlayerEquipment.EQUIPMENT_TOOL_1;
+					Main.equipment.equippedItem[slot] = potion;
+				}
+				Main.equipment.selTool = slot - PlayerEquipment.EQUIPMENT_TOOL_1;
+			});
 			int count0 = GameRun.Do(() => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count);
 			GameRun.Do(() => { Hero.hp = 20; });
 			Hold(Keys.F, 0.15);
