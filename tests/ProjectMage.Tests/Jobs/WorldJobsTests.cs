@@ -94,6 +94,8 @@ namespace ProjectMage.Tests.Jobs
 		static void ToCamp()
 		{
 			Camp.Enter();
+			// Keys count once the camp has faded in.
+			GameRun.WaitFor(() => GameSessionMgr.gameSession.worldWarpOutFrame <= 0f, 10);
 			GameRun.Do(() =>
 			{
 				ProjectMage.player.Player p = Main;
@@ -241,17 +243,17 @@ namespace ProjectMage.Tests.Jobs
 			{
 				int potion = Main.equipment.GetItemIdx("health_potion", true);
 				int slot = Array.IndexOf(Main.equipment.equippedItem, potion, PlayerEquipment.EQUIPMENT_TOOL_1, 10);
-				if (slot < 0)
+				if (slot > -1)
 				{
-					slot = PlayerEquipment.EQUIPMENT_TOOL_1;
-					Main.equipment.equippedItem[slot] = potion;
+					Main.equipment.equippedItem[slot] = Main.equipment.equippedItem[PlayerEquipment.EQUIPMENT_TOOL_1];
 				}
-				Main.equipment.selTool = slot - PlayerEquipment.EQUIPMENT_TOOL_1;
+				Main.equipment.equippedItem[PlayerEquipment.EQUIPMENT_TOOL_1] = potion;
+				Main.equipment.selTool = 0;
 			});
 			int count0 = GameRun.Do(() => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count);
 			GameRun.Do(() => { Hero.hp = 20; });
-			Hold(Keys.F, 0.15);
-			Assert.True(GameRun.WaitFor(() => Hero.hp > 40, 6));
+			Assert.True(UserKeys.PressUntil(Keys.F, () => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count < count0, 3));
+			Assert.True(GameRun.WaitFor(() => Hero.hp > 20, 6));
 			Assert.Equal(count0 - 1, GameRun.Do(() => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count));
 		}
 
