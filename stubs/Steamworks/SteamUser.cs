@@ -137,11 +137,19 @@ namespace Steamworks
 	}
 
 	/// <summary>
-	/// The client runs outside Big Picture, so its gamepad keyboard is never shown and no text is
-	/// ever entered through it.
+	/// The client runs outside Big Picture unless STEAM_STANDIN_BIG_PICTURE is set: then it is in
+	/// Big Picture, and its gamepad keyboard, once shown, is submitted with that variable's text
+	/// (GamepadTextInputDismissed_t on the next RunCallbacks).
 	/// </summary>
 	public static class SteamUtils
 	{
+		static string entered = "";
+
+		static string BigPictureText
+		{
+			get { return Environment.GetEnvironmentVariable("STEAM_STANDIN_BIG_PICTURE") ?? ""; }
+		}
+
 		public static bool InitFilterText()
 		{
 			return true;
@@ -157,23 +165,34 @@ namespace Steamworks
 
 		public static bool IsSteamInBigPictureMode()
 		{
-			return false;
+			return BigPictureText != "";
 		}
 
 		public static bool ShowGamepadTextInput(EGamepadTextInputMode eInputMode, EGamepadTextInputLineMode eLineInputMode, string pchDescription, uint unCharMax, string pchExistingText)
 		{
-			return false;
+			if (!IsSteamInBigPictureMode())
+			{
+				return false;
+			}
+			entered = BigPictureText.Length > unCharMax ? BigPictureText.Substring(0, (int)unCharMax) : BigPictureText;
+			GamepadTextInputDismissed_t dismissed;
+			dismissed.m_bSubmitted = true;
+			SteamAPI.Post(dismissed);
+			return true;
 		}
 
+		/// <summary>
+		/// The entered text's length in UTF-8 bytes with its terminator, as the client gives it.
+		/// </summary>
 		public static uint GetEnteredGamepadTextLength()
 		{
-			return 0;
+			return (uint)Encoding.UTF8.GetByteCount(entered) + 1;
 		}
 
 		public static bool GetEnteredGamepadTextInput(out string pchText, uint cchText)
 		{
-			pchText = "";
-			return false;
+			pchText = entered;
+			return cchText > Encoding.UTF8.GetByteCount(entered);
 		}
 	}
 }
