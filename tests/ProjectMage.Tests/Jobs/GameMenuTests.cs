@@ -1,5 +1,9 @@
 using System.Linq;
+using Bestiary.monsters;
+using LootHero.loot;
+using ProjectMage.character;
 using ProjectMage.player.menu;
+using ProjectMage.player.menu.levels;
 using Xunit;
 using K = Common.Keys;
 
@@ -35,6 +39,132 @@ namespace ProjectMage.Tests.Jobs
 				GameRun.Frames(0.5);
 				Assert.True(GameRun.Do(() => p.menu.GetLevelByScreen(screens[item]).IsActive()), "entry " + item + ": " + Camp.Screens(p));
 			}
+		}
+
+		/// <summary>
+		/// The pause key's game menu, then the entry's accept.
+		/// </summary>
+		static void Open(ProjectMage.player.Player p, int item, int screen)
+		{
+			GameRun.Do(() =>
+			{
+				p.menu.CloseAllNonHud(false);
+				p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GAME_MENU).Activate();
+			});
+			GameRun.Frames(0.5);
+			UserKeys.Press(Enumerable.Repeat(K.Down, item).Append(K.Space).ToArray());
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(screen).CanInput(), 3), Camp.Screens(p));
+		}
+
+		/// <summary>
+		/// The cursor on the cell of the given inventory index in a grid level, as the arrows
+		/// would put it.
+		/// </summary>
+		static void SelectCell(LevelBase level, int component, int invIdx)
+		{
+			int cell = level.invItem.IndexOf(invIdx);
+			Assert.True(cell > -1);
+			int columns = level.screen.uiComponent[component].GetIntData(2);
+			level.selComponent = level.selComponentIdx.IndexOf(component);
+			level.selX = cell % columns;
+			level.selY = cell / columns;
+		}
+
+		[Fact]
+		public void ArmourPutOnInTheLoadoutChangesTheLookAndDefenceAndComesOffAgain()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			const int BODY = 1;
+			int armour = GameRun.Do(() =>
+			{
+				p.equipment.EquipItem(BODY, -1);
+				p.AddItem("fencer_armor", 1);
+				return p.equipment.GetItemIdx("fencer_armor");
+			});
+			System.Func<object> look = () => p.GetCharacter().draw.charTexture.GetEquipmentXTexture(BODY, p, MonsterCatalog.monsterDef[p.GetCharacter().monsterIdx]);
+			object bare = GameRun.Do(look);
+			float bareDefence = GameRun.Do(() => p.equipment.GetDefense(0, false));
+			Open(p, 0, PlayerMenu.SCREEN_LOADOUT);
+			// The body slot, then the armour in the picker.
+			GameRun.Do(() =>
+			{
+				LevelLoadout loadout = (LevelLoadout)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LOADOUT);
+				Seltenix.UIFormat.UIComponent slot = loadout.screen.uiComponent.First(u => u.type == 12 && u.GetIntData(12) == BODY);
+				loadout.selX = slot.GetIntData(9);
+				loadout.selY = slot.GetIntData(10);
+			});
+			UserKeys.Press(K.Space);
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_INVENTORY_PICKER).CanInput(), 3), Camp.Screens(p));
+			GameRun.Do(() =>
+			{
+				LevelBase picker = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_INVENTORY_PICKER);
+				SelectCell(picker, picker.selComponentIdx[0], armour);
+			});
+			UserKeys.Press(K.Space);
+			GameRun.Do(() =>
+			{
+				Assert.Equal(armour, p.equipment.equippedItem[BODY]);
+				Assert.NotSame(bare, look());
+				Assert.True(p.equipment.GetDefense(0, false) > bareDefence);
+			});
+			// Back in the loadout on the body slot: the remove key takes it off.
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LOADOUT).CanInput(), 3), Camp.Screens(p));
+			UserKeys.Press(K.Tab);
+			GameRun.Do(() =>
+			{
+				Assert.Equal(-1, p.equipment.equippedItem[BODY]);
+				Assert.Same(bare, look());
+				Assert.Equal(bareDefence, p.equipment.GetDefense(0, false));
+			});
+		}
+
+		[Fact]
+		public void APotionUsedFromTheInventoryIsDrunk()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			int potion = GameRun.Do(() =>
+			{
+				Character c = p.GetCharacter();
+				c.hp = c.stats.GetMaxHP() / 2;
+				return p.equipment.GetItemInActiveInventoryIdx("health_potion");
+			});
+			int count = GameRun.Do(() => p.equipment.invItem[potion].count);
+			float hp = GameRun.Do(() => p.GetCharacter().hp);
+			Open(p, 1, PlayerMenu.SCREEN_LEVEL_INVENTORY);
+			GameRun.Do(() =>
+			{
+				LevelInventory inventory = (LevelInventory)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_INVENTORY);
+				inventory.selCategory = LevelInventory.CATEGORY_CONSUMABLES;
+				inventory.CreateList();
+				SelectCell(inventory, inventory.itemListComponentIdx, potion);
+			});
+			UserKeys.Press(K.Space);
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_INVENTORY_OPTIONS).CanInput(), 3), Camp.Screens(p));
+			// Equip, use: the second.
+			UserKeys.Press(K.Down, K.Space);
+			Assert.True(GameRun.WaitFor(() => p.equipment.invItem[potion].count == count - 1 && p.GetCharacter().hp > hp, 5), GameRun.Do(() => p.equipment.invItem[potion].count + " " + p.GetCharacter().hp + " " + p.GetCharacter().anim.animName));
+		}
+
+		[Fact]
+		public void ASkelblingKilledIsListedInTheBestiary()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			int skelbling = GameRun.Do(() =>
+			{
+				Character c = p.GetCharacter();
+				Character skel = CharMgr.character[CharMgr.AddCharacter(c.loc + new Common.Vector2(300, 0), 0, "skelbling")];
+				// What the player's killing blow does.
+				skel.localPlayerHit = true;
+				skel.lastHitBy = c.ID;
+				ProjectMage.hit.HitManager.DoDeath(skel, c);
+				return skel.monsterIdx;
+			});
+			Open(p, 4, PlayerMenu.SCREEN_LEVEL_BESTIARY);
+			GameRun.Do(() =>
+			{
+				Assert.True(p.bestiary.beastInfo[skelbling].kills > 0);
+				Assert.True(p.bestiary.HasMonster(skelbling));
+			});
 		}
 	}
 }
