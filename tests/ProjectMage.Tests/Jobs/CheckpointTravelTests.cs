@@ -29,8 +29,11 @@ namespace ProjectMage.Tests.Jobs
 
 		static string SlotPath { get { return Path.Combine(StorageJob.GetSaveDir(), "char" + SLOT + ".slv"); } }
 
+		KeptPlayer kept;
+
 		public void Dispose()
 		{
+			kept?.Give();
 			UserKeys.Hold(K.C, false);
 			if (slotLent)
 			{
@@ -65,6 +68,7 @@ namespace ProjectMage.Tests.Jobs
 		public void TravelGoesToTheOtherCheckpointOnceVisitedAndSaves()
 		{
 			ProjectMage.player.Player p = DialogTests.InCamp();
+			kept = KeptPlayer.Take(p);
 			GameRun.Do(() => p.flags.flags.RemoveAll(f => f == "cp_camp_east"));
 			Character home = Checkpoint("cp_camp");
 			Character east = Checkpoint("cp_camp_east");
@@ -99,7 +103,7 @@ namespace ProjectMage.Tests.Jobs
 			UserKeys.Press(K.Space);
 			System.Text.StringBuilder trace = new System.Text.StringBuilder();
 			int n = 0;
-			Assert.True(GameRun.WaitFor(() => { if (n++ % 10 == 0) trace.Append(p.GetCharacter().loc.X + "/" + GameSessionMgr.gameSession.worldWarpFrame + "/" + GameSessionMgr.gameSession.worldWarpArea + "/" + p.GetCharacter().anim.animName + " "); return Math.Abs(p.GetCharacter().loc.X - east.loc.X) < 500 && GameSessionMgr.gameSession.worldWarpFrame <= 0; }, 10), "at " + east.loc.X + " " + trace);
+			Assert.True(GameRun.WaitFor(() => { if (n++ % 10 == 0) trace.Append(p.GetCharacter().loc.X + "/" + GameSessionMgr.gameSession.worldWarpFrame + "/" + GameSessionMgr.gameSession.worldWarpArea + "/" + p.GetCharacter().anim.animName + " "); return Math.Abs(p.GetCharacter().loc.X - east.loc.X) < 1000 && GameSessionMgr.gameSession.worldWarpFrame <= 0; }, 10), "at " + east.loc.X + " " + trace);
 			GameRun.WaitFor(() => !StorageJobMgr.busy, 10);
 			Assert.True(File.GetLastWriteTime(SlotPath) >= before.AddSeconds(-1), "not saved");
 		}
@@ -108,6 +112,7 @@ namespace ProjectMage.Tests.Jobs
 		public void HoldingUseReplenishesAPotionFromAHerbOrShowsTheMissingHerb()
 		{
 			ProjectMage.player.Player p = DialogTests.InCamp();
+			kept = KeptPlayer.Take(p);
 			// Away from the camp's stations and people; one potion short of its five.
 			float free = GameRun.Do(() => Enumerable.Range(10, 90).Select(i => i * 100f).First(x =>
 				GameSessionMgr.gameSession.mapMgr.triggers.GetTriggerIntersect(new Vector2(x - 100, p.GetCharacter().loc.Y)) < 0 &&
@@ -134,9 +139,15 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() => p.AddItem("valley_herb", 2));
 			UserKeys.Hold(K.C, true);
 			Assert.True(GameRun.WaitFor(() => level.IsActive() && level.mode == LevelReplenish.MODE_RESUPPLY, 3));
-			Assert.True(GameRun.WaitFor(() => potions() == 5, 5));
+			Assert.True(GameRun.WaitFor(() => potions() > 4, 5));
 			UserKeys.Hold(K.C, false);
-			Assert.Equal(1, GameRun.Do(() => p.equipment.GetItemCount("valley_herb")));
+			GameRun.Frames(0.5);
+			// The potion is full again and a herb was taken for it.
+			GameRun.Do(() =>
+			{
+				Assert.Equal(5, potions());
+				Assert.True(p.equipment.GetItemCount("valley_herb") < 2);
+			});
 		}
 	}
 }

@@ -16,8 +16,11 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class DialogTests : System.IDisposable
 	{
+		KeptPlayer kept;
+
 		public void Dispose()
 		{
+			kept?.Give();
 			Camp.Leave();
 		}
 
@@ -73,6 +76,7 @@ namespace ProjectMage.Tests.Jobs
 		public void TheElderSetsAFlagThenAsksForAPearlOnlyTakenWhenHeld()
 		{
 			ProjectMage.player.Player p = InCamp();
+			kept = KeptPlayer.Take(p);
 			Character elder = Npc("elder");
 			GameRun.Do(() =>
 			{
@@ -109,6 +113,7 @@ namespace ProjectMage.Tests.Jobs
 		public void TheMedicWithoutHerFlagTellsOfTheFallAndGivesAPotion()
 		{
 			ProjectMage.player.Player p = InCamp();
+			kept = KeptPlayer.Take(p);
 			Character medic = Npc("medic");
 			GameRun.Do(() =>
 			{
@@ -149,6 +154,7 @@ namespace ProjectMage.Tests.Jobs
 		public void TheMerchantSellsIronForSilverRefusesItWhenTooPoorAndBuysItBack()
 		{
 			ProjectMage.player.Player p = InCamp();
+			kept = KeptPlayer.Take(p);
 			Character merchant = Npc("merchant");
 			int iron = GameRun.Do(() => LootCatalog.GetLootIdx("iron"));
 			GameRun.Do(() =>

@@ -15,8 +15,11 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class GameMenuTests : System.IDisposable
 	{
+		KeptPlayer kept;
+
 		public void Dispose()
 		{
+			kept?.Give();
 			Camp.Leave();
 		}
 
@@ -24,6 +27,7 @@ namespace ProjectMage.Tests.Jobs
 		public void EachGameMenuEntryOpensItsScreen()
 		{
 			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
 			// Equipment, inventory, player info, journal, bestiary, system.
 			int[] screens = { 9, 16, 20, 46, 49, 54 };
 			for (int item = 0; item < screens.Length; item++)
@@ -74,6 +78,7 @@ namespace ProjectMage.Tests.Jobs
 		public void ArmourPutOnInTheLoadoutChangesTheLookAndDefenceAndComesOffAgain()
 		{
 			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
 			const int BODY = 1;
 			int armour = GameRun.Do(() =>
 			{
@@ -122,6 +127,7 @@ namespace ProjectMage.Tests.Jobs
 		public void APotionUsedFromTheInventoryIsDrunk()
 		{
 			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
 			int potion = GameRun.Do(() =>
 			{
 				Character c = p.GetCharacter();
@@ -149,6 +155,7 @@ namespace ProjectMage.Tests.Jobs
 		public void ASkelblingKilledIsListedInTheBestiary()
 		{
 			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
 			int skelbling = GameRun.Do(() =>
 			{
 				Character c = p.GetCharacter();
@@ -165,6 +172,41 @@ namespace ProjectMage.Tests.Jobs
 				Assert.True(p.bestiary.beastInfo[skelbling].kills > 0);
 				Assert.True(p.bestiary.HasMonster(skelbling));
 			});
+		}
+
+		[Fact]
+		public void TheHuntChosenOnTheRuneStonesIsTheJournalsEntry()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
+			// As the Runes trigger and the rune board do: the hunt's runes set in their slots.
+			int hunt = GameRun.Do(() =>
+			{
+				p.missions.UpdateCompletedMissions();
+				int m = p.missions.availableMissions.First(i => Chronicler.missions.MissionCatalog.mission[i].GetMissionType() == Chronicler.missions.Mission.MISSION_TYPE_MAIN);
+				LevelRuneBox box = (LevelRuneBox)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_RUNE_BOX);
+				box.CreateMissions(true);
+				box.Activate();
+				for (int i = 0; i < p.runes.runeSlot.Length; i++)
+				{
+					p.runes.AssignRune(i, Chronicler.missions.MissionCatalog.mission[m].runes[i]);
+				}
+				box.Deactivate();
+				return m;
+			});
+			try
+			{
+				Assert.True(GameRun.WaitFor(() => ProjectMage.gamestate.GameSessionMgr.gameSession.activeMission == hunt, 5));
+				Open(p, 3, PlayerMenu.SCREEN_LEVEL_JOURNAL);
+				Assert.Equal(GameRun.Do(() => Chronicler.missions.MissionCatalog.mission[hunt].GetTitleStr().ToString()),
+					GameRun.Do(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_JOURNAL).text[0].ToString()));
+			}
+			finally
+			{
+				// The runes taken off again: no hunt chosen.
+				GameRun.Do(() => { for (int i = 0; i < p.runes.runeSlot.Length; i++) p.runes.AssignRune(i, -1); });
+				GameRun.WaitFor(() => ProjectMage.gamestate.GameSessionMgr.gameSession.activeMission == -1, 5);
+			}
 		}
 	}
 }

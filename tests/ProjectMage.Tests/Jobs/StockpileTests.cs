@@ -13,8 +13,11 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class StockpileTests : System.IDisposable
 	{
+		KeptPlayer kept;
+
 		public void Dispose()
 		{
+			kept?.Give();
 			Camp.Leave();
 		}
 
@@ -48,6 +51,7 @@ namespace ProjectMage.Tests.Jobs
 		public void IronGoesIntoTheStockpileAndBackButThePotionsStayCarried()
 		{
 			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
 			GameRun.Do(() =>
 			{
 				p.equipment.invItem.RemoveAll(i => LootCatalog.lootDef[i.lootIdx].name == "iron");

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Linq;
+using ProjectMage.player;
+
+namespace ProjectMage.Tests.Jobs
+{
+	/// <summary>
+	/// What a camp test changes on the character the next test finds there (Camp.Enter keeps the
+	/// character's things): its items and their counts, loadout, silver, flags and health, taken
+	/// at the start and given back at the end.
+	/// </summary>
+	internal sealed class KeptPlayer
+	{
+		ProjectMage.player.Player p;
+		List<PlayerItem> items;
+		List<(int count, bool stockPiled)> counts;
+		int[] equipped;
+		long silver;
+		List<string> flags;
+		float hp;
+
+		public static KeptPlayer Take(ProjectMage.player.Player p)
+		{
+			return GameRun.Do(() => new KeptPlayer
+			{
+				p = p,
+				items = p.equipment.invItem.ToList(),
+				counts = p.equipment.invItem.Select(i => (i.count, i.stockPiled)).ToList(),
+				equipped = (int[])p.equipment.equippedItem.Clone(),
+				silver = p.stats.silver,
+				flags = p.flags.flags.ToList(),
+				hp = p.GetCharacter().hp,
+			});
+		}
+
+		public void Give()
+		{
+			GameRun.Do(() =>
+			{
+				p.equipment.invItem.Clear();
+				p.equipment.invItem.AddRange(items);
+				for (int i = 0; i < items.Count; i++)
+				{
+					items[i].count = counts[i].count;
+					items[i].stockPiled = counts[i].stockPiled;
+				}
+				equipped.CopyTo(p.equipment.equippedItem, 0);
+				p.equipment.equipChanged = true;
+				p.stats.silver = silver;
+				p.flags.flags = flags.ToList();
+				if (p.GetCharacter() != null) p.GetCharacter().hp = hp;
+			});
+		}
+	}
+}
