@@ -287,8 +287,7 @@ namespace ProjectMage.character.ai
 
                         MonsterDef targMonster = MonsterCatalog.monsterDef[targ.monsterIdx];
 
-                        // Traps are never targeted; the hero is type 0 like the NPCs, and GetHostile
-                        // tells the two apart.
+                        //NPCs are never targeted.
                         if (targMonster.type == MonsterCategory.TYPE_TRAP)
                         {
                             testTrue = false;
