@@ -29,6 +29,13 @@ namespace ProjectMage.Tests.Jobs
 				});
 			}
 			GameRun.WaitFor(() => GameSessionMgr.gameSession.worldWarpFrame <= 0 && CharMgr.character[0].exists, 20);
+			// The debug start loads the camp's map but keeps the title's area: home as the game goes there.
+			if (GameRun.Do(() => GameSessionMgr.gameSession.currentArea != 0))
+			{
+				GameRun.Do(() => GameSessionMgr.gameSession.StartHomeTransition());
+			}
+			GameRun.WaitFor(() => GameSessionMgr.gameSession.currentArea == 0 && !GameSessionMgr.gameSession.IsTransitionInProgress()
+				&& GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && CharMgr.character[0].exists, 30);
 			GameRun.Do(() => PlayerMgr.GetMainPlayer().menu.CloseAllNonHud(false));
 			GameRun.Do(() => PlayerMgr.GetMainPlayer().dialog.active = false);
 			GameRun.Frames(0.3);

@@ -116,6 +116,7 @@ namespace ProjectMage.Tests.Jobs
 		/// </summary>
 		public static void ToTitle()
 		{
+			GameRun.Game.GetType();
 			GameRun.WaitFor(() => !StorageJobMgr.busy, 10);
 			if (GameRun.Do(() => GameState.state == GameState.STATE_PLAYING))
 			{
