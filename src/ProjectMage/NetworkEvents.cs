@@ -1025,6 +1025,12 @@ namespace ProjectMage
 			if ((spawnPacket.flags & 2) != 0) {
 				character.warp.SetWarpIn(4f, character.loc, 0, 0, true);
 				Sound.PlaySnd(Sound.sfxIdx, "summoned", character.loc);
+				// the player arrived on the map: it missed our spawn and the host's characters while it loaded
+				OnPlayerSpawn(PlayerMgr.GetMainPlayer().ID, false, sender);
+				if (PlayerMgr.IsLocalCoopMode()) {
+					OnPlayerSpawn(PlayerMgr.GetLocalCoopPlayer().ID, false, sender);
+				}
+				OnCharacterSync(CharacterSyncReason.PlayerConnect, sender);
 			}
 
 			if (NetworkMgr.Instance.IsHost() && PlayerMgr.GetMainPlayer().GetCharacter().buffs.buff[CharBuffs.DEBUFF_CENSER].duration > 0) {
@@ -2272,7 +2278,9 @@ namespace ProjectMage
 			character.mapIdx = mapIndex;
 			if(character.mapIdx >= 0) {
 				bool checkpoint = (flags & 1) != 0;
-				GameSessionMgr.gameSession.mapMgr.ProcessCharacterMapScript(character, MonsterCatalog.monsterDef[character.monsterIdx], GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[character.mapIdx], activeMission, true, checkpoint, !checkpoint);
+				if (GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[character.mapIdx].strFlag != null) {
+					GameSessionMgr.gameSession.mapMgr.ProcessCharacterMapScript(character, MonsterCatalog.monsterDef[character.monsterIdx], GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[character.mapIdx], activeMission, true, checkpoint, !checkpoint);
+				}
 				character.exists = true;
 				character.removeIfNotVis = false;
 				if (checkpoint) {

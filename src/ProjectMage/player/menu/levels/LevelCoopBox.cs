@@ -69,6 +69,11 @@ namespace ProjectMage.player.menu.levels
 			{
 				if (player.runes.SetCoopState(selX == 0 ? PlayerRunes.COOP_STATE_HOSTING : PlayerRunes.COOP_STATE_JOINING))
 				{
+					if (selX == 0)
+					{
+						// the store's invite dialog: a friend it invites joins by the same word
+						PlatformMgr.Instance.OpenInviteUI(player.runes.coopWord);
+					}
 					PlayConfirm();
 					Deactivate();
 					runeBox.Deactivate();
