@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using NetworkingCommon;
 using NetworkingPlayFab;
@@ -5,6 +7,7 @@ using SimpleJSON;
 using Bestiary.monsters;
 using ProjectMage.character;
 using ProjectMage.gamestate;
+using ProjectMage.Networking;
 using ProjectMage.player;
 using ProjectMage.player.menu;
 using ProjectMage.player.menu.levels;
@@ -14,15 +17,63 @@ namespace ProjectMage.Tests.Jobs
 {
 	/// <summary>
 	/// The online jobs as the running game takes them: the co-op word carved on the board hosts a
-	/// lobby, a player that joins it gets a hero, leaves, and the host plays on alone.
+	/// lobby; a second game (a stand-in on loopback in this process) joins it, arrives on the map,
+	/// gets the host's hero and characters, moves, and leaves; the host plays on alone.
 	/// </summary>
 	[Collection("Game")]
-	public class OnlineJobsTests
+	public class OnlineJobsTests : IDisposable
 	{
-		[Fact]
-		public void TheCoopWordHostsALobbyAJoinerGetsAHeroAndTheHostPlaysOnAloneWhenTheyLeave()
+		const byte UPDATES = 0, EVENTS = 1;
+
+		/// <summary>
+		/// The other game's side: keeps the host it met and the packets it was sent.
+		/// </summary>
+		class Joiner : ProjectMage.Tests.Networking.OnlineSession.QuietSide, INetworkMgrCallback
 		{
-			GameRun.Game.ToString();
+			public INetworkPlayer host;
+			public readonly List<KeyValuePair<PacketType, object>> received = new List<KeyValuePair<PacketType, object>>();
+
+			void INetworkMgrCallback.OnPlayerJoined(INetworkPlayer networkPlayer) { host = networkPlayer; }
+
+			bool INetworkMgrCallback.OnPacketReceived(uint dataSize, byte[] data, int buffLocation, INetworkPlayer sender, byte channel)
+			{
+				if (channel == EVENTS)
+				{
+					int count = data[buffLocation];
+					int offset = buffLocation + 3;
+					for (int i = 0; i < count; i++)
+					{
+						PacketType type = (PacketType)data[offset];
+						Type packet = typeof(PacketType).Assembly.GetTypes().FirstOrDefault(t => t.IsValueType && typeof(Packet).IsAssignableFrom(t) && (t.Name == type + "Packet" || t.Name == type.ToString()));
+						if (packet == null)
+						{
+							break;
+						}
+						received.Add(new KeyValuePair<PacketType, object>(type, packet.GetMethod("FromBytes").Invoke(null, new object[] { data, offset })));
+						offset += (int)packet.GetMethod("Size").Invoke(Activator.CreateInstance(packet), null);
+					}
+				}
+				return true;
+			}
+		}
+
+		NetworkMgrPlayFab joiner;
+		ushort sequence;
+
+		void Send<T>(T packet, byte channel) where T : Packet
+		{
+			NetworkMgr.SendBuffer buffer = new NetworkMgr.SendBuffer();
+			buffer.WritePacket(packet);
+			buffer.ReadBuffer(++sequence, out byte[] bytes, out int count);
+			GameRun.Do(() => joiner.SendPacket(((Joiner)side).host, bytes, count, channel));
+		}
+
+		Joiner side = new Joiner();
+
+		[Fact]
+		public void TheGuestOfTheCoopWordGetsTheHostsHeroAndCharactersMovesAndLeavesAndTheHostPlaysOn()
+		{
+			Camp.Enter();
 			GameRun.Do(() =>
 			{
 				NetworkMgr.Instance.LeaveLobby();
@@ -42,34 +93,63 @@ namespace ProjectMage.Tests.Jobs
 			});
 			Assert.True(GameRun.WaitFor(() => NetworkMgr.Instance.CurrentLobby != null && NetworkMgr.Instance.CurrentLobby.IsHost, 10));
 
-			NetworkMgrPlayFab joiner = new NetworkMgrPlayFab(new ProjectMage.Tests.Networking.OnlineSession.QuietSide(), null);
+			joiner = new NetworkMgrPlayFab(side, null);
 			GameRun.Do(() =>
 			{
 				joiner.Initialize();
 				joiner.Login("joiner", true, null);
 				// The matchmaking stand-in's answer to the host, which takes it only while playing:
 				// this player was found for the lobby.
-				int state = GameState.state;
-				GameState.state = GameState.STATE_PLAYING;
 				NetworkMgr.Instance.OnFindPlayerComplete(new PlayerMatch { playerId = joiner.LocalPlayerId, displayName = "Joiner", playerFaction = (int)PlayerFactions.None, playerRole = "ALLY" }, NetworkResult.Success);
-				GameState.state = state;
 				joiner.JoinLobby(NetworkMgr.Instance.CurrentLobby.LobbyId, NetworkMgr.Instance.LocalPlayerId, "ALLY", "Host");
 			});
-			Assert.True(GameRun.WaitFor(() => { joiner.Update(0.1f); return NetworkMgr.Instance.RemotePlayers.Count > 0; }, 10));
+			Assert.True(GameRun.WaitFor(() => { joiner.Update(0.1f); return NetworkMgr.Instance.RemotePlayers.Count > 0 && side.host != null; }, 10));
+			ProjectMage.player.Player guest = GameRun.Do(() => PlayerMgr.player[NetworkMgr.Instance.RemotePlayers.Values.First().playerId]);
+			Assert.Equal(GameRun.Do(() => MonsterCatalog.GetMonsterIdx("hero")), GameRun.Do(() => CharMgr.character[guest.charIdx].monsterIdx));
+			GameRun.Do(() => side.received.Clear());
+
+			// The guest has loaded the camp and tells the others it arrived (NetworkEvents.OnMapLoaded).
+			Send(new PlayerSpawnPacket { packetType = (byte)PacketType.PlayerSpawn, playerIndex = 0, monsterIndex = (ushort)GameRun.Do(() => MonsterCatalog.GetMonsterIdx("hero")), x = 2500, y = 1440, hp = 50, flags = 2 }, EVENTS);
+			int hostChars = GameRun.Do(() => CharMgr.character.Skip(7).Count(c => c.exists));
+			Assert.True(GameRun.WaitFor(() => { joiner.Update(0.1f); return side.received.Count(p => p.Key == PacketType.CharacterAdd) >= hostChars; }, 10), string.Join(",", side.received.Select(p => p.Key)));
 			GameRun.Do(() =>
 			{
-				ProjectMage.player.Player joined = PlayerMgr.player[NetworkMgr.Instance.RemotePlayers.Values.First().playerId];
-				Assert.Equal(MonsterCatalog.GetMonsterIdx("hero"), CharMgr.character[joined.charIdx].monsterIdx);
-				joiner.LeaveLobby();
+				// the host sees the guest where it arrived ...
+				Character guestHero = CharMgr.character[guest.charIdx];
+				Assert.True(guest.active && guestHero.exists);
+				Assert.Equal(2500, guestHero.loc.X);
+				// ... and the guest gets the host's hero, then the host's characters
+				PlayerSpawnPacket hostSpawn = (PlayerSpawnPacket)side.received.First(p => p.Key == PacketType.PlayerSpawn).Value;
+				Assert.Equal(0, hostSpawn.playerIndex);
+				Assert.Equal(PlayerMgr.player[0].GetCharacter().loc.X, hostSpawn.x);
+				Assert.Contains(side.received, p => p.Key == PacketType.CharacterSync);
+				Assert.Equal(CharMgr.character.Skip(7).Where(c => c.exists).Select(c => c.monsterIdx), side.received.Where(p => p.Key == PacketType.CharacterAdd).Select(p => (int)((CharacterAddPacket)p.Value).monsterIndex));
 			});
+
+			// The guest walks: its updates move its hero on the host.
+			Send(new PlayerUpdatePacket { packetType = (byte)PacketType.PlayerUpdate, playerIndex = 0, x = 2800, y = 1440, hp = 40000 }, UPDATES);
+			Assert.True(GameRun.WaitFor(() => CharMgr.character[guest.charIdx].loc.X == 2800, 10));
+
+			GameRun.Do(() => joiner.LeaveLobby());
 			Assert.True(GameRun.WaitFor(() => { joiner.Update(0.1f); return NetworkMgr.Instance.RemotePlayers.Count == 0; }, 10));
 			GameRun.Do(() =>
 			{
 				// The co-op partner gone, the host leaves the lobby and plays on alone.
 				Assert.Null(NetworkMgr.Instance.CurrentLobby);
+				Assert.False(guest.active);
 				Assert.True(PlayerMgr.player[0].active);
 				PlayerMgr.player[0].runes.SetCoopState(PlayerRunes.COOP_STATE_NONE);
 			});
+		}
+
+		public void Dispose()
+		{
+			if (joiner != null && joiner.CurrentLobby != null)
+			{
+				GameRun.Do(() => joiner.LeaveLobby());
+			}
+			GameRun.Do(() => { NetworkMgr.Instance.LeaveLobby(); PlayerMgr.player[0].runes.SetCoopState(PlayerRunes.COOP_STATE_NONE); });
+			Camp.Leave();
 		}
 	}
 }
