@@ -77,6 +77,8 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() =>
 			{
 				NetworkMgr.Instance.LeaveLobby();
+				// as the camp's map load leaves it (Camp.Enter starts the game without one)
+				NetworkMgr.Instance.TransitioningMaps = false;
 				ProjectMage.player.Player player = PlayerMgr.player[0];
 				// The board as the word carve opens it the first time: its components are not made yet.
 				LevelRuneBox board = (LevelRuneBox)player.menu.GetLevelByScreen(PlayerMenu.SCREEN_RUNE_BOX);
@@ -139,6 +141,44 @@ namespace ProjectMage.Tests.Jobs
 				Assert.False(guest.active);
 				Assert.True(PlayerMgr.player[0].active);
 				PlayerMgr.player[0].runes.SetCoopState(PlayerRunes.COOP_STATE_NONE);
+			});
+		}
+
+		[Fact]
+		public void AGuestTakesTheHostsMapCharactersAlsoWhereTheirMapSegmentCarriesNoScript()
+		{
+			Camp.Enter();
+			GameRun.Do(() => NetworkMgr.Instance.LeaveLobby());
+			// The other game hosts; the game is matched to it as a co-op partner and joins.
+			joiner = new NetworkMgrPlayFab(side, null);
+			GameRun.Do(() =>
+			{
+				joiner.Initialize();
+				joiner.Login("host", true, null);
+				joiner.CreateLobby(5);
+				joiner.OnFindPlayerComplete(new PlayerMatch { playerId = NetworkMgr.Instance.LocalPlayerId, displayName = "Guest", playerFaction = (int)PlayerFactions.None, playerRole = "ALLY" });
+				NetworkMgr.Instance.JoinLobby(joiner.CurrentLobby.LobbyId, joiner.LocalPlayerId, PlayerFactions.None, "Host");
+			});
+			Assert.True(GameRun.WaitFor(() => { joiner.Update(0.1f); return side.host != null && NetworkMgr.Instance.RemotePlayers.Keys.Any(p => p.IsHost); }, 10));
+
+			// The camp's medic: a map character whose segment has no script.
+			Character medic = GameRun.Do(() => CharMgr.character.First(c => c.exists && MonsterCatalog.monsterDef[c.monsterIdx].name == "medic"));
+			Assert.Null(GameRun.Do(() => GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[medic.mapIdx].strFlag));
+			// The guest has loaded the map; the host sends its characters.
+			GameRun.Do(() => NetworkMgr.Instance.TransitioningMaps = false);
+			NetworkMgr.SendBuffer buffer = new NetworkMgr.SendBuffer();
+			buffer.WritePacket(new CharacterSyncPacket { packetType = (byte)PacketType.CharacterSync, reason = (byte)NetworkEvents.CharacterSyncReason.MapLoad });
+			buffer.WritePacket(new CharacterAddPacket { packetType = (byte)PacketType.CharacterAdd, characterIndex = 200, monsterIndex = (ushort)medic.monsterIdx, mapIndex = (short)medic.mapIdx, missionIdx = -1, x = 2300, y = 1440, iteration = 9 });
+			buffer.ReadBuffer(1, out byte[] bytes, out int count);
+			GameRun.Do(() => joiner.SendPacket(side.host, bytes, count, EVENTS));
+
+			Assert.True(GameRun.WaitFor(() => CharMgr.character[200].exists, 10));
+			GameRun.Do(() =>
+			{
+				Assert.Equal(medic.monsterIdx, CharMgr.character[200].monsterIdx);
+				Assert.Equal(9, CharMgr.character[200].iteration);
+				Assert.False(medic.exists);
+				Assert.NotNull(NetworkMgr.Instance.CurrentLobby);
 			});
 		}
 
