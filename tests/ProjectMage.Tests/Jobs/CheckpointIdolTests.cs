@@ -64,7 +64,7 @@ namespace ProjectMage.Tests.Jobs
 		}
 	
 		[Fact]
-		public void IdolLevelUpPaysXpForAPearlAndOpensTheSkillTree()
+		public void IdolLevelUpPaysXpForAPearl()
 		{
 			ProjectMage.player.Player p = Camp.Enter();
 			int level = 0;
@@ -93,16 +93,42 @@ namespace ProjectMage.Tests.Jobs
 				Assert.Equal(7, p.stats.xp);
 				Assert.Equal(1, p.equipment.GetItemCount("black_pearl"));
 			});
-			// The skill tree opens from the idol.
+		}
+
+		[Fact]
+		public void SkillTreeUnlocksTheFirstNodeForABlackPearlAndItsStatRises()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			int dex = GameRun.Do(() =>
+			{
+				p.equipment.invItem.RemoveAll(i => LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "black_pearl");
+				return p.stats.stat[PlayerStats.STAT_DEXTERITY];
+			});
+			int tree = GameRun.Do(() => ProjectMage.player.menu.levels.LevelSkillTree.UseSingleNarrowTree() ? 59 : 80);
+			// The idol (Levup trigger), then its second option, the tree, with no pearl: refused.
+			SmithTests.UseAt(p, 3600, PlayerMenu.SCREEN_LEVEL_IDOL_MAIN);
+			UserKeys.Press(K.Down, K.Space);
+			Assert.True(Up(p, tree));
+			ProjectMage.player.menu.levels.LevelSkillTree skillTree = GameRun.Do(() => (ProjectMage.player.menu.levels.LevelSkillTree)p.menu.GetLevelByScreen(tree));
+			// The cursor starts on the Dexterity node next to the class's start.
+			Assert.Equal(1, GameRun.Do(() => skillTree.selItem));
+			UserKeys.Press(K.Space);
+			Assert.False(Up(p, PlayerMenu.SCREEN_LEVEL_CHOICE) || Up(p, PlayerMenu.SCREEN_LEVEL_MID_CHOICE));
+			// Back at the idol with a pearl, the tree again: yes to the unlock.
+			UserKeys.Press(K.Escape);
+			Assert.True(Up(p, PlayerMenu.SCREEN_LEVEL_IDOL_MAIN));
+			GameRun.Do(() => p.AddItem("black_pearl", 1));
+			UserKeys.Press(K.Down, K.Space);
+			Assert.True(Up(p, tree));
+			UserKeys.Press(K.Space);
+			Assert.True(Up(p, PlayerMenu.SCREEN_LEVEL_CHOICE) || Up(p, PlayerMenu.SCREEN_LEVEL_MID_CHOICE));
+			UserKeys.Press(K.Space);
 			GameRun.Do(() =>
 			{
-				p.menu.CloseAllNonHud(false);
-				((ProjectMage.player.menu.levels.LevelIdolMain)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_IDOL_MAIN)).Activate();
+				Assert.Equal(1, p.stats.treeUnlocks[1]);
+				Assert.Equal(0, p.equipment.GetItemCount("black_pearl"));
+				Assert.Equal(dex + 1, p.stats.stat[PlayerStats.STAT_DEXTERITY]);
 			});
-			GameRun.Frames(0.5);
-			UserKeys.Press(K.Down, K.Space);
-			int tree = GameRun.Do(() => ProjectMage.player.menu.levels.LevelSkillTree.UseSingleNarrowTree() ? 59 : 80);
-			Assert.True(Up(p, tree));
 		}
 	}
 }
