@@ -16,9 +16,32 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class CheckpointIdolTests : System.IDisposable
 	{
+		MouseAway away;
+
 		public void Dispose()
 		{
 			Camp.Leave();
+			GameRun.Do(() =>
+			{
+				if (away != null && Common.FrameworkImpl.input == away)
+				{
+					Common.FrameworkImpl.input = away.inner;
+				}
+			});
+		}
+
+		/// <summary>
+		/// The mouse resting in the window's corner, out of the skill tree (whose cursor follows a
+		/// mouse inside it while the mouse is awake, and a key press wakes it), whatever another
+		/// test left the mouse doing; keys and pads as before.
+		/// </summary>
+		class MouseAway : Common.IInput
+		{
+			public Common.IInput inner;
+			public Common.KeyboardState GetKeyboardState() { return inner.GetKeyboardState(); }
+			public Common.MouseState GetMouseState() { return new Common.MouseState(0, 0, inner.GetMouseState().ScrollWheelValue, Common.ButtonState.Released, Common.ButtonState.Released, Common.ButtonState.Released, Common.ButtonState.Released, Common.ButtonState.Released); }
+			public Common.GamePadState GetGamePadState(int index, Common.GamePadDeadZone deadZone) { return inner.GetGamePadState(index, deadZone); }
+			public void SetVibration(int index, float leftMotor, float rightMotor) { inner.SetVibration(index, leftMotor, rightMotor); }
 		}
 
 		static bool Up(ProjectMage.player.Player p, int screen)
@@ -102,9 +125,19 @@ namespace ProjectMage.Tests.Jobs
 			int dex = GameRun.Do(() =>
 			{
 				p.equipment.invItem.RemoveAll(i => LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "black_pearl");
+				// Nothing bought on the tree yet, and the class starts on the root node only,
+				// whatever character another test left.
+				System.Array.Clear(p.stats.treeUnlocks, 0, p.stats.treeUnlocks.Length);
+				// (the other two class picks off this small tree, as the default class's are)
+				p.stats.classUnlocks[0] = 0;
+				p.stats.classUnlocks[1] = p.stats.classUnlocks[2] = Chronicler.skilltree.SkillTree.nodes.Length;
+				p.stats.UpdateStats();
 				return p.stats.stat[PlayerStats.STAT_DEXTERITY];
 			});
 			int tree = GameRun.Do(() => ProjectMage.player.menu.levels.LevelSkillTree.UseSingleNarrowTree() ? 59 : 80);
+			// (the key wrapper first, so the mouse one comes off on top of it)
+			UserKeys.Hold(K.C, false);
+			GameRun.Do(() => { away = new MouseAway { inner = Common.FrameworkImpl.input }; Common.FrameworkImpl.input = away; });
 			// The idol (Levup trigger), then its second option, the tree, with no pearl: refused.
 			SmithTests.UseAt(p, 3600, PlayerMenu.SCREEN_LEVEL_IDOL_MAIN);
 			UserKeys.Press(K.Down, K.Space);
@@ -112,6 +145,7 @@ namespace ProjectMage.Tests.Jobs
 			ProjectMage.player.menu.levels.LevelSkillTree skillTree = GameRun.Do(() => (ProjectMage.player.menu.levels.LevelSkillTree)p.menu.GetLevelByScreen(tree));
 			// The cursor starts on the Dexterity node next to the class's start.
 			Assert.Equal(1, GameRun.Do(() => skillTree.selItem));
+			GameRun.Frames(1);
 			UserKeys.Press(K.Space);
 			Assert.False(Up(p, PlayerMenu.SCREEN_LEVEL_CHOICE) || Up(p, PlayerMenu.SCREEN_LEVEL_MID_CHOICE));
 			// Back at the idol with a pearl, the tree again: yes to the unlock.
@@ -120,8 +154,10 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() => p.AddItem("black_pearl", 1));
 			UserKeys.Press(K.Down, K.Space);
 			Assert.True(Up(p, tree));
-			UserKeys.Press(K.Space);
-			Assert.True(Up(p, PlayerMenu.SCREEN_LEVEL_CHOICE) || Up(p, PlayerMenu.SCREEN_LEVEL_MID_CHOICE));
+			Assert.Equal(1, GameRun.Do(() => skillTree.selItem));
+			// (the tree takes keys after a short cooldown)
+			Assert.True(UserKeys.PressUntil(K.Space, () => UserKeys.Screen(PlayerMenu.SCREEN_LEVEL_CHOICE) || UserKeys.Screen(PlayerMenu.SCREEN_LEVEL_MID_CHOICE), 4));
+			GameRun.Frames(0.4);
 			UserKeys.Press(K.Space);
 			GameRun.Do(() =>
 			{
