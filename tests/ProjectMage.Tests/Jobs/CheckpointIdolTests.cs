@@ -17,12 +17,21 @@ namespace ProjectMage.Tests.Jobs
 	public class CheckpointIdolTests : System.IDisposable
 	{
 		MouseAway away;
+		int[] classUnlocks, treeUnlocks;
 
 		public void Dispose()
 		{
-			Camp.Leave();
+			SmithTests.Leave();
 			GameRun.Do(() =>
 			{
+				// the player's tree as it was before the skill tree test
+				if (classUnlocks != null)
+				{
+					ProjectMage.player.Player p = PlayerMgr.player[0];
+					classUnlocks.CopyTo(p.stats.classUnlocks, 0);
+					treeUnlocks.CopyTo(p.stats.treeUnlocks, 0);
+					p.stats.UpdateStats();
+				}
 				if (away != null && Common.FrameworkImpl.input == away)
 				{
 					Common.FrameworkImpl.input = away.inner;
@@ -125,6 +134,8 @@ namespace ProjectMage.Tests.Jobs
 			int dex = GameRun.Do(() =>
 			{
 				p.equipment.invItem.RemoveAll(i => LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "black_pearl");
+				classUnlocks = (int[])p.stats.classUnlocks.Clone();
+				treeUnlocks = (int[])p.stats.treeUnlocks.Clone();
 				// Nothing bought on the tree yet, and the class starts on the root node only,
 				// whatever character another test left.
 				System.Array.Clear(p.stats.treeUnlocks, 0, p.stats.treeUnlocks.Length);

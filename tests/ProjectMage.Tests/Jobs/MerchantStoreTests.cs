@@ -22,7 +22,7 @@ namespace ProjectMage.Tests.Jobs
 
 		public void Dispose()
 		{
-			Camp.Leave();
+			SmithTests.Leave();
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using System.Linq;
 using Common.gamestate;
 using LootHero.loot;
+using ProjectMage.gamestate;
 using ProjectMage.player;
 using ProjectMage.player.menu;
 using ProjectMage.player.menu.levels;
@@ -18,7 +19,19 @@ namespace ProjectMage.Tests.Jobs
 	{
 		public void Dispose()
 		{
+			Leave();
+		}
+
+		/// <summary>
+		/// Back on the title, with the game's warp out of the camp run down, so the next test does
+		/// not start a game under a warp still running.
+		/// </summary>
+		internal static void Leave()
+		{
+			// no store or tree left open over the next game (a menu screen holds the warp in)
+			GameRun.Do(() => PlayerMgr.player[0].menu.CloseAllNonHud(false));
 			Camp.Leave();
+			GameRun.WaitFor(() => GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && GameSessionMgr.gameSession.worldWarpFrame <= 0, 15);
 		}
 
 		/// <summary>
