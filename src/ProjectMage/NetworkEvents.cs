@@ -1031,6 +1031,14 @@ namespace ProjectMage
 				CharBuff activeBuff = PlayerMgr.GetMainPlayer().GetCharacter().buffs.buff[CharBuffs.DEBUFF_CENSER];
 				CharBuff.ApplyCenserDebuff(character, activeBuff.duration, activeBuff.maxDuration);
 			}
+
+			// a player arriving in the world gets our own players spawned in return
+			if ((spawnPacket.flags & 2) != 0) {
+				OnPlayerSpawn(PlayerMgr.GetMainPlayer().ID, false, sender);
+				if (PlayerMgr.IsLocalCoopMode()) {
+					OnPlayerSpawn(PlayerMgr.GetLocalCoopPlayer().ID, false, sender);
+				}
+			}
 		}
 
 		public static void OnCharacterLeap(int charIndex, Vector2 orig, Vector2 dest, float speed)

@@ -2388,6 +2388,11 @@ namespace ProjectMage
                     playerData.isHostVerified = true;
                     playerData.charIdx = hostAccept.charIdx;
                     playerData.faction = faction;
+                    // its Connect came first: its character is made a hero now, so its PlayerSpawn lands
+                    if (playerData.playerId >= 0)
+                    {
+                        UpdatePlayerRoleCharacter(PlayerMgr.player[playerData.playerId], playerData.charIdx, faction, false, false);
+                    }
                     NetworkEvents.OnPlayerConnect(networkPlayer);
 
                     if (faction != PlayerFactions.None && faction != PlayerFactions.Invalid && !TransitioningMaps && LeaveLobbyFrame <= 0)
@@ -2425,6 +2430,11 @@ namespace ProjectMage
                     else
                     {
                         playerData.player2Id = playerId;
+                    }
+                    // another player the host let in before: its character is made a hero, so its PlayerSpawn lands
+                    if (i == 0 && !sender.IsHost && playerData.isHostVerified)
+                    {
+                        UpdatePlayerRoleCharacter(PlayerMgr.player[playerId], playerData.charIdx, playerData.faction, false, false);
                     }
                 }
 

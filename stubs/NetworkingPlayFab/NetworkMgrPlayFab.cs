@@ -28,6 +28,8 @@ namespace NetworkingPlayFab
 		const byte MSG_HELLO = 4;	// lobbyId, playerId, name, role, faction, port, platforms
 		const byte MSG_DATA = 5;	// channel, the packet's bytes
 		const byte MSG_BYE = 6;
+		const byte MSG_READY = 7;	// the other players know the joiner now: the host lets it in
+		const byte MSG_HELLO_BACK = 8;	// a player has taken in the joiner's hello
 
 		/// <summary>
 		/// Seconds a matched player has to arrive in the lobby.
@@ -108,6 +110,10 @@ namespace NetworkingPlayFab
 		private MatchmakingMgr matchmakingMgr;
 
 		private TcpListener listener;
+		/// <summary>
+		/// Joining: how many players have still to answer our hello before the host lets us in.
+		/// </summary>
+		private int helloAnswersAwaited;
 		private int port;
 		private ConcurrentQueue<Received> received = new ConcurrentQueue<Received>();
 		private List<Action> answers = new List<Action>();
@@ -543,6 +549,31 @@ namespace NetworkingPlayFab
 							callback.OnPlayerJoined(other);
 						}
 					}
+					// the host lets us in once every other player has taken in our hello
+					if (lobby == joined && (helloAnswersAwaited = lobby.Players.Count - 1) == 0)
+					{
+						Write(connection, Message(MSG_READY, w => { }));
+					}
+					break;
+				}
+
+				case MSG_HELLO_BACK:
+				{
+					if (lobby != null && lobby.HostPlayer != null && --helloAnswersAwaited == 0)
+					{
+						Write(((Peer)lobby.HostPlayer).connection, Message(MSG_READY, w => { }));
+					}
+					break;
+				}
+
+				case MSG_READY:
+				{
+					// The others know the joiner now, so what the host sends about it reaches them.
+					if (connection.peer != null && lobby != null && lobby.IsHost && !lobby.Players.Contains(connection.peer))
+					{
+						lobby.Players.Add(connection.peer);
+						callback.OnPlayerJoined(connection.peer);
+					}
 					break;
 				}
 
@@ -558,6 +589,7 @@ namespace NetworkingPlayFab
 					connection.peer = peer;
 					lobby.Players.Add(peer);
 					callback.OnPlayerJoined(peer);
+					Write(connection, Message(MSG_HELLO_BACK, w => { }));
 					break;
 				}
 
@@ -638,8 +670,6 @@ namespace NetworkingPlayFab
 					WriteList(w, other.MatchPlatforms);
 				}
 			}));
-			lobby.Players.Add(peer);
-			callback.OnPlayerJoined(peer);
 		}
 
 		private void Refuse(Connection connection)
