@@ -1,7 +1,8 @@
 // Stand-in for the PlayFab matchmaking service. There is no server: a ticket is a file in the
 // service folder (LocalService), and the game processes on this machine match each other's
 // tickets. A player looking for a lobby takes a fitting host ticket (moving its file away, so no
-// one else can) and leaves the match in a file the host picks up.
+// one else can) and leaves the match in a file the host picks up. A host that looks for a role
+// too (the colosseum) takes another such host's ticket the same way when it is the one to move.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -159,7 +160,7 @@ namespace NetworkingPlayFab
 					return;
 				}
 			}
-			else if (ticket.role != null)
+			if (ticket.role != null)
 			{
 				foreach (string file in Directory.GetFiles(LocalService.Dir("tickets"), "*.json"))
 				{
@@ -173,7 +174,7 @@ namespace NetworkingPlayFab
 						File.Delete(file);
 						continue;
 					}
-					if (!Fits(host, ticket))
+					if (!Fits(host, ticket) || (ticket.lobbyId != null && !JoinsOther(ticket, host)))
 					{
 						continue;
 					}
@@ -249,6 +250,17 @@ namespace NetworkingPlayFab
 				}
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Two hosts looking for the same role (the colosseum, where every game opens its own lobby):
+		/// the one with fewer players, or as many and the greater lobby id, joins the other.
+		/// </summary>
+		private static bool JoinsOther(Ticket mine, Ticket other)
+		{
+			int.TryParse(Value(mine, "PCNT"), out int myCount);
+			int.TryParse(Value(other, "PCNT"), out int otherCount);
+			return otherCount > myCount || (otherCount == myCount && string.CompareOrdinal(other.lobbyId, mine.lobbyId) < 0);
 		}
 
 		private static string Value(Ticket ticket, string name)
