@@ -134,6 +134,8 @@ namespace ProjectMage
 					if (countChanged)
 					{
 						frame = 0;
+						// the host searches again with the new count; that search's timeout starts the match
+						NetworkMgr.Instance.UpdateLobbyAndMatchmaking();
 					}
 					// Outside of a count change, the count is shown again every 10 seconds. For
 					// example, frame moving from 9.9 to 10.1 crosses from bucket 0 to bucket 1.

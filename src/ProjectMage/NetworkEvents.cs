@@ -2280,7 +2280,9 @@ namespace ProjectMage
 			character.mapIdx = mapIndex;
 			if(character.mapIdx >= 0) {
 				bool checkpoint = (flags & 1) != 0;
-				GameSessionMgr.gameSession.mapMgr.ProcessCharacterMapScript(character, MonsterCatalog.monsterDef[character.monsterIdx], GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[character.mapIdx], activeMission, true, checkpoint, !checkpoint);
+				if (GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[character.mapIdx].strFlag != null) {
+					GameSessionMgr.gameSession.mapMgr.ProcessCharacterMapScript(character, MonsterCatalog.monsterDef[character.monsterIdx], GameSessionMgr.gameSession.mapMgr.map.layer[ProjectMage.map.MapMgr.LAYER_LEVEL].seg[character.mapIdx], activeMission, true, checkpoint, !checkpoint);
+				}
 				character.exists = true;
 				character.removeIfNotVis = false;
 				if (checkpoint) {
