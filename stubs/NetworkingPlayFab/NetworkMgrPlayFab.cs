@@ -670,6 +670,12 @@ namespace NetworkingPlayFab
 					WriteList(w, other.MatchPlatforms);
 				}
 			}));
+			// with other players in the lobby, the joiner is let in once they know it (MSG_READY)
+			if (lobby.Players.Count == 0)
+			{
+				lobby.Players.Add(peer);
+				callback.OnPlayerJoined(peer);
+			}
 		}
 
 		private void Refuse(Connection connection)

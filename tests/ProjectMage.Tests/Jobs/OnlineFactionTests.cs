@@ -196,7 +196,14 @@ namespace ProjectMage.Tests.Jobs
 				GameRun.Do(() => { otherMatchmaking.CancelMatchTicket(); if (other.CurrentLobby != null) other.LeaveLobby(); });
 			}
 			GameRun.Do(() => NetworkMgr.Instance.LeaveLobby());
+			// a game sent home by the lobby's end goes there before it is taken to the title
+			GameRun.Frames(3);
 			Camp.Leave();
+			GameRun.Frames(1);
+			if (GameRun.Do(() => GameState.state == GameState.STATE_PLAYING))
+			{
+				Camp.Leave();
+			}
 		}
 	}
 }
