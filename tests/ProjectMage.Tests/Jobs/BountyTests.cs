@@ -1,60 +1,29 @@
 using System.Linq;
+using Bestiary.monsters;
 using Chronicler.missions;
-using Common.gamestate;
 using ProjectMage.character;
 using ProjectMage.gamestate;
+using ProjectMage.hit;
 using ProjectMage.missions;
 using ProjectMage.player;
 using ProjectMage.player.menu;
 using ProjectMage.player.menu.levels;
 using Xunit;
 using GamePlayer = ProjectMage.player.Player;
+using K = Common.Keys;
 
 namespace ProjectMage.Tests.Jobs
 {
 	/// <summary>
-	/// A bounty from the camp's rune box, from a character in the camp of the one running game.
+	/// Missions from the camp's rune box, from a character in the camp of the one running game:
+	/// a hunt to its completion, a hunt failed and abandoned, a day's bounty.
 	/// </summary>
 	[Collection("Game")]
-	public class BountyTests
+	public class BountyTests : System.IDisposable
 	{
-		/// <summary>
-		/// A character standing in the camp, through the game's own new game with the intro passed.
-		/// </summary>
-		static GamePlayer InCamp()
+		public void Dispose()
 		{
-			GameRun.Game.GetType();
-			if (GameRun.Do(() => GameState.state != GameState.STATE_PLAYING))
-			{
-				GameRun.Do(() => GameSessionMgr.DebugNewGame("j25", false, "", true));
-				GameRun.Do(() =>
-				{
-					PlayerMgr.SetLocalPlayersFlags(GameSessionMgr.INTRO_FLAG, 0);
-					PlayerMgr.SetLocalPlayersFlags("mdc_give_hp", 0);
-					GameSessionMgr.NewGame();
-				});
-			}
-			else if (GameRun.Do(() => GameSessionMgr.gameSession.currentArea != 0))
-			{
-				GameRun.Do(() => GameSessionMgr.gameSession.StartHomeTransition());
-			}
-			Assert.True(GameRun.WaitFor(() => GameState.state == GameState.STATE_PLAYING && GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && GameSessionMgr.gameSession.currentArea == 0 && CharMgr.character[0].exists, 90));
-			GameRun.Do(() => { PlayerMgr.GetMainPlayer().menu.CloseAllNonHud(false); PlayerMgr.GetMainPlayer().dialog.active = false; IntroManager.active = false; });
-			return GameRun.Do(() => PlayerMgr.GetMainPlayer());
-		}
-
-		/// <summary>
-		/// Back on the title, as quitting a running game leads there, for the tests that start from it.
-		/// </summary>
-		static void ToTitle()
-		{
-			GameRun.Do(() => GameSessionMgr.gameSession.StartMenuTransition());
-			Assert.True(GameRun.WaitFor(() => GameState.state == GameState.STATE_MENU && GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && (PlayerMgr.player[0].menu.GetLevelByScreen(5).IsActive() || PlayerMgr.player[0].menu.GetLevelByScreen(25).IsActive()), 60));
-			GameRun.Do(() =>
-			{
-				PlayerMgr.player[0].menu.CloseAll();
-				PlayerMgr.player[0].menu.GetLevelByScreen(5).Activate();
-			});
+			Camp.Leave();
 		}
 
 		/// <summary>
@@ -80,14 +49,47 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() => GameSessionMgr.gameSession.StartTransition(GameSessionMgr.gameSession.activeMission, GameSession.GameStateAction.None));
 			Mission mission = MissionCatalog.mission[missionIdx];
 			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && GameSessionMgr.gameSession.currentArea == mission.area && GameSessionMgr.gameSession.missionState == GameSession.MISSION_STATE_FIELD, 90));
-			// The way to the target takes a user a few seconds.
-			GameRun.Frames(3);
+		}
+
+		/// <summary>
+		/// A character in the camp, arrived there by the way home (the portal reads the runes only
+		/// in a camp reached so).
+		/// </summary>
+		static GamePlayer Home()
+		{
+			GamePlayer p = Camp.Enter();
+			GameRun.Do(() => GameSessionMgr.gameSession.StartHomeTransition());
+			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.currentArea == 0 && GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && GameSessionMgr.gameSession.missionState == GameSession.MISSION_STATE_NONE && CharMgr.character[0].exists, 60), ArenaEndingTests.Where());
+			return p;
+		}
+
+		/// <summary>
+		/// The village hunt, not yet completed by this character (a completed hunt leaves the board).
+		/// </summary>
+		static int NotYetHunted(GamePlayer p)
+		{
+			return GameRun.Do(() =>
+			{
+				int hunt = MissionCatalog.GetMissionIdxFromStr("h_village_skelbling");
+				p.flags.flags.RemoveAll(f => f == MissionCatalog.mission[hunt].GetMissionFlag());
+				p.missions.UpdateCompletedMissions();
+				return hunt;
+			});
+		}
+
+		/// <summary>
+		/// Into a hunt's field as the portal warps there once the board has chosen it.
+		/// </summary>
+		static void EnterHunt(int hunt)
+		{
+			GameRun.Do(() => GameSessionMgr.gameSession.StartTransition(hunt, GameSession.GameStateAction.None));
+			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.activeMission == hunt && GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && GameSessionMgr.gameSession.missionState == GameSession.MISSION_STATE_FIELD && CharMgr.character[0].exists, 90), ArenaEndingTests.Where());
 		}
 
 		[Fact]
 		public void TheDaysBountiesFillTheBountySlotsAndOneRunsLikeAHunt()
 		{
-			GamePlayer p = InCamp();
+			GamePlayer p = Home();
 			GameRun.Do(() => BountyGenerator.PopulateBounties(2026001));
 			int bounty = GameRun.Do(() => MissionCatalog.mission.FindIndex(m => m.GetMissionType() == Mission.MISSION_TYPE_BOUNTY && m.name.StartsWith("b_")));
 			Assert.True(bounty > -1);
@@ -98,7 +100,60 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() => { MissionCatalog.mission[bounty].target.ForEach(t => t.targetKillCount = t.targetCount); });
 			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.missionState == GameSession.MISSION_STATE_COMPLETE || GameSessionMgr.gameSession.activeMission != bounty, 60));
 			Assert.True(GameRun.Do(() => MissionCatalog.mission[bounty].HasMissionFlag(p)));
-			ToTitle();
+		}
+
+		[Fact]
+		public void AHuntsTargetKilledCompletesItAndItsFlagOutlivesTheWayHome()
+		{
+			GamePlayer p = Home();
+			int hunt = NotYetHunted(p);
+			Mission mission = MissionCatalog.mission[hunt];
+			EnterHunt(hunt);
+			int from = Camp.LogCount();
+
+			// The hero walks up to the target and fells it.
+			Assert.True(GameRun.WaitFor(() => CharMgr.character.Any(c => c.exists && c.playerIdx < 0 && MonsterCatalog.monsterDef[c.monsterIdx].name == mission.target[0].target), 10), ArenaEndingTests.Where());
+			GameRun.Do(() =>
+			{
+				Character target = CharMgr.character.First(c => c.exists && c.playerIdx < 0 && MonsterCatalog.monsterDef[c.monsterIdx].name == mission.target[0].target);
+				Character hero = p.GetCharacter();
+				hero.loc = target.loc - new Common.Vector2(150, 0);
+				target.hp = 0;
+				HitManager.DoDeath(target, hero);
+			});
+			// Completed, the hunt hands back to its area's open world.
+			Assert.True(GameRun.WaitFor(() => mission.HasMissionFlag(p) && GameSessionMgr.gameSession.activeMission != hunt && GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0, 60));
+			Assert.Contains(Camp.LogSince(from), l => l.Contains("game_mission_success"));
+
+			GameRun.Do(() => GameSessionMgr.gameSession.StartHomeTransition());
+			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.currentArea == 0 && GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && CharMgr.character[0].exists, 60));
+			Assert.True(GameRun.Do(() => mission.HasMissionFlag(p)));
+			Assert.Contains(hunt, GameRun.Do(() => p.missions.completedMissions));
+		}
+
+		[Fact]
+		public void DeathInAHuntOffersRetryOrAbandonAndAbandonLeavesTheHuntForItsArea()
+		{
+			GamePlayer p = Home();
+			int hunt = NotYetHunted(p);
+			EnterHunt(hunt);
+			int from = Camp.LogCount();
+			GameRun.Do(() => { Character hero = p.GetCharacter(); hero.hp = 0; HitManager.DoDeath(hero, null); });
+
+			// The obliterated choice comes up after its message: retry (left) or abandon (right).
+			Assert.True(GameRun.WaitFor(() => UserKeys.Screen(PlayerMenu.SCREEN_LEVEL_CHOICE), 15));
+			Assert.True(UserKeys.PressUntil(K.Right, () => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_CHOICE).selX == 1));
+			Assert.True(UserKeys.PressUntil(K.Space, () => !UserKeys.Screen(PlayerMenu.SCREEN_LEVEL_CHOICE)));
+
+			Mission village = MissionCatalog.mission[GameRun.Do(() => MissionCatalog.GetMissionIdxFromStr("w_village"))];
+			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.activeMission != hunt && GameSessionMgr.gameSession.worldWarpFrame <= 0 && GameSessionMgr.gameSession.worldWarpOutFrame <= 0 && CharMgr.character[0].exists, 60));
+			GameRun.Do(() =>
+			{
+				Assert.Equal("w_village", MissionCatalog.mission[GameSessionMgr.gameSession.activeMission].name);
+				Assert.Equal(village.area, GameSessionMgr.gameSession.currentArea);
+				Assert.True(p.GetCharacter().hp > 0);
+			});
+			Assert.Contains(Camp.LogSince(from), l => l.Contains("game_mission_failed"));
 		}
 	}
 }
