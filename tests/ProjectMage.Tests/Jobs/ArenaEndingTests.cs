@@ -23,8 +23,11 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class ArenaEndingTests : System.IDisposable
 	{
+		readonly KeptPlayer kept = new KeptPlayer();
+
 		public void Dispose()
 		{
+			kept.GiveBack();
 			Camp.Leave();
 		}
 
@@ -173,6 +176,50 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.Do(() => Credits.active));
 			GameRun.Do(() => Credits.Update(1000f));
 			Assert.True(GameRun.WaitFor(() => GameState.state == GameState.STATE_MENU && UserKeys.Screen(5), 60), Where());
+		}
+	}
+
+	/// <summary>
+	/// The main player's flags, new-game level and carried items as a test found them: the one
+	/// game's player lives on from test to test, and a completed hunt, a slain boss or an ending
+	/// (which starts a new cycle and empties the consumables) would change the next test's world.
+	/// </summary>
+	internal sealed class KeptPlayer
+	{
+		readonly System.Collections.Generic.List<string> flags;
+		readonly int ngLevel;
+		readonly System.Collections.Generic.List<PlayerItem> items;
+		readonly int[] counts;
+		readonly int[] equipped;
+
+		public KeptPlayer()
+		{
+			GameRun.Game.GetType();
+			GamePlayer p = GameRun.Do(() => PlayerMgr.player[0]);
+			flags = GameRun.Do(() => new System.Collections.Generic.List<string>(p.flags.flags));
+			ngLevel = GameRun.Do(() => p.flags.ngLevel);
+			items = GameRun.Do(() => new System.Collections.Generic.List<PlayerItem>(p.equipment.invItem));
+			counts = GameRun.Do(() => items.Select(i => i.count).ToArray());
+			equipped = GameRun.Do(() => p.equipment.equippedItem.ToArray());
+		}
+
+		public void GiveBack()
+		{
+			GameRun.Do(() =>
+			{
+				GamePlayer p = PlayerMgr.player[0];
+				p.flags.flags.Clear();
+				p.flags.flags.AddRange(flags);
+				p.flags.ngLevel = ngLevel;
+				p.equipment.invItem.Clear();
+				p.equipment.invItem.AddRange(items);
+				for (int i = 0; i < items.Count; i++)
+				{
+					items[i].count = counts[i];
+				}
+				equipped.CopyTo(p.equipment.equippedItem, 0);
+				p.missions.UpdateCompletedMissions();
+			});
 		}
 	}
 }

@@ -21,8 +21,11 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class BountyTests : System.IDisposable
 	{
+		readonly KeptPlayer kept = new KeptPlayer();
+
 		public void Dispose()
 		{
+			kept.GiveBack();
 			Camp.Leave();
 		}
 
