@@ -7,7 +7,8 @@ namespace ProjectMage.Tests.Jobs
 	/// <summary>
 	/// What a camp test changes on the character the next test finds there (Camp.Enter keeps the
 	/// character's things): its items and their counts, loadout, silver, flags and health, taken
-	/// at the start and given back at the end.
+	/// at the start and given back at the end; also its new-game level (an ending starts a new cycle).
+	/// Without a player given, the first player as the test finds it.
 	/// </summary>
 	internal sealed class KeptPlayer
 	{
@@ -18,18 +19,22 @@ namespace ProjectMage.Tests.Jobs
 		long silver;
 		List<string> flags;
 		float hp;
+		int ngLevel;
 
 		public static KeptPlayer Take(ProjectMage.player.Player p)
 		{
+			GameRun.Game.GetType();
+			p = p ?? GameRun.Do(() => PlayerMgr.player[0]);
 			return GameRun.Do(() => new KeptPlayer
 			{
 				p = p,
+				ngLevel = p.flags.ngLevel,
 				items = p.equipment.invItem.ToList(),
 				counts = p.equipment.invItem.Select(i => (i.count, i.stockPiled)).ToList(),
 				equipped = (int[])p.equipment.equippedItem.Clone(),
 				silver = p.stats.silver,
 				flags = p.flags.flags.ToList(),
-				hp = p.GetCharacter().hp,
+				hp = p.GetCharacter() != null ? p.GetCharacter().hp : 0,
 			});
 		}
 
@@ -48,7 +53,9 @@ namespace ProjectMage.Tests.Jobs
 				p.equipment.equipChanged = true;
 				p.stats.silver = silver;
 				p.flags.flags = flags.ToList();
-				if (p.GetCharacter() != null) p.GetCharacter().hp = hp;
+				p.flags.ngLevel = ngLevel;
+				p.missions.UpdateCompletedMissions();
+				if (p.GetCharacter() != null && hp > 0) p.GetCharacter().hp = hp;
 			});
 		}
 	}
