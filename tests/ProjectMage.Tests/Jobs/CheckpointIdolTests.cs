@@ -68,8 +68,8 @@ namespace ProjectMage.Tests.Jobs
 				Character c = p.GetCharacter();
 				c.loc.X = chk.loc.X - 120;
 				c.hp = 1;
-				// Three potions drunk, ten more kept in the stockpile.
-				p.equipment.RemoveItem(p.equipment.GetItemIdx("health_potion"), 3);
+				// Two potions left of the five carried (whatever another test left), ten more kept in the stockpile.
+				p.equipment.RemoveItem(p.equipment.GetItemIdx("health_potion"), p.equipment.GetItemCount("health_potion", true) - 2);
 				p.equipment.invItem.Add(new PlayerItem("health_potion", 10) { stockPiled = true });
 				PlayerPrompts.UseCharacter(p, chk);
 			});
