@@ -42,6 +42,8 @@ namespace ProjectMage.Tests.Jobs
 		{
 			GameRun.Do(() =>
 			{
+				// an open item list must not draw the items while they are put back
+				p.menu.CloseAllNonHud(false);
 				p.equipment.invItem.Clear();
 				p.equipment.invItem.AddRange(items);
 				for (int i = 0; i < items.Count; i++)
