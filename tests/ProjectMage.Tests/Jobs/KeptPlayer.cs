@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ProjectMage.player;
+using ProjectMage.player.menu;
 
 namespace ProjectMage.Tests.Jobs
 {
@@ -40,10 +41,16 @@ namespace ProjectMage.Tests.Jobs
 
 		public void Give()
 		{
+			// an open item list draws its cells until it has faded out: the items go back after that
+			List<LevelBase> closing = GameRun.Do(() =>
+			{
+				List<LevelBase> open = p.menu.screenIdx.Select((_, s) => p.menu.GetLevelByScreen(s)).Where(l => l.IsActive()).ToList();
+				p.menu.CloseAllNonHud(false);
+				return open.Where(l => !l.IsActive()).ToList();
+			});
+			GameRun.WaitFor(() => closing.All(l => l.alpha <= 0), 5);
 			GameRun.Do(() =>
 			{
-				// an open item list must not draw the items while they are put back
-				p.menu.CloseAllNonHud(false);
 				p.equipment.invItem.Clear();
 				p.equipment.invItem.AddRange(items);
 				for (int i = 0; i < items.Count; i++)
