@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Bestiary.monsters;
 using ProjectMage.character;
@@ -18,9 +19,11 @@ namespace ProjectMage.Tests.Jobs
 	{
 		MouseAway away;
 		int[] classUnlocks, treeUnlocks;
+		KeptPlayer kept;
 
 		public void Dispose()
 		{
+			kept?.Give();
 			SmithTests.Leave();
 			GameRun.Do(() =>
 			{
@@ -62,14 +65,17 @@ namespace ProjectMage.Tests.Jobs
 		public void CheckpointRestRestocksAfterTravelIsRefusedWithNoOtherCheckpoint()
 		{
 			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
 			GameRun.Do(() =>
 			{
 				Character chk = CharMgr.character.First(ch => ch.exists && ch.monsterIdx > -1 && MonsterCatalog.monsterDef[ch.monsterIdx].name == "checkpoint");
 				Character c = p.GetCharacter();
 				c.loc.X = chk.loc.X - 120;
 				c.hp = 1;
-				// Two potions left of the five carried (whatever another test left), ten more kept in the stockpile.
-				p.equipment.RemoveItem(p.equipment.GetItemIdx("health_potion"), p.equipment.GetItemCount("health_potion", true) - 2);
+				// Two potions left of the five carried, ten kept in the stockpile (whatever stacks another test left).
+				List<PlayerItem> potions = p.equipment.invItem.Where(i => LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "health_potion").ToList();
+				potions.ForEach(i => i.count = 0);
+				potions.First(i => !i.stockPiled).count = 2;
 				p.equipment.invItem.Add(new PlayerItem("health_potion", 10) { stockPiled = true });
 				PlayerPrompts.UseCharacter(p, chk);
 			});
