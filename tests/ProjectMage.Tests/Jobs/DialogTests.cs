@@ -109,6 +109,28 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.Do(() => p.flags.HasFlag("elder_pearl")));
 		}
 
+		/// <summary>
+		/// The elder's idle can be used (the ending's side choice needs it), so behind its back the
+		/// use key reaches it outside a boss fight: the game answers with the idle's "_a" animation,
+		/// which its def must hold, and back in its idle it talks from the front again.
+		/// </summary>
+		[Fact]
+		public void TheElderUsedFromBehindAnswersWithItsOwnAnimationThenTalksAgain()
+		{
+			ProjectMage.player.Player p = InCamp();
+			kept = KeptPlayer.Take(p);
+			Character elder = Npc("elder");
+			Character hero = GameRun.Do(() => p.GetCharacter());
+			float back = GameRun.Do(() => (elder.face == Character.FACE_RIGHT ? -0.75f : 0.75f) * (100 + MonsterCatalog.monsterDef[elder.monsterIdx].boxWidth / 2));
+			GameRun.Do(() => { hero.loc = elder.loc + new Common.Vector2(back, 0); hero.face = elder.face; });
+			Assert.True(UserKeys.PressUntil(K.C, () => elder.anim.animName == "idle_a", 3), GameRun.Do(() => "elder " + elder.anim.animName + " hero " + hero.loc.X + " elder " + elder.loc.X));
+			Assert.True(GameRun.WaitFor(() => elder.anim.animName == "idle" && hero.grabAnchor == -1, 3), GameRun.Do(() => elder.anim.animName));
+			// In front of it, facing it.
+			GameRun.Do(() => { hero.loc = elder.loc - new Common.Vector2(back, 0); hero.face = 1 - elder.face; });
+			Assert.True(UserKeys.PressUntil(K.C, () => p.dialog.active && UserKeys.Screen(PlayerMenu.SCREEN_DIALOG), 3), Camp.Screens(p));
+			TalkThrough(p);
+		}
+
 		[Fact]
 		public void TheMedicWithoutHerFlagTellsOfTheFallAndGivesAPotion()
 		{
