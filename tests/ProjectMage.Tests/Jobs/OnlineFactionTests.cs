@@ -83,7 +83,7 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() =>
 			{
 				// within the colosseum's amounts (a surplus is handed back as the item's Replenish
-				// Loot, which the data leaves empty)
+				// Loot)
 				foreach (PlayerItem item in PlayerMgr.GetMainPlayer().equipment.invItem)
 				{
 					if (ColosseumMgr.GetReplenishAmount(LootHero.loot.LootCatalog.lootDef[item.lootIdx], out int amount)) item.count = Math.Min(item.count, amount);
