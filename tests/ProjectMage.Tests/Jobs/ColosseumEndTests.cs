@@ -24,49 +24,9 @@ namespace ProjectMage.Tests.Jobs
 	[Collection("Game")]
 	public class ColosseumEndTests : IDisposable
 	{
-		/// <summary>
-		/// The other game's side: keeps the host it met and the host's hello (its Connect packet).
-		/// </summary>
-		class Gladiator : ProjectMage.Tests.Networking.OnlineSession.QuietSide, INetworkMgrCallback
-		{
-			public INetworkPlayer host;
-			public byte[] hostHello;
-			void INetworkMgrCallback.OnPlayerJoined(INetworkPlayer networkPlayer) { host = networkPlayer; }
-
-			bool INetworkMgrCallback.OnPacketReceived(uint dataSize, byte[] data, int buffLocation, INetworkPlayer sender, byte channel)
-			{
-				int offset = buffLocation + 3;
-				for (int i = 0; i < data[buffLocation] && channel == 1 && hostHello == null; i++)
-				{
-					PacketType type = (PacketType)data[offset];
-					Type packet = typeof(PacketType).Assembly.GetTypes().FirstOrDefault(t => t.IsValueType && typeof(Packet).IsAssignableFrom(t) && t.Name == type + "Packet");
-					if (packet == null)
-					{
-						break;
-					}
-					int size = (int)packet.GetMethod("Size").Invoke(Activator.CreateInstance(packet), null);
-					if (type == PacketType.Connect)
-					{
-						hostHello = data.Skip(offset).Take(size).ToArray();
-					}
-					offset += size;
-				}
-				return true;
-			}
-		}
-
-		readonly Gladiator side = new Gladiator();
+		readonly ProjectMage.Tests.Networking.OnlineSession.Joiner side = new ProjectMage.Tests.Networking.OnlineSession.Joiner();
 		NetworkMgrPlayFab other;
 		KeptPlayer kept;
-		ushort sequence;
-
-		void Send<T>(T packet) where T : Packet
-		{
-			NetworkMgr.SendBuffer buffer = new NetworkMgr.SendBuffer();
-			buffer.WritePacket(packet);
-			buffer.ReadBuffer(++sequence, out byte[] bytes, out int count);
-			GameRun.Do(() => other.SendPacket(side.host, bytes, count, 1));
-		}
 
 		int Tokens()
 		{
@@ -101,15 +61,18 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.WaitFor(() => { other.Update(0.1f); return NetworkMgr.Instance.RemotePlayers.Count == 1 && side.host != null; }, 10));
 			ProjectMage.player.Player gladiator = GameRun.Do(() => PlayerMgr.player[NetworkMgr.Instance.RemotePlayers.Values.First().playerId]);
 			// Its hello as a game sends it (NetworkEvents.OnPlayerConnect): a player like ours, named Gladiator.
-			Assert.True(GameRun.WaitFor(() => { other.Update(0.1f); return side.hostHello != null; }, 10));
-			byte[] hello = side.hostHello;
+			Assert.True(GameRun.WaitFor(() => { other.Update(0.1f); return side.received.Any(r => r.Key == PacketType.Connect); }, 10));
+			ConnectPacket hostHello = GameRun.Do(() => (ConnectPacket)side.received.First(r => r.Key == PacketType.Connect).Value);
+			byte[] hello = new byte[hostHello.Size()];
+			int at = 0;
+			hostHello.ToBytes(hello, ref at);
 			// packed: type, count, max upgrade, max artifact tier, the level (4), name length, name (UTF-16)
 			hello[8] = 9;
 			System.Text.Encoding.Unicode.GetBytes("Gladiator").CopyTo(hello, 9);
-			int at = 0;
-			Send(ConnectPacket.FromBytes(hello, ref at));
+			at = 0;
+			side.Send(other, ConnectPacket.FromBytes(hello, ref at), 1);
 			// it has loaded the colosseum and tells of its hero there
-			Send(new PlayerSpawnPacket { packetType = (byte)PacketType.PlayerSpawn, playerIndex = 0, monsterIndex = (ushort)GameRun.Do(() => Bestiary.monsters.MonsterCatalog.GetMonsterIdx("hero")), x = 2000, y = 1440, hp = 100, flags = 2 });
+			side.Send(other, new PlayerSpawnPacket { packetType = (byte)PacketType.PlayerSpawn, playerIndex = 0, monsterIndex = (ushort)GameRun.Do(() => Bestiary.monsters.MonsterCatalog.GetMonsterIdx("hero")), x = 2000, y = 1440, hp = 100, flags = 2 }, 1);
 			Assert.True(GameRun.WaitFor(() => { other.Update(0.1f); return gladiator.active && !gladiator.isLocal && gladiator.name == "Gladiator" && CharMgr.character[gladiator.charIdx].exists; }, 10));
 
 			// The search's timeout starts the match: the countdown, then the fight.
@@ -117,7 +80,7 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.WaitFor(() => { other.Update(0.1f); return ColosseumMgr.State == ColosseumMgr.ColosseumState.Combat; }, 15));
 
 			// The other game tells of its hero's death by ours.
-			Send(new PlayerDeathPacket { packetType = (byte)PacketType.PlayerDeath, playerIndex = 0, killerIndex = (short)GameRun.Do(() => PlayerMgr.GetMainPlayer().GetCharacter().ID), x = 2000, y = 1440 });
+			side.Send(other, new PlayerDeathPacket { packetType = (byte)PacketType.PlayerDeath, playerIndex = 0, killerIndex = (short)GameRun.Do(() => PlayerMgr.GetMainPlayer().GetCharacter().ID), x = 2000, y = 1440 }, 1);
 			Assert.True(GameRun.WaitFor(() => { other.Update(0.1f); return ColosseumMgr.PlayerKills[0] == 1; }, 10));
 			Assert.Equal(0, GameRun.Do(() => ColosseumMgr.PlayerKills[gladiator.ID]));
 

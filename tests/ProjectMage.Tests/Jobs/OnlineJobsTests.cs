@@ -25,50 +25,8 @@ namespace ProjectMage.Tests.Jobs
 	{
 		const byte UPDATES = 0, EVENTS = 1;
 
-		/// <summary>
-		/// The other game's side: keeps the host it met and the packets it was sent.
-		/// </summary>
-		class Joiner : ProjectMage.Tests.Networking.OnlineSession.QuietSide, INetworkMgrCallback
-		{
-			public INetworkPlayer host;
-			public readonly List<KeyValuePair<PacketType, object>> received = new List<KeyValuePair<PacketType, object>>();
-
-			void INetworkMgrCallback.OnPlayerJoined(INetworkPlayer networkPlayer) { host = networkPlayer; }
-
-			bool INetworkMgrCallback.OnPacketReceived(uint dataSize, byte[] data, int buffLocation, INetworkPlayer sender, byte channel)
-			{
-				if (channel == EVENTS)
-				{
-					int count = data[buffLocation];
-					int offset = buffLocation + 3;
-					for (int i = 0; i < count; i++)
-					{
-						PacketType type = (PacketType)data[offset];
-						Type packet = typeof(PacketType).Assembly.GetTypes().FirstOrDefault(t => t.IsValueType && typeof(Packet).IsAssignableFrom(t) && (t.Name == type + "Packet" || t.Name == type.ToString()));
-						if (packet == null)
-						{
-							break;
-						}
-						received.Add(new KeyValuePair<PacketType, object>(type, packet.GetMethod("FromBytes").Invoke(null, new object[] { data, offset })));
-						offset += (int)packet.GetMethod("Size").Invoke(Activator.CreateInstance(packet), null);
-					}
-				}
-				return true;
-			}
-		}
-
 		NetworkMgrPlayFab joiner;
-		ushort sequence;
-
-		void Send<T>(T packet, byte channel) where T : Packet
-		{
-			NetworkMgr.SendBuffer buffer = new NetworkMgr.SendBuffer();
-			buffer.WritePacket(packet);
-			buffer.ReadBuffer(++sequence, out byte[] bytes, out int count);
-			GameRun.Do(() => joiner.SendPacket(((Joiner)side).host, bytes, count, channel));
-		}
-
-		Joiner side = new Joiner();
+		readonly ProjectMage.Tests.Networking.OnlineSession.Joiner side = new ProjectMage.Tests.Networking.OnlineSession.Joiner();
 
 		[Fact]
 		public void TheGuestOfTheCoopWordGetsTheHostsHeroAndCharactersMovesAndLeavesAndTheHostPlaysOn()
@@ -111,7 +69,7 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() => side.received.Clear());
 
 			// The guest has loaded the camp and tells the others it arrived (NetworkEvents.OnMapLoaded).
-			Send(new PlayerSpawnPacket { packetType = (byte)PacketType.PlayerSpawn, playerIndex = 0, monsterIndex = (ushort)GameRun.Do(() => MonsterCatalog.GetMonsterIdx("hero")), x = 2500, y = 1440, hp = 50, flags = 2 }, EVENTS);
+			side.Send(joiner, new PlayerSpawnPacket { packetType = (byte)PacketType.PlayerSpawn, playerIndex = 0, monsterIndex = (ushort)GameRun.Do(() => MonsterCatalog.GetMonsterIdx("hero")), x = 2500, y = 1440, hp = 50, flags = 2 }, EVENTS);
 			int hostChars = GameRun.Do(() => CharMgr.character.Skip(7).Count(c => c.exists));
 			Assert.True(GameRun.WaitFor(() => { joiner.Update(0.1f); return side.received.Count(p => p.Key == PacketType.CharacterAdd) >= hostChars; }, 10), string.Join(",", side.received.Select(p => p.Key)));
 			GameRun.Do(() =>
@@ -129,7 +87,7 @@ namespace ProjectMage.Tests.Jobs
 			});
 
 			// The guest walks: its updates move its hero on the host.
-			Send(new PlayerUpdatePacket { packetType = (byte)PacketType.PlayerUpdate, playerIndex = 0, x = 2800, y = 1440, hp = 40000 }, UPDATES);
+			side.Send(joiner, new PlayerUpdatePacket { packetType = (byte)PacketType.PlayerUpdate, playerIndex = 0, x = 2800, y = 1440, hp = 40000 }, UPDATES);
 			Assert.True(GameRun.WaitFor(() => CharMgr.character[guest.charIdx].loc.X == 2800, 10));
 
 			GameRun.Do(() => joiner.LeaveLobby());

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using NetworkingCommon;
 using NetworkingPlayFab;
+using ProjectMage.Networking;
 using ProjectMage.player;
 using SimpleJSON;
 using Steamworks;
@@ -73,6 +75,48 @@ namespace ProjectMage.Tests.Networking
 				host?.Update(0.1f);
 				NetworkMgr.Instance.Update(0.1f);
 				Thread.Sleep(10);
+			}
+		}
+
+		/// <summary>
+		/// The other game's side in the online jobs: keeps the host it met and the event packets it
+		/// was sent, and sends the host packets as a game does.
+		/// </summary>
+		internal class Joiner : QuietSide, INetworkMgrCallback
+		{
+			public INetworkPlayer host;
+			public readonly List<KeyValuePair<PacketType, object>> received = new List<KeyValuePair<PacketType, object>>();
+			ushort sequence;
+
+			void INetworkMgrCallback.OnPlayerJoined(INetworkPlayer networkPlayer) { host = networkPlayer; }
+
+			bool INetworkMgrCallback.OnPacketReceived(uint dataSize, byte[] data, int buffLocation, INetworkPlayer sender, byte channel)
+			{
+				if (channel == 1)
+				{
+					int count = data[buffLocation];
+					int offset = buffLocation + 3;
+					for (int i = 0; i < count; i++)
+					{
+						PacketType type = (PacketType)data[offset];
+						Type packet = typeof(PacketType).Assembly.GetTypes().FirstOrDefault(t => t.IsValueType && typeof(Packet).IsAssignableFrom(t) && (t.Name == type + "Packet" || t.Name == type.ToString()));
+						if (packet == null)
+						{
+							break;
+						}
+						received.Add(new KeyValuePair<PacketType, object>(type, packet.GetMethod("FromBytes").Invoke(null, new object[] { data, offset })));
+						offset += (int)packet.GetMethod("Size").Invoke(Activator.CreateInstance(packet), null);
+					}
+				}
+				return true;
+			}
+
+			public void Send<T>(NetworkMgrPlayFab from, T packet, byte channel) where T : Packet
+			{
+				NetworkMgr.SendBuffer buffer = new NetworkMgr.SendBuffer();
+				buffer.WritePacket(packet);
+				buffer.ReadBuffer(++sequence, out byte[] bytes, out int count);
+				GameRun.Do(() => from.SendPacket(host, bytes, count, channel));
 			}
 		}
 
