@@ -35,13 +35,14 @@ namespace ProjectMage.player.save
 		}
 
 		/// <summary>
-		/// The first slot without a character, or -1 when all are taken.
+		/// The first slot without a character other than held (the slot another local player
+		/// holds), or -1 when all are taken.
 		/// </summary>
-		public int GetFreeSaveIdx()
+		public int GetFreeSaveIdx(int held = -1)
 		{
 			for (int i = 0; i < playerSave.Length; i++)
 			{
-				if (!playerSave[i].exists)
+				if (!playerSave[i].exists && i != held)
 				{
 					return i;
 				}

@@ -123,9 +123,11 @@ namespace ProjectMage.player.menu.levels
             // Assigns the name again after base.Activate, so the name row shows the player's
             // current name.
             blockText[0][11] = new System.Text.StringBuilder(name);
-            // Reserves a free save slot for this new character. It is later passed to
+            // Reserves a free save slot for this new character, not the one the other local
+            // player holds (both lists are read from one save folder). It is later passed to
             // SaveLastChar.
-            player.playerSaveList.activeDataIdx = player.playerSaveList.GetFreeSaveIdx();
+            Player other = PlayerMgr.player[1 - player.ID];
+            player.playerSaveList.activeDataIdx = player.playerSaveList.GetFreeSaveIdx(other.active ? other.playerSaveList.activeDataIdx : -1);
         }
 
         public void SetDefaultValues()
