@@ -79,6 +79,16 @@ namespace ProjectMage.Tests.Jobs
 			Frames(10);
 		}
 
+		/// <summary>
+		/// The second pad over the keyboard (UserKeys first, then the pad over it); its player.
+		/// </summary>
+		ProjectMage.player.Player PlugInPad()
+		{
+			UserKeys.Hold(Keys.F12, false);
+			GameRun.Do(() => { pad = new SecondPad(FrameworkImpl.input); FrameworkImpl.input = pad; });
+			return GameRun.Do(() => PlayerMgr.player[1]);
+		}
+
 		[Fact]
 		public void AFriendsInviteMakesTheGameLookForTheLobbyOfTheWordItCarries()
 		{
@@ -108,10 +118,7 @@ namespace ProjectMage.Tests.Jobs
 			ClearSaves();
 			SaveAs(0, "Keys");
 			SaveAs(1, "Pad");
-			// UserKeys first, then the pad over it.
-			UserKeys.Hold(Keys.F12, false);
-			GameRun.Do(() => { pad = new SecondPad(FrameworkImpl.input); FrameworkImpl.input = pad; });
-			ProjectMage.player.Player p1 = GameRun.Do(() => PlayerMgr.player[1]);
+			ProjectMage.player.Player p1 = PlugInPad();
 
 			// The keyboard player takes the title, continues and picks the first character, then
 			// backs out of the prompt: the second player's title comes up.
@@ -143,6 +150,65 @@ namespace ProjectMage.Tests.Jobs
 				Assert.Equal("Keys", P0.name);
 				Assert.Equal("Pad", p1.name);
 				Assert.True(P0.GetCharacter().exists && p1.GetCharacter().exists);
+			});
+		}
+
+		[Fact]
+		public void TwoNewCharactersInLocalCoopRideTheIntroIntoTheCampAndAreTwoSaves()
+		{
+			Assert.NotNull(GameRun.Game);
+			ToTitle();
+			ClearSaves();
+			ProjectMage.player.Player p1 = PlugInPad();
+
+			// The keyboard player: New Game, a name, the creator and Venture forth; backing out of
+			// the prompt brings up the second player's title.
+			ToMainMenu();
+			Assert.True(PressUntil(Keys.Space, () => Screen(28)));
+			for (int i = 0; i < 20; i++) Type(Keys.Back, '\b');
+			Type("Keys");
+			Type(Keys.Enter, '\r');
+			Assert.True(PressUntil(Keys.Space, () => Screen(18)));
+			Assert.True(PressUntil(Keys.Space, () => Screen(26)));
+			Assert.True(PressUntil(Keys.Escape, () => !Screen(26) && On(p1, 5)));
+
+			// The second pad: Start, New Game, the offered name, its creator and Venture forth; it
+			// waits for the first player.
+			Assert.True(PressPadUntil(pad, Buttons.Start, false, () => On(p1, 25) && p1.playerSaveList.readComplete));
+			Assert.True(PressPadUntil(pad, Buttons.A, false, () => On(p1, 28)));
+			Assert.True(PressPadUntil(pad, Buttons.A, false, () => p1.menu.GetLevelByScreen(28).selComponent == 1));
+			Assert.True(PressPadUntil(pad, Buttons.A, false, () => On(p1, 18)));
+			Assert.True(PressPadUntil(pad, Buttons.A, false, () => On(p1, 29)));
+
+			// The first player's Venture forth: two characters in two slots, on two mounts.
+			int from = Camp.LogCount();
+			Assert.True(PressUntil(Keys.Space, () => !On(p1, 29)));
+			Assert.True(GameRun.WaitFor(() => GameState.state == GameState.STATE_PLAYING && IntroManager.active && p1.GetCharacter().grabAnchor > -1, 60));
+			Assert.Contains(Camp.LogSince(from), l => l.Contains("Player 0 creating character, slot 0"));
+			Assert.Contains(Camp.LogSince(from), l => l.Contains("Player 1 creating character, slot 1"));
+			string padName = GameRun.Do(() => p1.name);
+			GameRun.Frames(1);
+
+			// Holding Use skips the gallop to the camp, where the medic talks.
+			UserKeys.Hold(Keys.C, true);
+			bool skipped = GameRun.WaitFor(() => IntroManager.phase == IntroManager.PHASE_TALK, 30);
+			UserKeys.Hold(Keys.C, false);
+			Assert.True(skipped);
+			for (int i = 0; i < 20 && GameRun.Do(() => IntroManager.active); i++)
+			{
+				PressUntil(Keys.Space, () => !IntroManager.active, 1);
+			}
+			Assert.True(GameRun.WaitFor(() => !IntroManager.active && P0.GetCharacter().exists && p1.GetCharacter().exists, 20));
+
+			// Out of the session and back: Continue lists both characters.
+			ToMainMenu();
+			Assert.True(PressUntil(Keys.Down, () => P0.menu.GetLevelByScreen(25).selY == 1));
+			Assert.True(PressUntil(Keys.Space, () => Screen(24)));
+			GameRun.Do(() =>
+			{
+				Assert.Equal("Keys", P0.playerSaveList.playerSave[0].name);
+				Assert.True(P0.playerSaveList.playerSave[1].exists);
+				Assert.Equal(padName, P0.playerSaveList.playerSave[1].name);
 			});
 		}
 
