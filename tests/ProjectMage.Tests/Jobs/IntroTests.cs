@@ -3,7 +3,7 @@ using Common;
 using Common.gamestate;
 using ProjectMage.character;
 using ProjectMage.gamestate;
-using ProjectMage.hit;
+using ProjectMage.particles;
 using ProjectMage.player;
 using Xunit;
 using static ProjectMage.Tests.Jobs.UserKeys;
@@ -29,6 +29,15 @@ namespace ProjectMage.Tests.Jobs
 		{
 			LootHero.loot.LootDef def = P0.equipment.GetLoot(P0.equipment.GetWeaponSlotIdx());
 			return def == null ? null : def.name;
+		}
+
+		// A new swing of the hero's (its start clears the swing's hit list) and its point hit
+		// (trigger 6) on the character, as the swing's hit part makes it.
+		static void Strike(Character c)
+		{
+			GameRun.Do(() => Hero.update.hitSwipeCount = 0);
+			GameRun.Do(() => ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.HIT, c.loc - new Vector2(0f, 20f), new Vector2(), 1f, 0f, 6, 0, Hero.ID));
+			GameRun.Frames(0.5);
 		}
 
 		[Fact]
@@ -67,13 +76,20 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.WaitFor(() => IntroManager.phase >= IntroManager.PHASE_BOSS, 40));
 			Hold(Keys.A, false);
 			Assert.True(GameRun.WaitFor(() => IntroManager.phase == IntroManager.PHASE_BOSS_FIGHT, 20));
-			// The hellfiend's blow that takes the hero's last health: the hero dies, the intro
-			// obliterates and wakes the hero in the camp.
-			GameRun.Do(() =>
+			// The hero's blow on the hellfiend's last health: it stays at 1 hp in introdie and gives
+			// the gifts once; struck again while dying, it dies no more. The intro then obliterates
+			// and wakes the hero in the camp.
+			int from = Camp.LogCount();
+			Character boss = GameRun.Do(() => CharMgr.character.First(b => b.exists && b.boss));
+			Assert.True(GameRun.WaitFor(() => boss.state == Character.STATE_GROUNDED, 10));
+			GameRun.Do(() => boss.hp = 1f);
+			for (int i = 0; i < 3; i++)
 			{
-				Hero.hp = 0f;
-				HitManager.DoDeath(Hero, CharMgr.character.First(b => b.exists && b.boss));
-			});
+				Strike(boss);
+			}
+			Assert.Equal("introdie", GameRun.Do(() => boss.anim.animName));
+			Assert.Single(Camp.LogSince(from), l => l.EndsWith("Char slain " + boss.ID));
+			Assert.Equal(2, GameRun.Do(() => P0.equipment.GetItemCount("salt6") + P0.equipment.GetItemCount("salt7")));
 			Assert.True(GameRun.WaitFor(() => IntroManager.phase == IntroManager.PHASE_TALK, 20));
 
 			// The camp: the medic talks, the hero gets up and the intro is over.
