@@ -7,6 +7,7 @@ using LootHero.loot;
 using ProjectMage.character;
 using ProjectMage.config;
 using ProjectMage.gamestate;
+using ProjectMage.gamestate.chaosgifts;
 using ProjectMage.hit;
 using ProjectMage.particles;
 using ProjectMage.player;
@@ -185,8 +186,28 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.WaitFor(() => Main.stats.xp > xp0 && Main.stats.silver > silver0, 10));
 		}
 
+		/// <summary>
+		/// The guard (Ctrl) and a click, as a user casts the weapon's first runic art, once the
+		/// last cast is over; true when a cast came of it.
+		/// </summary>
+		bool Cast()
+		{
+			GameRun.WaitFor(() => !ParticleAlive("RunicAttack") && !ParticleAlive("MagicBuild"), 3);
+			GameRun.Frames(0.3);
+			UserKeys.Hold(Keys.LeftControl, true);
+			GameRun.Frames(0.4);
+			Click();
+			bool cast = GameRun.WaitFor(() => ParticleAlive("RunicAttack") || ParticleAlive("MagicBuild"), 2);
+			UserKeys.Hold(Keys.LeftControl, false);
+			return cast;
+		}
+
+		/// <summary>
+		/// R switches to the offhand and back; the katana's first art spends its focus cost (the
+		/// HUD's focus bar shows it), and once the focus left is under the cost a cast is refused.
+		/// </summary>
 		[Fact]
-		public void SwitchWeaponAndCastTheKatanasRunicArtForItsCost()
+		public void SwitchWeaponAndCastTheKatanasRunicArtForItsFocusUntilTooLittleIsRefused()
 		{
 			ToVillage();
 			Hold(Keys.R, 0.15);
@@ -195,14 +216,21 @@ namespace ProjectMage.Tests.Jobs
 			Hold(Keys.R, 0.15);
 			Assert.Equal(0, GameRun.Do(() => Main.equipment.currentWeaponSlot));
 			float mp0 = GameRun.Do(() => Hero.mp);
-			UserKeys.Hold(Keys.LeftControl, true);
-			GameRun.Frames(0.4);
-			Click();
-			Assert.True(GameRun.WaitFor(() => ParticleAlive("RunicAttack") || ParticleAlive("MagicBuild"), 2));
-			UserKeys.Hold(Keys.LeftControl, false);
-			// katana_steel pays with mana (flag 22); its first art costs 0.
+			Assert.True(Cast());
+			// katana_steel pays with focus (flag 22).
 			LootDef art = GameRun.Do(() => LootCatalog.lootDef[LootCatalog.lootDef[LootCatalog.GetLootIdx("katana_steel")].magicIdx[0]]);
-			Assert.Equal(mp0 - art.lootField[0].fData, GameRun.Do(() => Hero.mp), 0);
+			float cost = art.lootField[0].fData;
+			Assert.True(cost > 0);
+			Assert.Equal(mp0 - cost, GameRun.Do(() => Hero.mp), 0);
+			Assert.True(GameRun.WaitFor(() => HudBar(2).prog == Hero.mp, 2));
+			for (int i = 0; i < 10 && GameRun.Do(() => Hero.mp >= cost); i++)
+			{
+				Assert.True(Cast());
+			}
+			float left = GameRun.Do(() => Hero.mp);
+			Assert.InRange(left, 0f, cost);
+			Assert.False(Cast(), "a cast with too little focus");
+			Assert.Equal(left, GameRun.Do(() => Hero.mp));
 		}
 
 		/// <summary>
@@ -255,6 +283,40 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(UserKeys.PressUntil(Keys.F, () => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count < count0, 3));
 			Assert.True(GameRun.WaitFor(() => Hero.hp > 20, 6));
 			Assert.Equal(count0 - 1, GameRun.Do(() => Main.equipment.invItem[Main.equipment.GetItemIdx("health_potion", true)].count));
+		}
+
+		/// <summary>
+		/// The chaos gift (the merchant's goods) as the selected tool: F drops it, and a gift lies
+		/// before the hero for the taking, one spent.
+		/// </summary>
+		[Fact]
+		public void FDropsAChaosGiftBeforeTheHero()
+		{
+			ToCamp();
+			ChaosGift[] gifts = GameRun.Do(() => GameSessionMgr.gameSession.chaosGiftMgr.chaosGift);
+			GameRun.Do(() =>
+			{
+				Array.ForEach(gifts, g => g.exists = false);
+				Main.equipment.equippedItem[PlayerEquipment.EQUIPMENT_TOOL_1] = Main.AddItem("chaos_gift", 2);
+				Main.equipment.selTool = 0;
+				Hero.face = Character.FACE_LEFT;
+			});
+			try
+			{
+				Assert.True(UserKeys.PressUntil(Keys.F, () => gifts.Any(g => g.exists), 3));
+				GameRun.Do(() =>
+				{
+					Assert.Equal(1, Main.equipment.GetItemCount("chaos_gift"));
+					ChaosGift gift = gifts.Single(g => g.exists);
+					Assert.Equal(ChaosGiftType.Good, gift.type);
+					Assert.Equal(Character.FACE_LEFT, gift.face);
+					Assert.Equal(0, GameSessionMgr.gameSession.chaosGiftMgr.GetGiftPickup(Hero));
+				});
+			}
+			finally
+			{
+				GameRun.Do(() => Array.ForEach(gifts, g => g.exists = false));
+			}
 		}
 
 		/// <summary>
