@@ -10,6 +10,7 @@ using ProjectMage.gamestate;
 using ProjectMage.gamestate.chaosgifts;
 using ProjectMage.hit;
 using ProjectMage.particles;
+using ProjectMage.particles.particles.debris;
 using ProjectMage.player;
 using ProjectMage.player.menu;
 using ProjectMage.player.menu.levels;
@@ -287,10 +288,11 @@ namespace ProjectMage.Tests.Jobs
 
 		/// <summary>
 		/// The chaos gift (the merchant's goods) as the selected tool: F drops it, and a gift lies
-		/// before the hero for the taking, one spent.
+		/// before the hero for the taking, one spent; C at it opens it (dropprize): the good chaos
+		/// burst and the prize, an upgrade item.
 		/// </summary>
 		[Fact]
-		public void FDropsAChaosGiftBeforeTheHero()
+		public void FDropsAChaosGiftBeforeTheHeroAndCOpensItsPrize()
 		{
 			ToCamp();
 			ChaosGift[] gifts = GameRun.Do(() => GameSessionMgr.gameSession.chaosGiftMgr.chaosGift);
@@ -312,6 +314,11 @@ namespace ProjectMage.Tests.Jobs
 					Assert.Equal(Character.FACE_LEFT, gift.face);
 					Assert.Equal(0, GameSessionMgr.gameSession.chaosGiftMgr.GetGiftPickup(Hero));
 				});
+				Func<int> gear = () => Main.equipment.invItem.Where(i => LootCatalog.lootDef[i.lootIdx].name.StartsWith("gear_")).Sum(i => i.count);
+				int gear0 = GameRun.Do(gear);
+				Assert.True(UserKeys.PressUntil(Keys.C, () => !gifts.Any(g => g.exists), 3));
+				Assert.True(GameRun.WaitFor(() => gear() == gear0 + 1 && ParticleManager.particleList.Any(l => l != null && l.particle.Any(q => q != null && q.exists
+					&& q.type == ParticleCatalog.CHAOS_GIFT_BIT && q.owner == Hero.ID && q.face == ChaosGiftBit.FACE_BLAST && q.aux == ChaosGiftBit.AUX_GOOD)), 2));
 			}
 			finally
 			{
