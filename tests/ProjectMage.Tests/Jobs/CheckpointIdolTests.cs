@@ -134,36 +134,64 @@ namespace ProjectMage.Tests.Jobs
 			});
 		}
 
-		[Fact]
-		public void SkillTreeUnlocksTheFirstNodeForABlackPearlAndItsStatRises()
+		/// <summary>
+		/// Holds the tree's direction keys until the cursor has reached the node: the stick's A/D
+		/// across, then the menu's arrows up or down.
+		/// </summary>
+		static void Steer(ProjectMage.player.menu.levels.LevelSkillTree tree, int node)
 		{
-			ProjectMage.player.Player p = Camp.Enter();
-			int dex = GameRun.Do(() =>
+			Common.Vector2 to = GameRun.Do(() => Chronicler.skilltree.SkillTree.nodes[node].loc);
+			K across = to.X < GameRun.Do(() => tree.cursor.X) ? K.A : K.D;
+			UserKeys.Hold(across, true);
+			GameRun.WaitFor(() => Chronicler.skilltree.SkillTree.nodes[tree.selItem].loc.X == to.X, 10);
+			UserKeys.Hold(across, false);
+			K upDown = to.Y < GameRun.Do(() => tree.cursor.Y) ? K.Up : K.Down;
+			UserKeys.Hold(upDown, true);
+			GameRun.WaitFor(() => tree.selItem == node, 10);
+			UserKeys.Hold(upDown, false);
+			GameRun.Frames(0.5);
+			Assert.Equal(node, GameRun.Do(() => tree.selItem));
+		}
+
+		[Fact]
+		public void ANewClericBuysANodeBesideItsClassStartForABlackPearl()
+		{
+			UserKeys.ToTitle();
+			GameRun.Do(() =>
 			{
+				classUnlocks = (int[])PlayerMgr.player[0].stats.classUnlocks.Clone();
+				treeUnlocks = (int[])PlayerMgr.player[0].stats.treeUnlocks.Clone();
+			});
+			// A new Cleric from the creator, in the camp: its class starts on nodes 17, 308 and 48.
+			UserKeys.ClearSaves();
+			UserKeys.ToMainMenu();
+			Assert.True(UserKeys.PressUntil(K.Space, () => UserKeys.Screen(28)));
+			UserKeys.Type(K.Enter, '\r');
+			Assert.True(UserKeys.PressUntil(K.Space, () => UserKeys.Screen(18)));
+			NewCharacterTests.PickClass(c => c == Bestiary.cosmetics.ClassCatalog.CLASS_CLERIC);
+			NewCharacterTests.VentureForth();
+			NewCharacterTests.SkipIntro();
+			ProjectMage.player.Player p = Camp.Enter();
+			// the node right of the start 17 (it names 17 its parent)
+			int node = GameRun.Do(() => Chronicler.skilltree.SkillTree.nodes.First(n => n.parent.Contains(17)).ID);
+			int type = GameRun.Do(() => Chronicler.skilltree.SkillTree.nodes[node].type);
+			int stat = GameRun.Do(() =>
+			{
+				Assert.Equal(new[] { 17, 308, 48 }, p.stats.classUnlocks);
 				p.equipment.invItem.RemoveAll(i => LootHero.loot.LootCatalog.lootDef[i.lootIdx].name == "black_pearl");
-				classUnlocks = (int[])p.stats.classUnlocks.Clone();
-				treeUnlocks = (int[])p.stats.treeUnlocks.Clone();
-				// Nothing bought on the tree yet, and the class starts on the root node only,
-				// whatever character another test left.
-				System.Array.Clear(p.stats.treeUnlocks, 0, p.stats.treeUnlocks.Length);
-				// (the other two class picks off this small tree, as the default class's are)
-				p.stats.classUnlocks[0] = 0;
-				p.stats.classUnlocks[1] = p.stats.classUnlocks[2] = Chronicler.skilltree.SkillTree.nodes.Length;
-				p.stats.UpdateStats();
-				return p.stats.stat[PlayerStats.STAT_DEXTERITY];
+				return p.stats.stat[type];
 			});
 			int tree = GameRun.Do(() => ProjectMage.player.menu.levels.LevelSkillTree.UseSingleNarrowTree() ? 59 : 80);
 			// (the key wrapper first, so the mouse one comes off on top of it)
 			UserKeys.Hold(K.C, false);
 			GameRun.Do(() => { away = new MouseAway { inner = Common.FrameworkImpl.input }; Common.FrameworkImpl.input = away; });
-			// The idol (Levup trigger), then its second option, the tree, with no pearl: refused.
+			// The idol (Levup trigger), then its second option, the tree; the cursor to the node
+			// by keys, with no pearl: refused.
 			SmithTests.UseAt(p, 3600, PlayerMenu.SCREEN_LEVEL_IDOL_MAIN);
 			UserKeys.Press(K.Down, K.Space);
 			Assert.True(Up(p, tree));
 			ProjectMage.player.menu.levels.LevelSkillTree skillTree = GameRun.Do(() => (ProjectMage.player.menu.levels.LevelSkillTree)p.menu.GetLevelByScreen(tree));
-			// The cursor starts on the Dexterity node next to the class's start.
-			Assert.Equal(1, GameRun.Do(() => skillTree.selItem));
-			GameRun.Frames(1);
+			Steer(skillTree, node);
 			UserKeys.Press(K.Space);
 			Assert.False(Up(p, PlayerMenu.SCREEN_LEVEL_CHOICE) || Up(p, PlayerMenu.SCREEN_LEVEL_MID_CHOICE));
 			// Back at the idol with a pearl, the tree again: yes to the unlock.
@@ -172,16 +200,16 @@ namespace ProjectMage.Tests.Jobs
 			GameRun.Do(() => p.AddItem("black_pearl", 1));
 			UserKeys.Press(K.Down, K.Space);
 			Assert.True(Up(p, tree));
-			Assert.Equal(1, GameRun.Do(() => skillTree.selItem));
-			// (the tree takes keys after a short cooldown)
+			Steer(skillTree, node);
 			Assert.True(UserKeys.PressUntil(K.Space, () => UserKeys.Screen(PlayerMenu.SCREEN_LEVEL_CHOICE) || UserKeys.Screen(PlayerMenu.SCREEN_LEVEL_MID_CHOICE), 4));
 			GameRun.Frames(0.4);
 			UserKeys.Press(K.Space);
 			GameRun.Do(() =>
 			{
-				Assert.Equal(1, p.stats.treeUnlocks[1]);
+				Assert.Equal(1, p.stats.treeUnlocks[node]);
 				Assert.Equal(0, p.equipment.GetItemCount("black_pearl"));
-				Assert.Equal(dex + 1, p.stats.stat[PlayerStats.STAT_DEXTERITY]);
+				// (node types 0..8 are the stats in their order)
+				Assert.Equal(stat + 1, p.stats.stat[type]);
 			});
 		}
 	}

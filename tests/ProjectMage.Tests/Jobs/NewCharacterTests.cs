@@ -62,23 +62,14 @@ namespace ProjectMage.Tests.Jobs
 			// swaps it for its own.
 			int cls = GameRun.Do(() => P0.cosmetic[(int)ProjectMage.player.Player.Cosmetic.HeroClass]);
 			Assert.True(GameRun.Do(() => Carries(Kit(cls))));
-			LevelBase creator = GameRun.Do(() => P0.menu.GetLevelByScreen(18));
-			Assert.True(PressUntil(Keys.Down, () => creator.selComponent == 0 && creator.selY == 0));
-			Assert.True(PressUntil(Keys.Down, () => creator.selY == 1));
-			Assert.True(PressUntil(Keys.Space, () => creator.selDropDown > -1));
-			Assert.True(PressUntil(Keys.Down, () => P0.cosmetic[(int)ProjectMage.player.Player.Cosmetic.HeroClass] != cls));
-			Assert.True(PressUntil(Keys.Space, () => creator.selDropDown == -1));
+			PickClass(c => c != cls);
 			int next = (cls + 1) % GameRun.Do(() => ClassCatalog.cosmeticClass.Count);
 			Assert.Equal(next, GameRun.Do(() => P0.cosmetic[(int)ProjectMage.player.Player.Cosmetic.HeroClass]));
 			Assert.True(GameRun.Do(() => Carries(Kit(next))));
-			Assert.True(PressUntil(Keys.Up, () => creator.selY == 0));
-			Assert.True(PressUntil(Keys.Up, () => creator.selComponent == 1));
 
 			// "Venture forth": the save and the last character are written, the telemetry event
 			// logged, and the intro starts on its gallop.
-			Assert.True(PressUntil(Keys.Space, () => Screen(26)));
-			Assert.True(PressUntil(Keys.Space, () => !Screen(26)));
-			Assert.True(GameRun.WaitFor(() => IntroManager.active && GameState.state == GameState.STATE_PLAYING, 30));
+			VentureForth();
 			Assert.True(GameRun.WaitFor(() => !StorageJobMgr.busy && File.Exists(Path.Combine(StorageJob.GetSaveDir(), "char0.slv")), 10));
 			Assert.Contains(GameLog.GetAllLogsDump(), line => line.Contains("Telemetry game_create_character"));
 			Assert.Equal(IntroManager.PHASE_GALLOP, GameRun.Do(() => IntroManager.phase));
@@ -93,18 +84,49 @@ namespace ProjectMage.Tests.Jobs
 			// The gallop rides west; holding Use for 3 s skips to the camp, where the medic talks.
 			float startX = GameRun.Do(() => GameSessionMgr.gameSession.mapMgr.playerSpawn[0].X);
 			Assert.True(GameRun.WaitFor(() => P0.GetCharacter().loc.X < startX - 100, 10));
+			SkipIntro();
+			Assert.Contains(GameLog.GetAllLogsDump(), line => line.Contains("ReadMap Map/data/camp.zax"));
+			Assert.True(GameRun.Do(() => Screen(0) && P0.flags.HasFlag("$1ntr0")));
+		}
+
+		/// <summary>
+		/// In the creator: the class drop-down (the first list's second row), down until the class
+		/// is one the caller wants, then up to "Venture forth".
+		/// </summary>
+		internal static void PickClass(System.Func<int, bool> wanted)
+		{
+			LevelBase creator = GameRun.Do(() => P0.menu.GetLevelByScreen(18));
+			Assert.True(PressUntil(Keys.Down, () => creator.selComponent == 0 && creator.selY == 0));
+			Assert.True(PressUntil(Keys.Down, () => creator.selY == 1));
+			Assert.True(PressUntil(Keys.Space, () => creator.selDropDown > -1));
+			Assert.True(PressUntil(Keys.Down, () => wanted(P0.cosmetic[(int)ProjectMage.player.Player.Cosmetic.HeroClass]), ClassCatalog.TOTAL_CLASSES));
+			Assert.True(PressUntil(Keys.Space, () => creator.selDropDown == -1));
+			Assert.True(PressUntil(Keys.Up, () => creator.selY == 0));
+			Assert.True(PressUntil(Keys.Up, () => creator.selComponent == 1));
+		}
+
+		internal static void VentureForth()
+		{
+			Assert.True(PressUntil(Keys.Space, () => Screen(26)));
+			Assert.True(PressUntil(Keys.Space, () => !Screen(26)));
+			Assert.True(GameRun.WaitFor(() => IntroManager.active && GameState.state == GameState.STATE_PLAYING, 30));
+		}
+
+		/// <summary>
+		/// Use held for 3 s skips the gallop to the camp, where the medic's talk is passed.
+		/// </summary>
+		internal static void SkipIntro()
+		{
 			Hold(Keys.C, true);
 			bool skipped = GameRun.WaitFor(() => IntroManager.phase == IntroManager.PHASE_TALK, 30);
 			Hold(Keys.C, false);
 			Assert.True(skipped);
-			Assert.Contains(GameLog.GetAllLogsDump(), line => line.Contains("ReadMap Map/data/camp.zax"));
 			Assert.True(GameRun.WaitFor(() => Screen(7), 20));
 			for (int i = 0; i < 10 && GameRun.Do(() => IntroManager.active); i++)
 			{
 				PressUntil(Keys.Space, () => !Screen(7) || !IntroManager.active, 1);
 			}
 			Assert.True(GameRun.WaitFor(() => !IntroManager.active, 20));
-			Assert.True(GameRun.Do(() => Screen(0) && P0.flags.HasFlag("$1ntr0")));
 		}
 	}
 }

@@ -706,9 +706,9 @@ namespace ProjectMage.player.menu.levels
             Vector2 dir = new Vector2();
             if (player.keys.keyLeft) dir.X = -1;
             if (player.keys.keyRight) dir.X = 1;
-            // Up is positive Y in tree space, unlike screen coordinates.
-            if (player.keys.keyUp) dir.Y = 1;
-            if (player.keys.keyDown) dir.Y = -1;
+            // Up is negative Y in tree space, as on screen (SkillTreeDraw.GetScreenLoc) and on the stick.
+            if (player.keys.keyUp) dir.Y = -1;
+            if (player.keys.keyDown) dir.Y = 1;
 
             // tab‑switching
             if (totalPages > 0)
