@@ -33,7 +33,7 @@ namespace ProjectMage.Tests.Jobs
 		/// The rune box sets the mission's runes, the camp portal opens for it, and the warp lands
 		/// in the field of its area.
 		/// </summary>
-		static void EnterFromRuneBox(GamePlayer p, int missionIdx)
+		internal static void EnterFromRuneBox(GamePlayer p, int missionIdx)
 		{
 			GameRun.Do(() =>
 			{
@@ -58,7 +58,7 @@ namespace ProjectMage.Tests.Jobs
 		/// A character in the camp, arrived there by the way home (the portal reads the runes only
 		/// in a camp reached so).
 		/// </summary>
-		static GamePlayer Home()
+		internal static GamePlayer Home()
 		{
 			GamePlayer p = Camp.Enter();
 			GameRun.Do(() => GameSessionMgr.gameSession.StartHomeTransition());

@@ -296,6 +296,49 @@ namespace ProjectMage.Tests.Jobs
 				&& GameSessionMgr.gameSession.hazeburntMgr.hazeCharge == GameSessionMgr.gameSession.hazeburntMgr.chargeToTrack, 40));
 		}
 
+		/// <summary>
+		/// The mage hunt from the rune box: hazeburnt monsters come out in the village while the
+		/// mage lives; clicks push each cycle's damage past its cap and it flees to its path's
+		/// next node, twice; at the last it falls subdued, Use consumes it and the hunt completes.
+		/// </summary>
+		[Fact]
+		public void AMageHuntFleesNodeToNodeFallsToClicksAndUseAndHazeburntsComeOut()
+		{
+			KeptPlayer kept = KeptPlayer.Take(null);
+			ToCamp();
+			ProjectMage.player.Player p = BountyTests.Home();
+			int hunt = GameRun.Do(() => MissionCatalog.GetMissionIdxFromStr("h_village_cryomancer"));
+			BountyTests.EnterFromRuneBox(p, hunt);
+			Assert.True(GameRun.WaitFor(() => CharMgr.character.Any(c => c.exists && c.playerIdx < 0 && MonsterCatalog.monsterDef[c.monsterIdx].gameMonster.hazeBurnt), 10));
+			Character m = GameRun.Do(() => CharMgr.character.First(c => c.exists && c.mageIdx > -1));
+			ProjectMage.gamestate.mage.Mage mage = GameRun.Do(() => GameSessionMgr.gameSession.mageMgr.mage[m.mageIdx]);
+			MissionTarget target = MissionCatalog.mission[hunt].target[0];
+			int from = Camp.LogCount();
+			for (int i = 0; i < 150 && GameRun.Do(() => m.anim.animName != "subdued"); i++)
+			{
+				int cycle = GameRun.Do(() => mage.cycle);
+				GameRun.Do(() =>
+				{
+					Hero.hp = Hero.stats.GetMaxHP();
+					Hero.loc = m.loc - new Vector2(120, 0);
+					Hero.face = Character.FACE_RIGHT;
+				});
+				Click();
+				GameRun.Frames(0.3);
+				if (GameRun.Do(() => mage.cycle) > cycle)
+				{
+					// Fled at the cap: warped to the next node of its path.
+					Assert.Equal(target.customPath[cycle + 1].X, GameRun.Do(() => m.loc.X));
+				}
+			}
+			Assert.Equal(2, GameRun.Do(() => mage.totalCycles));
+			Assert.Equal(2, GameRun.Do(() => mage.cycle));
+			Assert.True(UserKeys.PressUntil(Keys.C, () => m.dyingFrame > 0));
+			Assert.True(GameRun.WaitFor(() => MissionCatalog.mission[hunt].HasMissionFlag(p), 30));
+			Assert.Contains(Camp.LogSince(from), l => l.Contains("game_mission_success"));
+			kept.Give();
+		}
+
 		[Fact]
 		public void DeathRespawnsAtTheCheckpointUsedLast()
 		{
