@@ -5,9 +5,11 @@ using Chronicler.missions;
 using ProjectMage.character;
 using ProjectMage.gamestate;
 using ProjectMage.gamestate.arenastate;
+using ProjectMage.gamestate.mage;
 using ProjectMage.gamestate.outro;
 using ProjectMage.gamestate.outro.credits;
 using ProjectMage.hit;
+using ProjectMage.particles;
 using ProjectMage.player;
 using ProjectMage.player.menu;
 using ProjectMage.sfx;
@@ -70,7 +72,7 @@ namespace ProjectMage.Tests.Jobs
 
 		static Character LivingMage()
 		{
-			return CharMgr.character.FirstOrDefault(c => c.exists && c.playerIdx < 0 && c.mageIdx > -1 && c.dyingFrame <= 0 && !c.warp.active);
+			return CharMgr.character.FirstOrDefault(c => c.exists && c.playerIdx < 0 && c.mageIdx > -1 && c.dyingFrame <= 0);
 		}
 
 		[Fact]
@@ -94,22 +96,40 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.WaitFor(() => Settled(gauntlet) && GauntletMgr.IsActive, 60));
 
 			// The mages come one at a time (two for the fifth); the run is not over while one stands.
+			// Each is struck with the hit the hero's swing makes: past each cycle's cap it flees and
+			// warps on to the next cycle, in the last it falls subdued and the use key devours it.
 			for (int kill = 0; kill < GauntletMgr.MAGES_PER_TIER; kill++)
 			{
 				Assert.True(GameRun.WaitFor(() => LivingMage() != null, 30));
-				int mageIdx = GameRun.Do(() =>
+				Character mage = GameRun.Do(() =>
 				{
 					Assert.Equal(GauntletMgr.PHASE_BATTLING, GameSessionMgr.gameSession.gauntletMgr.phase);
 					Assert.InRange(GameSessionMgr.gameSession.gauntletMgr.currentTier - kill, 1, 2);
-					Character mage = LivingMage();
-					Character hero = p.GetCharacter();
-					hero.loc = mage.loc - new Common.Vector2(300, 0);
-					mage.hp = 0;
-					HitManager.DoDeath(mage, hero);
-					return mage.mageIdx;
+					return LivingMage();
 				});
+				Mage cycles = GameRun.Do(() => GameSessionMgr.gameSession.mageMgr.mage[mage.mageIdx]);
+				// No swing while it flees: struck, it stands in its hit and never leaves.
+				for (int t = 0; t < 300 && !GameRun.Do(() => mage.canConsume); t++)
+				{
+					GameRun.Do(() =>
+					{
+						Character hero = p.GetCharacter();
+						// The hero stands up to the mage's swings.
+						hero.hp = hero.stats.GetMaxHP();
+						hero.loc = mage.loc - new Common.Vector2(100, 0);
+						hero.face = Character.FACE_RIGHT;
+						if (cycles.phase != Mage.MAGE_PHASE_FLEE)
+						{
+							hero.update.hitSwipeCount = 0;
+							ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.HIT, mage.loc - new Common.Vector2(0, 90), new Common.Vector2(1, 0), 1, 0, 6, 0, hero.ID);
+						}
+					});
+					GameRun.Frames(0.2);
+				}
+				Assert.True(GameRun.Do(() => mage.canConsume && cycles.cycle == cycles.totalCycles), Where());
+				Assert.True(UserKeys.PressUntil(K.C, () => mage.dyingFrame > 0));
 				// Its long death runs out where the hero can see it.
-				Assert.True(GameRun.WaitFor(() => !GameSessionMgr.gameSession.mageMgr.mage[mageIdx].exists, 30));
+				Assert.True(GameRun.WaitFor(() => !cycles.exists, 30));
 			}
 			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.gauntletMgr.phase != GauntletMgr.PHASE_BATTLING, 30));
 			Assert.Equal(2 * GauntletMgr.MAGES_PER_TIER, GameRun.Do(() => GauntletMgr.GetGauntletTier()));
