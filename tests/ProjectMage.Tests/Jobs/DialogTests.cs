@@ -172,6 +172,19 @@ namespace ProjectMage.Tests.Jobs
 			});
 		}
 
+		/// <summary>
+		/// Talk to the merchant and take the first of its options (Buy), up to its goods.
+		/// </summary>
+		static void OpenGoods(ProjectMage.player.Player p, Character merchant)
+		{
+			Talk(p, merchant);
+			TalkThrough(p);
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).CanInput(), 3), Camp.Screens(p));
+			UserKeys.Press(K.Space);
+			TalkThrough(p);
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BUY_SELL).CanInput(), 3), Camp.Screens(p));
+		}
+
 		[Fact]
 		public void TheMerchantSellsIronForSilverRefusesItWhenTooPoorAndBuysItBack()
 		{
@@ -185,13 +198,8 @@ namespace ProjectMage.Tests.Jobs
 				p.stats.silver = 30;
 			});
 			int log = Camp.LogCount();
-			Talk(p, merchant);
-			TalkThrough(p);
-			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_DIALOG_OPTIONS).CanInput(), 3), Camp.Screens(p));
 			// Buy: the goods; iron (20) with its count and the confirm.
-			UserKeys.Press(K.Space);
-			TalkThrough(p);
-			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BUY_SELL).CanInput(), 3), Camp.Screens(p));
+			OpenGoods(p, merchant);
 			Select(p, "iron");
 			UserKeys.Press(K.Space, K.Space, K.Space);
 			GameRun.Do(() =>
@@ -225,6 +233,32 @@ namespace ProjectMage.Tests.Jobs
 			});
 			GameRun.Do(() => ProjectMage.Telemetry.Instance.OnExiting());
 			Assert.Contains(Camp.LogSince(log), line => line.Contains("game_sell_item") && line.Contains("\"item\":"));
+		}
+
+		/// <summary>
+		/// Once the elder has been met the merchant sells black pearls, and Right on the count
+		/// picker takes two for twice the price (the picker divides the silver by the price).
+		/// </summary>
+		[Fact]
+		public void AfterTheElderTheMerchantSellsPearlsByTheCount()
+		{
+			ProjectMage.player.Player p = InCamp();
+			kept = KeptPlayer.Take(p);
+			int price = GameRun.Do(() => (int)LootCatalog.lootDef[LootCatalog.GetLootIdx("black_pearl")].cost);
+			GameRun.Do(() =>
+			{
+				p.equipment.invItem.RemoveAll(i => LootCatalog.lootDef[i.lootIdx].name == "black_pearl");
+				p.flags.SetFlag("elder_met", true, false);
+				p.stats.silver = 2 * price;
+			});
+			OpenGoods(p, Npc("merchant"));
+			Select(p, "black_pearl");
+			UserKeys.Press(K.Space, K.Right, K.Space, K.Space);
+			GameRun.Do(() =>
+			{
+				Assert.Equal(0, p.stats.silver);
+				Assert.Equal(2, p.equipment.GetItemCount("black_pearl"));
+			});
 		}
 
 		static Chronicler.dialog.DialogNode DialogMgrNode(ProjectMage.player.Player p)
