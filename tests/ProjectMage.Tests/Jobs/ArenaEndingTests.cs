@@ -127,8 +127,20 @@ namespace ProjectMage.Tests.Jobs
 					GameRun.Frames(0.2);
 				}
 				Assert.True(GameRun.Do(() => mage.canConsume && cycles.cycle == cycles.totalCycles), Where());
+				bool[] was = GameRun.Do(() => CharMgr.character.Select(c => c.exists).ToArray());
+				Common.Vector2 fell = GameRun.Do(() => mage.loc);
+				Common.Vector2 rose = fell;
 				Assert.True(UserKeys.PressUntil(K.C, () => mage.dyingFrame > 0));
-				// Its long death runs out where the hero can see it.
+				// Its wretch rises where it fell (the first character added since, frame by frame,
+				// as slots are reused), and its long death runs out where the hero can see it.
+				Assert.True(GameRun.WaitFor(() =>
+				{
+					Character wretch = CharMgr.character.Where((c, i) => c.exists && !was[i] && c.mageIdx < 0).FirstOrDefault();
+					was = CharMgr.character.Select(c => c.exists).ToArray();
+					rose = wretch != null ? wretch.loc : rose;
+					return wretch != null;
+				}, 30));
+				Assert.InRange(Common.Vector2.Distance(rose, fell), 0, 250);
 				Assert.True(GameRun.WaitFor(() => !cycles.exists, 30));
 			}
 			Assert.True(GameRun.WaitFor(() => GameSessionMgr.gameSession.gauntletMgr.phase != GauntletMgr.PHASE_BATTLING, 30));
