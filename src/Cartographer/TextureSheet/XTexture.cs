@@ -441,7 +441,7 @@ namespace Cartographer.TextureSheet
             {
                 return -1;
             }
-            if (cell[cellIdx].subFlags != null)
+            if (cell[cellIdx] != null && cell[cellIdx].subFlags != null)
             {
                 foreach (XSpriteSubFlag xssf in cell[cellIdx].subFlags)
                 {
