@@ -53,7 +53,8 @@ namespace Chronicler.missions
 			for (int i = 0; i < missionCount; i++)
 			{
 				Mission m = new Mission(reader);
-				mission.Add(m);
+				if (m.GetMissionType() != Mission.MISSION_TYPE_BOUNTY)
+					mission.Add(m);
 			}
 			for (int i = 0; i < mission.Count; i++)
 			{
