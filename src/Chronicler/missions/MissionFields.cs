@@ -79,6 +79,7 @@ namespace Chronicler.missions
 		public MissionFields()
 		{
 			CreateFields();
+			missionField.Sort((MissionField x, MissionField y) => { return x.ID.CompareTo(y.ID); });
 		}
 
 		public MissionFields( MissionFields copyFields )
@@ -92,8 +93,8 @@ namespace Chronicler.missions
 		}
 
 		/// <summary>
-		/// Insertion order does not follow ID order, so the sort in Read is what makes indexing by
-		/// ID valid. Every ID must appear exactly once.
+		/// Insertion order does not follow ID order, so the sorts in Read and in the default
+		/// constructor are what make indexing by ID valid. Every ID must appear exactly once.
 		/// </summary>
 		private void CreateFields()
 		{
