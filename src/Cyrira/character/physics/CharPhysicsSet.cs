@@ -258,7 +258,7 @@ namespace Cyrira.character.physics
                 {
                     case META_ROPEPOINT_STATIC:
                         float offset = 0;
-                        if (entryIdx < this.ropeSet.Length)
+                        if (entryIdx > -1 && entryIdx < this.ropeSet.Length)
                         {
                             if (this.ropeSet[entryIdx] == null)
                             {
@@ -276,7 +276,7 @@ namespace Cyrira.character.physics
                         }
                         break;
                     case META_ROPEPOINT_MOVING:
-                        if (entryIdx < this.ropeSet.Length)
+                        if (entryIdx > -1 && entryIdx < this.ropeSet.Length)
                         {
                             if (this.ropeSet[entryIdx] == null)
                             {
@@ -294,7 +294,7 @@ namespace Cyrira.character.physics
                                 // The attach-axis cell's own "Character" flags choose the motion
                                 // style. A cell may enable several styles at once, and their
                                 // effects add up.
-                                XSprite sAttach = cTex.cell[attachAxisEntryIdx];
+                                XSprite sAttach = (attachAxisEntryIdx > -1 && attachAxisEntryIdx < cTex.cell.Length) ? cTex.cell[attachAxisEntryIdx] : null;
                                 if (sAttach != null && sAttach.subFlags != null)
                                 {
                                     foreach (XSpriteSubFlag attachSsf in sAttach.subFlags)
@@ -386,7 +386,7 @@ namespace Cyrira.character.physics
                         }
                         break;
                     case META_ROPEPOINT_TO_AXIS:
-                        if (entryIdx < this.ropeSet.Length)
+                        if (entryIdx > -1 && entryIdx < this.ropeSet.Length)
                         {
                             if (this.ropeSet[entryIdx] == null)
                             {
@@ -407,7 +407,7 @@ namespace Cyrira.character.physics
                         }
                         break;
                     case META_ROPEPOINT_BACKPACK:
-                        if (entryIdx < this.ropeSet.Length)
+                        if (entryIdx > -1 && entryIdx < this.ropeSet.Length)
                         {
                             if (this.ropeSet[entryIdx] == null)
                             {
@@ -423,7 +423,7 @@ namespace Cyrira.character.physics
                         }
                         break;
                     case META_ROPEPOINT_TAIL:
-                        if (entryIdx < this.ropeSet.Length)
+                        if (entryIdx > -1 && entryIdx < this.ropeSet.Length)
                         {
                             if (this.ropeSet[entryIdx] == null)
                             {
@@ -435,7 +435,7 @@ namespace Cyrira.character.physics
                         }
                         break;
                     case META_CLOTHPOINT_TAIL:
-                        if (entryIdx < this.clothSet.Length)
+                        if (entryIdx > -1 && entryIdx < this.clothSet.Length)
                         {
                             if (this.clothSet[entryIdx] == null)
                             {
@@ -447,7 +447,7 @@ namespace Cyrira.character.physics
                     case META_CLOTHPOINT_BOW:
                     case META_CLOTHPOINT_SASHF:
                     case META_CLOTHPOINT_SASHB:
-                        if (entryIdx < this.clothSet.Length)
+                        if (entryIdx > -1 && entryIdx < this.clothSet.Length)
                         {
                             if (this.clothSet[entryIdx] == null)
                             {
