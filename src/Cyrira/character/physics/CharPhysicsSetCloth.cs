@@ -183,7 +183,7 @@ namespace Cyrira.character.physics
                     // connection point. Each mass sits one spring length below the previous one,
                     // and mass 0 sits on the connection itself.
                     for (int i = 0; i < rope[ropeIdx].masses.Length; i++)
-                        rope[ropeIdx].masses[i].pos = i > 0 ? rope[ropeIdx].masses[i - 1].pos + new Common.Vector2(0, rope[ropeIdx].springs[i - 1].springLength) * scalar : rope[ropeIdx].ropeConnectionPos;
+                        rope[ropeIdx].masses[i].pos = i > 0 ? rope[ropeIdx].masses[i - 1].pos + new Common.Vector2(0, rope[ropeIdx].springs[i - 1].springLength) : rope[ropeIdx].ropeConnectionPos;
                 }
             }
 
@@ -507,6 +507,7 @@ namespace Cyrira.character.physics
                 o.rope[i] = rope[i].Copy();
             }
             o.spineConnector = spineConnector;
+            o.cellIdx = cellIdx;
             o.scalar = scalar;
             o.clothDrawVec = new Common.Vector2[clothDrawVec.Length];
             for (int i = 0; i < o.clothDrawVec.Length; i++)
