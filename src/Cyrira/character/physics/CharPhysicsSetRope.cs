@@ -286,7 +286,7 @@ namespace Cyrira.character.physics
                 case BOB_DANGLE:
                     bobGoal = ScrollManager.GetRealLoc(loc + drawLoc * scale, 1);
                     ropeDrawVec[0] = bobGoal;
-                    if (cellIdx < xTex.cell.Length)
+                    if (cellIdx > -1 && cellIdx < xTex.cell.Length)
                     {
                         XSprite xsprite = xTex.cell[cellIdx];
                         float adjust = (xsprite.srcRect.Right - xsprite.origin.X) * .5f;
@@ -316,7 +316,8 @@ namespace Cyrira.character.physics
                                 cellDif[segOn - 1] = subFlag.vector - xTex.cell[cellIdx].origin;
                                 // The next segment's length is copied in advance so the last
                                 // segment, which has no flag of its own, still gets a length.
-                                cellDif[segOn] = cellDif[segOn - 1];
+                                if (segOn < cellDif.Length)
+                                    cellDif[segOn] = cellDif[segOn - 1];
                                 foundSub = true;
                                 if (subFlagDef.indexType0 == 3)
                                 {
@@ -431,7 +432,8 @@ namespace Cyrira.character.physics
                     if (subFlagDef.meta == 10)
                     {
                         cellDif[segOn - 1] = subFlag.vector - xTex.cell[cellIdx].origin;
-                        cellDif[segOn] = cellDif[segOn - 1];
+                        if (segOn < cellDif.Length)
+                            cellDif[segOn] = cellDif[segOn - 1];
                         foundSub = true;
                         if (subFlagDef.indexType0 == 3)
                         {
@@ -526,7 +528,8 @@ namespace Cyrira.character.physics
                 // pinned to the tail anchor.
                 for (int i = 0; i < tailIdx; i++)
                     ropeDrawVec[i] = (i == 0) ? rope.ropeConnectionPos / scalar : rope.masses[i].pos / scalar;
-                ropeDrawVec[tailIdx] = rope.tailConnectionPos / scalar;
+                if (tailIdx < ropeDrawVec.Length)
+                    ropeDrawVec[tailIdx] = rope.tailConnectionPos / scalar;
             }
             else
             {
@@ -537,7 +540,8 @@ namespace Cyrira.character.physics
                     else
                         ropeDrawVec[i] += (rope.ropeConnectionPos - lastDrawLoc) / scalar;
                 }
-                ropeDrawVec[tailIdx] = rope.tailConnectionPos / scalar;
+                if (tailIdx < ropeDrawVec.Length)
+                    ropeDrawVec[tailIdx] = rope.tailConnectionPos / scalar;
             }
         }
 
@@ -621,6 +625,8 @@ namespace Cyrira.character.physics
                         multVec.Normalize();
                         multVec *= multLen;
 
+                        if (cellIdx[0] < 0 || cellIdx[0] >= cTex.cell.Length)
+                            break;
                         float dist = (cTex.cell[cellIdx[0]].srcRect.Right - cTex.cell[cellIdx[0]].origin.X) * .5f;
                         // The dangle stretches with its distance from the anchor, relative to half
                         // the cell width. A ratio r gives a stretch of (r+1)/2, capped at 1.5.
