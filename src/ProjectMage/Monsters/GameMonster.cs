@@ -80,6 +80,10 @@ namespace ProjectMage.Monsters
         public GameMonster(MonsterDef mDef)
         {
             this.mDef = mDef;
+            if (mDef.type == 5)
+            {
+                monsterElem = -1;
+            }
 
             voxSndIdx = new int[TOTAL_VOX];
             for (int i = 0; i < voxSndIdx.Length; i++)
@@ -1655,9 +1659,10 @@ namespace ProjectMage.Monsters
                 case 1:
                     return c.anim.animName == "bow";
                 default:
-                    if (c.playerIdx > -1)
+                    if (c.playerIdx > -1
+                        && PlayerMgr.player[c.playerIdx].equipment.anim.IsRanged(c))
                     {
-                        PlayerMgr.player[c.playerIdx].equipment.anim.IsRanged(c);
+                        return true;
                     }
                     return c.anim.animName == "bow";
             }
