@@ -2156,7 +2156,7 @@ namespace ProjectMage
 						selfPlayer.faction.chaosPresentReceived = true;
 						selfPlayer.AddItem("token_chaos", 1, false);
 						// complete mission if already killed enough
-						if (giftType == ChaosGiftType.Good && selfPlayer.faction.inquisitorKills - 1 >= 2) {
+						if (giftType == ChaosGiftType.Good && selfPlayer.faction.inquisitorKills >= 2 - (selfPlayer.faction.chaosPresentReceived ? 1 : 0)) {
 							NetworkMgr.Instance.ConsiderCompleteMission();
 						}
 					}
