@@ -3150,7 +3150,7 @@ namespace ProjectMage
                             character.anim.canInteract = (playerUpdatePacket.flags & PlayerUpdatePacket.FLAG_CANINTERACT) != 0;
                             character.floating = (playerUpdatePacket.flags & PlayerUpdatePacket.FLAG_FLOATING) != 0;
                             character.keys.keyHoldB = (playerUpdatePacket.flags & PlayerUpdatePacket.FLAG_HOLDB) != 0;
-                            player.equipment.currentWeaponSlot = playerUpdatePacket.flags & PlayerUpdatePacket.FLAG_WEAPONSLOT;
+                            player.equipment.currentWeaponSlot = (playerUpdatePacket.flags & PlayerUpdatePacket.FLAG_WEAPONSLOT) != 0 ? 1 : 0;
                             if (character.zipline.active)
                             {
                                 character.zipline.active = (playerUpdatePacket.flags & PlayerUpdatePacket.FLAG_RIDINGZIPLINE) != 0;
