@@ -444,6 +444,8 @@ namespace ProjectMage.character
 
                 // This re-reads the tile code, because tY may have moved onto the neighbouring
                 // slope's row.
+                if (tY < 0)
+                    return v.Y;
                 col = gameMap.col[tX, tY].col;
                 switch (col)
                 {
