@@ -374,7 +374,7 @@ namespace ProjectMage.character
 					// these monsters should get "popped" quickly
 					if (character.boss && (mDef.type == 1) && (mDef.gameMonster.monsterElem == 31) && (character.dyingFrame > 3f))
 					{
-						character.dyingFrame = 3f;
+						character.dyingFrame = float.MaxValue;
 					}
 
 					// monster particles
