@@ -520,7 +520,7 @@ namespace ProjectMage.character
 							// While mouse aiming, movement becomes the unit vector from the
 							// character's screen centre to the cursor, and held up/down are
 							// dropped.
-							if(MouseMgr.mLoc != c.draw.drawCenter)
+							if(MouseMgr.mLoc != mCenter)
 							{
 								keyMove = MouseMgr.mLoc - mCenter;
 								keyMove.Normalize();
