@@ -117,9 +117,9 @@ namespace ProjectMage.character {
 	    // past loc.Y shrinks height by 10.
 	    if(character.state == 0 && rect[i].Bottom > (int)character.loc.Y)
 		rect[i].Height -= (rect[i].Bottom - (int)character.loc.Y) / 2;
-            // rectCount ends up as the highest index written, not index plus one, so the last slot
-            // is left out of loops that stop below rectCount.
-            if (i > rectCount) rectCount = i;
+            // rectCount ends up as the highest index written plus one, so loops that stop below
+            // rectCount include the last slot.
+            if (i + 1 > rectCount) rectCount = i + 1;
             // A negative topVal.Y marks "no top yet"; Clear resets it, so the first box of a frame
             // always sets it.
             if (topVal.Y < 0)
@@ -130,9 +130,12 @@ namespace ProjectMage.character {
         static Rand Rand = new Rand();
         public Rectangle GetEncompassingRect() {
             if (rectCount > 0) {
-                Vector2 min = new Vector2(rect[0].Left, rect[0].Top);
-                Vector2 max = new Vector2(rect[0].Right, rect[0].Bottom);
-                for (int i = 1; i < rectCount; ++i) {
+                int first = 0;
+                while (first < rectCount - 1 && rect[first].Width <= 0) ++first;
+                Vector2 min = new Vector2(rect[first].Left, rect[first].Top);
+                Vector2 max = new Vector2(rect[first].Right, rect[first].Bottom);
+                for (int i = first + 1; i < rectCount; ++i) {
+                    if (rect[i].Width <= 0) continue;
                     if (rect[i].Left < min.X) min.X = rect[i].Left;
                     if (rect[i].Top < min.Y) min.Y = rect[i].Top;
                     if (rect[i].Right > max.X) max.X = rect[i].Right;
@@ -143,8 +146,8 @@ namespace ProjectMage.character {
             return new Rectangle();
         }
         internal bool TestRect(Vector2 point) {
-            // This loop runs up to and including rectCount, one slot further than the other loops.
-            for (int i = 0; i <= rectCount; ++i)
+            // This loop stops below rectCount, like the other loops.
+            for (int i = 0; i < rectCount; ++i)
                 if (rect[i].Contains(point)) return true;
             return false;
         }
@@ -158,6 +161,7 @@ namespace ProjectMage.character {
 	    int ml = -1;
 	    int mr = -1;
 	    for(int i=0; i<rectCount; i++) {
+		if(rect[i].Width <= 0) continue;
 		if(ml == -1 || rect[i].Left < ml)
 		    ml = rect[i].Left;
 		if(mr == -1 || rect[i].Right > mr)
