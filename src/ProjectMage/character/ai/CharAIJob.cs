@@ -641,7 +641,7 @@ namespace ProjectMage.character.ai
                         SmoothBackup(c);
                         // Probes the ledge in the backup direction chosen above; at an edge the
                         // retreat ends and attack starts again.
-                        if (CheckEnd(c.keys.keyRightBackup ? Character.FACE_RIGHT : Character.FACE_LEFT))
+                        if (CheckEnd(c.keys.keyRightBackup ? Character.FACE_LEFT : Character.FACE_RIGHT))
                         {
                             jobFrame = -1f;
                         }
@@ -956,7 +956,7 @@ namespace ProjectMage.character.ai
                                 // hovering, plays the possess animation.
                                 c.hoverTarg = hC.loc;
                                 // Close enough?
-                                if ((c.hoverTarg - hC.loc).LengthSquared() < 100f && c.anim.animName == "hover")
+                                if ((c.loc - hC.loc).LengthSquared() < 100f && c.anim.animName == "hover")
                                 {
                                     c.anim.SetAnim("possess", false, true);
                                 }
@@ -1449,8 +1449,9 @@ namespace ProjectMage.character.ai
             int c_y = (int)(c.loc.Y / 48f);
             bool canWalkTo = false;
             bool checkAbove = false;
-            // Bounds keep the one-tile look ahead, below and two above inside the map; outside
-            // them canWalkTo stays false, so the result is true (treated as an edge).
+            // Bounds keep the one-tile look ahead and below inside the map (the look two above
+            // counts as open above the top row); outside them canWalkTo stays false, so the
+            // result is true (treated as an edge).
             if (c_x > 0 &&
                 c_x < ProjectMage.gamestate.GameSessionMgr.gameSession.mapMgr.map.xUnits - 1 &&
                 c_y > 1 &&
@@ -1511,7 +1512,7 @@ namespace ProjectMage.character.ai
                             break;
                     }
                     // Check higher location for plate...
-                    tmp = ProjectMage.gamestate.GameSessionMgr.gameSession.mapMgr.map.col[ahead_x, ahead_y - 2].col;
+                    tmp = ahead_y < 2 ? 0 : ProjectMage.gamestate.GameSessionMgr.gameSession.mapMgr.map.col[ahead_x, ahead_y - 2].col;
                     if (tmp == 1)
                     {
                         checkAbove = true;
@@ -1559,7 +1560,7 @@ namespace ProjectMage.character.ai
                             break;
                     }
                     // Check higher location for plate...
-                    tmp = ProjectMage.gamestate.GameSessionMgr.gameSession.mapMgr.map.col[ahead_x, ahead_y - 2].col;
+                    tmp = ahead_y < 2 ? 0 : ProjectMage.gamestate.GameSessionMgr.gameSession.mapMgr.map.col[ahead_x, ahead_y - 2].col;
                     if (tmp == 1)
                     {
                         checkAbove = true;
