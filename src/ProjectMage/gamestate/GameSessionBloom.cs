@@ -163,9 +163,9 @@ namespace ProjectMage.gamestate
 							r = 0.2f;
 							break;
 						case 22: // Blue
-							b = 0.2f;
+							b = 0;
 							g = 0.2f;
-							r = 0;
+							r = 0.2f;
 							break;
 						case 25: // Orange
 							r = 0.3f;
