@@ -576,7 +576,7 @@ namespace ProjectMage.gamestate.mage
                 {
                     for (int i = 0; i < CharMgr.character.Length; i++)
                     {
-                        if (CharMgr.character[i].exists && CharMgr.character[i].mageIdx == character.ID)
+                        if (CharMgr.character[i].exists && CharMgr.character[i].minionParentIdx == character.ID)
                         {
                             CharMgr.character[i].removeIfNotVis = true;
                         }
