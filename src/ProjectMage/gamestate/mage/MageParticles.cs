@@ -56,7 +56,7 @@ namespace ProjectMage.gamestate.mage
                 for (int i = 0; i < GameSessionMgr.gameSession.mageMgr.mage.Length; i++)
                 {
                     Mage checkActive = GameSessionMgr.gameSession.mageMgr.mage[i];
-                    if (checkActive != mage && checkActive.charIdx > -1)
+                    if (checkActive != mage && checkActive.missionInvisible && checkActive.charIdx > -1)
                     {
                         Character activeCharacter = CharMgr.character[checkActive.charIdx];
                         if (activeCharacter.mageIdx > -1 && activeCharacter.exists && checkActive.cycle > mage.cycle)
