@@ -1271,10 +1271,9 @@ namespace ProjectMage.hit
 				if (targ.minionParentIdx > -1) {
 					Character mage = CharMgr.character[targ.minionParentIdx];
 					if (MonsterCatalog.monsterDef[mage.monsterIdx].gameMonster.mage) {
-						// For a minion, pHP is the minion's old hp and the mage's own hp is not
-						// subtracted first. The cap rule therefore works on the mage's hp relative
-						// to the minion's prior value.
-						DamageMage(mage, total, oldHp, false);
+						// For a minion, pHP is the mage's current hp and the mage's own hp is not
+						// subtracted first. The cap rule therefore leaves the mage's hp as it is.
+						DamageMage(mage, total, mage.hp, false);
 					}
 				}
 			}
@@ -1530,7 +1529,7 @@ namespace ProjectMage.hit
 				case BLOCK_PARRY:
 					targ.stamina -= poiseAtk * PARRY_POISE_DMG_FAC;
 
-					bool parryStagger = particle != null ? ParticleCatalog.particle[particle.type].CanParryStagger(particle) : true;
+					bool parryStagger = owner != null && (particle != null ? ParticleCatalog.particle[particle.type].CanParryStagger(particle) : true);
 					if (parryStagger) {
 						owner.stamina -= originalPoise;
 					}
@@ -1540,7 +1539,7 @@ namespace ProjectMage.hit
 						ApplyParryCharms(targP, targ);
 
 						float stanceMastery = targP.equipment.GetCharmVal(32);
-						if (stanceMastery > 0) {
+						if (stanceMastery > 0 && owner != null) {
 							owner.stamina -= poiseAtk * stanceMastery * 0.5f;
 						}
 					}
