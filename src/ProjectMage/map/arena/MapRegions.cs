@@ -143,11 +143,10 @@ namespace ProjectMage.map.arena {
             wisp = new Wisp[64];
         }
         /// <summary>
-        /// Index 0 falls through to the default 390 just as out-of-range indices do, because the
-        /// check is idx &gt; 0.
+        /// Out-of-range indices fall through to the default 390.
         /// </summary>
         public int GetRegionLocStringIdx(int idx) {
-            if(idx > 0 && idx < regions.Count) {
+            if(idx >= 0 && idx < regions.Count) {
                 return regions[idx].locStrIdx;
             }
             return 390;
