@@ -168,9 +168,8 @@ namespace ProjectMage.map.entities
                         float gdist = (gLook.point.X > character.loc.X ? (gLook.point.X - character.loc.X) : (character.loc.X - gLook.point.X)) +
                             (float)character.loc.Y - gLook.point.Y;
                         // this grapple point is closer than the one found before
-                        if ((gdist < gFoundDist) || 
-                            ((gFoundCol == -1) && 
-                            ((gLook.charIdx < 0) || CharMgr.character[gLook.charIdx].update.grappleStunFrame>0.0f)))
+                        if (((gdist < gFoundDist) || (gFoundCol == -1)) &&
+                            ((gLook.charIdx < 0) || CharMgr.character[gLook.charIdx].update.grappleStunFrame>0.0f))
                         {
                             gFoundCol = k;
                             gFoundIdx = i;
