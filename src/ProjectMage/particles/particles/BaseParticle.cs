@@ -203,6 +203,10 @@ namespace ProjectMage.particles.particles
                 for (int i = 0; i < CharMgr.activeChars.total; i++)
                 {
                     Character c = CharMgr.character[CharMgr.activeChars.list[i]];
+                    if (c.monsterIdx < 0)
+                    {
+                        continue;
+                    }
 
                     Bestiary.monsters.MonsterDef mDef = Bestiary.monsters.MonsterCatalog.monsterDef[c.monsterIdx];
                     // Monster type 4 is skipped, both here and in targeting.
