@@ -1104,8 +1104,10 @@ namespace ProjectMage.particles.particles.magic
                     minHeight = monsterDef.shadowHeight / 2f;
                     maxHeight = monsterDef.shadowHeight + 100f;
                 }
-                // face 0 or 1 becomes ±0.5, so spikes appear 150 to 300 units on one side.
-                Vector2 loc = p.loc + new Vector2(((float)CharMgr.character[p.owner].face - 0.5f) * this.hv.GetRandomFloat(-300f, -600f), this.hv.GetRandomFloat(-minHeight, -maxHeight));
+                // face 0 or 1 becomes ±0.5, so spikes appear 150 to 300 units on one side. With no
+                // owner there is no facing (Init sets no face for aux 14), so face 1 is used.
+                int face = (p.owner > -1) ? CharMgr.character[p.owner].face : 1;
+                Vector2 loc = p.loc + new Vector2(((float)face - 0.5f) * this.hv.GetRandomFloat(-300f, -600f), this.hv.GetRandomFloat(-minHeight, -maxHeight));
                 int list = this.GetList(p.aux);
                 int particleIdx = ParticleManager.particleList[list].AddParticle(24, loc, default(Vector2), 1f, 0f, -1, p.aux, p.owner);
                 if (particleIdx > -1)
