@@ -251,9 +251,9 @@ namespace ProjectMage.particles.particles.magic {
                     ParticleManager.AddAdditiveParticle(111, p.loc + hv.GetRandomVec2(-50f, 50f, 0f, 0f), hv.GetRandomVec2(-1f, 1f, -100f, -50f), 0f, 0f, p.flags, p.aux, p.owner);
                 }
             }
-            // This compares p.frame*2 against (int)pFrame*2, not pFrame*2. The hit checks run in
-            // the branch as written here.
-            if ( (int)(p.frame*2f) != (int)pFrame*2 && p.frame>0.5f ) {
+            // Fires each time the integer part of frame*2 drops, i.e. about twice a second. The
+            // hit checks run in the branch as written here.
+            if ( (int)(p.frame*2f) != (int)(pFrame*2f) && p.frame>0.5f ) {
                 // The hitbox is swept across three points 30 apart (-30, 0 and +30 from the
                 // origin, 10 units up), then the position is restored. Other code reads p.loc
                 // afterwards, so the restore must stay.
