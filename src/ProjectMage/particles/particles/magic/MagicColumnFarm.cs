@@ -941,7 +941,7 @@ namespace ProjectMage.particles.particles.magic
                     }
                     else
                     {
-                        p.loc.X = owner.loc.X + 2000f * zoo;
+                        loc.X = owner.loc.X + 2000f * zoo;
                         loc.X += hv.GetRandomFloat(-100f,
                         100f);
                     }
