@@ -292,7 +292,7 @@ namespace ProjectMage.particles.particles.magic
                         hv.GetRandomFloat(0f, 900f),
                         hv.GetRandomFloat(0f, 1f),
                         p.rotation, p.flags, p.aux, p.owner);
-                    // CheckHit tests at p.loc, so p.loc is moved to the sample. On a miss it is
+                    // CheckHit tests at p.loc, so p.loc is moved to the sample. After the test it is
                     // put back, so the next sample is measured from the start.
                     p.loc = vector2;
 
@@ -306,6 +306,7 @@ namespace ProjectMage.particles.particles.magic
                         }
 
                         p.exists = false;
+                        p.loc = loc;
                     }
                     else
                     {
