@@ -268,6 +268,7 @@ namespace ProjectMage.particles.particles.magic
                                         new Common.Vector2((float)Math.Cos(r), (float)Math.Sin(r)) * -hv.GetRandomFloat(0, 500),
                                         0.0f, r, p.flags, p.aux, p.owner);
                                 }
+                                p.exists = false;
                                 break;
 
                             case 12:
