@@ -484,6 +484,7 @@ namespace ProjectMage.particles.particles.magic
                             break;
                         }
                 }
+                if (!p.exists) break;
             }
         }
 
