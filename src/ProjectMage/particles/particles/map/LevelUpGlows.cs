@@ -115,11 +115,10 @@ namespace ProjectMage.particles.particles.map
                         sfx.Sound.PlaySnd(sfx.Sound.sfxIdx, "levup", p.loc, false, -1);
                         director.QuakeManager.SetQuake(1f, p.loc);
                         director.BlastMgr.SetBlast(p.loc, 2f, 1f);
-                        // Indexes the character array without the owner > -1 check used above, so
-                        // the parent needs a valid owner by this point.
-                        character.Character c = character.CharMgr.character[p.owner];
-                        if(c.playerIdx > -1){
-                            Player player = c.GetPlayer();
+                        // Indexes the character array only with the owner > -1 check used above, so
+                        // a parent without an owner skips the zoom bump.
+                        if(p.owner > -1 && character.CharMgr.character[p.owner].playerIdx > -1){
+                            Player player = character.CharMgr.character[p.owner].GetPlayer();
                             if(player != null){
                                 player.camMgr.ZoomBump(0.5f);
                             }
