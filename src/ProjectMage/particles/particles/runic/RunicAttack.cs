@@ -289,14 +289,14 @@ namespace ProjectMage.particles.particles.runic
 					if (c.playerIdx > -1)
 					{
 						Player player = c.GetPlayer();
-						// Buff 19 is applied to the caster, c, once for each active non-hostile
-						// player rather than to those players. Repeated calls with the same
-						// arguments are left to SetBuff's own handling.
+						// Buff 19 is applied to the character of each active non-hostile player,
+						// which includes the caster.
 						foreach (Player p1 in PlayerMgr.player)
-							if (p1.active && !PlayerFaction.GetHostileOneWay(p1.faction.GetFaction(), player.faction.GetFaction()))
+							if (p1.active && p1.charIdx > -1 && !PlayerFaction.GetHostileOneWay(p1.faction.GetFaction(), player.faction.GetFaction()))
 							{
-								c.buffs.SetBuff(19, restoreRate, 30, 0);
-								NetworkEvents.OnSetBuff(c.ID, 19, restoreRate, 30, 0, -1, 0);
+								Character c1 = p1.GetCharacter();
+								c1.buffs.SetBuff(19, restoreRate, 30, 0);
+								NetworkEvents.OnSetBuff(c1.ID, 19, restoreRate, 30, 0, -1, 0);
 							}
 					}
 					break;
