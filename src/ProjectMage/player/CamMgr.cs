@@ -147,7 +147,7 @@ namespace ProjectMage.player
 			float goalZoom = ConfigMgr.CamZoom;
 			if (altChar != null)
 			{
-				goal = (mainChar.loc + altChar.loc) / 2.0f + new Vector2(0.0f, -100.0f);
+				goal = (mainChar.loc + altChar.loc) / 2.0f + new Vector2(dif, -100.0f);
 
 				Vector2 ssMain = ScrollManager.GetScreenLoc(mainChar.loc);
 				Vector2 ssAlt = ScrollManager.GetScreenLoc(altChar.loc);
