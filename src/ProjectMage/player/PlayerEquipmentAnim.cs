@@ -552,7 +552,7 @@ namespace ProjectMage.player
 			}
 			// The unarmed names are accepted whatever is equipped, so they return true even while
 			// a weapon is held.
-			if( c.anim.animName == "fuatk" || c.anim.animName == "uattack" || c.anim.animName == "fustrong" || c.anim.animName == "urollatk" || c.anim.animName == "suattack" ) return true;
+			if( c.anim.animName == "fuatk" || c.anim.animName == "uattack" || c.anim.animName == "fustrong" || c.anim.animName == "ustrong" || c.anim.animName == "urollatk" || c.anim.animName == "suattack" ) return true;
 			return false;
 		}
 		public void SetFStrong( Character c )
