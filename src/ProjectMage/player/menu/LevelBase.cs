@@ -959,7 +959,7 @@ namespace ProjectMage.player.menu
             this.selDropDown = -1;
 
             this.mouseHoverChange = false;
-            this.queueClick = true;
+            this.queueClick = false;
         }
 
         /// <summary>
