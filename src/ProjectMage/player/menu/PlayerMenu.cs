@@ -320,7 +320,7 @@ namespace ProjectMage.player.menu
 						// scale below, so the margin stays fixed on screen while the screen itself
 						// grows.
 						Vector2 critTR = new Vector2(96, 80) * mult;
-						if (i < HUD_END || i == SCREEN_LEVEL_2X_BOSS_HEALTH)
+						if (i < HUD_END || i == screenIdx[SCREEN_LEVEL_2X_BOSS_HEALTH])
 						{
 							postMult *= hudScale;
 							critTR = new Vector2(96, 80) * mult;
@@ -619,12 +619,12 @@ namespace ProjectMage.player.menu
 		public void CloseAllNonHud(bool closeBossHealth)
 		{
 			int lockScreen = screenIdx[SCREEN_LEVEL_NOTIFICATION];
-			// closeBossHealth true starts at slot 3 and false at slot 4. The notification screen
+			// closeBossHealth true starts at slot 4 and false at slot 5. The notification screen
 			// is always left open.
-			int start = HUD_END - (closeBossHealth ? 2 : 1);
+			int start = HUD_END - (closeBossHealth ? 1 : 0);
 			for (int i = start; i < level.Count; i++)
 			{
-				if (level[i].IsActive() && i != lockScreen && i != PlayerMenu.SCREEN_LEVEL_2X_BOSS_HEALTH)
+				if (level[i].IsActive() && i != lockScreen && i != screenIdx[PlayerMenu.SCREEN_LEVEL_2X_BOSS_HEALTH])
 				{
 					level[i].Deactivate();
 				}
