@@ -396,6 +396,7 @@ namespace ProjectMage.player.menu.levels
                                 if (!PlatformMgr.Instance.IsOnScreenKeyboardVisible(player))
                                 {
                                     name = PlatformMgr.Instance.GetOnScreenKeyboardText(player);
+                                    player.name = name;
                                     isEnteringName = false;
                                     UpdateText();
                                     PlayAccept();
