@@ -284,7 +284,7 @@ namespace ProjectMage.player.menu.levels
                                 {
                                     for (int i = 0; i < 10; i++)
                                     {
-                                        player.equipment.selTool = (player.equipment.selTool + 1) % 10;
+                                        player.equipment.selTool = player.equipment.selTool % 10 + 1;
                                         if (player.equipment.equippedItem[player.equipment.selTool +
                                             9] > -1)
                                         {
