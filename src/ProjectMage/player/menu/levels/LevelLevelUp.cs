@@ -196,9 +196,9 @@ namespace ProjectMage.player.menu.levels
 
             if (player.keys.keyAccept)
             {
-                // Confirmation opens only when a level is pending and the stored xp exceeds its
+                // Confirmation opens only when a level is pending and the stored xp covers its
                 // cost. This screen stays frozen while the confirm screen is up.
-                if (newLevel > player.stats.level && required > 0 && required < player.stats.xp)
+                if (newLevel > player.stats.level && required > 0 && required <= player.stats.xp)
                 {
                     PlayAccept();
                     LevelLevelUpConfirm lelucLevel = ((LevelLevelUpConfirm)(player.menu.GetLevelByScreen(SCREEN_LEVELUPCONFIRM)));
