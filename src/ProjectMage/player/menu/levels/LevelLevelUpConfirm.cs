@@ -126,7 +126,7 @@ namespace ProjectMage.player.menu.levels
 
                     // The same conditions as the level-up screen are checked again before any xp
                     // is spent.
-                    if (level.newLevel > player.stats.level && neededXP > 0 && neededXP < player.stats.xp)
+                    if (level.newLevel > player.stats.level && neededXP > 0 && neededXP <= player.stats.xp)
                     {
                         // The xp is deducted before the level changes. GetRequiredXP starts from
                         // player.stats.level, so neededXP was computed against the old level.
