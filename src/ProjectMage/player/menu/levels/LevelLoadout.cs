@@ -259,15 +259,15 @@ namespace ProjectMage.player.menu.levels
                             player.equipment.ResetWeaponBuffsAndCooldowns(character);
                         }
 
-                        // Tool selection indexes slots selTool+9. If that slot is now empty, step
-                        // forward through up to 10 positions (wrapping) to the next filled one; if
-                        // all are empty, selTool ends where it started.
+                        // Tool selection indexes slots selTool+9, selTool running 1 to 10. If that slot is now
+                        // empty, step forward through up to 10 positions (wrapping from 10 to 1) to the next
+                        // filled one; if all are empty, selTool ends where it started.
                         if (player.equipment.equippedItem[player.equipment.selTool +
                             9] < 0)
                         {
                             for (int i = 0; i < 10; i++)
                             {
-                                player.equipment.selTool = (player.equipment.selTool + 1) % 10;
+                                player.equipment.selTool = player.equipment.selTool % 10 + 1;
                                 if (player.equipment.equippedItem[player.equipment.selTool +
                                     9] > -1)
                                 {
