@@ -153,7 +153,7 @@ namespace ProjectMage.player.menu.levels {
                 } else {
                     // Releasing the hold key or leaving the "resupply" animation closes the
                     // overlay at once.
-                    if (character.anim.animName != "resupply" || !character.keys.keyHoldB) {
+                    if (character != null && (character.anim.animName != "resupply" || !character.keys.keyHoldB)) {
                         Deactivate();
                     }
 
