@@ -629,8 +629,8 @@ namespace ProjectMage.player.menu.levels
 
         /// <summary>
         /// A class-granted node can't be grayed; for class nodes (type above 8) the answer depends
-        /// on the item class value against the node value. In that case a class-granted node can
-        /// still come back as grayable.
+        /// on the item class value against the node value. In that case a class-granted node still
+        /// stays ungrayable.
         /// </summary>
         bool CanGray(Chronicler.skilltree.SkillNode node)
         {
@@ -643,7 +643,7 @@ namespace ProjectMage.player.menu.levels
                     break;
                 }
             }
-            if (node.type > 8) //class requirements
+            if (canBeGrayed && node.type > 8) //class requirements
             {
                 if (player.stats.itemClass.Length > node.type)
                 {
