@@ -420,7 +420,7 @@ namespace ProjectMage.sfx
 					newTrack = TRACK_END_DEVOUR;
 				}
 			}
-			else if (arenaIdx <= -1 && GameSessionMgr.gameSession.currentArea == 0)
+			else if (arenaIdx <= -1 && GameSessionMgr.gameSession.currentArea == 0 && player.PlayerMgr.GetMainPlayer() != null)
 			{
 				if (player.PlayerMgr.GetMainPlayer().camMgr.indoors > 0.0f)
 				{
