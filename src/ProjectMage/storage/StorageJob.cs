@@ -104,6 +104,12 @@ namespace ProjectMage.storage {
 				Process();
 			} catch (Exception e) {
 				Console.WriteLine("Storage Job Exception! " + e.Message);
+				if (job == JOB_READ_CHAR_SAVE) {
+					PlayerSaveList saveList = PlayerMgr.player[playerIdx].playerSaveList;
+					saveList.readComplete = true;
+					saveList.readRequested = false;
+					saveList.readSuccess = false;
+				}
                 PlatformMgr.Instance.UnMountSave(PlayerMgr.GetMainPlayer());
 			} finally {
 				r.ExitWriteLock();
