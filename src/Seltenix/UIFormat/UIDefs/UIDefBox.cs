@@ -173,8 +173,8 @@ namespace Seltenix.UIFormat.UIDefs
                 int num7 = uiComponent.GetIntData(FIELD_ICON);
                 // A level icon of -1 or lower keeps the field's icon; anything higher overrides
                 // it.
-                ProjectMage.player.menu.LevelBase level = uiComponent.screen.level;
-                if (level.icon > -1)
+                ProjectMage.player.menu.LevelBase level = uiComponent.screen != null ? uiComponent.screen.level : null;
+                if (level != null && level.icon > -1)
                 {
                     num7 = level.icon;
                 }
