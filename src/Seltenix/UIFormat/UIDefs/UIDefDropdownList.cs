@@ -79,7 +79,7 @@ namespace Seltenix.UIFormat.UIDefs
             // The block holds the left column's strings first and then the right column's, so the
             // row count is half its length. An odd length drops the extra string, and a missing
             // block still counts as one row.
-            int lineCount = (level.blockText != null && level.blockText.Count > dataIdx) ? level.blockText[dataIdx].Length / 2 : 1;
+            int lineCount = (level.blockText != null && level.blockText.Count > dataIdx && level.blockText[dataIdx] != null) ? level.blockText[dataIdx].Length / 2 : 1;
             return new Rectangle((int)uiComponent.GetFloatData(FIELD_LOC_X) - margin, (int)uiComponent.GetFloatData(FIELD_LOC_Y) - margin, (int)uiComponent.GetFloatData(FIELD_WIDTH) + margin * 2, (int)(lineCount * uiComponent.GetFloatData(FIELD_LINE)) + margin * 2);
         }
 
@@ -95,7 +95,7 @@ namespace Seltenix.UIFormat.UIDefs
 
             // The row count here must be worked out the same way as in GetBounds, so that the
             // rectangle and its margin stay lined up.
-            int lineCount = (level.blockText != null && level.blockText.Count > dataIdx) ? level.blockText[dataIdx].Length / 2 : 1;
+            int lineCount = (level.blockText != null && level.blockText.Count > dataIdx && level.blockText[dataIdx] != null) ? level.blockText[dataIdx].Length / 2 : 1;
             return new Rectangle((int)uiComponent.GetFloatData(FIELD_LOC_X), 
                 (int)uiComponent.GetFloatData(FIELD_LOC_Y), 
                 (int)uiComponent.GetFloatData(FIELD_WIDTH), (int)(lineCount * uiComponent.GetFloatData(FIELD_LINE)));
