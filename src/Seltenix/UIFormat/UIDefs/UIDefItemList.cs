@@ -86,7 +86,7 @@ namespace Seltenix.UIFormat.UIDefs
         /// <summary>
         /// Scroll range covers the item rows that do not fit in the visible rows. Example: 10 items
         /// in 4 columns fill 3 rows; with 2 visible rows of height 50 the range is 50. It stays 10
-        /// when everything fits, and only the stockpile or inventory list is counted, not loot.
+        /// when everything fits, and the loot list is counted when the chosen list is null.
         /// </summary>
         public override float GetMaxScroll(UIComponent uiComponent)
         {
@@ -96,6 +96,7 @@ namespace Seltenix.UIFormat.UIDefs
             int qtyDisplay = uiComponent.GetIntData(FIELD_ROWS);
 
             List<int> inv = uiComponent.GetBooleanData(FIELD_STOCKPILE) ? uiComponent.screen.level.stockItem : uiComponent.screen.level.invItem;
+            if (inv == null) { inv = uiComponent.screen.level.lootItem; }
             if (inv != null)
             {
                 // Integer division gives the last row index, so the count of filled rows is this
