@@ -11,7 +11,7 @@ namespace Seltenix.UIFormat.UIDefs
 {
     /// <summary>
     /// Key-binding table: one action column and three key columns, read from the level's text block
-    /// 0 four entries per line.
+    /// at the data index, four entries per line.
     /// </summary>
     public class UIDefKeyMap : UIDefBase
     {
@@ -166,9 +166,9 @@ namespace Seltenix.UIFormat.UIDefs
             int idCount = uiComponent.GetIntData(FIELD_LINE_COUNT);
             int selY = 0;
             int selX = 0;
-            // The line count field is overwritten here; drawing always uses text block 0, whatever
-            // the data index is, and throws if that block is missing.
-            idCount = level.blockText[0].Length / 4;
+            // The line count field is overwritten here; drawing uses the text block at the data
+            // index, and draws no lines if that block is missing.
+            idCount = GetSelYMax(uiComponent);
             selY = level.selY;
             selX = level.selX;
             if (!level.IsActiveComponent(uiComponent))
@@ -211,10 +211,10 @@ namespace Seltenix.UIFormat.UIDefs
 
                     // Each entry is bounds-checked so a block whose length is not a multiple of
                     // four leaves the missing cells blank.
-                    StringBuilder action = level.blockText[0].Length > id*4 ? level.blockText[0][id*4] : null;
-                    StringBuilder key1 = level.blockText[0].Length > id * 4 +1 ? level.blockText[0][id * 4 + 1] : null;
-                    StringBuilder key2 = level.blockText[0].Length > id * 4 + 2 ? level.blockText[0][id * 4 + 2] : null;
-                    StringBuilder key3 = level.blockText[0].Length > id * 4 + 3 ? level.blockText[0][id * 4 + 3] : null;
+                    StringBuilder action = level.blockText[fieldBlockUser].Length > id*4 ? level.blockText[fieldBlockUser][id*4] : null;
+                    StringBuilder key1 = level.blockText[fieldBlockUser].Length > id * 4 +1 ? level.blockText[fieldBlockUser][id * 4 + 1] : null;
+                    StringBuilder key2 = level.blockText[fieldBlockUser].Length > id * 4 + 2 ? level.blockText[fieldBlockUser][id * 4 + 2] : null;
+                    StringBuilder key3 = level.blockText[fieldBlockUser].Length > id * 4 + 3 ? level.blockText[fieldBlockUser][id * 4 + 3] : null;
                     if (selY == id)
                     {
                         UIRender.DrawRect(new Rectangle((int)drawsLoc.X, (int)(drawsLoc.Y + cellLine * id * scale - scroll * scale), (int)(cellWidth * scale), (int)(cellLine * scale)), alpha * uiComponent.GetFloatData(FIELD_SEL_BOX_ALPHA) * localAlpha, uiComponent.GetIntData(FIELD_SEL_BOX_TYPE), 1, scale, interfaceTex);
