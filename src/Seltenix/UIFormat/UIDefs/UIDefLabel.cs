@@ -60,8 +60,8 @@ namespace Seltenix.UIFormat.UIDefs
         /// <summary>
         /// With auto bump on, the top is placed below the lowest bottom of every component with the
         /// matching sizing index, plus the bump value. Nothing matching, or no screen, keeps the
-        /// stored Y. A component that itself has that sizing index is included, and its bounds are
-        /// read through the same call.
+        /// stored Y, and so does a label whose own sizing index is the bump index, since measuring
+        /// its own group would call back into this bounds code.
         /// </summary>
         public override Rectangle GetBounds(UIComponent uiComponent)
         {
@@ -71,7 +71,7 @@ namespace Seltenix.UIFormat.UIDefs
             {
                 int sizingIdx = uiComponent.GetIntData(FIELD_AUTO_Y_BUMP_IDX);
                 UIScreen screen = uiComponent.screen;
-                if (screen != null)
+                if (screen != null && uiComponent.GetSizingIdx() != sizingIdx)
                 {
                     float maxYFound = -1;
                     for (int c=0;c<screen.uiComponent.Count;c++)
@@ -167,7 +167,7 @@ namespace Seltenix.UIFormat.UIDefs
             {
                 int sizingIdx = uiComponent.GetIntData(FIELD_AUTO_Y_BUMP_IDX);
                 UIScreen screen = uiComponent.screen;
-                if (screen != null)
+                if (screen != null && uiComponent.GetSizingIdx() != sizingIdx)
                 {
                     float maxYFound = -1;
                     for (int c = 0; c < screen.uiComponent.Count; c++)
