@@ -97,7 +97,7 @@ namespace Seltenix.UIFormat.UIDefs
             LevelBase level = uiComponent.screen.level;
             // The row count falls back to 1 when the level has no text block at this index, so the
             // bounds always cover at least one line.
-            int num2 = ((level.blockText != null && level.blockText.Count > idx) ? level.blockText[idx].Length : 1);
+            int num2 = ((level.blockText != null && level.blockText.Count > idx && level.blockText[idx] != null) ? level.blockText[idx].Length : 1);
             result.X = (int)uiComponent.GetFloatData(FIELD_LOC_X) - num;
             result.Y = (int)uiComponent.GetFloatData(FIELD_LOC_Y) - num;
             result.Width = (int)uiComponent.GetFloatData(FIELD_WIDTH) + num * 2;
@@ -117,7 +117,7 @@ namespace Seltenix.UIFormat.UIDefs
             Common.Rectangle result = default(Common.Rectangle);
             int idx = uiComponent.GetIntData(FIELD_DATA_IDX);
             LevelBase level = uiComponent.screen.level;
-            int num = ((level.blockText != null && level.blockText.Count > idx) ? level.blockText[idx].Length : 1);
+            int num = ((level.blockText != null && level.blockText.Count > idx && level.blockText[idx] != null) ? level.blockText[idx].Length : 1);
             result.X = (int)uiComponent.GetFloatData(FIELD_LOC_X);
             result.Y = (int)uiComponent.GetFloatData(FIELD_LOC_Y);
             result.Width = (int)uiComponent.GetFloatData(FIELD_WIDTH);
