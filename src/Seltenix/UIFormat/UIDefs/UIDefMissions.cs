@@ -196,7 +196,7 @@ namespace Seltenix.UIFormat.UIDefs
         private int GetMissionCount(UIComponent uiComponent)
         {
             PlayerMissions missions = uiComponent.screen.level.player.missions;
-            if (missions.filteredLocalOnlyMissions.Count < 1)
+            if (missions == null || missions.filteredLocalOnlyMissions.Count < 1)
             {
                 return 1;
             }
@@ -211,7 +211,7 @@ namespace Seltenix.UIFormat.UIDefs
         private StringBuilder GetMissionTitle(int row, UIComponent uiComponent, ref bool available)
         {
             PlayerMissions missions = uiComponent.screen.level.player.missions;
-            if (row < missions.filteredLocalOnlyMissions.Count)
+            if (missions != null && row < missions.filteredLocalOnlyMissions.Count)
             {
                 int idx = missions.filteredLocalOnlyMissions[row];
                 available = false;
@@ -260,7 +260,7 @@ namespace Seltenix.UIFormat.UIDefs
             {
                 num4 = -1;
             }
-            num5 = level.player.missions.filteredLocalOnlyMissions.Count;
+            num5 = level.player.missions != null ? level.player.missions.filteredLocalOnlyMissions.Count : 0;
             num2 = GetMaxScroll(uiComponent);
             num3 = GetMissionCount(uiComponent);
             for (int i = 0; i < num3; i++)
@@ -301,7 +301,7 @@ namespace Seltenix.UIFormat.UIDefs
                     {
                         int num7 = -1;
                         PlayerMissions missions = level.player.missions;
-                        if (i < missions.filteredLocalOnlyMissions.Count)
+                        if (missions != null && i < missions.filteredLocalOnlyMissions.Count)
                         {
                             int idx = missions.filteredLocalOnlyMissions[i];
                             num7 = MissionCatalog.mission[missions.localOnlyAvailableMissions[idx]].runes[j];
