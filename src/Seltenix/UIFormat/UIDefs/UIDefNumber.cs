@@ -152,14 +152,14 @@ namespace Seltenix.UIFormat.UIDefs
 
             int value = 0;
             ProjectMage.player.menu.LevelBase level;
-            level = uiComponent.screen.level;
+            level = uiComponent.screen != null ? uiComponent.screen.level : null;
 
             // The Data Idx field, not the Number field, selects which entry of the level's numbers
             // list is shown.
             int number = uiComponent.GetIntData(UIDefNumber.FIELD_DATA_IDX);
             // An out of range index or a missing list shows 0 rather than throwing; a negative
             // index is not caught here.
-            if (level.numbers != null && level.numbers.Count > number)
+            if (level != null && level.numbers != null && level.numbers.Count > number)
             {
                 value = level.numbers[number];
             }
