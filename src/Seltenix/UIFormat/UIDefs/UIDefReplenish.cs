@@ -47,7 +47,7 @@ namespace Seltenix.UIFormat.UIDefs
             retList.Add(new UIDefField(FIELD_ALPHA, UIDefField.TYPE_FLOAT));
             retList.Add(new UIDefField(FIELD_SIZING_IDX, UIDefField.TYPE_INT));
             retList.Add(new UIDefField(FIELD_DATA_IDX, UIDefField.TYPE_INT));
-            retList.Add(new UIDefField(FIELD_LOC_X, UIDefField.TYPE_BOX_TYPE));
+            retList.Add(new UIDefField(FIELD_LOC_X, UIDefField.TYPE_FLOAT));
             retList.Add(new UIDefField(FIELD_LOC_Y, UIDefField.TYPE_FLOAT));
             retList.Add(new UIDefField(FIELD_WIDTH, UIDefField.TYPE_FLOAT));
             retList.Add(new UIDefField(FIELD_HEIGHT, UIDefField.TYPE_FLOAT));
