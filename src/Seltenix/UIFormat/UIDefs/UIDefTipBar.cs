@@ -135,7 +135,8 @@ namespace Seltenix.UIFormat.UIDefs
                 scale, interfaceTex);
 
             
-            ProjectMage.player.menu.LevelBase level = uiComponent.screen.level;
+            ProjectMage.player.menu.LevelBase level = uiComponent.screen != null ? uiComponent.screen.level : null;
+            if (level != null)
             {
                 // The level chooses which cached tip string is shown. The value is used directly
                 // as an index into the 45-slot cache.
