@@ -152,7 +152,7 @@ namespace Seltenix.UIFormat.UIDefs {
 							new Rectangle(
 								(int)targetPos.X,
 								(int)(targetPos.Y - scroll * scale), (int)colWidth, (int)rowHeight),
-							emptyAlpha * alpha,
+							emptyAlpha * indexAlpha,
 							uiComponent.GetIntData(FIELD_BOX_TYPE), 1f,
 							scale, interfaceTex
 						);
@@ -161,7 +161,7 @@ namespace Seltenix.UIFormat.UIDefs {
 								new Rectangle(
 									(int)targetPos.X,
 									(int)(targetPos.Y - scroll * scale), (int)colWidth, (int)rowHeight),
-								uiComponent.GetFloatData(FIELD_SEL_BOX_ALPHA) * alpha,
+								uiComponent.GetFloatData(FIELD_SEL_BOX_ALPHA) * indexAlpha,
 								uiComponent.GetIntData(FIELD_SEL_BOX_TYPE), 1f,
 								scale, interfaceTex
 							);
@@ -173,7 +173,7 @@ namespace Seltenix.UIFormat.UIDefs {
 						int nextValue = 0;
 						if(ware != null) {
 							LootDef lootDef = LootCatalog.lootDef[ware.lootIdx];
-							UIRender.DrawLootDef(lootDef, -1, -1, iconTargetPos, iconAlpha, alpha, iconScale);
+							UIRender.DrawLootDef(lootDef, -1, -1, iconTargetPos, iconAlpha, indexAlpha, iconScale);
 							// Only type-3 loot shows values. Value = field 1 + upgrade level ×
 							// field 5. For example, a base of 10, a step of 5 and upgrade 2 give
 							// 20 now and 25 next.
@@ -189,17 +189,17 @@ namespace Seltenix.UIFormat.UIDefs {
 							new Rectangle(
 								(int)(targetPos.X + colWidth),
 								(int)(targetPos.Y - scroll * scale), (int)textColSpread, (int)rowHeight),
-							emptyAlpha * alpha,
+							emptyAlpha * indexAlpha,
 							uiComponent.GetIntData(FIELD_BOX_TYPE), 1f,
 							scale, interfaceTex
 						);
 						// Non-positive values hide the text and also skip hover registration for
 						// the value box.
 						if(currentValue > 0 && nextValue > 0) {
-							UIRender.DrawPointer(new Vector2(targetPos.X + colWidth + textColSpread / 2, targetPos.Y + rowHeight / 2 - scroll * scale), alpha, 0f, scale * 0.25f, interfaceTex);
-							hud.Text.DrawScore(currentValue, new Vector2(targetPos.X + colWidth + textColSpread * 0.21f, targetPos.Y + rowHeight * 0.6f - scroll * scale), new Color(1, 1, 1, alpha), 0.6f * scale, 1);
-							hud.Text.DrawScore(nextValue, new Vector2(targetPos.X + colWidth + textColSpread * 0.75f, targetPos.Y + rowHeight * 0.6f - scroll * scale), new Color(1, 1, 1, alpha), 0.6f * scale, 1);
-							uiComponent.screen.level.CheckMouseHover(uiComponent, targetPos + new Vector2(colWidth, 0), textColSpread, rowHeight, i, j, -1);
+							UIRender.DrawPointer(new Vector2(targetPos.X + colWidth + textColSpread / 2, targetPos.Y + rowHeight / 2 - scroll * scale), indexAlpha, 0f, scale * 0.25f, interfaceTex);
+							hud.Text.DrawScore(currentValue, new Vector2(targetPos.X + colWidth + textColSpread * 0.21f, targetPos.Y + rowHeight * 0.6f - scroll * scale), new Color(1, 1, 1, indexAlpha), 0.6f * scale, 1);
+							hud.Text.DrawScore(nextValue, new Vector2(targetPos.X + colWidth + textColSpread * 0.75f, targetPos.Y + rowHeight * 0.6f - scroll * scale), new Color(1, 1, 1, indexAlpha), 0.6f * scale, 1);
+							uiComponent.screen.level.CheckMouseHover(uiComponent, targetPos + new Vector2(colWidth, -scroll * scale), textColSpread, rowHeight, i, j, -1);
 						}
 					}
 				}
