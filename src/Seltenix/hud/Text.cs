@@ -433,6 +433,9 @@ namespace Seltenix.hud
 					if (glyph == null)
 						continue;
 
+					Rectangle source = new Rectangle(glyph.ID % glyphColumns * 64, glyph.ID / glyphColumns * 64, 64, 64);
+					SpriteTools.sprite.Draw(Text.glyphTexture, new Vector2((int)loc.X, (int)loc.Y), source, color, 0, new Vector2(JPN_ORIG_X, JPN_ORIG_Y), size * 2, SpriteEffects.None, 1);
+					loc.X += Text.GetBigLength(s[i]) * size * 2;
 				} else {
 					// The right half of the atlas holds 128-pixel cells, 8 per row, starting at
 					// character 32. Example: 'A' (65) is cell 33, which is column 1, row 4, at x =
