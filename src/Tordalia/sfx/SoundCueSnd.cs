@@ -73,7 +73,7 @@ namespace Tordalia.sfx
 
         internal int Play(bool onGamePad = false, int gamePadIdx = -1)
         {
-            return Play(0, 1 * (ConfigMgr.sfx / 10f), onGamePad, gamePadIdx);
+            return Play(0, 1, onGamePad, gamePadIdx);
         }
 
         internal void SetPlayingSndVol(float amp)
