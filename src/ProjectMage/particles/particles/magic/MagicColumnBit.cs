@@ -385,8 +385,8 @@ namespace ProjectMage.particles.particles.magic {
                 }
                 if ( (int)(p.frame*10f)!=(int)(pFrame*10) ) {
                     ParticleManager.AddAdditiveParticle(90, p.loc+hv.GetRandomVec2(-10,10,-100,-500), hv.GetRandomVec2(-10,10, -1000,-500), hv.GetRandomFloat(0.5f,1f), hv.GetRandomFloat(0,(float)Math.PI*2f), p.flags, p.aux, p.owner);
-                    int jkl = ParticleCatalog.particle[14].GetList(p.aux);
-                    ParticleManager.particleList[jkl].AddParticle(14, p.loc + hv.GetRandomVec2(-10, 10, -100, -200), hv.GetRandomVec2(-50, 50, -500, -1000), 1f, 0, 0, p.aux, p.owner);
+                    int list = ParticleCatalog.particle[14].GetList(p.aux);
+                    ParticleManager.particleList[list].AddParticle(14, p.loc + hv.GetRandomVec2(-10, 10, -100, -200), hv.GetRandomVec2(-50, 50, -500, -1000), 1f, 0, 0, p.aux, p.owner);
                 }
                 if ( (int)(p.frame*20f)!=(int)((pFrame)*20f) ) {
                     Vector2 origLoc = p.loc;
