@@ -760,13 +760,13 @@ namespace ProjectMage.particles.particles.magic {
                         }
                         // A small recoil between frames 0.95 and 0.8 shortens the arm by up to 5%.
                         if ( p.frame<1f && p.frame>0.8f ) {
-                            float bffff = 0;
+                            float recoil = 0;
                             if ( p.frame>0.95f ) {
-                                bffff = ( 1f-p.frame )*20;
+                                recoil = ( 1f-p.frame )*20;
                             } else {
-                                bffff = ( p.frame-0.8f )/0.15f;
+                                recoil = ( p.frame-0.8f )/0.15f;
                             }
-                            dist *= 1f-bffff*0.05f;
+                            dist *= 1f-recoil*0.05f;
                         }
                         green = 1f;
                         if ( p.frame>1.4f ) {
