@@ -84,9 +84,9 @@ namespace ProjectMage.player.menu.levels
                             bool isSelUpgradableItemEquipped = false;
                             // An item counts as equipped if any equipped slot holds its inventory
                             // index.
-                            for (int azz = 0; azz < player.equipment.equippedItem.Length; azz++)
+                            for (int slot = 0; slot < player.equipment.equippedItem.Length; slot++)
                             {
-                                if (player.equipment.equippedItem[azz] == ii)
+                                if (player.equipment.equippedItem[slot] == ii)
                                     isSelUpgradableItemEquipped = true;
                             }
                             if (!isSelUpgradableItemEquipped)
