@@ -92,18 +92,18 @@ namespace Seltenix.UIFormat.UIDefs
             Common.Rectangle result = default(Common.Rectangle);
             // An 8-unit margin is added on every side. For example, LocX 100 and Width 200 give X
             // 92 and Width 216.
-            int num = 8;
+            int margin = 8;
             int idx = uiComponent.GetIntData(FIELD_DATA_IDX);
             LevelBase level = uiComponent.screen.level;
             // The row count falls back to 1 when the level has no text block at this index, so the
             // bounds always cover at least one line.
-            int num2 = ((level.blockText != null && level.blockText.Count > idx && level.blockText[idx] != null) ? level.blockText[idx].Length : 1);
-            result.X = (int)uiComponent.GetFloatData(FIELD_LOC_X) - num;
-            result.Y = (int)uiComponent.GetFloatData(FIELD_LOC_Y) - num;
-            result.Width = (int)uiComponent.GetFloatData(FIELD_WIDTH) + num * 2;
+            int lineCount = ((level.blockText != null && level.blockText.Count > idx && level.blockText[idx] != null) ? level.blockText[idx].Length : 1);
+            result.X = (int)uiComponent.GetFloatData(FIELD_LOC_X) - margin;
+            result.Y = (int)uiComponent.GetFloatData(FIELD_LOC_Y) - margin;
+            result.Width = (int)uiComponent.GetFloatData(FIELD_WIDTH) + margin * 2;
             // Height is rows times Line plus both margins. For example, 4 rows with Line 40 give
             // 160 + 16 = 176.
-            result.Height = (int)((float)num2 * uiComponent.GetFloatData(FIELD_LINE)) + num * 2;
+            result.Height = (int)((float)lineCount * uiComponent.GetFloatData(FIELD_LINE)) + margin * 2;
             return result;
         }
 
