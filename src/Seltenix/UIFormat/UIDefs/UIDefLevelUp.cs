@@ -103,7 +103,7 @@ namespace Seltenix.UIFormat.UIDefs
             result.Width = (int)uiComponent.GetFloatData(FIELD_WIDTH) + margin * 2;
             // Height is rows times Line plus both margins. For example, 4 rows with Line 40 give
             // 160 + 16 = 176.
-            result.Height = (int)((float)lineCount * uiComponent.GetFloatData(FIELD_LINE)) + margin * 2;
+            result.Height = (int)(lineCount * uiComponent.GetFloatData(FIELD_LINE)) + margin * 2;
             return result;
         }
 
