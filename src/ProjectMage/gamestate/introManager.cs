@@ -563,7 +563,7 @@ namespace ProjectMage.gamestate
                                     textStart + new Vector2(0f, X * scale + (float)l * Y * scale),
                                     new Color(1f, 1f, 1f, opacityLine * opacity),
                                     0.65f * scale,
-                                    Seltenix.hud.Text.ALGN_CENTER);
+                                    Seltenix.hud.Text.ALIGN_CENTER);
 
                                     // lineColorSave is set after each line and cleared after the
                                     // page. This lets wrapped lines continue the colour state from
@@ -593,7 +593,7 @@ namespace ProjectMage.gamestate
                     {
                         Vector2 textPos = res * new Vector2(k == 0 ? 0.1f : 0.9f, 0.9f);
                         Seltenix.hud.Text.DrawText(
-                            holdCancelStr, textPos, new Color(1f, 1f, 1f, 1f), 0.55f * s, k == 0 ? Seltenix.hud.Text.ALGN_LEFT : Seltenix.hud.Text.ALGN_RIGHT,
+                            holdCancelStr, textPos, new Color(1f, 1f, 1f, 1f), 0.55f * s, k == 0 ? Seltenix.hud.Text.ALIGN_LEFT : Seltenix.hud.Text.ALIGN_RIGHT,
                             k == 0 ? PlayerMgr.GetMainPlayer() : PlayerMgr.GetLocalCoopPlayer(), 2);
 
                         if (holdCancelFrame[k] > 0.2f)

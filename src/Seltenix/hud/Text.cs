@@ -40,7 +40,6 @@ namespace Seltenix.hud
 		public const int ALIGN_LEFT = 0;
 		public const int ALIGN_CENTER = 1;
 		public const int ALIGN_RIGHT = 2;
-		public const int ALGN_LEFT = ALIGN_LEFT, ALGN_CENTER = ALIGN_CENTER, ALGN_RIGHT = ALIGN_RIGHT;
 
 		/// <summary>
 		/// One slot per CHAR_LOOT_n marker (index n-1), holding an index into LootCatalog.lootDef.
