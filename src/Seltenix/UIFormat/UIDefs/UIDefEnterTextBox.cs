@@ -4,7 +4,6 @@ using Common;
 using System.Text;
 using ProjectMage.player.menu;
 using Steamworks;
-using static Common.Globals;
 using static Common.Constants;
 using static Common.ScrollManager;
 

@@ -1,5 +1,3 @@
-using CoreEngine;
-using hv = CoreEngine.Globals;
 using Common;
 using ProjectMage.character;
 using ProjectMage.particles;

@@ -1,7 +1,5 @@
 using System;
 
-using CoreEngine;
-using hv = CoreEngine.Globals;
 using Common;
 using ProjectMage.character;
 using ProjectMage.particles;

@@ -4,7 +4,6 @@ using ProjectMage.character;
 using ProjectMage.hit;
 using ProjectMage.sfx;
 using ProjectMage.texturesheet;
-using hv = Common.HelperFunctions;
 using ProjectMage.player;
 
 namespace ProjectMage.particles.particles.magic {

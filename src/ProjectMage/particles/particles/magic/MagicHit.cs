@@ -2,7 +2,6 @@ using Cyrira;
 using character = ProjectMage.character;
 using config = ProjectMage.config;
 using hit = ProjectMage.hit;
-using hv = Common.hv;
 using sfx = ProjectMage.sfx;
 
 namespace ProjectMage.particles.particles.magic

@@ -1,5 +1,4 @@
 using System;
-using hv = Common.hv;
 
 namespace ProjectMage.particles.particles.ranged
 {

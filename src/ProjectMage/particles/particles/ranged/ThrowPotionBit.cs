@@ -1,6 +1,5 @@
 using System;
 using character = ProjectMage.character;
-using hv = Common.hv;
 using monsters = Bestiary.monsters;
 using Trig = Common.Trig;
 using player = ProjectMage.player;

@@ -1,5 +1,4 @@
 using Common;
-using hv = Common.hv;
 using config = ProjectMage.config;
 
 namespace ProjectMage.particles.particles.ranged

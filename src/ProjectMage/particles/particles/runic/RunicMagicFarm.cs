@@ -1,5 +1,4 @@
 using Common;
-using hv = Common.HelperFunctions;
 
 using ProjectMage.character;
 using ProjectMage.texturesheet;

@@ -1,7 +1,6 @@
 using System;
 
 using Common;
-using hv = Common.HelperFunctions;
 
 using ProjectMage.character;
 
