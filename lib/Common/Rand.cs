@@ -62,29 +62,4 @@ namespace Common
 			return new Vector2(GetRandomFloat(minX, maxX), GetRandomFloat(minY, maxY));
 		}
 	}
-
-	/// <summary>
-	/// The random helper under the names some files import it by (using hv = ...). It is Rand.
-	/// </summary>
-	public class HelperFunctions : Rand
-	{
-	}
-
-	public class hv : Rand
-	{
-	}
-
-	public class Globals : Rand
-	{
-	}
-}
-
-namespace CoreEngine
-{
-	/// <summary>
-	/// The random helper under the name the hit particles import it by. It is Common.Rand.
-	/// </summary>
-	public class Globals : Common.Rand
-	{
-	}
 }
