@@ -13,7 +13,6 @@ using SalmonMaps.map;
 using SalmonMaps.map.glows;
 using LootHero.loot;
 using Common;
-using ProjectMage.map.triggers;
 using ProjectMage.character;
 using ProjectMage.gamestate;
 using ProjectMage.hud;
