@@ -132,7 +132,7 @@ namespace ProjectMage.gamestate
                             center + new Vector2(0f, message.Length * 20f * hudFactor), 0, hudFactor * new Vector2(18f, message.Length), 0f, 0f, 0f, 0f, messageAlpha, 0.65005004f);
                         for(int i=0;i<message.Length;i++)
                         {
-                            Text.DrawText(message[i], center + new Vector2(0f, 40f * i * hudFactor), new Color(1f, 1f, 1f, messageAlpha), 0.65f * hudFactor, 1, player, Text.JUSTIFY_MIDDLE);
+                            Text.DrawText(message[i], center + new Vector2(0f, 40f * i * hudFactor), new Color(1f, 1f, 1f, messageAlpha), 0.65f * hudFactor, 1, player, Text.REPLACE_ICONS_GAME);
                             Text.lineColorSave = true;
                         }
                     }

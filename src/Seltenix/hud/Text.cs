@@ -194,11 +194,6 @@ namespace Seltenix.hud
 		public const int REPLACE_ICONS_NO_JP_CIRCLEDOTS = 6;
 		public const int REPLACE_ICONS_ALLOW_SHAKE = 7;
 		public const int REPLACE_ICONS_SPOOKY_ALLOW_SHAKE = 8;
-		/// <summary>
-		/// The tutorial's centred prompts pass this as replaceIcons: their button icons show the
-		/// player's gameplay bindings.
-		/// </summary>
-		public const int JUSTIFY_MIDDLE = REPLACE_ICONS_GAME;
 
 		public static GlyphData glyphData;
 
