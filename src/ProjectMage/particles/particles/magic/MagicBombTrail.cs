@@ -155,9 +155,8 @@ namespace ProjectMage.particles.particles.magic
                 case 6:
                     if (p.face == (int)FACE_TIME_BIG_RING)
                     {
-                        // Only for a player-owned ring: when frame is inside (3.85, 4.85) it is
-                        // pushed back by one, so the ring holds in that band instead of counting
-                        // down past it.
+                        // Only for a player-owned ring: when frame is inside (3.85, 4.85) it drops
+                        // by one, so the ring skips that second, as MagicBombFarm's timer does.
                         if (p.owner > -1 && CharMgr.character[p.owner].playerIdx > -1 && p.frame > 3.85f && p.frame < 4.85f)
                             p.frame--;
                         break;

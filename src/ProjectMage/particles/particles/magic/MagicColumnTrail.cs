@@ -146,8 +146,8 @@ namespace ProjectMage.particles.particles.magic
 					case 11:
 					case 43:
 					{
-						// The hit check waits while frame is above 0.05. Once frame is at 0.05 or
-						// less, the particle is removed on the first hit it scores.
+						// The hit check runs while frame is above 0.05, from the spear's launch; the
+						// first hit it scores removes it, and the last 0.05 only fades.
 						if ((p.frame > 0.05f) && HitManager.CheckHit(p))
 						{
 							p.exists = false;
