@@ -281,7 +281,7 @@ namespace ProjectMage.character
 				this.frame -= keyFrame.duration;
 
 				// store the current monster idx
-				int weapNodeIdx = character.monsterIdx;
+				int monsterIdx = character.monsterIdx;
 
 				// do this key frame script
 				if (key != 0)
@@ -291,7 +291,7 @@ namespace ProjectMage.character
 
 				// if for some reason they jumped to a new index, don't do anything
 				// example: blockbreak might start the next anim (backup) when we want it to stop (run)
-				if (character.monsterIdx != weapNodeIdx)
+				if (character.monsterIdx != monsterIdx)
 				{
 					return;
 				}
