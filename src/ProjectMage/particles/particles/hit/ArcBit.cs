@@ -151,12 +151,12 @@ namespace ProjectMage.particles.particles.hit
                     if (particle2.type == 3)
                     {
                         hitGore.MakeSpatter(p.loc, hv.GetRandomVec2(0.8f, 1.4f, -1.5f, -0.5f) * new Vector2(particle2.aux == 0 ? 1f : (-1f), 1f), particle2.owner, targ);
-                        // Echo of the parent, added to list 7, that keeps the parent's current
-                        // frame so it starts at the same point in its sweep.
+                        // Echo of the parent, a type 7 particle in the normal list, that keeps the
+                        // parent's current frame so it starts at the same point in its sweep.
                         int particle3 = ParticleManager.AddNormalParticle(7, particle2.loc, particle2.traj, particle2.size, particle2.rotation, particle2.flags, particle2.aux, particle2.owner);
                         if (particle3 > -1)
                         {
-                            ParticleManager.particleList[4].particle[particle3].frame = particle2.frame;
+                            ParticleManager.particleList[ParticleManager.FORE_NORMAL].particle[particle3].frame = particle2.frame;
                         }
 
                         bool flag = false;
