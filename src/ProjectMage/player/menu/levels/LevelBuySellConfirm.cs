@@ -354,8 +354,8 @@ namespace ProjectMage.player.menu.levels
                                             else
                                             {
                                                 reqTokenCount -= this.player.equipment.invItem[i].count;
-                                                // RemoveItem on a whole stack may shrink invItem and
-                                                // shift the following stacks down by one index.
+                                                // RemoveItem on a whole stack sets its count to 0; the
+                                                // entry stays, so the following stacks keep their index.
                                                 this.player.equipment.RemoveItem( i, this.player.equipment.invItem[i].count );
                                             }
                                         }
