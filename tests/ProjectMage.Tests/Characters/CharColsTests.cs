@@ -71,6 +71,13 @@ namespace ProjectMage.Tests.Characters
 		}
 
 		[Fact]
+		public void LedgeFromASlopeInTheTopRowRunningUpOffTheGridIsTheTargetY()
+		{
+			Vector2 p = At(3, 0.9f, 0.5f), v = At(4, 0.1f, 0.5f);
+			Assert.Equal(v.Y, CharCols.GetLedgeY(p, v));
+		}
+
+		[Fact]
 		public void RotWoodAndLunaTilesHoldOnlyWhileActive()
 		{
 			Assert.True(CharCols.TestCol(At(6, 0.5f, 0.5f), true));
