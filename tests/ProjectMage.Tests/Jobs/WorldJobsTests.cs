@@ -263,6 +263,17 @@ namespace ProjectMage.Tests.Jobs
 			Assert.Equal(ammo0 - 1, GameRun.Do(() => Main.equipment.invItem[Main.equipment.equippedItem[PlayerEquipment.SLOT_AMMO]].count));
 		}
 
+		/// <summary>
+		/// A parried hit that has no owner (a hazard's): only the hero's parry stamina is spent.
+		/// </summary>
+		[Fact]
+		public void AParriedHitWithNoOwnerCostsTheHeroOnlyItsParryStamina()
+		{
+			ToCamp();
+			float lost = GameRun.Do(() => { float s = Hero.stamina; HitManager.ProcessBlock(null, Hero, 10f, HitManager.BLOCK_PARRY); return s - Hero.stamina; });
+			Assert.True(lost > 0);
+		}
+
 		[Fact]
 		public void FDrinksAHealthPotion()
 		{
