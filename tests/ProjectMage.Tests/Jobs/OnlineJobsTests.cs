@@ -89,6 +89,10 @@ namespace ProjectMage.Tests.Jobs
 			// The guest walks: its updates move its hero on the host.
 			side.Send(joiner, new PlayerUpdatePacket { packetType = (byte)PacketType.PlayerUpdate, playerIndex = 0, x = 2800, y = 1440, hp = 40000 }, UPDATES);
 			Assert.True(GameRun.WaitFor(() => CharMgr.character[guest.charIdx].loc.X == 2800, 10));
+			// It draws its second weapon: the update's weapon slot flag.
+			side.Send(joiner, new PlayerUpdatePacket { packetType = (byte)PacketType.PlayerUpdate, playerIndex = 0, x = 2800, y = 1440, hp = 40000, flags = PlayerUpdatePacket.FLAG_WEAPONSLOT }, UPDATES);
+			Assert.True(GameRun.WaitFor(() => guest.equipment.currentWeaponSlot != 0, 10));
+			Assert.Equal(1, GameRun.Do(() => guest.equipment.currentWeaponSlot));
 
 			GameRun.Do(() => joiner.LeaveLobby());
 			Assert.True(GameRun.WaitFor(() => { joiner.Update(0.1f); return NetworkMgr.Instance.RemotePlayers.Count == 0; }, 10));
