@@ -315,6 +315,11 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.WaitFor(() => name.selComponent == 1, 5));
 			Assert.True(UserKeys.PressUntil(Keys.Space, () => UserKeys.Screen(18)));
 			Assert.Equal("Bryn", GameRun.Do(() => UserKeys.P0.name));
+			// The creator's name row opens it again, and its text renames the character.
+			var creator = GameRun.Do(() => UserKeys.P0.menu.GetLevelByScreen(18));
+			Assert.True(UserKeys.PressUntil(Keys.Down, () => creator.selComponent == 0 && creator.selY == 0));
+			Environment.SetEnvironmentVariable("STEAM_STANDIN_BIG_PICTURE", "Cai");
+			Assert.True(UserKeys.PressUntil(Keys.Space, () => UserKeys.P0.name == "Cai"));
 		}
 
 		[Fact]
