@@ -89,6 +89,7 @@ namespace ProjectMage.Tests.Menus
 				Assert.Equal(Mission.MISSION_TYPE_BOUNTY, bounty.GetMissionType());
 				Assert.Equal(i, bounty.bountySlot);
 				Assert.Equal("*no_unlock*", bounty.fields.missionField[MissionFields.FIELD_UNLOCKED_BY_FLAG].strData);
+				Assert.Equal(MissionFields.FIELD_TYPE, bounty.fields.missionField[MissionFields.FIELD_TYPE].ID);
 			}
 		}
 	}
