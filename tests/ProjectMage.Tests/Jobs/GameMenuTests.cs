@@ -123,6 +123,52 @@ namespace ProjectMage.Tests.Jobs
 			});
 		}
 
+		/// <summary>
+		/// The selected tool, in the ninth tool slot, moved to the first through the loadout's
+		/// picker and then as the inventory's Equip hands it to the loadout: the selection steps
+		/// forward to the next tool, the one in the tenth slot.
+		/// </summary>
+		[Fact]
+		public void AToolMovedInTheLoadoutLeavesTheSelectionOnTheNextToolInTheLastSlot()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			kept = KeptPlayer.Take(p);
+			const int FIRST = ProjectMage.player.PlayerEquipment.EQUIPMENT_TOOL_1, LAST = ProjectMage.player.PlayerEquipment.EQUIPMENT_TOOL_10;
+			int potion = GameRun.Do(() => p.equipment.GetItemIdx("health_potion", true)), gift = GameRun.Do(() => p.AddItem("chaos_gift", 1));
+			System.Action ready = () => GameRun.Do(() =>
+			{
+				System.Array.Fill(p.equipment.equippedItem, -1, FIRST, LAST - FIRST - 1);
+				p.equipment.equippedItem[LAST - 1] = potion;
+				p.equipment.equippedItem[LAST] = gift;
+				p.equipment.selTool = LAST - 1 - ProjectMage.player.PlayerEquipment.TOOLS_IDX;
+				LevelLoadout loadout = (LevelLoadout)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LOADOUT);
+				Seltenix.UIFormat.UIComponent slot = loadout.screen.uiComponent.First(u => u.type == 12 && u.GetIntData(12) == FIRST);
+				loadout.selX = slot.GetIntData(9);
+				loadout.selY = slot.GetIntData(10);
+			});
+			Open(p, 0, PlayerMenu.SCREEN_LOADOUT);
+			ready();
+			UserKeys.Press(K.Space);
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_INVENTORY_PICKER).CanInput(), 3), Camp.Screens(p));
+			GameRun.Do(() =>
+			{
+				LevelBase picker = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_INVENTORY_PICKER);
+				SelectCell(picker, picker.selComponentIdx[0], potion);
+			});
+			UserKeys.Press(K.Space);
+			Assert.Equal((potion, 10), GameRun.Do(() => (p.equipment.equippedItem[FIRST], p.equipment.selTool)));
+			Assert.True(GameRun.WaitFor(() => p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LOADOUT).CanInput(), 3), Camp.Screens(p));
+			// Again, the potion handed to the loadout as the inventory's Equip does for a tool.
+			ready();
+			GameRun.Do(() =>
+			{
+				((LevelInventoryOptions)p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_INVENTORY_OPTIONS)).itemIdx = potion;
+				p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LOADOUT).equipMode = 6;
+			});
+			UserKeys.Press(K.Space);
+			Assert.Equal((potion, 10), GameRun.Do(() => (p.equipment.equippedItem[FIRST], p.equipment.selTool)));
+		}
+
 		[Fact]
 		public void APotionUsedFromTheInventoryIsDrunk()
 		{
