@@ -46,6 +46,32 @@ namespace ProjectMage.Tests.Jobs
 		}
 
 		/// <summary>
+		/// Closing the menus leaves both boss bars up; closing them with the boss bar takes the
+		/// boss bar down but leaves the interact prompt.
+		/// </summary>
+		[Fact]
+		public void ClosingTheMenusLeavesTheBossBarsAndTheInteractPrompt()
+		{
+			ProjectMage.player.Player p = Camp.Enter();
+			GameRun.Do(() =>
+			{
+				LevelBase boss = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_BOSS_HEALTH), boss2 = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_2X_BOSS_HEALTH);
+				LevelBase interact = p.menu.GetLevelByScreen(PlayerMenu.SCREEN_INTERACT);
+				bool interactUp = interact.IsActive();
+				boss.Activate();
+				boss2.Activate();
+				interact.Activate();
+				p.menu.CloseAllNonHud(false);
+				Assert.True(boss.IsActive() && boss2.IsActive());
+				p.menu.CloseAllNonHud(true);
+				Assert.False(boss.IsActive());
+				Assert.True(interact.IsActive());
+				boss2.Deactivate();
+				if (!interactUp) interact.Deactivate();
+			});
+		}
+
+		/// <summary>
 		/// The pause key's game menu, then the entry's accept.
 		/// </summary>
 		static void Open(ProjectMage.player.Player p, int item, int screen)
