@@ -419,6 +419,28 @@ namespace ProjectMage.Tests.Jobs
 			kept.Give();
 		}
 
+		/// <summary>
+		/// A holy bolt (kind 30, the Holy Champion's) that strikes a skelbling bursts and is gone,
+		/// well before its second of flight is over.
+		/// </summary>
+		[Fact]
+		public void AHolyBoltThatStrikesASkelblingIsGone()
+		{
+			ToVillage();
+			// The hero near, the camera after it: the skelbling is among the characters the game ticks.
+			Character m = GameRun.Do(() => Skelbling());
+			GameRun.Do(() => { Hero.loc = new Vector2(m.loc.X - 300, m.loc.Y); });
+			Assert.True(GameRun.WaitFor(() => Enumerable.Range(0, CharMgr.activeChars.total).Any(j => CharMgr.activeChars.list[j] == m.ID), 5));
+			float hp0 = GameRun.Do(() =>
+			{
+				ParticleManager.AddHiPriParticle(ParticleManager.FORE_NORMAL, ParticleCatalog.MAGIC_RANGED, m.loc - new Vector2(0, 60), new Vector2(1, 0), 1f, 0f, 0, 30, Hero.ID);
+				return m.hp;
+			});
+			GameRun.Frames(0.2);
+			Assert.True(GameRun.Do(() => m.hp < hp0), "the bolt never struck");
+			Assert.False(GameRun.Do(() => ParticleAlive("MagicRanged")), "the bolt flies on");
+		}
+
 		[Fact]
 		public void DeathRespawnsAtTheCheckpointUsedLast()
 		{
