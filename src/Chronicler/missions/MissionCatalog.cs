@@ -27,7 +27,7 @@ namespace Chronicler.missions
 		{
 			for (int i = 0; i < mission.Count; i++)
 			{
-				if (mission[i].fields.missionField[17].strData == flag)
+				if (mission[i].fields.missionField[MissionFields.FIELD_UNLOCKED_BY_FLAG].strData == flag)
 				{
 					return i;
 				}
@@ -67,10 +67,10 @@ namespace Chronicler.missions
 			for (int i = 0; i < 16; i++)
 			{
 				Mission blankBounty = new Mission();
-				blankBounty.fields.missionField[19].iData = Mission.MISSION_TYPE_BOUNTY;
+				blankBounty.fields.missionField[MissionFields.FIELD_TYPE].iData = Mission.MISSION_TYPE_BOUNTY;
 				// This unlock value keeps blank bounties from matching any real flag in
 				// GetMissionIdxUnlockedByFlag.
-				blankBounty.fields.missionField[17].strData = "*no_unlock*";
+				blankBounty.fields.missionField[MissionFields.FIELD_UNLOCKED_BY_FLAG].strData = "*no_unlock*";
 				blankBounty.bountySlot = i;
 				mission.Add(blankBounty);
 			}

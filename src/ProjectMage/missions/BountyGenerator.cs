@@ -94,7 +94,7 @@ namespace ProjectMage.missions
                     // the random draw has still been consumed.
                     if (!good) { continue; }
                     m.CopyFrom( mt );
-                    m.fields.missionField[19].iData = 3;
+                    m.fields.missionField[MissionFields.FIELD_TYPE].iData = Mission.MISSION_TYPE_BOUNTY;
 
                     // Trims randomly down to at most 4 targets.
                     while ( m.target.Count > 4 )
