@@ -280,13 +280,13 @@ namespace ProjectMage.player.menu.levels
                                 }
 
                                 if (player.equipment.equippedItem[player.equipment.selTool +
-                                9] < 0)
+                                PlayerEquipment.TOOLS_IDX] < 0)
                                 {
                                     for (int i = 0; i < 10; i++)
                                     {
                                         player.equipment.selTool = player.equipment.selTool % 10 + 1;
                                         if (player.equipment.equippedItem[player.equipment.selTool +
-                                            9] > -1)
+                                            PlayerEquipment.TOOLS_IDX] > -1)
                                         {
                                             break;
                                         }

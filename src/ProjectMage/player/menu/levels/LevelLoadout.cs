@@ -263,13 +263,13 @@ namespace ProjectMage.player.menu.levels
                         // empty, step forward through up to 10 positions (wrapping from 10 to 1) to the next
                         // filled one; if all are empty, selTool ends where it started.
                         if (player.equipment.equippedItem[player.equipment.selTool +
-                            9] < 0)
+                            PlayerEquipment.TOOLS_IDX] < 0)
                         {
                             for (int i = 0; i < 10; i++)
                             {
                                 player.equipment.selTool = player.equipment.selTool % 10 + 1;
                                 if (player.equipment.equippedItem[player.equipment.selTool +
-                                    9] > -1)
+                                    PlayerEquipment.TOOLS_IDX] > -1)
                                 {
                                     break;
                                 }
