@@ -20,7 +20,7 @@ namespace ProjectMage.Tests.Jobs
 			{
 				// The debug start dresses the character after its new game; a second new game
 				// hands out the tools and potions a character past the intro gets.
-				GameRun.Do(() => GameSessionMgr.DebugNewGame("j24", false, "", true));
+				GameRun.Do(() => GameSessionMgr.DebugNewGame("Edda", false, "", true));
 				GameRun.Do(() =>
 				{
 					PlayerMgr.SetLocalPlayersFlags(GameSessionMgr.INTRO_FLAG, 0);
