@@ -53,16 +53,16 @@ namespace Bestiary.cosmetics
                                                 "", "", "", "dagger_base", "focus_potion", "", "",
                                                 "", "", 7, 6, 8, 6, 7,
                                                 5, 13, 10, 8, 17, 308, 48));
-            cosmeticClass.Add(new CosmeticClass(DialogMgr.GetLocStr(554), "heavy_helm", "heavy_armor", "heavy_gloves",
-                                                "heavy_boots", "vanguard_battleaxe", "throwing_axe", "arrow",
-                                                "", "", "", "dagger_base", "", "", "",
-                                                "", "", 12, 6, 12, 6, 12,
-                                                5, 5, 5, 7, 12, 2, 215));
             cosmeticClass.Add(new CosmeticClass(DialogMgr.GetLocStr(553), "fencer_helm", "fencer_armor", "fencer_gloves",
                                                 "fencer_boots", "rapier_steel", "crossbow_wood", "arrow",
                                                 "", "", "", "dagger_base", "", "", "",
                                                 "", "", 6, 13, 9, 11, 6,
                                                 5, 5, 5, 10, 0, 21, 33));
+            cosmeticClass.Add(new CosmeticClass(DialogMgr.GetLocStr(554), "heavy_helm", "heavy_armor", "heavy_gloves",
+                                                "heavy_boots", "vanguard_battleaxe", "throwing_axe", "arrow",
+                                                "", "", "", "dagger_base", "", "", "",
+                                                "", "", 12, 6, 12, 6, 12,
+                                                5, 5, 5, 7, 12, 2, 215));
             cosmeticClass.Add(new CosmeticClass(DialogMgr.GetLocStr(555), "swordsman_helm", "swordsman_armor", "swordsman_gloves",
                                                 "swordsman_boots", "katana_steel", "bow_simple", "arrow",
                                                 "", "", "", "dagger_base", "", "", "",

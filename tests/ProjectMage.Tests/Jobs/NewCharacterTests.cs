@@ -89,6 +89,20 @@ namespace ProjectMage.Tests.Jobs
 			Assert.True(GameRun.Do(() => Screen(0) && P0.flags.HasFlag("$1ntr0")));
 		}
 
+		[Fact]
+		public void TheDuelistPickedInTheCreatorIsTheDuelist()
+		{
+			ToTitle();
+			ClearSaves();
+			ToMainMenu();
+			Assert.True(PressUntil(Keys.Space, () => Screen(28)));
+			Type(Keys.Enter, '\r');
+			Assert.True(PressUntil(Keys.Space, () => Screen(18)));
+			PickClass(c => c == ClassCatalog.CLASS_DUELIST);
+			Assert.Equal(GameRun.Do(() => Chronicler.dialog.DialogMgr.GetLocStr(Chronicler.dialog.LocStrings.STR_CLASS_DUELIST).ToString()),
+				GameRun.Do(() => P0.menu.GetLevelByScreen(18).blockText[0][12].ToString()));
+		}
+
 		/// <summary>
 		/// In the creator: the class drop-down (the first list's second row), down until the class
 		/// is one the caller wants, then up to "Venture forth".
