@@ -1076,7 +1076,7 @@ namespace ProjectMage.character
 
                             def = MonsterCatalog.monsterDef[c.monsterIdx];
                             c.hp = def.gameMonster.GetMaxHP(c);
-                            c.mp = def.gameMonster.GetMaxHP(c);
+                            c.mp = def.gameMonster.GetMaxMP(c);
                             c.stamina = def.gameMonster.GetMaxStamina(c);
                         }
                         break;
