@@ -1222,19 +1222,18 @@ namespace ProjectMage.character
 							bool pulseOk = true;
 							if (character.IsLocalPlayer())
 							{
+								// A tar item that is refused returns before its pulse cost is paid.
+								if (lDef.HasFlag(LootConsumable.FLAG_TAR_CLOTH))
+								{
+									if (!player.equipment.CanApplyTarBuff())
+										return;
+								}
 								pulseOk = false;
 								if (player.equipment.equippedItem[PlayerEquipment.SLOT_PULSE] > -1 &&
 									player.equipment.invItem[player.equipment.equippedItem[PlayerEquipment.SLOT_PULSE]].count >= pulseCost)
 								{
 									pulseOk = true;
-									// Charges are removed before the tar check below, so a tar
-									// item that is refused still consumes its pulse cost.
 									player.equipment.RemoveItem(player.equipment.equippedItem[PlayerEquipment.SLOT_PULSE], pulseCost);
-								}
-								if (lDef.HasFlag(LootConsumable.FLAG_TAR_CLOTH))
-								{
-									if (!player.equipment.CanApplyTarBuff())
-										return;
 								}
 							}
 							if (!pulseOk)
