@@ -184,7 +184,7 @@ namespace Seltenix.UIFormat.UIDefs
                 float yy = uiComponent.GetFloatData(UIDefPickupList.FIELD_IMG_Y);
                 int data = -1;
                 if (level.numbers != null)
-                if (level.numbers.Count > idx)
+                if (level.numbers.Count > i)
                     {
                         data = level.numbers[i];
                         if (data > -1)
@@ -206,7 +206,7 @@ namespace Seltenix.UIFormat.UIDefs
                 // Without an icon list the line index picks the item cell, so line 3 draws item 3.
                 data2 = i;
                 if (level.icons != null)
-                if (level.icons.Count > idx)
+                if (level.icons.Count > i)
                     {
                         data2 = level.icons[i];
                     }
