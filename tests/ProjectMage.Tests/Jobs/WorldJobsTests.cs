@@ -489,8 +489,8 @@ namespace ProjectMage.Tests.Jobs
 			UserKeys.Press(Keys.G);
 			Assert.True(GameRun.Do(() => Main.menu.GetLevelByScreen(PlayerMenu.SCREEN_LEVEL_GESTURES).IsActive()));
 			string anim = GameRun.Do(() => LootCatalog.lootDef[LootCatalog.GetLootIdx("gesture_point")].lootField[0].strData);
-			UserKeys.Press(Keys.Space);
-			Assert.True(GameRun.WaitFor(() => Hero.anim.animName == anim, 2));
+			// (watched for from the press on: the gesture can be over within the pause Press makes)
+			Assert.True(UserKeys.PressUntil(Keys.Space, () => Hero.anim.animName == anim, 1));
 		}
 	}
 }
